@@ -1,0 +1,11 @@
+using System;
+namespace NorleNo.Common.Base
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public class CyXmlUseDefaultAttrMapperAttribute : Attribute
+    {
+        public CyXmlUseDefaultAttrMapperAttribute()
+        {
+        }
+    }
+}

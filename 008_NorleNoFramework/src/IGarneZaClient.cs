@@ -1,0 +1,15 @@
+using System.Xml.Serialization;
+using NorleNo.Common.Resources;
+using NorleNo.Common.Base;
+
+namespace NorleNo.Framework {
+    /// <summary>
+    /// Receives a debugger provider on attach; DetachProvider drops it.
+    /// </summary>
+    public interface IGarneZaClient {
+        void AttachProvider(IGarneZaProvider provider);
+        void DetachProvider();
+
+        ICyAutoDbgClient CreateAutomationDbgClientProxy();
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using NorleNo.Common.Base.Containers;
+
+namespace NorleNo.Common.Transport
+{
+  [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Standard for generated files.")]
+  [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1502:ElementMustNotBeOverlyComplex", Justification = "Standard for generated files.")]
+  public class CyBleCmdStopScan : CyBleCommandPacket
+  {
+    public const UInt16 OPCODE = 65172;
+
+    public CyBleCmdStopScan()
+      : base(CyBleCommandCategory.GAP, 3000, OPCODE, new ICyBlePacketParam[0])
+    {
+    }
+  }
+}
