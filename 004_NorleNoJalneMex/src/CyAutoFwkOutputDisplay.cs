@@ -1,0 +1,10 @@
+namespace NorleNo.JalneMex
+{
+    /// <summary>
+    /// The output window parses a pane's Category back into this enum by name.
+    /// </summary>
+    public enum CyAutoFwkOutputDisplay
+    {
+        CyAutoFwkOutputDisplay_Debug
+    }
+}

@@ -1,0 +1,8 @@
+namespace NorleNo.JalneMex
+{
+    public enum CyAutoGdeParamType
+    {
+        Int,
+        Enum
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorleNo.JalneMex
+{
+    public enum CyAutoPmNewPrjTemplateVariety
+    {
+        WORKSPACE
+    }
+}

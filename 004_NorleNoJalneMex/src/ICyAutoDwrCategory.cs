@@ -1,0 +1,6 @@
+namespace NorleNo.JalneMex
+{
+    public interface ICyAutoDwrCategory
+    {
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+namespace M700Test.Tests
+{
+    public class StatisticMapTests
+    {
+        [Fact]
+        public void ComputesThePointsAndTheAverageLineOfASeries()
+        {
+            using (Form form = new Form())
+            {
+                StatisticMap map = new StatisticMap();
+                map.Size = new Size(700, 400);
+                form.ClientSize = map.Size;
+                form.Controls.Add(map);
+                form.Show();
+                map.Refresh();
+                Application.DoEvents();
+
+                float[] values = new float[31];
+                for (int i = 0; i < values.Length; i++)
+                {
+                    values[i] = i % 2 == 0 ? 49 : 0;
+                }
+                map.drawMainfunction(31, values, 49, StatisticMap.DateTimeMode.mDays);
+                Assert.Equal(33, map.X_score);
+
+                float avgY = 0;
+                List<PointF> points = map.getX_BtSpacePointFs(map.X_btSpace, map.Y_btSpace, values, 49, ref avgY);
+                Assert.Equal(31, points.Count);
+                Assert.Equal(map.centerP.X + map.X_btSpace, points[0].X, 3);
+                Assert.Equal(map.centerP.Y - map.Y_lenght, points[0].Y, 3);
+                Assert.Equal(map.centerP.Y, points[1].Y, 3);
+                Assert.Equal(map.centerP.Y - map.Y_lenght * (16f * 49 / 31 / 49), avgY, 3);
+            }
+        }
+    }
+}
