@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.GZip;
 using System.Xml.Serialization;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.DocMgr;
 
 
 

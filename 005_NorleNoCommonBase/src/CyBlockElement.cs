@@ -2,11 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
-using NorleNo.Extensions.Gde;
 using NorleNo.Common.Base;
-using NorleNo.Common.Settings;
-using NorleNo.Extensions.Common;
-using NorleNo.Extensions.Gde.HardwareModels;
 using NorleNo.Common;
 
 namespace NorleNo.Common.Base

@@ -33,6 +33,7 @@ namespace NorleNo.Common.Base
     [System.Runtime.InteropServices.Guid("A81F1CCF-FB33-4c06-80C3-249F18619698")]
     [CyXmlChildTypes(new Type[] { typeof(CyBlockInst), typeof(CyMemory), typeof(CyRegister) })]
     [CyXmlElementName(XML_ELEMENT)]
+    [CyXmlUseDefaultAttrMapper]
     [System.Diagnostics.DebuggerDisplay("Name={GenerateName?ShortDefineAddress:Name} ElementCount={ElementCount}")]
     public class CyBlockInst : CyBlockElement, ICyBlockContainer
     {

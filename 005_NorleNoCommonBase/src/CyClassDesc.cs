@@ -495,7 +495,7 @@ namespace NorleNo.Common.Base
 				// handler; any other type without a Guid throws.
 				if(t.IsDefined (typeof (GuidAttribute), false))
 				{
-					ar.SerializeV2Object(0);
+					ar.SerializeV2Object((byte)0);
 					ar.SerializeV2Object(t.FullName);
 					string strGuid;
 
@@ -506,7 +506,7 @@ namespace NorleNo.Common.Base
 				{
 					if(typeSeriaslizationType == CyArchiver.SerV2Types.tEnumValue)
 					{
-						ar.SerializeV2Object (1);
+						ar.SerializeV2Object ((byte)1);
 						ar.SerializeV2Object (t.AssemblyQualifiedName);
 						handler = CyTypeMapper.GetInstance().GetEnumHandler(t);
 					}

@@ -1,9 +1,7 @@
 using System;
-using NorleNo.Common.Base.Forms;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.DocMgr;
 using System.Resources;
 
 namespace NorleNo.Common.Base

@@ -85,58 +85,6 @@ namespace NorleNo.Common.Base
     }
 
     // ------------------------------------------------------------------------
-    public enum CyLogAction
-    {
-        /// <summary>
-        /// Members are positional with no fixed values, so new entries go before ZZZ to keep
-        /// existing numbers stable.
-        /// </summary>
-        TestLogMgrLvl0,
-        TestLogMgrLvl3,
-        TestLogMgrLoop,
-        AppLaunch,
-        CreateProject,
-        WorkspaceLoad,
-        DataSheetGeneration,
-        Build,
-        GenerateApi,
-        Rebuild,
-        Clean,
-        FullDebug,
-        DebugProgram,
-        DebugPerspChange,
-        PreviewMove,
-        PreviewPaste,
-        CommitMove,
-        CommitPaste,
-        GDECopy,
-        GDEPaste,
-        PasteIntoTarget,
-        PushOntoUndo,
-        DragEnterSymbol,
-        SetupDragDropShape,
-        CreateInstShape,
-        InsertInst,
-        DragDropSymbol,
-        DoBindInst,
-        CreateMaster,
-        UndoStopSession,
-        Undo,
-        ConnMakeUpToDate,
-        ConnProcessScrum,
-        GetMergeCandidates,
-        StoppingSession,
-        MakeAllUpToDate,
-        WireCleanup,
-        MergeWires,
-        ElabSchMgr,
-        BGElab,
-        DependencyCrawl,
-        DeviceSelectorOpen,
-        ZZZ,
-    }
-
-    // ------------------------------------------------------------------------
     public enum CyPrintStyleLevel
     {
         BOTTOMLINE,

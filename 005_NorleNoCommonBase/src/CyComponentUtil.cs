@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using System.ComponentModel.Design;
-using CyCompLibrary;
 using System.Text.RegularExpressions;
 
 namespace NorleNo.Common.Base

@@ -92,6 +92,11 @@ namespace NorleNo.Common.Base
         {
         }
 
+        public static void Assert(bool condition)
+        {
+            Debug.Assert(condition);
+        }
+
         /// <summary>
         /// Uses a default limit of 60 MB. Dispose the result, for example in a using block, to end
         /// the guarded region.

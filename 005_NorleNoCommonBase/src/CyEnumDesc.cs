@@ -59,6 +59,14 @@ namespace NorleNo.Common.Base
 		internal CyEnumDesc()
 		{ }
 
+		internal CyEnumDesc(Type type, int id)
+		{
+			m_type = type;
+			m_id = id;
+			m_handler = CyTypeMapper.GetInstance().GetEnumHandler(type);
+			m_enumVersion = m_handler != null ? m_handler.Version : (ushort)0;
+		}
+
 
 		//
 		// Serialize this enum's information.

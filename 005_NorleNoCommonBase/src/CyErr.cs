@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 
-using NorleNo.Common.Exceptions;
 
 namespace NorleNo.Common.Base
 {

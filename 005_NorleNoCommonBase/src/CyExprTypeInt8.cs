@@ -1,5 +1,4 @@
 using System;
-using CyCompLibrary;
 using System.Runtime.InteropServices;
 
 namespace NorleNo.Common.Base
@@ -9,8 +8,8 @@ namespace NorleNo.Common.Base
     /// </summary>
     [Guid("AD3ECBBE-4004-44b1-AAAE-AA575A75094D")]
     [System.Diagnostics.DebuggerDisplay("Name={Name}")]
-    [CY.CySerializable(Version = 1)]
-    [CY.CyTypeMapper]
+    [CySerializable(Version = 1)]
+    [CyTypeMapper]
     internal class CyExprTypeInt8 : CyExprType
     {
     #region Constants

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
-using NorleNo.Common.Exceptions;
 
 namespace NorleNo.Common.Base
 {

@@ -7,8 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 
-using CyApplicationIsolation;
-using CyBuildTaskUtils;
 
 namespace NorleNo.Common.Base
 {

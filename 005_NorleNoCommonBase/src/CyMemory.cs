@@ -9,6 +9,7 @@ namespace NorleNo.Common.Base
     /// A memory has only an address, a size and a bit width. It takes no child elements.
     /// </summary>
     [CyXmlElementName(CyMemory.XML_ELEMENT)]
+    [CyXmlUseDefaultAttrMapper]
     [DebuggerDisplay("Name={Name} Address={Address} Size={Size}")]
     [CySerializable]
     [CyTypeMapper]
@@ -78,8 +79,8 @@ namespace NorleNo.Common.Base
         [CyXmlAttrMapper]
         public override bool MapXmlAttribute(CyXmlParser p, XmlReader r)
         {
-            // No attributes are mapped here, so a parsed memory keeps the defaults of the
-            // parameterless constructor.
+            // The default mapper has already filled the fields named by the attributes; any
+            // attribute left over is refused.
             return false;
         }
 

@@ -61,7 +61,7 @@ namespace NorleNo.Common.Base
                 // IsStreamOwner is false, so the caller keeps ownership of the stream and must
                 // close it.
                 ma = new CyMultiArchiver(
-                    new ZipFile(file) {IsStreamOwner = false, CompressionLevel = m_defaultLevel});
+                    new ZipFile(file) {IsStreamOwner = false});
             }
             catch (Exception e)
             {
@@ -355,8 +355,6 @@ namespace NorleNo.Common.Base
 
                     zip.BeginUpdate();
 
-                    // Set it BEFORE the add
-                    zip.CompressionLevel = m_defaultLevel;
                     ZipEntry entry = zip.GetEntry(entryName);
                     if (entry != null)
                     {

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Drawing.Design;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using cnyParser;
 
 namespace NorleNo.Common.Base
 {

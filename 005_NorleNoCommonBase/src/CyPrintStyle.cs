@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using cnyParser;
 using System.IO;
 
 namespace NorleNo.Common.Base

@@ -60,7 +60,7 @@ namespace NorleNo.Common.Base
             uint un = (uint)NextUnsigned();
             // Keeps the low 32 bits and shifts out one bit so the result is never negative, in 0
             // to 2^31-1.
-            return (int)(un >>> 1);
+            return (int)(un >> 1);
         }
 
         public int Next(int max)

@@ -24,6 +24,8 @@ namespace NorleNo.Common.Base
         ProjectBuildComplete,
         ToolChainContextUpdated,
         CompCatalgContextChanged,
+        new_flag,
+        delayedActiveProject_update,
     }
 
     // ------------------------------------------------------------------------

@@ -17,6 +17,7 @@ namespace NorleNo.Common.Base
     [CySerializable]
     [CyTypeMapper]
     [CyXmlElementName("field")]
+    [CyXmlUseDefaultAttrMapper]
     [CyXmlChildTypes(new Type[] { typeof(CyRegFieldValue) })]
     public class CyRegField : ICyXmlChildAddedHandler, ICyXmlAttrMapper, ICyBlockRegMapVisitable
     {

@@ -15,6 +15,7 @@ namespace NorleNo.Common.Base
     [DebuggerDisplay("Name={Name} Address={Address} FieldCount={FieldCount}")]
     [CySerializable]
     [CyTypeMapper, CyXmlElementName(CyRegister.XML_ELEMENT)]
+    [CyXmlUseDefaultAttrMapper]
     public class CyRegister : CyBlockElement
     {
         [CyNonSerializable]
@@ -176,8 +177,8 @@ namespace NorleNo.Common.Base
         [CyXmlAttrMapper]
         public override bool MapXmlAttribute(CyXmlParser p, XmlReader r)
         {
-            // Returning false takes no XML attributes here, so a parsed register keeps the
-            // defaults of the parameterless constructor.
+            // The default mapper has already filled the fields named by the attributes; any
+            // attribute left over is refused.
             return false;
         }
 

@@ -302,7 +302,7 @@ namespace NorleNo.Common.Base
                 {
                     // Key types carrying the cycles-are-okay attribute are allowed to take part in
                     // cycles.
-                    checker = CyDictCycleCheckHelper<TKey>.Create(ar, new Func<System.Type, bool>(CySortedDictionaryCyclesAreOkay.HasAttribute), this);
+                    checker = CyDictCycleCheckHelper<TKey>.Create(ar, new Func<System.Type, bool>(CyDictionaryCyclesAreOkay.HasAttribute), this);
                 }
 
                 array = new CyPair<TKey, TVal>[Count];

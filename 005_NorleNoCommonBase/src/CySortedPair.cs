@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Xml;
-using cnyParser;
 
 namespace NorleNo.Common.Base
 {

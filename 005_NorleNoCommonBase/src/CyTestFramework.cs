@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using NorleNo.Common.Base.Forms;
 
 
 
@@ -38,10 +37,6 @@ namespace NorleNo.Common.Base
         DataToolManualTests = 8,
         GraphicalTests = 16,
     }
-
-
-    // ------------------------------------------------------------------------
-    internal delegate void CyHarnessWorkAction<TKey, TMisc>(TKey item, TMisc misc);
 
 
     // ------------------------------------------------------------------------

@@ -179,7 +179,8 @@ namespace NorleNo.Common.Base {
 						// Seeds the name cache with every assembly already loaded, so GetAssembly
 						// reuses them instead of calling Assembly.Load.
 						foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies()) m_nameToAssembly[asm.FullName] = asm;
-						Assembly entryAsm = Assembly.GetEntryAssembly();
+						// A host without a managed entry assembly (a test runner) starts from this one.
+						Assembly entryAsm = Assembly.GetEntryAssembly() ?? typeof(CyTypeMapper).Assembly;
 						// With Force set, the scan repeats, but assemblies already in
 						// m_mappedAssemblies are skipped, so only newly relevant ones are scanned.
 						FindInterestingAssemblies(entryAsm.GetName());

@@ -1,7 +1,6 @@
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Base;
 using System.Windows.Forms;
-using NorleNo.Common.Base.Forms;
 
 namespace NorleNo.Common.Base
 {

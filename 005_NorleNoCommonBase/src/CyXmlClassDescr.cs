@@ -59,6 +59,40 @@ namespace NorleNo.Common.Base
 
       public CyXmlClassDescr(Type t)
       {
+         m_type = t;
+         // Generic types resolve their handlers on each target's runtime type.
+         m_isTemplateType = t.IsGenericType;
+         m_useDefaultAttrMapper = GetAttrs<CyXmlUseDefaultAttrMapperAttribute>(t).Length > 0;
+
+         CyXmlElementNameAttribute[] names = GetAttrs<CyXmlElementNameAttribute>(t);
+         m_elementName = names.Length > 0 ? names[0].ElementName : t.Name;
+         CyXmlTypeAliasAttribute[] aliases = GetAttrs<CyXmlTypeAliasAttribute>(t);
+         m_aliasName = aliases.Length > 0 ? aliases[0].AliasName : null;
+
+         m_childTypes = new List<Type>();
+         foreach (CyXmlChildTypesAttribute attr in GetAttrs<CyXmlChildTypesAttribute>(t))
+         {
+            m_childTypes.AddRange(attr.Types);
+         }
+
+         m_childContentHandler = GetMethodByAttr<CyXmlChildContentHandlerAttribute>(t);
+         m_childAddedHandler = GetMethodByAttr<CyXmlChildAddedHandlerAttribute>(t);
+         m_attrHandler = GetMethodByAttr<CyXmlAttrMapperAttribute>(t);
+
+         // The create handler is a static method; otherwise the (parser, reader, parent)
+         // constructor builds the object, or the parameterless one for value types.
+         foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+         {
+            if (GetAttrs<CyXmlCreateHandlerAttribute>(m).Length > 0)
+            {
+               m_createHandler = (CreateHandlerDel)Delegate.CreateDelegate(typeof(CreateHandlerDel), m);
+               break;
+            }
+         }
+         BindingFlags ctorFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+         m_specialCtor = t.IsValueType
+            ? t.GetConstructor(ctorFlags, null, Type.EmptyTypes, null)
+            : t.GetConstructor(ctorFlags, null, new Type[] { typeof(CyXmlParser), typeof(XmlReader), typeof(object) }, null);
       }
 
       /// <summary>

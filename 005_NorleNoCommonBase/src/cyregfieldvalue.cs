@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using System.Drawing.Design;
 using NorleNo.Common.Base;
 using NorleNo;
-using NorleNo.G2.Parser;
 
-using privatra.uif.editor.attrs;
 
 
 

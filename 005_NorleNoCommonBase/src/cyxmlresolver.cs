@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Xml;
 
-using dralalix;
 
 namespace NorleNo.Common.Base
 {

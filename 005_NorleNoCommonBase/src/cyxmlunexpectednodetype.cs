@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 
-using dralalix;
 
 namespace NorleNo.Common.Base
 {

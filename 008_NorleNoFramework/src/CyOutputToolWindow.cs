@@ -8,7 +8,6 @@ using ActiproSoftware.UIStudio.Bar;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using CyStartup.Product1.DesignFramework;
 
 namespace NorleNo.Framework
 {

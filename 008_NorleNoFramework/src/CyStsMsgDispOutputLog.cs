@@ -18,10 +18,10 @@ namespace NorleNo.Framework
         public CyStsMsgLevel Level { get { return m_level; } }
 
         /// <summary>
-        /// Uses CSML_9 as the verbosity level.
+        /// Uses LEVEL_9 as the verbosity level.
         /// </summary>
         public CyStsMsgDispOutputLog(CyOutputWindowPane log)
-            : this(log, CyStsMsgLevel.CSML_9)
+            : this(log, CyStsMsgLevel.LEVEL_9)
         {
         }
 

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using NorleNo.Common.Resources;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Framework {

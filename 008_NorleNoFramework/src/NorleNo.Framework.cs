@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Collections.Generic;
 using System.Collections;
-using ActiproSoftware.WinUICore.Commands;
 using ActiproSoftware.UIStudio.Bar;
 using ActiproSoftware.UIStudio.Dock;
 using ActiproSoftware.UIStudio.TabStrip;

@@ -1,6 +1,5 @@
 using System;
 namespace NorleNo.Framework {
-    using NorleNo.Framework.Core.Common;	
     public class NorleNoTitleBarText : IDisposable
     {
 		#region private member variables

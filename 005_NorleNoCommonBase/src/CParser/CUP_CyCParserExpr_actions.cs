@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using IKS.Generic.Base.CParser;
-using NorleNo.Common.Parser;
-using NorleNo.Common.Parser.Base;
 
 namespace NorleNo.Common.Base.CParser
 {

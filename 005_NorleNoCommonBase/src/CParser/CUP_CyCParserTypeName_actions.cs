@@ -1,8 +1,6 @@
 #pragma warning disable 219
 using System.Collections.Generic;
 
-using NorleNo.Common.Base.CParser.Def;
-using NorleNo.Common.Base.CParser.AST;
 
 namespace NorleNo.Common.Base.CParser
 {

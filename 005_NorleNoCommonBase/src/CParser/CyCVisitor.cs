@@ -1,4 +1,3 @@
-using NorleNo.Common.Base.CParser.AST;
 
 namespace NorleNo.Common.Base.CParser
 {

@@ -9,7 +9,7 @@ namespace NorleNo.Common.Base.Containers
     /// Set built on a dictionary whose keys are the members and whose values are unused.
     /// </summary>
     [Guid("e7c4f2ae-d385-4b54-a1b0-ba8bdea13cfc")]
-    [CySerializableAttribute]
+    [CySerializable]
     [CyTypeMapperAttribute]
     public class CyHashSet<T> : ICollection<T>
     {

@@ -1,4 +1,3 @@
-using NorleNo.Common.Base.Semantics;
 
 namespace NorleNo.Common.Base.Controls
 {

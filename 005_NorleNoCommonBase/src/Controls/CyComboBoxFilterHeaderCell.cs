@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using NorleNo.Common.Base.Resources;
 using System.Drawing;
 using NorleNo.Common.Base.Containers;
 

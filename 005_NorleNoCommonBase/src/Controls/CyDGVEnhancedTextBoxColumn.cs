@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using NorleNo.Common.Base.Controls;
-using NorleNo.Common.Base.Forms;
 
 namespace NorleNo.Common.Base.Controls
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using NorleNo.Common.Base.Utility;
 
 namespace NorleNo.Common.Base.Controls
 {

@@ -1,6 +1,5 @@
 using System;
 
-using NorleNo.Common.Base.Events;
 
 namespace NorleNo.Common.Base.Controls 
 {

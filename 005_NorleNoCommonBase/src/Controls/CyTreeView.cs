@@ -1,6 +1,4 @@
 using System;
-using System.CoreEx;
-using System.ObjectModelEx;
 
 namespace NorleNo.Common.Base.Controls
 {

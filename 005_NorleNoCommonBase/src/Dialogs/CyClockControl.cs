@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NorleNo.Common.Base.CSupport.SymbolTable;
 using System.Windows.Forms;
 
 namespace NorleNo.Common.Base.Dialogs

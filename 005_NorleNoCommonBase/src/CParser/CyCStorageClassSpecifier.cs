@@ -1,0 +1,32 @@
+using System.Diagnostics;
+
+namespace NorleNo.Common.Base.CParser
+{
+    [DebuggerDisplay("{Code()}")]
+    public class CyCStorageClassSpecifier : CyCDeclSpecifiers
+    {
+        public CyCStorageClassSpecifierFlavor m_flavor;
+        public CyCSymbol m_keyword;
+
+        public CyCStorageClassSpecifier(CyCStorageClassSpecifierFlavor flavor, CyCSymbol kwd)
+        {
+            m_flavor = flavor;
+            m_keyword = kwd;
+        }
+
+        public override string Code(CyPrintStyle style)
+        {
+            return m_keyword.Code(style) + TrailingText(style);
+        }
+
+        public override void Accept(CyCVisitor visitor)
+        {
+            visitor.VisitStorageClassSpecifier(this);
+        }
+
+        public override void AcceptChildren(CyCVisitor visitor)
+        {
+            base.AcceptChildren(visitor);
+        }
+    }
+}

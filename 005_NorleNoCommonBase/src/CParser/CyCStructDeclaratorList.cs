@@ -1,0 +1,9 @@
+using System.Diagnostics;
+
+namespace NorleNo.Common.Base.CParser
+{
+    [DebuggerDisplay("{Code()}")]
+    public class CyCStructDeclaratorList : CyCCommaList<CyCStructDeclarator>
+    {
+    }
+}

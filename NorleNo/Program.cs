@@ -1,0 +1,35 @@
+using System;
+using System.Windows.Forms;
+using NorleNo.Common.Base;
+using NorleNo.Framework;
+
+namespace NorleNo
+{
+    /// <summary>
+    /// Starts the IDE: the application object with the command line, the splash, the framework and
+    /// its plug-ins, the default perspective, then the main window.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            CyApp app = new CyApp(args);
+            app.IsGraphical = true;
+            CySplashScreen.ShowSplashScreen();
+            CySplashScreen.SetMessage("Loading...");
+
+            using (NorleNoFramework fwk = new NorleNoFramework())
+            {
+                app.AppForm = fwk.Form;
+                NorleNoFramework.MainFramework = fwk;
+                fwk.LoadPlugins();
+                fwk.StartNewPerspective(NorleNoFramework.DefaultPerspectiveName);
+                CySplashScreen.CloseSplashScreen();
+                Application.Run(fwk.Form);
+            }
+            CyApp.SaveAllSettings();
+        }
+    }
+}

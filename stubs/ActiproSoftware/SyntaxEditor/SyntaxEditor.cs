@@ -1,0 +1,140 @@
+// Stand-in for the syntax editor control, built on a WinForms TextBox: the text lives in a
+// Document kept in step with the box, with views, selection, caret, a member-list popup and
+// margin/renderer options. No colouring: the box shows plain text.
+using System;
+using System.Windows.Forms;
+
+namespace ActiproSoftware.SyntaxEditor
+{
+    public class SyntaxEditor : TextBox
+    {
+        private Document m_document;
+        private bool m_syncing;
+        private int m_clicks;
+        private DateTime m_lastClick;
+
+        public SyntaxEditor()
+        {
+            Multiline = true;
+            AcceptsReturn = true;
+            AcceptsTab = true;
+            ScrollBars = ScrollBars.Both;
+            base.WordWrap = false;
+            SelectedView = new EditorView(this);
+            Caret = new Caret(this);
+            IntelliPrompt = new IntelliPrompt(this);
+            Renderer = new VisualStudio2005SyntaxEditorRenderer();
+            Document = new Document();
+        }
+
+        public Document Document
+        {
+            get { return m_document; }
+            set
+            {
+                if (m_document != null)
+                {
+                    m_document.Owner = null;
+                }
+                m_document = value;
+                if (m_document != null)
+                {
+                    m_document.Owner = this;
+                    Multiline = m_document.Multiline;
+                    ReadOnly = m_document.ReadOnly;
+                    ShowDocumentText();
+                }
+            }
+        }
+
+        public EditorView SelectedView { get; private set; }
+        public Caret Caret { get; private set; }
+        public IntelliPrompt IntelliPrompt { get; private set; }
+        public VisualStudio2005SyntaxEditorRenderer Renderer { get; set; }
+        public SyntaxEditorSplitType SplitType { get; set; }
+        public bool IndicatorMarginVisible { get; set; }
+        public bool LineNumberMarginVisible { get; set; }
+        public bool ContentDividersVisible { get; set; }
+        public bool UnicodeEnabled { get; set; }
+        public int SelectionMarginWidth { get; set; }
+
+        public new WordWrapType WordWrap
+        {
+            get { return base.WordWrap ? WordWrapType.Word : WordWrapType.None; }
+            set { base.WordWrap = value != WordWrapType.None; }
+        }
+
+        public bool IsSelectionModeEnabled(SelectionModes mode)
+        {
+            return mode == SelectionModes.Normal;
+        }
+
+        internal void ShowDocumentText()
+        {
+            m_syncing = true;
+            base.Text = m_document.Text;
+            m_syncing = false;
+        }
+
+        internal void AppendFromDocument(string text)
+        {
+            m_syncing = true;
+            AppendText(text);
+            m_syncing = false;
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            if (!m_syncing && m_document != null)
+            {
+                m_document.SetText(base.Text, false);
+            }
+            base.OnTextChanged(e);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (IntelliPrompt.MemberList.Visible && (e.KeyCode == Keys.Up || e.KeyCode == Keys.Down))
+            {
+                IntelliPrompt.MemberList.MoveSelection(e.KeyCode == Keys.Up ? -1 : 1);
+                e.Handled = true;
+            }
+            base.OnKeyDown(e);
+        }
+
+        /// <summary>
+        /// Counts clicks (a third quick click gives Clicks 3) and passes them to OnViewMouseDown,
+        /// which may cancel the box's own handling.
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            DateTime now = DateTime.Now;
+            m_clicks = (now - m_lastClick).TotalMilliseconds <= SystemInformation.DoubleClickTime ? m_clicks + 1 : 1;
+            m_lastClick = now;
+            EditorViewMouseEventArgs args = new EditorViewMouseEventArgs(new MouseEventArgs(e.Button, m_clicks, e.X, e.Y, e.Delta),
+                TextLength > 0 ? SyntaxEditorHitTestTarget.Text : SyntaxEditorHitTestTarget.None);
+            OnViewMouseDown(args);
+            if (args.ResetClickCount)
+            {
+                m_clicks = 0;
+            }
+            if (!args.Cancel)
+            {
+                base.OnMouseDown(e);
+            }
+        }
+
+        protected virtual void OnViewMouseDown(EditorViewMouseEventArgs e)
+        {
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                IntelliPrompt.MemberList.Abort();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using NorleNo.Common.Base;
+using Xunit;
+
+namespace NorleNo.Common.Base.Tests
+{
+    public class CyTemplateTests
+    {
+        [Fact]
+        public void ExpandStringFillsNamesAndExpressions()
+        {
+            CySortedDictionary<string, string> dict = new CySortedDictionary<string, string>();
+            dict.Add("name", "UART_1");
+            dict.Add("width", "8");
+
+            string res = CyTemplate.ExpandString("#define `$name`_BITS (`=`$width` * 2`)", dict);
+
+            Assert.Equal("#define UART_1_BITS (16)", res);
+        }
+
+        [Fact]
+        public void MergeKeepsUserCode()
+        {
+            string nl = Environment.NewLine;
+            string tmpl = "v2" + nl + "`#start user`" + nl + "`#end`" + nl;
+            string prev = "v1" + nl + "`#start user`" + nl + "int mine;" + nl + "`#end`" + nl +
+                "`#start gone`" + nl + "int old;" + nl + "`#end`" + nl;
+            StringWriter dst = new StringWriter();
+
+            CyTemplate.Merge(tmpl, prev, dst, CyCommentStyle.C_STYLE);
+
+            string res = dst.ToString();
+            Assert.StartsWith("v2" + nl + "`#start user`" + nl + "int mine;" + nl + "`#end`" + nl, res);
+            // The section the template dropped is kept, disabled.
+            Assert.Contains("#if 0", res);
+            Assert.Contains("int old;", res);
+        }
+    }
+}

@@ -1,0 +1,263 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using ActiproSoftware.UIStudio.Dock;
+using NorleNo.Common.Base;
+using NorleNo.Framework;
+using NorleNo.Framework.Properties;
+using Xunit;
+
+namespace NorleNo.Framework.Tests
+{
+    /// <summary>
+    /// The framework started as the program's Main starts it, with its window shown.
+    /// </summary>
+    public class FrameworkTests : ICyCommandTarget
+    {
+        private int m_clicks;
+
+        static FrameworkTests()
+        {
+            // The settings files go to a folder of the tests, not the user's.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NorleNo.Framework.Tests"));
+        }
+
+        private static NorleNoFramework Start(params string[] args)
+        {
+            CyApp app = new CyApp(args) { IsGraphical = true };
+            NorleNoFramework fwk = new NorleNoFramework();
+            app.AppForm = fwk.Form;
+            NorleNoFramework.MainFramework = fwk;
+            fwk.LoadPlugins();
+            fwk.StartNewPerspective(NorleNoFramework.DefaultPerspectiveName);
+            fwk.Form.Show();
+            Application.DoEvents();
+            return fwk;
+        }
+
+        public void Execute(EventHandler<CyCommandClickedEventArgs> handler, object sender, CyCommandClickedEventArgs e)
+        {
+            handler(sender, e);
+        }
+
+        public bool IsValid(CyCommandID commandId)
+        {
+            return true;
+        }
+
+        [Fact]
+        public void MainWindowShowsMenusToolbarsAndStatusBarAndKeepsItsBounds()
+        {
+            using (NorleNoFramework fwk = Start())
+            {
+                MenuStrip menu = fwk.Form.MainMenuStrip;
+                Assert.Equal(new[] { "&File", "&Edit", "&View", "&Tools", "&Window", "&Help" }, menu.Items.Cast<ToolStripItem>().Select(i => i.Text));
+                Assert.NotNull(fwk.StandardToolbar);
+                Assert.True(fwk.StandardToolbar.Active);
+                Assert.Contains(fwk.Form.Controls.Cast<Control>(), c => c is CyStatusBar);
+
+                fwk.Form.Bounds = new System.Drawing.Rectangle(30, 40, 700, 500);
+                fwk.Form.Close();
+                CyApp.SaveAllSettings();
+            }
+            NorleNoFormSettings saved = new NorleNoFormSettings();
+            Assert.Equal(new System.Drawing.Size(700, 500), saved.Bounds.Size);
+            Assert.False(saved.FreshStart);
+        }
+
+        [Fact]
+        public void CommandsRunTheirHandlers()
+        {
+            using (NorleNoFramework fwk = Start("-.automator", "auto.xml"))
+            {
+                CyCommandID id = CyCommandID.ObtainID("Test", "Run");
+                CyButtonCommand.Obtain(fwk, id, "Run");
+                fwk.RegisterCommandHandler(id, this, (s, e) => m_clicks++);
+                Assert.True(fwk.RaiseCommand(id));
+                Assert.Equal(1, m_clicks);
+                Assert.Equal("auto.xml", fwk.AutomationHost.AutomationDataFile);
+
+                // The framework's own window commands: Reset Layout and Auto Hide All.
+                Assert.True(fwk.RaiseCommand(NorleNoFramework.ResetLayoutId));
+                CyToolWindow window = new CyToolWindow(fwk, new CyUniqueID("Test", Guid.NewGuid(), "Window"), "Window");
+                window.Activate(false);
+                fwk.RaiseCommand(CyCommandIDs.WindowAutoHideAll);
+                Assert.Equal(ToolWindowState.AutoHide, window.State);
+
+                fwk.RaiseCommand(CyCommandIDs.FileExit);
+                Assert.False(fwk.Form.Visible);
+            }
+        }
+
+        [Fact]
+        public void OptionsDialogShowsItsPagesAndSavesAChange()
+        {
+            using (NorleNoFramework fwk = Start())
+            {
+                string[] pages = null;
+                EventHandler onIdle = null;
+                onIdle = delegate
+                {
+                    CyOptionsDialog dialog = Application.OpenForms.OfType<CyOptionsDialog>().FirstOrDefault();
+                    if (dialog != null)
+                    {
+                        Application.Idle -= onIdle;
+                        pages = dialog.Tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                        CyOptionsTreeNode general = (CyOptionsTreeNode)dialog.Tree.Nodes.Cast<TreeNode>().Last().Nodes[0];
+                        dialog.Tree.SelectedNode = general;
+                        CyDocumentOptions page = (CyDocumentOptions)general.OptionsControl;
+                        page.RightClickSelectPage.Checked = !page.RightClickSelectPage.Checked;
+                        dialog.DialogResult = DialogResult.OK;
+                    }
+                };
+                bool before = CyApp.AquireSettings<CyDocumentManagerSettings>().RightClickSelectPage;
+                Application.Idle += onIdle;
+                fwk.RaiseCommand(CyCommandIDs.ToolsOptions);
+                Assert.Equal(new[] { "Find and Replace", "Source Control", "Environment" }, pages);
+                Assert.NotEqual(before, new CyDocumentManagerSettings().RightClickSelectPage);
+            }
+        }
+
+        [Fact]
+        public void DroppedFilesOpenInTabsThatSplitIntoGroupsAndClose()
+        {
+            using (NorleNoFramework fwk = Start())
+            {
+                CyTestEditorFactory factory = new CyTestEditorFactory();
+                fwk.RegisterEditorFactory(factory);
+                DataObject data = new DataObject(DataFormats.FileDrop, new[] { "/tmp/a.txt", "/tmp/b.cyprj", "/tmp/c.txt" });
+                typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(fwk.Form, new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+                Assert.Equal(new[] { "/tmp/a.txt", "/tmp/c.txt" }, fwk.GetOpenFileNames());
+                Assert.Equal("/tmp/c.txt", fwk.GetSelectedFileName());
+
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowNewVerticalTabGroup));
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowMoveToPreviousTabGroup));
+                // Close All But This is on the tab's context menu.
+                Assert.NotNull(((CyDocumentWindow)fwk.SelectedDocument).TabContextMenu);
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllButThis));
+                Assert.Equal(new[] { "/tmp/c.txt" }, fwk.GetOpenFileNames());
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.FileClose));
+                Assert.Empty(fwk.GetOpenFileNames());
+            }
+        }
+
+        [Fact]
+        public void OutputWindowShowsColoursClearsAndGoesToLocations()
+        {
+            using (NorleNoFramework fwk = Start())
+            {
+                fwk.DefaultEditor = new CyTestEditorFactory();
+                CyOutputToolWindow output = CyOutputPlugin.GetAppPlugin().OutputWindow;
+                CyOutputWindowPane pane = new CyOutputWindowPane(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug.ToString());
+                output.AddOutputLog(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug, pane, true);
+                CyApp.CurrentMsgMgr.AddUnattenedDisplay(new CyStsMsgDispOutputLog(pane));
+
+                CyApp.CurrentMsgMgr.WriteLine("Build started");
+                pane.WriteMethod("main.c:3: error: oops", new[] { new CyDocLoc("/tmp/main.c", "3", "line 3") });
+                Assert.Equal(new[] { "Build started", "main.c:3: error: oops" }, pane.Pane.Lines.Where(l => l.Length > 0));
+                Assert.Equal(System.Drawing.Color.Red, output.Language.GetLineStyle(pane.Pane.Lines[1]).ForeColor);
+                Assert.Null(output.Language.GetLineStyle(pane.Pane.Lines[0]));
+
+                pane.Pane.Caret.Offset = pane.Pane.Document.Length - 2;
+                typeof(Control).GetMethod("OnMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(pane.Pane, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
+                Assert.Equal("/tmp/main.c", fwk.GetSelectedFileName());
+                Assert.Equal("3", ((CyTestDocument)fwk.SelectedDocument).Locations.Single().Info);
+
+                Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Output", "ClearAll")));
+                Assert.Equal(0, pane.Pane.Document.Length);
+            }
+        }
+
+        [Fact]
+        public void RecentlyUsedListKeepsTenThroughItsStringForm()
+        {
+            CyRecentlyUsedList list = new CyRecentlyUsedList();
+            for (int i = 0; i < 12; i++)
+            {
+                list.Add("f" + i);
+            }
+            CyRecentlyUsedListTypeConverter converter = new CyRecentlyUsedListTypeConverter();
+            CyRecentlyUsedList back = (CyRecentlyUsedList)converter.ConvertFrom(converter.ConvertTo(list, typeof(string)));
+            Assert.Equal(10, back.Count);
+            Assert.Equal("f11", back[0]);
+            Assert.Equal("f2", back[9]);
+        }
+
+        [Fact]
+        public void SplashShowsAndCloses()
+        {
+            CySplashScreen.ShowSplashScreen();
+            System.Threading.Thread.Sleep(1000);
+            CySplashScreen.SetMessage("Loading");
+            Assert.Contains(Application.OpenForms.Cast<Form>(), f => f is CySplashScreenForm);
+            CySplashScreen.CloseSplashScreen();
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is CySplashScreenForm);
+        }
+    }
+
+    /// <summary>
+    /// A document tab for a file, recording the locations it is sent to.
+    /// </summary>
+    internal class CyTestDocument : CyDocumentWindow, ICyLocDocument
+    {
+        public readonly System.Collections.Generic.List<CyDocLoc> Locations = new System.Collections.Generic.List<CyDocLoc>();
+
+        public CyTestDocument(NorleNoFramework fwk, string path) : base(fwk, path, System.IO.Path.GetFileName(path)) { CanonicalName = path; }
+
+        public string CanonicalName { get; private set; }
+        public string ShortName { get { return Text; } }
+        public string TabText { get { return Text; } set { Text = value; } }
+        public string Mode { get { return null; } }
+        public DateTime TimeStamp { get { return DateTime.Now; } }
+        public bool IsModified { get { return false; } }
+        public bool IsReloadable { get { return false; } }
+        public bool IsSaveAsMenuItemCurrentlyValid { get { return false; } }
+        public void ShowDoc(bool giveFocus) { Activate(giveFocus); }
+        public void CloseDoc() { Close(); }
+        public void GoToLocs(System.Collections.Generic.IList<CyDocLoc> locations) { Locations.AddRange(locations); }
+        public void ReloadFile() { }
+        public void Save() { }
+        public bool ValidAsRecentFile() { return true; }
+        public void SuspendMouseDownHandling() { }
+        public void ResumeMouseDownHandling() { }
+        public void SetAsFocused() { }
+        public void RenameDoc(string newName, bool canonical) { }
+        public NorleNo.JalneMex.CyAutoFwkSaveAsInfo GetSaveAsInfo() { return null; }
+        public NorleNo.JalneMex.CyAutoFwkSaveAsInfo GetSaveAsInfo(string canonicalName) { return null; }
+        public NorleNo.JalneMex.CyAutoErr SaveAs(NorleNo.JalneMex.CyAutoFwkSaveAsInfo info) { return null; }
+        public void RestrictionsUpdated(bool clearCache) { }
+        public void OpenedInDocMgr() { }
+        public NorleNo.JalneMex.ICyAutoFwkDoc CreateAutomationProxy() { return null; }
+        public void GoToLocRange(CyDocLoc begin, CyDocLoc end) { }
+        public void ShowLocs(System.Collections.Generic.IList<CyDocLoc> locations) { }
+        public void HideLocs(System.Collections.Generic.IList<CyDocLoc> locations) { }
+    }
+
+    /// <summary>
+    /// An editor factory that records the files it is asked to open.
+    /// </summary>
+    internal class CyTestEditorFactory : ICyEditorFactory
+    {
+        public readonly System.Collections.Generic.List<string> Opened = new System.Collections.Generic.List<string>();
+        public event EventHandler ExtensionsHandledChanged;
+        public bool SupportsFindReplace { get { return false; } }
+        public string Filter { get { return "Text (*.txt)|*.txt"; } }
+        public string FileTypeHandled { get { return "Text"; } }
+        public System.Collections.Generic.IEnumerable<string> Extensions { get { return new[] { ".txt" }; } }
+        public bool ProvidesDefaultFilter { get { return true; } }
+        public FindReplace.ICyFindReplaceDoc CreateFindReplaceProxyDoc(string canonicalFileName) { return null; }
+        public bool NewFileFromTemplate(string filename, string templateFile, out ICyDocument document, out CyErr err) { document = null; err = CyErr.OK; return false; }
+        public ICyDocument NewFile(string filename, string canonicalName, out CyErr err) { err = CyErr.OK; return null; }
+        public void Dispose() { }
+
+        public bool OpenFile(string pathname, out ICyDocument document, out CyErr err)
+        {
+            Opened.Add(pathname);
+            document = new CyTestDocument(NorleNoFramework.MainFramework, pathname);
+            err = CyErr.OK;
+            return true;
+        }
+    }
+}
