@@ -99,7 +99,7 @@ namespace NorleNo.Common.Debugger.ARM
 
             Channel = channel;
 
-            SiliconRevision = CyDcSiliconRev.None;
+            SiliconRevision = CyDcSiliconRev.UNASSIGNED;
             UpdateDeviceName();
         }
 
@@ -122,7 +122,7 @@ namespace NorleNo.Common.Debugger.ARM
                 GetSiliconRevision(out siliconRev);
                 // The revision-specific catalog entry is used when the revision is known, else the
                 // generic one.
-                ICyDcDevice device = siliconRev != CyDcSiliconRev.None ? CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(CypressSiliconID, siliconRev) : CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(CypressSiliconID);
+                ICyDcDevice device = siliconRev != CyDcSiliconRev.UNASSIGNED ? CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(CypressSiliconID, siliconRev) : CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice(CypressSiliconID);
                 string familyName = device == null ?
                     "Unknown Device" :
                     String.Format("{0} ({1})", CyDcUtils.GetPreferredMarketingCategory(device).Name,
@@ -512,7 +512,7 @@ namespace NorleNo.Common.Debugger.ARM
         {
             ICyDcCatalog cat = CyDcPlugin.GetAppPlugin().DeviceCatalog;
             string devName;
-            if (SiliconRevision == CyDcSiliconRev.None)
+            if (SiliconRevision == CyDcSiliconRev.UNASSIGNED)
             {
                 // Without a known revision, the device is looked up by silicon ID alone.
                 devName = cat.LookupDeviceDisplayName(CypressSiliconID, false); // don't known actual rev
@@ -529,7 +529,7 @@ namespace NorleNo.Common.Debugger.ARM
 
         protected void ClearSiliconRev()
         {
-            SiliconRevision = CyDcSiliconRev.None;
+            SiliconRevision = CyDcSiliconRev.UNASSIGNED;
         }
 
         private void RunStepLoopThread()

@@ -116,6 +116,25 @@ namespace NorleNo.Common.Base
 
         public bool IsUnitTest { get; set; }
 
+        public bool IsNightlyBuild { get; set; }
+
+        public static bool IsDeveloperBuild { get; set; }
+
+        private readonly HashSet<CyAppFeatureCfg> m_featureCfgs = new HashSet<CyAppFeatureCfg>();
+
+        /// <summary>
+        /// The feature configurations switched on for this run.
+        /// </summary>
+        public ISet<CyAppFeatureCfg> FeatureCfgs
+        {
+            get { return m_featureCfgs; }
+        }
+
+        public bool IsFeatureCfgSet(CyAppFeatureCfg cfg)
+        {
+            return m_featureCfgs.Contains(cfg);
+        }
+
         /// <summary>
         /// The program's name in the main window's title.
         /// </summary>

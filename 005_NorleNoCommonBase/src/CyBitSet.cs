@@ -21,6 +21,21 @@ namespace NorleNo.Common.Base
             set { m_bits[index] = value; }
         }
 
+        public bool GetAt(int index)
+        {
+            return m_bits[index];
+        }
+
+        public void SetAt(int index, bool value)
+        {
+            m_bits[index] = value;
+        }
+
+        public void ClearAt(int index)
+        {
+            m_bits[index] = false;
+        }
+
         public IEnumerator<int> GetEnumerator()
         {
             for (int i = 0; i < m_bits.Length; i++)

@@ -13,6 +13,8 @@ namespace NorleNo.Common.Base
         /// </summary>
         Creator__EnableAllDevices,
         Creator__EnableAllComponents,
+        USE_FULL_CATALOG,
+        BTSlaveBypassAuthentication,
     }
 
     // ------------------------------------------------------------------------
@@ -93,6 +95,15 @@ namespace NorleNo.Common.Base
         EVERYTHING,
         MORETHANTHAT,
         DEVICEVIEWERSTYLE,
+        // The levels of the chip model's printers (part 007).
+        QUIET,
+        LOW,
+        MED,
+        HIGH,
+        TERSE,
+        TABULAR,
+        VERBOSE_1,
+        VERBOSE_2,
     }
 
     // ------------------------------------------------------------------------

@@ -92,6 +92,21 @@ namespace NorleNo.Common.Base
             }
         }
 
+        /// <summary>
+        /// The form of a canonical path that is kept in files: relative to the anchor folder when
+        /// the path lies beneath it, else the path itself.
+        /// </summary>
+        public string CreatePersistent(string path, string anchor)
+        {
+            if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(anchor))
+            {
+                return path;
+            }
+            string dir = Canonical(anchor) + Path.DirectorySeparatorChar;
+            string file = MakeSlashesUniform(path);
+            return file.StartsWith(dir, StringComparison.Ordinal) ? file.Substring(dir.Length) : path;
+        }
+
         internal static string Canonical(string path)
         {
             string full = Path.GetFullPath(MakeSlashesUniform(path));

@@ -75,7 +75,7 @@ namespace NorleNo.Common.Debugger
                 return SafeCallCustom<uint>(delegate
                 {
                     ICySupportedTarget target = GetTarget();
-                    return target.GaldeniaSiliconID;
+                    return target.CypressSiliconID;
                 });
             }
         }
@@ -88,7 +88,7 @@ namespace NorleNo.Common.Debugger
                 {
                     ICySupportedTarget target = GetTarget();
                     // Any encoding other than Little, not just big-endian, reports false.
-                    if (target.Endian == CyDataEncoding.Little)
+                    if (target.Endian == CyDataEncoding.LSB)
                     {
                         return true;
                     }

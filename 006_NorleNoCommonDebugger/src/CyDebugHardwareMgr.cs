@@ -361,7 +361,7 @@ namespace NorleNo.Common.Debugger
                                 // A match only needs a catalog device for this silicon ID and
                                 // revision whose compatibility check with the new target gives
                                 // anything other than Unknown.
-                                if (checkTarget is ICySupportedTarget && IdMatch(revision, target.GaldeniaSiliconID, checkTarget) != CyIdMatchType.Unknown)
+                                if (checkTarget is ICySupportedTarget && IdMatch(revision, target.CypressSiliconID, checkTarget) != CyIdMatchType.Unknown)
                                 {
                                     foundSilicon = SelectTarget((ICySupportedTarget)checkTarget).IsOk;
                                     break; // found it, try to select it

@@ -465,7 +465,7 @@ namespace NorleNo.Common.Debugger
         public CyAddressBreakpoint()
             : this(0, false, false, 0, string.Empty) { }
 
-        public CyAddressBreakpoint(ulong address, bool hardware, bool temp, uint hitCount, string condition)
+        public CyAddressBreakpoint(ulong address, bool hardware, bool temp, uint hitCount = 0, string condition = "")
             : base(condition, hitCount, temp, hardware)
         {
             m_address = address;

@@ -905,7 +905,7 @@ namespace NorleNo.Common.Debugger
                 {
                     // A target whose masked silicon ID equals this value only draws a warning.
                     // Programming still goes ahead.
-                    if ((selectedTarget.GaldeniaSiliconID & 0xFF00FFFF) == 0x190011A9)
+                    if ((selectedTarget.CypressSiliconID & 0xFF00FFFF) == 0x190011A9)
                     {
                         dbg.OutdatedDeviceRev(CyApp.CurrentMsgMgr);
                     }
@@ -1296,7 +1296,7 @@ namespace NorleNo.Common.Debugger
                 CyDcPlugin dcPlugin = CyDcPlugin.GetAppPlugin();
                 // The device is looked up by silicon ID and revision so the matching debugger can
                 // be loaded.
-                ICyDcDevice device = dcPlugin.DeviceCatalog.GetDevice(target.GaldeniaSiliconID, rev);
+                ICyDcDevice device = dcPlugin.DeviceCatalog.GetDevice(target.CypressSiliconID, rev);
                 success = plugin.LoadDebugger(device);
             }
 

@@ -436,7 +436,7 @@ namespace NorleNo.Common.Debugger
                         // catalog lookup for the chip's part number is not attempted.
                         if( err.IsOk && siliconRev != 0 )
                         {
-                            ICyDcDevice targetDevice = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice( newTarget.GaldeniaSiliconID, siliconRev );
+                            ICyDcDevice targetDevice = CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevice( newTarget.CypressSiliconID, siliconRev );
                             dbg.DebugTargetDoesNotMatch( m_msgMgr, targetDevice.PartNumber, selectedDevice.PartNumber );
                         }
                         else if( m_hwMgr.SelectedTarget != null )

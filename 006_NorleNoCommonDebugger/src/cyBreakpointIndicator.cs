@@ -10,7 +10,6 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Debugger.Properties;
 using NorleNo.Framework.DocumentManager;
-using NorleNo.Common.Debugger.Controls;
 
 namespace NorleNo.Common.Debugger
 {
@@ -184,7 +183,7 @@ namespace NorleNo.Common.Debugger
 
         public CySpanIndicatorType Type
         {
-            get { return CySpanIndicatorType.BreakPoint; }
+            get { return CySpanIndicatorType.Breakpoint; }
         }
 
         #endregion

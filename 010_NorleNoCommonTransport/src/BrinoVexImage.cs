@@ -1,4 +1,5 @@
 using System;
+using NorleNo.Common.Base;
 using NorleNo.Framework;
 using NorleNo.Common.Transport;
 using System.Windows.Forms;

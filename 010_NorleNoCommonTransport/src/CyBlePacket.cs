@@ -133,8 +133,8 @@ namespace NorleNo.Common.Transport
         public static CyBleEvtGetLocalBDAddrRsp Parse(CyByteStream bytes)
         {
             // Minimum length: 0xD header and address bytes plus 2 for the command opcode.
-            return Parse<CyBleEvtGetLocalBDAddrRsp>(bytes, minByteCount: 0xD + 0x2, expectedOPCODE: OPCODE,
-                parseFunc: (stream, paramBytes) =>
+            return Parse<CyBleEvtGetLocalBDAddrRsp>(bytes, 0xD + 0x2, OPCODE,
+                (stream, paramBytes) =>
                 {
                     // Reads from the outer stream, not the lambda's stream argument, so both must
                     // be the same object.
@@ -166,8 +166,8 @@ namespace NorleNo.Common.Transport
         public static CyBleEvtGetCurrentGapRoleRsp Parse(CyByteStream bytes)
         {
             // Minimum length: 7 bytes plus 2 for the command opcode.
-            return Parse<CyBleEvtGetCurrentGapRoleRsp>(bytes, minByteCount: 0x7 + 0x2, expectedOPCODE: OPCODE,
-                parseFunc: (stream, paramBytes) =>
+            return Parse<CyBleEvtGetCurrentGapRoleRsp>(bytes, 0x7 + 0x2, OPCODE,
+                (stream, paramBytes) =>
                 {
                     ushort commandOpCode = bytes.ExtractUInt16();
                     CyBleGapRolls currentGapRole = (CyBleGapRolls)bytes.ExtractUInt8();

@@ -11,6 +11,11 @@ namespace NorleNo.Common.Transport
     {
         protected const int MIN_PACKET_SIZE = 6; //2(header) + 2(# bytes) + 2(opcode)
 
+        /// <summary>
+        /// Timeout of the GATT operations, in milliseconds.
+        /// </summary>
+        public const int DEFAULT_OPERATION_TIMEOUT = 5000;
+
         public const ushort GALDENIA_EVENT_HEADER = 0xA7BD;
         public const ushort GALDENIA_COMMAND_HEADER = 0x5943;
 
@@ -387,10 +392,10 @@ namespace NorleNo.Common.Transport
             set { this.m_responses = value; }
         }
 
-        public CyBleCommandPacket(CyBleCommandCategory category, uint timeoutMs, ushort opCode, params ICyBlePacketParam[] parameters)
-            : base(true, category, opCode, parameters)
+        public CyBleCommandPacket(CyBleCommandCategory category, uint timeoutMilliseconds, ushort opcode, params ICyBlePacketParam[] params_)
+            : base(true, category, opcode, params_)
         {
-            this.TimeOutMs = timeoutMs;
+            this.TimeOutMs = timeoutMilliseconds;
         }
     }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base.Containers;
+using NorleNo.Common.BleCommon.BleStackCommands;
+using NorleNo.Common.BleCommon.BleStackEvents;
 
 namespace NorleNo.Common.Transport
 {
@@ -71,146 +73,146 @@ namespace NorleNo.Common.Transport
             switch (opCode)
             {
                 // GAP Management Event Packets 
-                case CyBleEvtGetDeviceIdRsp.OP_CODE:
+                case CyBleEvtGetDeviceIdRsp.OPCODE:
                     return CyBleEvtGetDeviceIdRsp.Parse(buffer);
-                case CyBleEvtGetSupportedToolVersionRsp.OP_CODE:
+                case CyBleEvtGetSupportedToolVersionRsp.OPCODE:
                     return CyBleEvtGetSupportedToolVersionRsp.Parse(buffer);
-                case CyBleEvtGetFirmwareVersionRsp.OP_CODE:
+                case CyBleEvtGetFirmwareVersionRsp.OPCODE:
                     return CyBleEvtGetFirmwareVersionRsp.Parse(buffer);
-                case CyBleEvtGetBleStackVersionRsp.OP_CODE:
+                case CyBleEvtGetBleStackVersionRsp.OPCODE:
                     return CyBleEvtGetBleStackVersionRsp.Parse(buffer);
-                case CyBleEvtMiscNotification.OP_CODE:
+                case CyBleEvtMiscNotification.OPCODE:
                     return CyBleEvtMiscNotification.Parse(buffer);
-                case CyBleEvtGetSupportedGapRolesRsp.OP_CODE:
+                case CyBleEvtGetSupportedGapRolesRsp.OPCODE:
                     return CyBleEvtGetSupportedGapRolesRsp.Parse(buffer);
-                case CyBleEvtGetCurrentGapRoleRsp.OP_CODE:
+                case CyBleEvtGetCurrentGapRoleRsp.OPCODE:
                     return CyBleEvtGetCurrentGapRoleRsp.Parse(buffer);
-                case CyBleEvtGetSupportedGattRolesRsp.OP_CODE:
+                case CyBleEvtGetSupportedGattRolesRsp.OPCODE:
                     return CyBleEvtGetSupportedGattRolesRsp.Parse(buffer);
-                case CyBleEvtGetCurrentGattRoleRsp.OP_CODE:
+                case CyBleEvtGetCurrentGattRoleRsp.OPCODE:
                     return CyBleEvtGetCurrentGattRoleRsp.Parse(buffer);
                 // This op code breaks instead of returning, so it is handled by the unknown-packet
                 // parser at the end.
-                case CyBleEvtEnterBootloaderRsp.OP_CODE:
+                case CyBleEvtEnterBootloaderRsp.OPCODE:
                     // event response for enter bootloader
                     break;
-                case CyBleEvtGetDeviceDescriptionRsp.OP_CODE:
+                case CyBleEvtGetDeviceDescriptionRsp.OPCODE:
                     return CyBleEvtGetDeviceDescriptionRsp.Parse(buffer);
-                case CyBleEvtGetHardwareVersionRsp.OP_CODE:
+                case CyBleEvtGetHardwareVersionRsp.OPCODE:
                     return CyBleEvtGetHardwareVersionRsp.Parse(buffer);
 
                 // Host communication pakcet types
-                case CyBleEvtCmdComplete.OP_CODE:
+                case CyBleEvtCmdComplete.OPCODE:
                     return CyBleEvtCmdComplete.Parse(buffer);
-                case CyBleEvtCmdStatus.OP_CODE:
+                case CyBleEvtCmdStatus.OPCODE:
                     return CyBleEvtCmdStatus.Parse(buffer);
 
                 // CoC Management Event Packets
-                case CyBleEvtCbfcConnectionIndication.OP_CODE:
+                case CyBleEvtCbfcConnectionIndication.OPCODE:
                     return CyBleEvtCbfcConnectionIndication.Parse(buffer);
-                case CyBleEvtCbfcConnectionConfirmation.OP_CODE:
+                case CyBleEvtCbfcConnectionConfirmation.OPCODE:
                     return CyBleEvtCbfcConnectionConfirmation.Parse(buffer);
-                case CyBleEvtCbfcDisconnectIndication.OP_CODE:
+                case CyBleEvtCbfcDisconnectIndication.OPCODE:
                     return CyBleEvtCbfcDisconnectIndication.Parse(buffer);
-                case CyBleEvtCbfcDisconnectConfirmation.OP_CODE:
+                case CyBleEvtCbfcDisconnectConfirmation.OPCODE:
                     return CyBleEvtCbfcDisconnectConfirmation.Parse(buffer);
-                case CyBleEvtCbfcDataReceivedNotification.OP_CODE:
+                case CyBleEvtCbfcDataReceivedNotification.OPCODE:
                     return CyBleEvtCbfcDataReceivedNotification.Parse(buffer);
-                case CyBleEvtCbfcRxCreditIndication.OP_CODE:
+                case CyBleEvtCbfcRxCreditIndication.OPCODE:
                     return CyBleEvtCbfcRxCreditIndication.Parse(buffer);
-                case CyBleEvtCbfcTxCreditIndication.OP_CODE:
+                case CyBleEvtCbfcTxCreditIndication.OPCODE:
                     return CyBleEvtCbfcTxCreditIndication.Parse(buffer);
 
                 // GATT Client Management Event Packets
-                case CyBleEvtDiscoverAllPrimaryServicesResultProgress.OP_CODE:
+                case CyBleEvtDiscoverAllPrimaryServicesResultProgress.OPCODE:
                     return CyBleEvtDiscoverAllPrimaryServicesResultProgress.Parse(buffer);
-                case CyBleEvtDiscoverPrimaryServicesByUUIDResultProgress.OP_CODE:
+                case CyBleEvtDiscoverPrimaryServicesByUUIDResultProgress.OPCODE:
                     return CyBleEvtDiscoverPrimaryServicesByUUIDResultProgress.Parse(buffer);
-                case CyBleEvtFindIncludedServicesResultProgress.OP_CODE:
+                case CyBleEvtFindIncludedServicesResultProgress.OPCODE:
                     return CyBleEvtFindIncludedServicesResultProgress.Parse(buffer);
-                case CyBleEvtDiscoverAllCharacteristicsResultProgress.OP_CODE:
+                case CyBleEvtDiscoverAllCharacteristicsResultProgress.OPCODE:
                     return CyBleEvtDiscoverAllCharacteristicsResultProgress.Parse(buffer);
-                case CyBleEvtDiscoverCharacteristicsByUUIDResultProgress.OP_CODE:
+                case CyBleEvtDiscoverCharacteristicsByUUIDResultProgress.OPCODE:
                     return CyBleEvtDiscoverCharacteristicsByUUIDResultProgress.Parse(buffer);
-                case CyBleEvtDiscoverAllCharacteristicDescriptorsResultProgress.OP_CODE:
+                case CyBleEvtDiscoverAllCharacteristicDescriptorsResultProgress.OPCODE:
                     return CyBleEvtDiscoverAllCharacteristicDescriptorsResultProgress.Parse(buffer);
-                case CyBleEvtReadCharacteristicValueRsp.OP_CODE:
+                case CyBleEvtReadCharacteristicValueRsp.OPCODE:
                     return CyBleEvtReadCharacteristicValueRsp.Parse(buffer);
-                case CyBleEvtReadUsingCharacteristicUUIDRsp.OP_CODE:
+                case CyBleEvtReadUsingCharacteristicUUIDRsp.OPCODE:
                     return CyBleEvtReadUsingCharacteristicUUIDRsp.Parse(buffer);
-                case CyBleEvtReadLongCharacteristicValueRsp.OP_CODE:
+                case CyBleEvtReadLongCharacteristicValueRsp.OPCODE:
                     return CyBleEvtReadLongCharacteristicValueRsp.Parse(buffer);
-                case CyBleEvtReadMultipleCharacteristicsValueRsp.OP_CODE:
+                case CyBleEvtReadMultipleCharacteristicsValueRsp.OPCODE:
                     return CyBleEvtReadMultipleCharacteristicsValueRsp.Parse(buffer);
-                case CyBleEvtReadCharacteristicDescriptorRsp.OP_CODE:
+                case CyBleEvtReadCharacteristicDescriptorRsp.OPCODE:
                     return CyBleEvtReadCharacteristicDescriptorRsp.Parse(buffer);
-                case CyBleEvtReadLongCharacteristicDescriptorRsp.OP_CODE:
+                case CyBleEvtReadLongCharacteristicDescriptorRsp.OPCODE:
                     return CyBleEvtReadLongCharacteristicDescriptorRsp.Parse(buffer);
-                case CyBleEvtCharacteristicValueNotification.OP_CODE:
+                case CyBleEvtCharacteristicValueNotification.OPCODE:
                     return CyBleEvtCharacteristicValueNotification.Parse(buffer);
-                case CyBleEvtCharacteristicValueIndication.OP_CODE:
+                case CyBleEvtCharacteristicValueIndication.OPCODE:
                     return CyBleEvtCharacteristicValueIndication.Parse(buffer);
-                case CyBleEvtGattErrorNotification.OP_CODE:
+                case CyBleEvtGattErrorNotification.OPCODE:
                     return CyBleEvtGattErrorNotification.Parse(buffer);
-                case CyBleEvtExchangeGattMtuSizeRsp.OP_CODE:
+                case CyBleEvtExchangeGattMtuSizeRsp.OPCODE:
                     return CyBleEvtExchangeGattMtuSizeRsp.Parse(buffer);
-                case CyBleEvtGattStopNotification.OP_CODE:
+                case CyBleEvtGattStopNotification.OPCODE:
                     return CyBleEvtGattStopNotification.Parse(buffer);
-                case CyBleEvtGattTimeoutNotification.OP_CODE:
+                case CyBleEvtGattTimeoutNotification.OPCODE:
                     return CyBleEvtGattTimeoutNotification.Parse(buffer);
 
                 // GAP Central and Peripheral Event Packets
-                case CyBleEvtGetDeviceIoCapabilitiesRsp.OP_CODE:
+                case CyBleEvtGetDeviceIoCapabilitiesRsp.OPCODE:
                     return CyBleEvtGetDeviceIoCapabilitiesRsp.Parse(buffer);
-                case CyBleEvtGetLocalBDAddrRsp.OP_CODE:
+                case CyBleEvtGetLocalBDAddrRsp.OPCODE:
                     return CyBleEvtGetLocalBDAddrRsp.Parse(buffer);
-                case CyBleEvtGetPeerBDAddrRsp.OP_CODE:
+                case CyBleEvtGetPeerBDAddrRsp.OPCODE:
                     return CyBleEvtGetPeerBDAddrRsp.Parse(buffer);
-                case CyBleEvtGetPeerDeviceHandleRsp.OP_CODE:
+                case CyBleEvtGetPeerDeviceHandleRsp.OPCODE:
                     return CyBleEvtGetPeerDeviceHandleRsp.Parse(buffer);
-                case CyBleEvtCurrentConnectionParametersNotification.OP_CODE:
+                case CyBleEvtCurrentConnectionParametersNotification.OPCODE:
                     return CyBleEvtCurrentConnectionParametersNotification.Parse(buffer);
-                case CyBleEvtGetConnectionParametersRsp.OP_CODE:
+                case CyBleEvtGetConnectionParametersRsp.OPCODE:
                     return CyBleEvtGetConnectionParametersRsp.Parse(buffer);
-                case CyBleEvtGetScanParametersRsp.OP_CODE:
+                case CyBleEvtGetScanParametersRsp.OPCODE:
                     return CyBleEvtGetScanParametersRsp.Parse(buffer);
-                case CyBleEvtGetLocalDeviceSecurityRsp.OP_CODE:
+                case CyBleEvtGetLocalDeviceSecurityRsp.OPCODE:
                     return CyBleEvtGetLocalDeviceSecurityRsp.Parse(buffer);
-                case CyBleEvtGetPeerDeviceSecurityRsp.OP_CODE:
+                case CyBleEvtGetPeerDeviceSecurityRsp.OPCODE:
                     return CyBleEvtGetPeerDeviceSecurityRsp.Parse(buffer);
-                case CyBleEvtGetWhiteListRsp.OP_CODE:
+                case CyBleEvtGetWhiteListRsp.OPCODE:
                     return CyBleEvtGetWhiteListRsp.Parse(buffer);
-                case CyBleEvtScanProgressResult.OP_CODE:
+                case CyBleEvtScanProgressResult.OPCODE:
                     return CyBleEvtScanProgressResult.Parse(buffer);
-                case CyBleEvtConnectedResult.OP_CODE:
+                case CyBleEvtConnectedResult.OPCODE:
                 // These two op codes also break, so they go to the unknown-packet parser and are
                 // not given a typed event.
-                case CyBleEvtScanStopped.OP_CODE:
+                case CyBleEvtScanStopped.OPCODE:
                     // older events, not supported
                     break;
-                case CyBleEvtPasskeyEntryRequest.OP_CODE:
+                case CyBleEvtPasskeyEntryRequest.OPCODE:
                     return CyBleEvtPasskeyEntryRequest.Parse(buffer);
-                case CyBleEvtPasskeyDisplayRequest.OP_CODE:
+                case CyBleEvtPasskeyDisplayRequest.OPCODE:
                     return CyBleEvtPasskeyDisplayRequest.Parse(buffer);
-                case CyBleEvtEstablishConnectionRsp.OP_CODE:
+                case CyBleEvtEstablishConnectionRsp.OPCODE:
                     return CyBleEvtEstablishConnectionRsp.Parse(buffer);
-                case CyBleEvtConnectionTerminatedNotification.OP_CODE:
+                case CyBleEvtConnectionTerminatedNotification.OPCODE:
                     return CyBleEvtConnectionTerminatedNotification.Parse(buffer);
-                case CyBleEvtScanStoppedNotification.OP_CODE:
+                case CyBleEvtScanStoppedNotification.OPCODE:
                     return CyBleEvtScanStoppedNotification.Parse(buffer);
-                case CyBleEvtPairingRequestReceivedNotificaion.OP_CODE:
+                case CyBleEvtPairingRequestReceivedNotificaion.OPCODE:
                     return CyBleEvtPairingRequestReceivedNotificaion.Parse(buffer);
-                case CyBleEvtAuthenticationErrorNotificaion.OP_CODE:
+                case CyBleEvtAuthenticationErrorNotificaion.OPCODE:
                     return CyBleEvtAuthenticationErrorNotificaion.Parse(buffer);
-                case CyBleEvtConnectionCancelledNotification.OP_CODE:
+                case CyBleEvtConnectionCancelledNotification.OPCODE:
                     return CyBleEvtConnectionCancelledNotification.Parse(buffer);
-                case CyBleEvtGetBondedDeviceListRsp.OP_CODE:
+                case CyBleEvtGetBondedDeviceListRsp.OPCODE:
                     return CyBleEvtGetBondedDeviceListRsp.Parse(buffer);
-                case CyBleEvtUpdateConnectionParametersNotification.OP_CODE:
+                case CyBleEvtUpdateConnectionParametersNotification.OPCODE:
                     return CyBleEvtUpdateConnectionParametersNotification.Parse(buffer);
-                case CyBleEvtGetPeerDeviceSecurityKeysRsp.OP_CODE:
+                case CyBleEvtGetPeerDeviceSecurityKeysRsp.OPCODE:
                     return CyBleEvtGetPeerDeviceSecurityKeysRsp.Parse(buffer);
-                case CyBleEvtInternalScanStopInProgressNotification.OP_CODE:
+                case CyBleEvtInternalScanStopInProgressNotification.OPCODE:
                     return CyBleEvtInternalScanStopInProgressNotification.Parse(buffer);
             }
 
@@ -235,19 +237,19 @@ namespace NorleNo.Common.Transport
                 case 64512:
                     // The cases in this group name a single reply event, with neither the scan
                     // flag nor the multiple flag set.
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetDeviceIdRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetDeviceIdRsp.OPCODE);
                 case 64513:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetSupportedToolVersionRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetSupportedToolVersionRsp.OPCODE);
                 case 64514:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetFirmwareVersionRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetFirmwareVersionRsp.OPCODE);
                 case 64515:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetSupportedGapRolesRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetSupportedGapRolesRsp.OPCODE);
                 case 64516:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetCurrentGapRoleRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetCurrentGapRoleRsp.OPCODE);
                 case 64517:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetSupportedGattRolesRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetSupportedGattRolesRsp.OPCODE);
                 case 64518:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetCurrentGattRoleRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetCurrentGattRoleRsp.OPCODE);
                 case 64519:
                     // An empty op-code list means no specific reply event is waited for here.
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { });
@@ -258,11 +260,11 @@ namespace NorleNo.Common.Transport
                 case 64521:
                     return new List<CyBleEventPacket>();
                 case 64522:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetDeviceDescriptionRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetDeviceDescriptionRsp.OPCODE);
                 case 64523:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetHardwareVersionRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetHardwareVersionRsp.OPCODE);
                 case 64524:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetBleStackVersionRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetBleStackVersionRsp.OPCODE);
                 case 64525:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { });
 
@@ -272,7 +274,7 @@ namespace NorleNo.Common.Transport
                 case 64769:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { });
                 case 64770:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtCbfcConnectionConfirmation.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtCbfcConnectionConfirmation.OPCODE);
                 case 64771:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { });
                 case 64772:
@@ -280,36 +282,36 @@ namespace NorleNo.Common.Transport
                 case 64773:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { });
                 case 64774:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtCbfcDisconnectConfirmation.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtCbfcDisconnectConfirmation.OPCODE);
 
                 // GATT Client Management Event Packets
                 case 65024:
                     // These discovery commands have no command-complete event, so a different
                     // matcher is used. It has to take the progress events themselves as the
                     // answer.
-                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverAllPrimaryServicesResultProgress.OP_CODE); // We don't have a command complete event
+                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverAllPrimaryServicesResultProgress.OPCODE); // We don't have a command complete event
                 case 65025:
-                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverPrimaryServicesByUUIDResultProgress.OP_CODE); // We don't have a command complete event
+                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverPrimaryServicesByUUIDResultProgress.OPCODE); // We don't have a command complete event
                 case 65026:
                     // Here the multiple flag is set, so more than one progress event of this type
                     // may belong to this one command.
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, true, CyBleEvtFindIncludedServicesResultProgress.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, true, CyBleEvtFindIncludedServicesResultProgress.OPCODE);
                 case 65027:
-                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverAllCharacteristicsResultProgress.OP_CODE); // We don't have a command complete event
+                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverAllCharacteristicsResultProgress.OPCODE); // We don't have a command complete event
                 case 65028:
-                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverCharacteristicsByUUIDResultProgress.OP_CODE); // We don't have a command complete event
+                    return ProcessNoCmdCompleteResponse(eventPackets, cmdPacket.OpCode, CyBleEvtDiscoverCharacteristicsByUUIDResultProgress.OPCODE); // We don't have a command complete event
                 case 65029:
                     // The multiple flag is set here too, because descriptor discovery may report
                     // its results across several progress events.
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, true, CyBleEvtDiscoverAllCharacteristicDescriptorsResultProgress.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, true, CyBleEvtDiscoverAllCharacteristicDescriptorsResultProgress.OPCODE);
                 case 65030:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadCharacteristicValueRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadCharacteristicValueRsp.OPCODE);
                 case 65031:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadUsingCharacteristicUUIDRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadUsingCharacteristicUUIDRsp.OPCODE);
                 case 65032:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadLongCharacteristicValueRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadLongCharacteristicValueRsp.OPCODE);
                 case 65033:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadMultipleCharacteristicsValueRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadMultipleCharacteristicsValueRsp.OPCODE);
                 case 65034:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, just wait for the CmdComplete
                 case 65035:
@@ -319,15 +321,15 @@ namespace NorleNo.Common.Transport
                 case 65037:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, just wait for the CmdComplete
                 case 65038:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadCharacteristicDescriptorRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadCharacteristicDescriptorRsp.OPCODE);
                 case 65039:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadLongCharacteristicDescriptorRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtReadLongCharacteristicDescriptorRsp.OPCODE);
                 case 65040:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, just wait for the CmdComplete
                 case 65041:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, just wait for the CmdComplete
                 case 65042:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtExchangeGattMtuSizeRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtExchangeGattMtuSizeRsp.OPCODE);
                 case 65043:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { });
 
@@ -336,31 +338,31 @@ namespace NorleNo.Common.Transport
                 case 65152:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65153:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetDeviceIoCapabilitiesRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetDeviceIoCapabilitiesRsp.OPCODE);
                 case 65154:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetLocalBDAddrRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetLocalBDAddrRsp.OPCODE);
                 case 65155:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65156:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerBDAddrRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerBDAddrRsp.OPCODE);
                 case 65157:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerDeviceHandleRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerDeviceHandleRsp.OPCODE);
                 case 65160:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetConnectionParametersRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetConnectionParametersRsp.OPCODE);
                 case 65161:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65162:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetScanParametersRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetScanParametersRsp.OPCODE);
                 case 65163:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65164:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetLocalDeviceSecurityRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetLocalDeviceSecurityRsp.OPCODE);
                 case 65165:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65166:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerDeviceSecurityRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerDeviceSecurityRsp.OPCODE);
                 case 65167:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetWhiteListRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetWhiteListRsp.OPCODE);
                 case 65168:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65169:
@@ -374,13 +376,13 @@ namespace NorleNo.Common.Transport
                 case 65172:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65175:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtEstablishConnectionRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtEstablishConnectionRsp.OPCODE);
                 case 65176:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65177:
                     // Either of two request events counts as the reply here, and the multiple flag
                     // is set.
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, true, CyBleEvtPasskeyEntryRequest.OP_CODE, CyBleEvtPasskeyDisplayRequest.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, true, CyBleEvtPasskeyEntryRequest.OPCODE, CyBleEvtPasskeyDisplayRequest.OPCODE);
                 case 65178:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65179:
@@ -388,13 +390,13 @@ namespace NorleNo.Common.Transport
                 case 65180:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65181:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtConnectionCancelledNotification.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtConnectionCancelledNotification.OPCODE);
                 case 65182:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetBondedDeviceListRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetBondedDeviceListRsp.OPCODE);
                 case 65183:
                     return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, new ushort[] { }); // Return immediately, no event to wait for
                 case 65184:
-                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerDeviceSecurityKeysRsp.OP_CODE);
+                    return ProcessResponse(eventPackets, cmdPacket.OpCode, false, false, CyBleEvtGetPeerDeviceSecurityKeysRsp.OPCODE);
             }
 
             // Command op codes that are not listed return null rather than an empty list. Callers

@@ -207,7 +207,7 @@ namespace NorleNo.Common.Transport
             else
             {
                 // On failure the panel stays open and the input is kept for correction.
-                BrinoVex.SaveConfiguredDevice(CyApp.GetCurrentApp().MessageManager, errors);
+                trn.SaveConfiguredDevice(CyApp.GetCurrentApp().MessageManager, errors);
             }
         }
 

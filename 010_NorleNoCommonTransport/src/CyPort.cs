@@ -109,7 +109,7 @@ namespace NorleNo.Common.Transport
         
         public string GetStatusReport()
         {
-            return m_channel.GetStatusReport(Verbose: true);
+            return m_channel.GetStatusReport(justVersion: false);
         }
         public NorleNo.Common.Base.CyErr UnacquireChannel()
         {

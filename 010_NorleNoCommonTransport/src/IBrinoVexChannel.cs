@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using NorleNo.Common.Base;
-using NorleNo.Utils;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Common.Transport

@@ -30,9 +30,9 @@ namespace NorleNo.Common.Transport
             string msg = string.Format(localizedSummary, deviceName, firmware);
 
             CyDocLoc docLoc;
-            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0001", CyStsMsgFormat.SummaryAndParms, msg);
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0001", CyStsMsgFormat.APPLICATION, msg);
             return msgMgr.ShowMsg("trn", "M0001", msgFull, msg,
-                                  localizedDesc, null, CyStsMsgLevel.CY_STS_ERR, CyStsMsgType.CY_STS_MODAL_DLG,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
                                   CyStsMsgResult.OK, docLoc);
         }
 
@@ -46,8 +46,8 @@ namespace NorleNo.Common.Transport
         }
 
         /// <summary>
-        /// Unlike the other messages, this one is shown with CY_STS_EXCEPTION rather than as a
-        /// modal dialog.
+        /// Unlike the other messages, this one is logged (LOG) rather than shown as an error
+        /// message.
         /// </summary>
         public static CyStsMsgDisp.CyDialogResult M0002(CyStsMsgMgr msgMgr, string message, string stackTrace)
         {
@@ -63,9 +63,9 @@ namespace NorleNo.Common.Transport
             string msg = String.Format(localizedSummary, message, stackTrace);
 
             CyDocLoc docLoc;
-            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0002", CyStsMsgFormat.SummaryAndParms, msg);
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0002", CyStsMsgFormat.APPLICATION, msg);
             return msgMgr.ShowMsg("trn", "M0002", msgFull, msg,
-                                  localizedDesc, null, CyStsMsgLevel.CY_STS_ERR, CyStsMsgType.CY_STS_EXCEPTION,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.LOG,
                                   CyStsMsgResult.OK, docLoc);
         }
 
@@ -89,9 +89,9 @@ namespace NorleNo.Common.Transport
             string msg = string.Format(localizedSummary, fieldName);
 
             CyDocLoc docLoc;
-            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0003", CyStsMsgFormat.SummaryAndParms, msg);
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0003", CyStsMsgFormat.APPLICATION, msg);
             return msgMgr.ShowMsg("trn", "M0003", msgFull, msg,
-                                  localizedDesc, null, CyStsMsgLevel.CY_STS_ERR, CyStsMsgType.CY_STS_MODAL_DLG,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
                                   CyStsMsgResult.OK, docLoc);
         }
 
@@ -112,9 +112,9 @@ namespace NorleNo.Common.Transport
             string msg = string.Format(localizedSummary, app);
 
             CyDocLoc docLoc;
-            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0004", CyStsMsgFormat.SummaryAndParms, msg);
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0004", CyStsMsgFormat.APPLICATION, msg);
             return msgMgr.ShowMsg("trn", "M0004", msgFull, msg,
-                                  localizedDesc, null, CyStsMsgLevel.CY_STS_ERR, CyStsMsgType.CY_STS_MODAL_DLG,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
                                   CyStsMsgResult.OK, docLoc);
         }
 
@@ -136,9 +136,9 @@ namespace NorleNo.Common.Transport
             string msg = string.Format(localizedSummary, launchApp, errmsg);
 
             CyDocLoc docLoc;
-            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0005", CyStsMsgFormat.SummaryAndParms, msg);
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0005", CyStsMsgFormat.APPLICATION, msg);
             return msgMgr.ShowMsg("trn", "M0005", msgFull, msg,
-                                  localizedDesc, null, CyStsMsgLevel.CY_STS_ERR, CyStsMsgType.CY_STS_MODAL_DLG,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
                                   CyStsMsgResult.OK, docLoc);
         }
 
@@ -160,9 +160,9 @@ namespace NorleNo.Common.Transport
             string msg = string.Format(localizedSummary, deviceName, message);
 
             CyDocLoc docLoc;
-            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0006", CyStsMsgFormat.SummaryAndParms, msg);
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "trn", "M0006", CyStsMsgFormat.APPLICATION, msg);
             return msgMgr.ShowMsg("trn", "M0006", msgFull, msg,
-                                  localizedDesc, null, CyStsMsgLevel.CY_STS_ERR, CyStsMsgType.CY_STS_MODAL_DLG,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
                                   CyStsMsgResult.OK, docLoc);
         }
 

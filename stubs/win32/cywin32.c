@@ -1,7 +1,7 @@
 /* Stand-in: the Windows DLL calls the program makes (user32, kernel32), as a small native library
- * for Mono on Linux, mapped with <dllmap> in the .config files. There is no Windows clipboard chain
- * or foreground window here, so those calls answer as if done; the INI-file functions work on the
- * file. Strings come as UTF-16 (CharSet.Unicode). */
+ * for Mono on Linux, mapped with <dllmap> in the .config files. There is no Windows clipboard chain,
+ * foreground window or icon handle here, so those calls answer as if done; the INI-file functions
+ * work on the file. Strings come as UTF-16 (CharSet.Unicode). */
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -14,6 +14,7 @@ void *SetClipboardViewer(void *hwnd) { return 0; }
 int ChangeClipboardChain(void *remove, void *next) { return 1; }
 void *SendMessage(void *hwnd, unsigned msg, void *wparam, void *lparam) { return 0; }
 int SetForegroundWindow(void *hwnd) { return 1; }
+int DestroyIcon(void *icon) { return 1; }
 
 static char *narrow(const wchar16 *s)
 {

@@ -24,6 +24,8 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
         /// </summary>
         public abstract ICollection<CyJack> GetOwnedJacksForPort(CyPort port);
 
+        public abstract CyAxis GetOwnedJackSide(int jackIdx);
+
         /// <summary>
         /// Owned jacks are keyed by jack index. Version 1 data stored them in an RBTree, and
         /// DeserializationFixupV2 converts it to this dictionary.

@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using CyComponentLibrary;
 using NorleNo.Common.Base;
-using NorleNo.Common.Settings;
-using NorleNo.Common.UI.Errors;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog
 {
@@ -523,7 +520,12 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
     {
         NoMatch,
         ExactMatch,
-        CompatibleMatch
+        CompatibleMatch,
+        // Results the debugger (part 006) gives besides the catalog's own: no device to compare,
+        // same family only, other device revision.
+        Unknown,
+        Family,
+        DeviceRev
     }
     #endregion
 
@@ -595,6 +597,17 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         CSD_SHIELD_TANK = 0x0000010000000000,
         CSD_CMOD = 0x0000020000000000,
+
+        I2C_SCL = 0x0000040000000000,
+        I2C_SDA = 0x0000080000000000,
+        XTAL_X0 = 0x0000100000000000,
+        XTAL_X1 = 0x0000200000000000,
+        XTAL32_X0 = 0x0000400000000000,
+        XTAL32_X1 = 0x0000800000000000,
+        DSM_PORT_RANDOM = 0x0001000000000000,
+        DSM_PORT_DIRECT = 0x0002000000000000,
+        TDM_EXT_SYNC_PORT = 0x0004000000000000,
+        TDM_FSYNC_PORT = 0x0008000000000000,
     }
 
     #endregion

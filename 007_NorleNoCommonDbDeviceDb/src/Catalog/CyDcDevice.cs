@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NorleNo.Common.Base;
-using CyDstrbtn;
 using System.IO;
-using NorleNo.Common.Db.BaseComponent;
 using System.Xml.Serialization;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog

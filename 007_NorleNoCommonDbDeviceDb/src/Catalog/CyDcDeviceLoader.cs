@@ -130,7 +130,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 CyErr err = LoadDevices(deviceDataPath, devDevIdOverrides, dies, seriesByName);
                 if (err.IsNotOk)
                 {
-                    CyDataFile.DataFileParseError(currentApp.MessageManager, err.Message);
+                    ddb.DataFileParseError(currentApp.MessageManager, err.Message);
                 }
             }
             {
@@ -139,7 +139,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 CyErr err = LoadDevices(deviceElementFilePath, devDevIdOverrides, dies, seriesByName);
                 if (err.IsNotOk)
                 {
-                    CyDataFile.DataFileParseError(currentApp.MessageManager, err.Message);
+                    ddb.DataFileParseError(currentApp.MessageManager, err.Message);
                 }
             }
             return new CyDcCatalog(architectures, families);

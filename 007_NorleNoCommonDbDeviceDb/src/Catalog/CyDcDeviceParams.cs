@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Xml;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Arch;
-using NorleNo.Common.Db.DeviceDb.Arch.Chip8;
 
 namespace NorleNo.Common.Db.DeviceDb.Catalog
 {

@@ -234,7 +234,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         using (var stream = CyDataFile.ReadFile(path, out err))
                         using (var reader = new StreamReader(stream))
                         {
-                            retVal = CyBlockRegMap.Parse(reader, ref err);
+                            retVal = CyBlockRegMap.Parse(reader, out err);
                         }
                         // The parse result is cached whatever err reports, so a failed parse is
                         // not retried.

@@ -78,7 +78,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         public CyClosingResult Closing()
         {
-            return CyClosingResult.CanClose;
+            return CyClosingResult.Ok;
         }
 
         public void Closed()

@@ -161,7 +161,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             // When the family asks to hide its series, the family is returned in place of the
             // series.
             return device.MarketingSeries.MarketingFamily.ShyAwayFromShowingSeries
-                ? device.MarketingSeries.MarketingFamily
+                ? (ICyDcContainer)device.MarketingSeries.MarketingFamily
                 : device.MarketingSeries;
         }
         #endregion

@@ -9,7 +9,6 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
     using System.Xml;
 
     using NorleNo.Common.Base;
-    using NorleNo.Common.Diagnostics;
 
     #endregion
 

@@ -799,7 +799,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             catch (Exception e)
             {
                 CyApp app = CyApp.GetCurrentApp();
-                CyDataFileErrors.DataFileParseError(app.MessageManager, e.ToString());
+                ddb.DataFileParseError(app.MessageManager, e.ToString());
                 return null;
             }
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using NorleNo.Common.Base;
-using NorleNo.Common.Db.CyPartnumber.Characterization;
 
 namespace NorleNo.Common.Db.DeviceDb.CyRCGraph
 {

@@ -120,17 +120,17 @@ namespace NorleNo.Common.Transport.GUI
 			Settings = settings;
 			m_updateBleTarget = updateTarget;
 
-			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.DisplayOnly));
-			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.DisplayYesNo));
-			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.KeyboardDisplay));
-			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.KeyboardOnly));
-			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.NoInputNoOutput));
+			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.DISPLAY_ONLY));
+			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.DISPLAY_YES_NO));
+			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.KEYBOARD_DISPLAY));
+			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.KEYBOARD_ONLY));
+			m_cboIoCapabilities.Items.Add(CreateComboBoxItem(CyDeviceIoCapabilities.NO_INPUT_NO_OUTPUT));
 
-			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.NoSecurityLevel));
-			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.UnAuthentication));
-			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.Authentication));
-			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.SecureConnections));
-			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.AuthenticationMITM));
+			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.NO_SECURITY));
+			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.UNAUTHENTICATED_WITH_ENCRYPTION));
+			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.AUTHENTICATED_WITH_ENCRYPTION));
+			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.UNAUTHENTICATED_WITH_DATA_SIGNING));
+			m_cboSecurityLevel.Items.Add(CreateComboBoxItem(CyLocalDeviceSecurityLevel.AUTHENTICATED_WITH_DATA_SIGNING));
 
 			m_channel = channel;
 

@@ -8,7 +8,6 @@ using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Transport.Settings;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using NorleNo.Common.Transport.Annotations;
 
 namespace NorleNo.Common.Transport.GUI
 {

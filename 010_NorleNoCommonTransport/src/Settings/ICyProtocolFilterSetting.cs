@@ -1,5 +1,3 @@
-using NorleNo.Common.Base.Attributes;
-using NorleNo.UpdateManager;
 
 namespace NorleNo.Common.Transport.Settings
 {

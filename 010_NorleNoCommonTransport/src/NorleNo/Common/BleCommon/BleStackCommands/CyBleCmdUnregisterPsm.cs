@@ -1,4 +1,5 @@
 using System;
+using NorleNo.Common.Transport;
 
 namespace NorleNo.Common.BleCommon.BleStackCommands
 {

@@ -1,4 +1,5 @@
 using System;
+using NorleNo.Common.Transport;
 using NorleNo.Common.Base.Containers;
 
 namespace NorleNo.Common.BleCommon.BleStackEvents

@@ -1,0 +1,59 @@
+using NorleNo.Common.Base;
+
+namespace NorleNo.Common.Debugger
+{
+    /// <summary>
+    /// The Debugger message manager. Each message looks up its localized text under the "dbg"
+    /// key and its id, formats it and shows it, with the English text as the fallback.
+    /// </summary>
+    public static class dbg
+    {
+        /// <summary>
+        /// Asks whether registers that clear on read may be read by the debugger.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0001(CyStsMsgMgr msgMgr)
+        {
+            const string summary = "Reading registers that clear when read can change the behavior of the program being debugged. Do you want to continue?";
+            const string desc = "With this option the memory and register windows read registers whose contents are cleared by a read, such as status and FIFO registers. The program may then miss the values that the debugger read.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0001", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0001", desc);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0001", CyStsMsgFormat.APPLICATION, localizedSummary);
+            return msgMgr.ShowMsg("dbg", "M0001", msgFull, localizedSummary,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.YES_NO, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult CordEnabled(CyStsMsgMgr msgMgr)
+        {
+            return M0001(msgMgr);
+        }
+
+        /// <summary>
+        /// A breakpoint could not be created; the reason is given.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0002(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Unable to create the breakpoint. {0}";
+            const string desc = "The breakpoint was not created. Correct the location or the condition and try again.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0002", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0002", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0002", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0002", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult BreakpointCreationError(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0002(msgMgr, reason);
+        }
+    }
+}

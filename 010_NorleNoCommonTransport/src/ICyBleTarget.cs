@@ -1,0 +1,9 @@
+namespace NorleNo.Common.Transport
+{
+    /// <summary>
+    /// Target reached over BLE.
+    /// </summary>
+    public interface ICyBleTarget : IBrinoVexTarget
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NorleNo.Common.Transport
+{
+    /// <summary>
+    /// Target reached over serial (UART).
+    /// </summary>
+    public interface ICySerialTarget : ICyUsableTarget
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace NorleNo.Common.Transport
+{
+    /// <summary>
+    /// Target reached over SPI.
+    /// </summary>
+    public interface ICySpiTarget : IBrinoVexTarget
+    {
+    }
+}
