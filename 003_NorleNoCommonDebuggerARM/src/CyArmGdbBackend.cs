@@ -239,7 +239,7 @@ namespace NorleNo.Common.Debugger.ARM
                     // The bytes are reversed on little-endian targets before conversion, which
                     // suggests CreateNumber reads big-endian. The reversal changes the returned
                     // buffer in place.
-                    if (Endian == CyDataEncoding.Little)
+                    if (Endian == CyDataEncoding.LSB)
                     {
                         Array.Reverse(status.Data.Data, 0, 4);
                     }

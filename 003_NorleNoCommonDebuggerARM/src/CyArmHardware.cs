@@ -186,13 +186,13 @@ namespace NorleNo.Common.Debugger.ARM
             {
                 foreach (CyRegField field in reg.Fields)
                 {
-                    if (field.Access == CyRegisterAccess.WriteOnly)
+                    if (field.Access == CyRegisterAccess.W)
                     {
                         writeOnly = true;
                     }
                     else if (cord == false)
                     {
-                        if (field.Access == CyRegisterAccess.ReadClear || field.Access == CyRegisterAccess.ReadWriteClear)
+                        if (field.Access == CyRegisterAccess.RCLR || field.Access == CyRegisterAccess.RWCLR)
                         {
                             readable = true;
                         }
@@ -218,7 +218,7 @@ namespace NorleNo.Common.Debugger.ARM
             CyDictionary<String, CyRegField> fields = new CyDictionary<string,CyRegField>();
             // A single read-only field spans bits size-1 to 0. The size must be at least 1,
             // because 0 would underflow the UInt32.
-            CyRegField f = new CyRegField(name, size - 1, 0, CyRegisterAccess.ReadOnly, null, desc);
+            CyRegField f = new CyRegField(name, size - 1, 0, CyRegisterAccess.R, null, desc);
             fields.Add(f.Name, f);
             
             

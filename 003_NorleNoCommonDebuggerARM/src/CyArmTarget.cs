@@ -94,10 +94,10 @@ namespace NorleNo.Common.Debugger.ARM
                 // later transfers are not rejected.
                 swdPackets = new[]
                 {
-                    new CySwdPacket(false, false, 0, CyDebugUtil.GetBytes(30u)),
-                    new CySwdPacket(dpaccCs.APnDP, false, dpaccCs.Address, dpaccCs.Value),
-                    new CySwdPacket(apacc.APnDP, false, apacc.Address, apacc.Value),
-                    new CySwdPacket(apaccCs.APnDP, false, apaccCs.Address, apaccCs.Value),
+                    new CySwdPacket(false, false, 0, CyDebugUtil.GetBytes(30u), 0, 0),
+                    new CySwdPacket(dpaccCs.APnDP, false, dpaccCs.Address, dpaccCs.Value, 0, 0),
+                    new CySwdPacket(apacc.APnDP, false, apacc.Address, apacc.Value, 0, 0),
+                    new CySwdPacket(apaccCs.APnDP, false, apaccCs.Address, apaccCs.Value, 0, 0),
                 };
 
                 err = ((ICySwdChannel) Channel).SendPacket(this, swdPackets);
@@ -167,7 +167,7 @@ namespace NorleNo.Common.Debugger.ARM
 
                 swdPackets = new[]
                 {
-                    new CySwdPacket(dpaccCs.APnDP, false, dpaccCs.Address, dpaccCs.Value),
+                    new CySwdPacket(dpaccCs.APnDP, false, dpaccCs.Address, dpaccCs.Value, 0, 0),
                 };
 
                 ((ICySwdChannel) Channel).SendPacket(this, swdPackets);

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using NorleNo.Common.Transport;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjectInfo;
 using NorleNo.Common.Debugger.Extensions.Debugger;
-using NorleNo.Common.Debugger.Extensions.RegDb;
 
 namespace NorleNo.Common.Debugger.ARM
 {
@@ -131,7 +129,7 @@ namespace NorleNo.Common.Debugger.ARM
         /// array is passed in.
         /// </summary>
         protected CyArmV6mHardware(CyAddressSpace[] addrSpace, uint siRevAddr, uint codeSize)
-            : base(REGISTERS, addrSpace, addrSpace[0], "arm", REG_PC_INDEX, CyDataEncoding.LittleEndian, siRevAddr,
+            : base(REGISTERS, addrSpace, addrSpace[0], "arm", REG_PC_INDEX, CyDataEncoding.LSB, siRevAddr,
                    new CyPair<CyAddressSpace, CyAddrRange>(ADDRESS_SPACES[0], new CyAddrRange(0, codeSize)))
         {      
             this.ApaccSelectRegister = new CyArmDpaccApaccSelectRegister();

@@ -8,14 +8,11 @@ using System.Threading;
 
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
-using NorleNo.Common.Base.Win32;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.Debugger.Extensions.Debugger;
 using NorleNo.Common.Debugger.Properties;
-using NorleNo.Common.Hardware.Memory;
 using NorleNo.Common.Transport;
-using NorleNo.Extensions.Cydebug.DeviceConnection;
 
 
 namespace NorleNo.Common.Debugger.ARM
@@ -580,7 +577,7 @@ namespace NorleNo.Common.Debugger.ARM
                     {
                         // The register bytes are reversed for little-endian targets before
                         // CreateNumber builds the value.
-                        if (Endian == CyDataEncoding.Little)
+                        if (Endian == CyDataEncoding.LSB)
                             Array.Reverse(buf);
                         uint eip = CyDebugUtil.CreateNumber(buf);
                         // Stepping ends when the program counter reaches any recorded breakpoint,

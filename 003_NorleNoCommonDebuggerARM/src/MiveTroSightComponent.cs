@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using NorleNo.Common.Base;
-using NorleNo.Common.ProjectInfo;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.Debugger.Extensions.Debugger;
 using NorleNo.Common.Transport;

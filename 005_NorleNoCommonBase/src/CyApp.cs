@@ -52,6 +52,19 @@ namespace NorleNo.Common.Base
         public static int ReportingLevel { get; set; }
 
         /// <summary>
+        /// Folder of the user's application data (where the settings files are kept).
+        /// </summary>
+        public static string AppDataPath
+        {
+            get { return CyLocalFileSettingsProvider.SettingsFolder; }
+        }
+
+        /// <summary>
+        /// Registry key (under HKLM) below which the installed companion programs record their versions.
+        /// </summary>
+        public const string LiveUpdateClientsRegPath = @"SOFTWARE\NorleNo\LiveUpdate\Clients";
+
+        /// <summary>
         /// Folder of the installed program (the folder this assembly was loaded from, also when
         /// the runtime runs a shadow copy).
         /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Debugger.Extensions.Debugger;
-using NorleNo.Common.Debugger.Resources;
 using NorleNo.Common.Transport;
 
 namespace NorleNo.Common.Debugger

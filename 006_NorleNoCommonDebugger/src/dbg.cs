@@ -55,5 +55,30 @@ namespace NorleNo.Common.Debugger
         {
             return M0002(msgMgr, reason);
         }
+
+        /// <summary>
+        /// The installed programmer is older than the version the debugger needs.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0003(CyStsMsgMgr msgMgr, string minVersion)
+        {
+            const string summary = "The installed PrivoNo Programmer is not compatible. Version {0} or later is required.";
+            const string desc = "Devices cannot be programmed or debugged through the probe until a compatible version of PrivoNo Programmer is installed.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0003", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0003", desc);
+
+            string msg = string.Format(localizedSummary, minVersion);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0003", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0003", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult ProgrammerNotCompatible(CyStsMsgMgr msgMgr, string minVersion)
+        {
+            return M0003(msgMgr, minVersion);
+        }
     }
 }

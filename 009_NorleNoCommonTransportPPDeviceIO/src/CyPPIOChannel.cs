@@ -312,10 +312,10 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         {
             get
             {
-                // This stays HARDWARE_ERROR when there is no port, the status read fails, or the
+                // This stays INDETERMINANT when there is no port, the status read fails, or the
                 // reading falls outside the two bands below. That includes 600 to 1600, and 5700
                 // or more.
-                BrinoVexPowered icState = BrinoVexPowered.HARDWARE_ERROR;
+                BrinoVexPowered icState = BrinoVexPowered.INDETERMINANT;
                 Dictionary<string, object> statusResp;
                 object value;
 
@@ -335,7 +335,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                             // left as DECIMAL to accommodate Prerelease CyProgrammer apps
                             if ((dblResult > 1600) && (dblResult < 5700))
                             {
-                                icState = BrinoVexPowered.POWERED_BY_TARGET;
+                                icState = BrinoVexPowered.POWERED;
                             }
                             else if (dblResult < 600)
                             {

@@ -1,6 +1,5 @@
 using System;
 using NorleNo.Common.Transport;
-using NorleNo.Common.Hex;
 using NorleNo.Common.Base;
 using PP_Accessor;
 using NorleNo.Common.Transport.GUI;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using NorleNo.Common.Base;
 using PP_Accessor;
-using NorleNo.Common.Jtag;
 using NorleNo.Common.Debugger;
-using NorleNo.Common.Hex;
 using Microsoft.Win32;
 
 namespace NorleNo.Common.Transport.PPDeviceIO

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
-using NorleNo.Common.Hex;
 using NorleNo.Common.Debugger;
 using NorleNo.Common.Transport.GUI;
 using NorleNo.Framework;
@@ -78,7 +77,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         /// <returns>DoClose or CancelClose.</returns>
         public CyClosingResult Closing()
         {
-            return CyClosingResult.DoClose;
+            return CyClosingResult.Ok;
         }
 
         /// <summary>
