@@ -17,6 +17,9 @@ namespace NorleNo
             Application.EnableVisualStyles();
             CyApp app = new CyApp(args);
             app.IsGraphical = true;
+            // Mono sets up its font system on first use, which is not safe from two threads at
+            // once: use it here before the splash screen's thread does.
+            Control.DefaultFont.GetHeight();
             CySplashScreen.ShowSplashScreen();
             CySplashScreen.SetMessage("Loading...");
 
