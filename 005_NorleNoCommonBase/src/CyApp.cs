@@ -135,14 +135,6 @@ namespace NorleNo.Common.Base
 
         private readonly HashSet<CyAppFeatureCfg> m_featureCfgs = new HashSet<CyAppFeatureCfg>();
 
-        /// <summary>
-        /// The feature configurations switched on for this run.
-        /// </summary>
-        public ISet<CyAppFeatureCfg> FeatureCfgs
-        {
-            get { return m_featureCfgs; }
-        }
-
         public bool IsFeatureCfgSet(CyAppFeatureCfg cfg)
         {
             return m_featureCfgs.Contains(cfg);

@@ -125,7 +125,7 @@ namespace NorleNo.Common.Db.DeviceDb.Tests
         }
 
         [Fact]
-        public void KitDevicesLoadOnlyWhenTheirKitIsUnlocked()
+        public void KitDevicesStayOutWithoutTheirKit()
         {
             WriteDataFile("extra.cydata",
                 "PARTNUMBER,DEVICEDIE,DEVICESERIES,PARTAVAILABILITY,SILICONID,SILICON_REVISION,FLASH_KB,REQUIRED_KITS\r\n" +
@@ -145,11 +145,10 @@ namespace NorleNo.Common.Db.DeviceDb.Tests
             // The larger part of the same die can stand in for the smaller.
             Assert.Equal(CyIdMatchType.CompatibleMatch, cat.GetDevice(PART).CheckResourceCompatability(obsolete));
 
-            // The feature configuration opens the gate; in a unit-test run -.device overrides an ID.
+            // The kit gate stays shut in every run; in a unit-test run -.device overrides an ID.
             CyApp app = new CyApp(new[] { "-devices", m_dir, "-.device", PART + "=0x04C81194" }) { IsUnitTest = true };
-            app.FeatureCfgs.Add(CyAppFeatureCfg.BTSlaveBypassAuthentication);
             cat = Load(app);
-            Assert.NotNull(cat.GetDevice("NN4B45KIT-001"));
+            Assert.Null(cat.GetDevice("NN4B45KIT-001"));
             Assert.Equal(0x04C81194u, cat.GetDevice(PART).GetSiliconID());
         }
 
