@@ -13,6 +13,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
     /// Adds programmer port pages to the options tree and registers a channel manager with the
     /// transport manager.
     /// </summary>
+    [System.Runtime.InteropServices.Guid("376C4AD7-5E02-47f3-A294-FEB8111FD5C7")]
     public class SolmeRexPlugin : NorleNo.Framework.ICyPlugin
     {
         private static readonly Guid m_guid = new Guid("{376C4AD7-5E02-47f3-A294-FEB8111FD5C7}");
@@ -74,7 +75,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         /// Indicates whether this plugin can be closed or not.
         /// Shouldn't unload plugins from here - may cause exceptions.
         /// </summary>
-        /// <returns>DoClose or CancelClose.</returns>
+        /// <returns>Ok or Cancel.</returns>
         public CyClosingResult Closing()
         {
             return CyClosingResult.Ok;

@@ -84,7 +84,6 @@ namespace PP_Accessor
         {
             status = new Dictionary<string, object>();
             Dictionary<string, string> values = m_mgr.GetSettings(PortType, m_active);
-            status["PROTOCOL"] = m_active;
             status["FREQUENCY"] = (values != null) ? values["FREQUENCY"] : "0";
             status["VOLTAGE_ADC"] = "3300";
             return 0;

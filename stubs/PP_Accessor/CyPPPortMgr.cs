@@ -92,6 +92,7 @@ namespace PP_Accessor
             }
             table.Tag = Key(portType, protocol);
             m_controls.Add(table);
+            ctrl = table;
             return 0;
         }
 
@@ -172,7 +173,7 @@ namespace PP_Accessor
 
         private static string Key(string portType, CyTransferProtocol protocol)
         {
-            return portType + "/" + protocol;
+            return portType + "/" + (int)protocol;
         }
 
         internal int Fail(string fmt, params object[] args)

@@ -1,9 +1,9 @@
 // Stand-in: the enums and delegates of the probe library PP_Accessor that part 009 uses.
-using System;
-
 namespace PP_Accessor
 {
-    [Flags]
+    /// <summary>
+    /// Protocol bits; a port's protocols are a mask of them (no [Flags]: Mono names aliased flag values oddly).
+    /// </summary>
     public enum CyTransferProtocol
     {
         NONE = 0,
@@ -16,6 +16,9 @@ namespace PP_Accessor
         DAPLinkMODE = 0x20,
         CY_PP_TRANSFER_PROTOCOL_I2C = I2C,
         CY_PP_TRANSFER_PROTOCOL_JTAG = JTAG,
+        // The names the caller's CyAutoDbgProtocol may give for I2C and SPI.
+        PROTOCOL_I2C = I2C,
+        PROTOCOL_SPI = SPI,
     }
 
     public enum CyProgrammingStatus
