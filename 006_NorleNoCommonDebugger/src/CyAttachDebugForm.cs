@@ -252,7 +252,7 @@ namespace NorleNo.Common.Debugger
 
             // Columns
             CyTableViewColumn c1 = new CyTableViewColumn();
-            c1.SizeMode = CyTableViewSizeMode.Full;
+            c1.SizeMode = CyTableViewSizeMode.Fill;
             m_tblTargets.Columns.Add(c1);
 
             // Table view options

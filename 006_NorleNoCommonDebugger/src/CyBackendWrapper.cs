@@ -13,6 +13,17 @@ namespace NorleNo.Common.Debugger
         private readonly List<CyBreakpoint> m_breakpoints = new List<CyBreakpoint>();
         private readonly object m_lock = new object();
 
+        public CyBackendWrapper()
+        {
+            CyApp app = CyApp.GetCurrentApp();
+            ThreadManager = new CyThreadSynchronizer(app == null ? null : app.AppForm);
+        }
+
+        /// <summary>
+        /// Runs handlers of the debugger's events on the application's UI thread.
+        /// </summary>
+        public CyThreadSynchronizer ThreadManager { get; private set; }
+
         /// <summary>
         /// The hardware description of the target being debugged; null while no session runs.
         /// </summary>
@@ -60,6 +71,34 @@ namespace NorleNo.Common.Debugger
                 {
                     return new CyErr("The breakpoint at {0} does not exist.", bpt.Location);
                 }
+            }
+            return CyErr.Ok;
+        }
+
+        public CyErr UpdateBreakpointEnabled(CyBreakpoint bpt, bool enabled)
+        {
+            return UpdateBreakpoint(bpt, delegate { bpt.Enabled = enabled; });
+        }
+
+        public CyErr UpdateBreakpointCondition(CyBreakpoint bpt, string condition)
+        {
+            return UpdateBreakpoint(bpt, delegate { bpt.Condition = condition; });
+        }
+
+        public CyErr UpdateBreakpointHitCount(CyBreakpoint bpt, uint hitCount)
+        {
+            return UpdateBreakpoint(bpt, delegate { bpt.HitCount = hitCount; });
+        }
+
+        private CyErr UpdateBreakpoint(CyBreakpoint bpt, System.Action change)
+        {
+            lock (m_lock)
+            {
+                if (!m_breakpoints.Contains(bpt))
+                {
+                    return new CyErr("The breakpoint at {0} does not exist.", bpt.Location);
+                }
+                change();
             }
             return CyErr.Ok;
         }

@@ -973,7 +973,7 @@ namespace NorleNo.Common.Debugger
                             {
                                 // Only targets on acquired channels whose ID matches the selected
                                 // device are offered.
-                                if ((target is ICySupportedTarget) && (m_hardwareMgr.IdMatch(m_hardwareMgr.SelectedDevice, target) != CyIdMatchType.None))
+                                if ((target is ICySupportedTarget) && (m_hardwareMgr.IdMatch(m_hardwareMgr.SelectedDevice, target) != CyIdMatchType.NoMatch))
                                 {
                                     targets.Add((ICySupportedTarget)target);
 

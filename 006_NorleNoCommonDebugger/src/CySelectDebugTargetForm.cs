@@ -308,7 +308,7 @@ namespace NorleNo.Common.Debugger
             {
                 return m_hwMgr.IdMatch( m_hwMgr.SelectedDevice, device );
             }
-            return CyIdMatchType.Mismatch;
+            return CyIdMatchType.NoMatch;
         }
 
         private bool ShouldShow( IBrinoVexTarget device )
@@ -325,8 +325,8 @@ namespace NorleNo.Common.Debugger
 
             // Exact matches pass both filters; Compatible matches pass only the "compatible"
             // filter, so the "exact" choice shows only exact IDs.
-            return match == CyIdMatchType.Exact ||
-                ( ( method == m_showCompatible ) && ( match == CyIdMatchType.Compatible ) );
+            return match == CyIdMatchType.ExactMatch ||
+                ( ( method == m_showCompatible ) && ( match == CyIdMatchType.CompatibleMatch ) );
         }
 
         private void UpdateDeviceRowDisplay( CyTableViewRow deviceRow )
@@ -337,7 +337,7 @@ namespace NorleNo.Common.Debugger
 
             // Non-mismatch rows become selectable; a leftover Info message (e.g. an earlier ID
             // mismatch) is cleared, while a Warning from a failed silicon read is kept.
-            if( match != CyIdMatchType.Mismatch )
+            if( match != CyIdMatchType.NoMatch )
             {
                 deviceRow.Readonly = false;
                 deviceRow.DefaultCellStyle.ForeColor = SystemColors.ControlText;
@@ -387,7 +387,7 @@ namespace NorleNo.Common.Debugger
             // Only the no-power state produces a message; any other power state clears it on each
             // refresh.
             channelRow.Cells[ 0 ].ErrorText =
-                ( tag.TargetInterfacePowered == BrinoVexPowered.NoPower ) ? cydebugmsg.selecttarget_nopower : string.Empty;
+                ( tag.TargetInterfacePowered == BrinoVexPowered.UNPOWERED ) ? cydebugmsg.selecttarget_nopower : string.Empty;
         }
 
         /// <summary>
@@ -407,7 +407,7 @@ namespace NorleNo.Common.Debugger
                 // connected chip is harmless.
                 if( newTarget != m_hwMgr.SelectedTarget )
                 {
-                    if( m_hwMgr.IdMatch( m_hwMgr.SelectedDevice, ( IBrinoVexTarget )newTarget ) != CyIdMatchType.Mismatch )
+                    if( m_hwMgr.IdMatch( m_hwMgr.SelectedDevice, ( IBrinoVexTarget )newTarget ) != CyIdMatchType.NoMatch )
                     {
                         CyErr outError = m_hwMgr.SelectTarget( newTarget );
                         if( outError.IsOk )
@@ -695,7 +695,7 @@ namespace NorleNo.Common.Debugger
 
                 m_lblTitle.Text = target.DisplayName;
                 m_lblStatus.Text = target.Description;
-                if( IsMatch( target ) == CyIdMatchType.Compatible )
+                if( IsMatch( target ) == CyIdMatchType.CompatibleMatch )
                 {
                     // A trailing newline is appended after the compatible notice.
                     m_lblStatus.Text += Environment.NewLine + string.Format( cydebugmsg.compatible_target_status, m_hwMgr.SelectedDevice ) + Environment.NewLine;
@@ -912,7 +912,7 @@ namespace NorleNo.Common.Debugger
                     // A non-negative handle is taken to mean the target is held; release and
                     // connect are then mutually exclusive.
                     m_release.Enabled = ( m_target is ICyUsableTarget ) && ( ( ICyUsableTarget )m_target ).Handle >= 0;
-                    m_acquire.Enabled = ( m_target is ICyUsableTarget && ( ( ICyUsableTarget )m_target ).CanUse ) && hwMgr.IdMatch( hwMgr.SelectedDevice, m_target ) != CyIdMatchType.Mismatch &&
+                    m_acquire.Enabled = ( m_target is ICyUsableTarget && ( ( ICyUsableTarget )m_target ).CanUse ) && hwMgr.IdMatch( hwMgr.SelectedDevice, m_target ) != CyIdMatchType.NoMatch &&
                         !m_release.Enabled;
                 }
             }

@@ -47,6 +47,52 @@ namespace NorleNo.Common.Debugger
 
         internal static string breakpoint_watch_invalid_value { get { return ResourceManager.GetString("breakpoint_watch_invalid_value", Culture); } }
 
+        internal static string breakpointmgr_menu_delete { get { return ResourceManager.GetString("breakpointmgr_menu_delete", Culture); } }
+
+        internal static string breakpointmgr_menu_disable { get { return ResourceManager.GetString("breakpointmgr_menu_disable", Culture); } }
+
+        internal static string breakpointmgr_menu_enable { get { return ResourceManager.GetString("breakpointmgr_menu_enable", Culture); } }
+
+        internal static string breakpointmgr_menu_temp { get { return ResourceManager.GetString("breakpointmgr_menu_temp", Culture); } }
+
+        internal static string breakpointmgr_menu_location { get { return ResourceManager.GetString("breakpointmgr_menu_location", Culture); } }
+
+        internal static string breakpointmgr_menu_condition { get { return ResourceManager.GetString("breakpointmgr_menu_condition", Culture); } }
+
+        internal static string breakpointmgr_menu_hitcount { get { return ResourceManager.GetString("breakpointmgr_menu_hitcount", Culture); } }
+
+        internal static string breakpointmgr_menu_hardware { get { return ResourceManager.GetString("breakpointmgr_menu_hardware", Culture); } }
+
+        internal static string selecttarget_combobox_all { get { return ResourceManager.GetString("selecttarget_combobox_all", Culture); } }
+
+        internal static string selecttarget_combobox_compatible { get { return ResourceManager.GetString("selecttarget_combobox_compatible", Culture); } }
+
+        internal static string selecttarget_combobox_exact { get { return ResourceManager.GetString("selecttarget_combobox_exact", Culture); } }
+
+        internal static string selecttarget_unusable { get { return ResourceManager.GetString("selecttarget_unusable", Culture); } }
+
+        internal static string selecttarget_idmismatch { get { return ResourceManager.GetString("selecttarget_idmismatch", Culture); } }
+
+        internal static string selecttarget_connected { get { return ResourceManager.GetString("selecttarget_connected", Culture); } }
+
+        internal static string selecttarget_nopower { get { return ResourceManager.GetString("selecttarget_nopower", Culture); } }
+
+        internal static string selecttarget_connect { get { return ResourceManager.GetString("selecttarget_connect", Culture); } }
+
+        internal static string selecttarget_disconnect { get { return ResourceManager.GetString("selecttarget_disconnect", Culture); } }
+
+        internal static string selecttarget_acquire { get { return ResourceManager.GetString("selecttarget_acquire", Culture); } }
+
+        internal static string selecttarget_configure { get { return ResourceManager.GetString("selecttarget_configure", Culture); } }
+
+        internal static string selecttarget_ident { get { return ResourceManager.GetString("selecttarget_ident", Culture); } }
+
+        internal static string compatible_target_status { get { return ResourceManager.GetString("compatible_target_status", Culture); } }
+
+        internal static string hardwaremgr_unable_acquire { get { return ResourceManager.GetString("hardwaremgr_unable_acquire", Culture); } }
+
+        internal static string hardwaremgr_unable_release { get { return ResourceManager.GetString("hardwaremgr_unable_release", Culture); } }
+
         /// <summary>
         /// The debugger's image strip, one 16x16 frame per GarneZaImage.
         /// </summary>

@@ -80,5 +80,115 @@ namespace NorleNo.Common.Debugger
         {
             return M0003(msgMgr, minVersion);
         }
+
+        public static CyStsMsgDisp.CyDialogResult M0004(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Unable to change the debug target. {0}";
+            const string desc = "The debug target was not changed. Check the connection to the probe and the target, then try again.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0004", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0004", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0004", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0004", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult UnableToChangeTarget(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0004(msgMgr, reason);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult M0005(CyStsMsgMgr msgMgr, string targetPart, string projectPart)
+        {
+            const string summary = "The target device {0} does not match the project's device {1}.";
+            const string desc = "The selected target cannot be debugged with this project. Select a matching target or change the project's device.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0005", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0005", desc);
+
+            string msg = string.Format(localizedSummary, targetPart, projectPart);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0005", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0005", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult DebugTargetDoesNotMatch(CyStsMsgMgr msgMgr, string targetPart, string projectPart)
+        {
+            return M0005(msgMgr, targetPart, projectPart);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult M0006(CyStsMsgMgr msgMgr, string target)
+        {
+            const string summary = "Unable to read the silicon revision of {0}.";
+            const string desc = "The device on the target could not be identified. Check the connection and the power of the target.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0006", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0006", desc);
+
+            string msg = string.Format(localizedSummary, target);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0006", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0006", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult UnableToReadSiliconRev(CyStsMsgMgr msgMgr, string target)
+        {
+            return M0006(msgMgr, target);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult M0007(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Port acquire failed. {0}";
+            const string desc = "The probe could not take control of the target's debug port. Reset or power cycle the target and try again.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0007", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0007", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0007", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0007", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult PortAcquireError(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0007(msgMgr, reason);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult M0008(CyStsMsgMgr msgMgr)
+        {
+            const string summary = "Unable to configure the device.";
+            const string desc = "The settings of the device could not be applied.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0008", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0008", desc);
+
+            string msg = localizedSummary;
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0008", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0008", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult DeviceConfigureError(CyStsMsgMgr msgMgr)
+        {
+            return M0008(msgMgr);
+        }
     }
 }

@@ -11,5 +11,13 @@ namespace NorleNo.Framework
             : base(framework.pvt_GetBarManager())
         {
         }
+
+        /// <summary>
+        /// The id names the menu; the bar manager needs no more than the menu itself.
+        /// </summary>
+        public CyPopupMenu(NorleNoFramework framework, CyUniqueID id)
+            : this(framework)
+        {
+        }
     }
 }

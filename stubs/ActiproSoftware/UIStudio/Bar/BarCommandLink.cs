@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace ActiproSoftware.UIStudio.Bar
@@ -22,6 +23,7 @@ namespace ActiproSoftware.UIStudio.Bar
     {
         private string m_text;
         private int m_imageIndex = -1;
+        private Image m_image;
         private List<ToolStripItem> m_items = new List<ToolStripItem>();
 
         public BarCommandLink(BarCommand command)
@@ -42,6 +44,15 @@ namespace ActiproSoftware.UIStudio.Bar
         {
             get { return m_text ?? CommandCore.Text; }
             set { m_text = value; UpdateItems(); }
+        }
+
+        /// <summary>
+        /// The link's own image, shown in place of the command's.
+        /// </summary>
+        public Image Image
+        {
+            get { return m_image ?? CommandCore.Image; }
+            set { m_image = value; UpdateItems(); }
         }
 
         public int ImageIndex
@@ -93,7 +104,7 @@ namespace ActiproSoftware.UIStudio.Bar
             BarManager manager = (BarManager)item.Tag;
             item.Text = Text;
             item.Enabled = CommandCore.Enabled;
-            item.Image = CommandCore.Image;
+            item.Image = Image;
             if (item.Image == null && ImageIndex >= 0 && manager.ImageList != null && ImageIndex < manager.ImageList.Images.Count)
             {
                 item.Image = manager.ImageList.Images[ImageIndex];
