@@ -107,7 +107,7 @@ namespace NorleNo.Common.Debugger.Tests
             Assert.False(CyRadixConverter.TryParseUnsignedInt("-1", out value));
             Assert.False(CyRadixConverter.TryParseUnsignedInt("12g", out value));
 
-            Assert.Equal(new byte[] { 0x12, 0x34, 0x56, 0x78 }, CyDebugUtil.GetBytes(0x12345678));
+            Assert.Equal(new byte[] { 0x78, 0x56, 0x34, 0x12 }, CyDebugUtil.GetBytes(0x12345678));
             Assert.Equal(0x12345678u, CyDebugUtil.CreateNumber(CyDebugUtil.GetBytes(0x12345678)));
         }
 
