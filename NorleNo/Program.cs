@@ -18,8 +18,8 @@ namespace NorleNo
             CyApp app = new CyApp(args);
             app.IsGraphical = true;
             // Mono sets up its font system on first use, which is not safe from two threads at
-            // once: use it here before the splash screen's thread does.
-            Control.DefaultFont.GetHeight();
+            // once: use it here, as a form does, before the splash screen's thread does.
+            new Form().Dispose();
             CySplashScreen.ShowSplashScreen();
             CySplashScreen.SetMessage("Loading...");
 
