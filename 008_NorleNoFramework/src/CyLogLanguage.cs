@@ -32,7 +32,7 @@ namespace NorleNo.Framework
         /// <summary>
         /// The style of the first rule matching the line, or null.
         /// </summary>
-        public HighlightingStyle GetLineStyle(string line)
+        public override HighlightingStyle GetLineStyle(string line)
         {
             foreach (KeyValuePair<Regex, HighlightingStyle> rule in m_rules)
             {

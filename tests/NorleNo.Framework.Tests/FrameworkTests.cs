@@ -158,6 +158,8 @@ namespace NorleNo.Framework.Tests
                 Assert.Equal(new[] { "Build started", "main.c:3: error: oops" }, pane.Pane.Lines.Where(l => l.Length > 0));
                 Assert.Equal(System.Drawing.Color.Red, output.Language.GetLineStyle(pane.Pane.Lines[1]).ForeColor);
                 Assert.Null(output.Language.GetLineStyle(pane.Pane.Lines[0]));
+                pane.Pane.Select(pane.Pane.GetFirstCharIndexFromLine(1), 1);
+                Assert.Equal(System.Drawing.Color.Red.ToArgb(), pane.Pane.SelectionColor.ToArgb());
 
                 pane.Pane.Caret.Offset = pane.Pane.Document.Length - 2;
                 typeof(Control).GetMethod("OnMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

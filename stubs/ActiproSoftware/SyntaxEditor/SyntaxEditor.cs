@@ -1,12 +1,13 @@
-// Stand-in for the syntax editor control, built on a WinForms TextBox: the text lives in a
+// Stand-in for the syntax editor control, built on a WinForms RichTextBox: the text lives in a
 // Document kept in step with the box, with views, selection, caret, a member-list popup and
-// margin/renderer options. No colouring: the box shows plain text.
+// margin/renderer options. A line that the document's language gives a style is shown in its
+// colour.
 using System;
 using System.Windows.Forms;
 
 namespace ActiproSoftware.SyntaxEditor
 {
-    public class SyntaxEditor : TextBox
+    public class SyntaxEditor : RichTextBox
     {
         private Document m_document;
         private bool m_syncing;
@@ -16,9 +17,8 @@ namespace ActiproSoftware.SyntaxEditor
         public SyntaxEditor()
         {
             Multiline = true;
-            AcceptsReturn = true;
             AcceptsTab = true;
-            ScrollBars = ScrollBars.Both;
+            ScrollBars = RichTextBoxScrollBars.Both;
             base.WordWrap = false;
             SelectedView = new EditorView(this);
             Caret = new Caret(this);
@@ -73,14 +73,49 @@ namespace ActiproSoftware.SyntaxEditor
         {
             m_syncing = true;
             base.Text = m_document.Text;
+            ColorLines(0);
             m_syncing = false;
         }
 
         internal void AppendFromDocument(string text)
         {
             m_syncing = true;
+            int start = TextLength;
             AppendText(text);
+            ColorLines(start);
             m_syncing = false;
+        }
+
+        /// <summary>
+        /// Gives each line from the given offset on the colour of its style in the document's
+        /// language, keeping the selection.
+        /// </summary>
+        private void ColorLines(int start)
+        {
+            SyntaxLanguage language = m_document.Language;
+            if (language == null)
+            {
+                return;
+            }
+            int selStart = SelectionStart;
+            int selLength = SelectionLength;
+            string text = base.Text;
+            while (start < text.Length)
+            {
+                int end = text.IndexOf('\n', start);
+                if (end < 0)
+                {
+                    end = text.Length;
+                }
+                HighlightingStyle style = language.GetLineStyle(text.Substring(start, end - start));
+                if (style != null)
+                {
+                    Select(start, end - start);
+                    SelectionColor = style.ForeColor;
+                }
+                start = end + 1;
+            }
+            Select(selStart, selLength);
         }
 
         protected override void OnTextChanged(EventArgs e)

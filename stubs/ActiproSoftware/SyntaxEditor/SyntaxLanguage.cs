@@ -1,5 +1,5 @@
 // Stand-in for the syntax editor's language and highlighting styles: a language holds named
-// styles (colours); the text box based editor shows its default style's colours.
+// styles (colours) and gives a line the style it is shown in.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -14,6 +14,14 @@ namespace ActiproSoftware.SyntaxEditor
         }
 
         public HighlightingStyleCollection HighlightingStyles { get; private set; }
+
+        /// <summary>
+        /// The style a line is shown in, or null for the editor's own colours.
+        /// </summary>
+        public virtual HighlightingStyle GetLineStyle(string line)
+        {
+            return null;
+        }
     }
 
     public class HighlightingStyle
