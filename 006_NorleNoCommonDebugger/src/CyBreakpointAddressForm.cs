@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
@@ -18,17 +17,7 @@ namespace NorleNo.Common.Debugger
         public CyBreakpointAddressForm(CyBackendWrapper backendWrapper)
         {
             m_backendWrapper = backendWrapper;
-            Text = "Address Breakpoint";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            ClientSize = new Size(300, 80);
-            Controls.Add(new Label { Text = "Address:", Location = new Point(10, 13), AutoSize = true });
-            m_txtAddress.SetBounds(90, 10, 200, 20);
-            Button ok = new Button { Text = cydebugviewmsg.generic_menu_ok, Location = new Point(134, 45) };
-            ok.Click += Ok_Click;
-            Button cancel = new Button { Text = cydebugviewmsg.generic_menu_cancel, Location = new Point(215, 45), DialogResult = DialogResult.Cancel };
-            Controls.AddRange(new Control[] { m_txtAddress, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
+            CyBreakpointDialogs.LayOutField(this, "Address Breakpoint", "Address:", m_txtAddress).Click += Ok_Click;
         }
 
         public CyBreakpointAddressForm(CyAddressBreakpoint bpt, CyBackendWrapper backendWrapper)
@@ -52,14 +41,7 @@ namespace NorleNo.Common.Debugger
             }
             CyAddressBreakpoint bpt = m_bpt == null ? new CyAddressBreakpoint(address, true, false)
                 : new CyAddressBreakpoint(address, m_bpt.Hardware, m_bpt.Temporary, m_bpt.HitCount, m_bpt.Condition) { Enabled = m_bpt.Enabled };
-            CyErr err = CyBreakpointFunctionForm.ReplaceBreakpoint(m_backendWrapper, m_bpt, bpt);
-            if (err.IsNotOK)
-            {
-                dbg.BreakpointCreationError(GarneZaPlugin.GetAppPlugin().DebugMessageMgr, err.Message);
-                return;
-            }
-            DialogResult = DialogResult.OK;
-            Close();
+            CyBreakpointDialogs.Commit(this, m_backendWrapper, m_bpt, bpt);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
 using NorleNo.Common.Base.Controls;
 
@@ -15,17 +14,8 @@ namespace NorleNo.Common.Debugger
 
         public CyBreakpointConditionForm(string condition)
         {
-            Text = "Breakpoint Condition";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            ClientSize = new Size(300, 80);
-            Controls.Add(new Label { Text = "Condition:", Location = new Point(10, 13), AutoSize = true });
-            m_txtCondition.SetBounds(90, 10, 200, 20);
+            CyBreakpointDialogs.LayOutField(this, "Breakpoint Condition", "Condition:", m_txtCondition).DialogResult = DialogResult.OK;
             m_txtCondition.Text = condition;
-            Button ok = new Button { Text = cydebugviewmsg.generic_menu_ok, Location = new Point(134, 45), DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = cydebugviewmsg.generic_menu_cancel, Location = new Point(215, 45), DialogResult = DialogResult.Cancel };
-            Controls.AddRange(new Control[] { m_txtCondition, ok, cancel });
-            AcceptButton = ok;
-            CancelButton = cancel;
         }
 
         public string Condition

@@ -66,14 +66,7 @@ namespace NorleNo.Common.Debugger
             byte ignoreBits = CyMemoryWatchpoint.GetMaskedIgnoreBits(size);
             CyMemoryWatchpoint bpt = m_bpt == null ? new CyMemoryWatchpoint(address, ignoreBits, access, false, 0, string.Empty)
                 : new CyMemoryWatchpoint(address, ignoreBits, access, m_bpt.Temporary, m_bpt.HitCount, m_bpt.Condition) { Enabled = m_bpt.Enabled };
-            CyErr err = CyBreakpointFunctionForm.ReplaceBreakpoint(m_backendWrapper, m_bpt, bpt);
-            if (err.IsNotOK)
-            {
-                dbg.BreakpointCreationError(GarneZaPlugin.GetAppPlugin().DebugMessageMgr, err.Message);
-                return;
-            }
-            DialogResult = DialogResult.OK;
-            Close();
+            CyBreakpointDialogs.Commit(this, m_backendWrapper, m_bpt, bpt);
         }
     }
 }
