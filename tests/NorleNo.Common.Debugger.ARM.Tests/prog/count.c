@@ -1,0 +1,8 @@
+/* Test program for the Cortex-M0 stand-in chip: the function main calls. */
+
+int add_step(int total, int step)
+{
+    int sum;
+    sum = total + step;
+    return sum;
+}
