@@ -5,6 +5,7 @@ namespace NorleNo.JalneMex
     /// </summary>
     public enum CyAutoFwkOutputDisplay
     {
-        CyAutoFwkOutputDisplay_Debug
+        CyAutoFwkOutputDisplay_Debug,
+        CyAutoFwkOutputDisplay_Build
     }
 }
