@@ -2,7 +2,9 @@
 // modelled in memory (silicon ID 0x04C81193): an SWD debug port with a memory access port over a word
 // memory, a JTAG TAP (4-bit IR, IDCODE/BYPASS, 32-bit data register), an I2C slave at 0x08 with 256
 // bytes, and an SPI shift register. Methods return 0 on success, otherwise -1 with the reason in
-// LastError.
+// LastError. The word memory holds the chip's Cortex-M0 debug registers: DHCSR (halted after a halt
+// or a step request), FPB with 4 and DWT with 2 comparators, a ROM table naming them, and the
+// revision byte.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +21,21 @@ namespace PP_Accessor
         public const string FIRMWARE_VERSION = "2.10.1";
 
         private const byte ACK_OK = 0x01;
+        private const uint DHCSR = 0xE000EDF0;
+        private const uint FP_CTRL = 0xE0002000;
+        private const uint DWT_CTRL = 0xE0001000;
+        private const uint ROM_TABLE = 0xE00FF000;
+        // Address, value: ROM table entries (SCS, DWT, FPB), the ID registers of the table and its
+        // components, the comparator counts and the revision byte.
+        private static readonly uint[] CHIP_WORDS =
+        {
+            ROM_TABLE, 0xFFF0F003, ROM_TABLE + 4, 0xFFF02003, ROM_TABLE + 8, 0xFFF03003,
+            ROM_TABLE + 0xFD0, 0x04, ROM_TABLE + 0xFE0, 0x71, ROM_TABLE + 0xFE4, 0xB4, ROM_TABLE + 0xFE8, 0x0B,
+            ROM_TABLE + 0xFF0, 0x0D, ROM_TABLE + 0xFF4, 0x10, ROM_TABLE + 0xFF8, 0x05, ROM_TABLE + 0xFFC, 0xB1,
+            0xE000EFD0, 0x04, 0xE000EFE0, 0x08, 0xE000EFE4, 0xB0, 0xE000EFE8, 0x0B,
+            0xE000EFF0, 0x0D, 0xE000EFF4, 0xE0, 0xE000EFF8, 0x05, 0xE000EFFC, 0xB1,
+            DWT_CTRL, 0x20000000, FP_CTRL, 0x40, 0xF0000FE8, 0x11,
+        };
         private const int IR_IDCODE = 0xE;
         private const int IR_BYPASS = 0xF;
         // Next TAP state for TMS 0 and 1, states numbered TLR, RTI, SelDR, CapDR, ShDR, Ex1DR, PauseDR,
@@ -40,6 +57,8 @@ namespace PP_Accessor
         internal CyPPPort(CyPPPortMgr mgr, string name, string portType)
         {
             m_mgr = mgr;
+            for (int i = 0; i < CHIP_WORDS.Length; i += 2)
+                m_memory[CHIP_WORDS[i]] = CHIP_WORDS[i + 1];
             Name = name;
             PortType = portType;
         }
@@ -194,6 +213,7 @@ namespace PP_Accessor
                 case 0x04: value = m_tar; break;
                 case 0x0C: value = ReadMemory(m_tar); Increment(); break;
                 case 0x10: case 0x14: case 0x18: case 0x1C: value = ReadMemory((m_tar & ~0xFu) + (reg - 0x10)); break;
+                case 0xF8: value = ROM_TABLE | 3; break;
                 case 0xFC: value = AP_IDR; break;
                 default: value = 0; break;
             }
@@ -209,9 +229,24 @@ namespace PP_Accessor
             {
                 case 0x00: m_csw = value; break;
                 case 0x04: m_tar = value; break;
-                case 0x0C: m_memory[m_tar & ~3u] = value; Increment(); break;
-                case 0x10: case 0x14: case 0x18: case 0x1C: m_memory[(m_tar & ~0xFu) + (reg - 0x10)] = value; break;
+                case 0x0C: WriteMemory(m_tar & ~3u, value); Increment(); break;
+                case 0x10: case 0x14: case 0x18: case 0x1C: WriteMemory((m_tar & ~0xFu) + (reg - 0x10), value); break;
             }
+        }
+
+        /// <summary>
+        /// DHCSR keeps its control bits and reports S_HALT and S_REGRDY; FPB and DWT keep their
+        /// comparator counts.
+        /// </summary>
+        private void WriteMemory(uint addr, uint value)
+        {
+            if (addr == DHCSR)
+                value = (value & 0xF) | (((value & 6) != 0) ? 0x30000u : 0x10000u);
+            else if (addr == FP_CTRL)
+                value = (value & 1) | 0x40;
+            else if (addr == DWT_CTRL)
+                return;
+            m_memory[addr] = value;
         }
 
         private uint ReadMemory(uint addr)
