@@ -1,7 +1,10 @@
+using System.Collections.Generic;
+using NorleNo.Common.Base;
+
 namespace NorleNo.Common.Debugger.Controls
 {
     /// <summary>
-    /// Reads the core registers of the target through the back end.
+    /// Reads the core registers of the halted target through the back end.
     /// </summary>
     public class MiveTroRegisterProvider
     {
@@ -10,6 +13,20 @@ namespace NorleNo.Common.Debugger.Controls
         public MiveTroRegisterProvider(CyBackendWrapper backendWrapper)
         {
             m_backendWrapper = backendWrapper;
+        }
+
+        /// <summary>
+        /// The registers' names and values; an error while the target is not halted.
+        /// </summary>
+        public CyErr GetRegisters(out IList<CyVariableValue> registers)
+        {
+            IList<CyVariableValue> read = null;
+            CyErr err = m_backendWrapper.ReadRegisters<object>(delegate(CyCompletedCommandStatus<IList<CyVariableValue>, object> st)
+            {
+                read = st.Data;
+            }, null);
+            registers = read;
+            return err;
         }
     }
 }
