@@ -18,7 +18,7 @@ namespace NorleNo.Common.ProjMgmt.Model
     ///   &lt;Elf&gt;out/prog.elf&lt;/Elf&gt;
     ///   &lt;Hex&gt;out/prog.hex&lt;/Hex&gt;
     ///   &lt;Sources&gt;&lt;File&gt;main.c&lt;/File&gt;...&lt;/Sources&gt;
-    ///   &lt;CustomData guid="..." type="..."&gt;...&lt;/CustomData&gt;
+    ///   &lt;CustomData guid="..." type="..."&gt;the data's own element&lt;/CustomData&gt;
     /// &lt;/Project&gt;
     /// </code>
     /// Relative paths resolve against the project file's folder. The custom data stays as XML
@@ -167,7 +167,14 @@ namespace NorleNo.Common.ProjMgmt.Model
                     if (Guid.TryParse(element.GetAttribute(XML_GUID), out guid) && guid == id && type != null)
                     {
                         data = (IXmlSerializable)Activator.CreateInstance(type);
-                        using (XmlReader reader = new XmlNodeReader(element))
+                        // The data wrote its own element inside the CustomData element, and
+                        // reads from it.
+                        XmlNode content = element.FirstChild;
+                        while (content != null && content.NodeType != XmlNodeType.Element)
+                        {
+                            content = content.NextSibling;
+                        }
+                        using (XmlReader reader = new XmlNodeReader(content ?? element))
                         {
                             reader.MoveToContent();
                             data.ReadXml(reader);
