@@ -12,7 +12,11 @@ namespace NorleNo.Common.Base
          TRUE,
          FALSE,
          BASE,
-         DELEGATE
+         DELEGATE,
+         Always = TRUE,
+         Negate = FALSE,
+         Predicate = BASE,
+         Delegate = DELEGATE
       }
       CyIsValidDispatch.CyDispatchOption m_option;
       Func<bool> m_delegate;

@@ -20,6 +20,9 @@ namespace NorleNo.Common.Base
         FullDebug,
         DebugProgram,
         DebugPerspChange,
+        LOG_ACTION_DEBUG_SESSION = FullDebug,
+        LOG_ACTION_PROGRAM_HARDWARE = DebugProgram,
+        LOG_ACTION_START_DEBUGGER = DebugPerspChange,
 
         PreviewMove,
         PreviewPaste,

@@ -36,6 +36,14 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
+        /// The path with its "." and ".." parts resolved, e.g. "/a/b/../c" gives "/a/c".
+        /// </summary>
+        public static string RemoveRelatives(string path)
+        {
+            return Path.GetFullPath(MakeSlashesUniform(path));
+        }
+
+        /// <summary>
         /// True when the path starts with a complete root: "/" here, a drive ("C:\") or a UNC share
         /// on Windows.
         /// </summary>

@@ -26,6 +26,7 @@ namespace NorleNo.Common.Base
         CompCatalgContextChanged,
         new_flag,
         delayedActiveProject_update,
+        Debug_Data_Changed,
     }
 
     // ------------------------------------------------------------------------

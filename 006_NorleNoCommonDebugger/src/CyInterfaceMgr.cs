@@ -2,6 +2,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Extensions;
 using NorleNo.Common.Debugger.Extensions.Components;
 using NorleNo.Common.Debugger.Extensions.Debugger;
+using NorleNo.Common.Debugger.Controls;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.ProjMgmt.Toolchains;
 using NorleNo.Common.Transport;
@@ -1521,7 +1522,7 @@ namespace NorleNo.Common.Debugger
         {
             for (int i = 0; i < m_watch_ids.Length; ++i)
             {
-                if (args.CommandID == m_watch_ids[i])
+                if (args.ID == m_watch_ids[i])
                 {
                     if (m_watchWindows[i] == null)
                     {
@@ -1585,7 +1586,7 @@ namespace NorleNo.Common.Debugger
         {
             for (int i = 0; i < m_memory_ids.Length; ++i)
             {
-                if (args.CommandID == m_memory_ids[i])
+                if (args.ID == m_memory_ids[i])
                 {
                     if (m_memoryWindows[i] == null)
                     {

@@ -22,6 +22,14 @@ namespace NorleNo.Common.Debugger
         public IList<CyDebugSymbolData> Symbols { get; private set; }
 
         /// <summary>
+        /// Every instruction of the program, in address order.
+        /// </summary>
+        public IList<CyDisassemblyAssembly> Assembly
+        {
+            get { return m_assembly.AsReadOnly(); }
+        }
+
+        /// <summary>
         /// True when an instruction of the program starts at the address.
         /// </summary>
         public bool ContainsAddress(UInt64 address)

@@ -495,10 +495,10 @@ namespace NorleNo.Common.Debugger
         {
             // Update the data providers, since the project may have been switched.
             GarneZaPlugin debugPlugin = GarneZaPlugin.GetAppPlugin();
-            // Refreshes only while the backend reports HALTED or RUNNING. In any other state,
+            // Refreshes unless a session has the target HALTED or RUNNING. During a session,
             // project switches and tickets are ignored, and the previously held project and build
             // provider stay in use.
-            if (debugPlugin.BackendWrapper.RunStatus == CyAutoDbgRunState.HALTED || debugPlugin.BackendWrapper.RunStatus == CyAutoDbgRunState.RUNNING)
+            if (debugPlugin.BackendWrapper.RunStatus != CyAutoDbgRunState.HALTED && debugPlugin.BackendWrapper.RunStatus != CyAutoDbgRunState.RUNNING)
             {
                 CyPrjMgr projPlug = CyPrjMgr.GetAppPlugin();
                 CyPrjMgmtWrkspc wrkspc = projPlug.CurrentWrkspc;

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using NorleNo.JalneMex;
 
 namespace NorleNo.Common.Debugger
 {
@@ -48,6 +49,32 @@ namespace NorleNo.Common.Debugger
             catch (Exception)
             {
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Writes the value, cut to the integer size, in the radix: 0x hex, 0 octal, 0b binary or
+        /// decimal (with a sign for a signed type).
+        /// </summary>
+        public static String SetRadix(Int64 value, CyAutoDbgRadix radix, CyIntegerSize size, CyVariableType.BaseType type)
+        {
+            int bits = (int)size * 8;
+            UInt64 raw = bits >= 64 ? (UInt64)value : (UInt64)value & ((1UL << bits) - 1);
+            switch (radix)
+            {
+                case CyAutoDbgRadix.Hex:
+                    return "0x" + raw.ToString("x" + ((int)size * 2), CultureInfo.InvariantCulture);
+                case CyAutoDbgRadix.Oct:
+                    return "0" + Convert.ToString((Int64)raw, 8);
+                case CyAutoDbgRadix.Bin:
+                    return "0b" + Convert.ToString((Int64)raw, 2).PadLeft(bits, '0');
+                default:
+                    if (type == CyVariableType.BaseType.SIGNED_INTEGER && bits < 64 && (raw >> (bits - 1)) != 0)
+                    {
+                        return ((Int64)raw - (1L << bits)).ToString(CultureInfo.InvariantCulture);
+                    }
+                    return type == CyVariableType.BaseType.SIGNED_INTEGER ? ((Int64)raw).ToString(CultureInfo.InvariantCulture)
+                                                                          : raw.ToString(CultureInfo.InvariantCulture);
             }
         }
     }

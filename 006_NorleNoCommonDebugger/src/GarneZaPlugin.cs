@@ -1,19 +1,32 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
+using NorleNo.Common.Db.DeviceDb.Catalog;
+using NorleNo.Common.Debugger.GDB;
 using NorleNo.Common.Debugger.Properties;
+using NorleNo.Common.Transport;
 using NorleNo.Framework;
 
 namespace NorleNo.Common.Debugger
 {
     /// <summary>
     /// The on-chip debugger plug-in. The framework creates it with the other plug-ins and keeps
-    /// it in the application's data repository under its Guid, where GetAppPlugin finds it.
+    /// it in the application's data repository under its Guid, where GetAppPlugin finds it. Init
+    /// builds the debugger's parts: the hardware manager, the backend wrapper, the interface
+    /// manager with the Debug menu and windows, the provider for the editors and the project's
+    /// debug data. The debugger of a device (its GDB back end) and the target providers come
+    /// from the architecture assemblies of the install, found by their types.
     /// </summary>
     [Guid("3E0F6B2A-8C4D-4F7A-9B1E-5D2C7A6F0B34")]
     public class GarneZaPlugin : ICyPlugin
     {
+        private readonly object m_backendLock = new object();
+        private readonly List<ICyTargetProvider> m_targetProviders = new List<ICyTargetProvider>();
+
         public GarneZaPlugin()
         {
             PluginInfo = new CyPluginInfo(typeof(GarneZaPlugin), typeof(GarneZaPlugin).GUID,
@@ -33,6 +46,22 @@ namespace NorleNo.Common.Debugger
         /// </summary>
         public CyStsMsgMgr DebugMessageMgr { get; private set; }
 
+        public CyDebugHardwareMgr HardwareManager { get; private set; }
+
+        public CyInterfaceMgr DebugInterfaceMgr { get; private set; }
+
+        /// <summary>
+        /// The debugger's services for the editors and the project manager.
+        /// </summary>
+        public GarneZaProvider DebuggerProvider { get; private set; }
+
+        public CyProjectDebugData ProjectData { get; private set; }
+
+        /// <summary>
+        /// The debugger loaded for the debug project's device; null while none is.
+        /// </summary>
+        public CyDebugger ActiveDebugger { get; private set; }
+
         /// <summary>
         /// The loaded instance, or null when none is loaded.
         /// </summary>
@@ -46,8 +75,102 @@ namespace NorleNo.Common.Debugger
         public void Init(NorleNoFramework framework)
         {
             DebugMessageMgr = CyApp.GetCurrentApp().MessageManager;
+            HardwareManager = new CyDebugHardwareMgr(m_backendLock);
             BackendWrapper = new CyBackendWrapper();
+            DebugInterfaceMgr = new CyInterfaceMgr(HardwareManager, BackendWrapper, framework, DebugMessageMgr, m_backendLock);
+            DebuggerProvider = new GarneZaProvider(BackendWrapper, framework, DebugMessageMgr, DebugInterfaceMgr, m_backendLock);
+            ProjectData = new CyProjectDebugData(HandleProjectChanged, DebuggerProvider);
             framework.RegisterOptionsPage(CreateOptionsNode);
+        }
+
+        /// <summary>
+        /// The debug project or its device changed: the debugger of the device is loaded, and the
+        /// breakpoints become the project's.
+        /// </summary>
+        private void HandleProjectChanged(ICyDcDevice newDevice)
+        {
+            LoadDebugger(newDevice);
+            CyBreakpointList breakpoints = ProjectData.Breakpoints;
+            if (breakpoints == null && newDevice != null)
+            {
+                breakpoints = new CyBreakpointList();
+                ProjectData.Breakpoints = breakpoints;
+            }
+            BackendWrapper.BreakpointStore = breakpoints;
+        }
+
+        /// <summary>
+        /// Loads the debugger of the device: the GDB back end that an architecture assembly gives
+        /// for it (a CyGdbBackend with a constructor taking the device). False when there is none.
+        /// </summary>
+        public bool LoadDebugger(ICyDcDevice device)
+        {
+            if (device != null && ActiveDebugger != null && ActiveDebugger.Device == device)
+            {
+                return true;
+            }
+            CyGdbBackend backend = null;
+            if (device != null)
+            {
+                foreach (Type type in FindTypes(typeof(CyGdbBackend)))
+                {
+                    ConstructorInfo ctor = type.GetConstructor(new Type[] { typeof(ICyDcDevice) });
+                    if (ctor != null)
+                    {
+                        try
+                        {
+                            backend = (CyGdbBackend)ctor.Invoke(new object[] { device });
+                            break;
+                        }
+                        catch (TargetInvocationException)
+                        {
+                            // This back end is not for the device.
+                        }
+                    }
+                }
+            }
+            ActiveDebugger = backend == null ? null : new CyDebugger(device, backend);
+            BackendWrapper.SetBackend(backend);
+            return backend != null;
+        }
+
+        /// <summary>
+        /// The public concrete types of the loaded assemblies and the debugger assemblies of the
+        /// install that derive from or implement baseType.
+        /// </summary>
+        private static IEnumerable<Type> FindTypes(Type baseType)
+        {
+            string dir = Path.GetDirectoryName(typeof(GarneZaPlugin).Assembly.Location);
+            foreach (string file in Directory.GetFiles(dir, "NorleNo.Common.Debugger.*.dll"))
+            {
+                try
+                {
+                    Assembly.Load(AssemblyName.GetAssemblyName(file));
+                }
+                catch (Exception)
+                {
+                    // Not an assembly that loads here.
+                }
+            }
+            List<Type> found = new List<Type>();
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (!assembly.GetReferencedAssemblies().Any(a => a.Name == typeof(GarneZaPlugin).Assembly.GetName().Name))
+                {
+                    continue;
+                }
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException ex)
+                {
+                    types = ex.Types.Where(t => t != null).ToArray();
+                }
+                found.AddRange(types.Where(t => t.IsPublic && !t.IsAbstract && !t.IsInterface && baseType.IsAssignableFrom(t)));
+            }
+            return found;
         }
 
         /// <summary>
@@ -59,17 +182,59 @@ namespace NorleNo.Common.Debugger
                                          "Debugger/Debugger_Options.htm");
         }
 
+        /// <summary>
+        /// The target providers of the architecture assemblies refine the probes' targets.
+        /// </summary>
         public void PostPluginsLoadedInit()
         {
+            foreach (Type type in FindTypes(typeof(ICyTargetProvider)))
+            {
+                if (type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    ICyTargetProvider provider = (ICyTargetProvider)Activator.CreateInstance(type);
+                    m_targetProviders.Add(provider);
+                    HardwareManager.RegisterTargetProvider(provider);
+                }
+            }
         }
 
         public CyClosingResult Closing()
         {
+            if (BackendWrapper != null && BackendWrapper.RunStatus != NorleNo.JalneMex.CyAutoDbgRunState.NONE &&
+                BackendWrapper.RunStatus != NorleNo.JalneMex.CyAutoDbgRunState.UNINITIALIZED)
+            {
+                BackendWrapper.StopSession();
+            }
             return CyClosingResult.Ok;
         }
 
         public void Closed()
         {
+            foreach (ICyTargetProvider provider in m_targetProviders)
+            {
+                HardwareManager.UnRegisterTargetProvider(provider);
+            }
+            m_targetProviders.Clear();
+            if (ProjectData != null)
+            {
+                ProjectData.Dispose();
+                ProjectData = null;
+            }
+            if (DebuggerProvider != null)
+            {
+                DebuggerProvider.Dispose();
+                DebuggerProvider = null;
+            }
+            if (DebugInterfaceMgr != null)
+            {
+                DebugInterfaceMgr.Dispose();
+                DebugInterfaceMgr = null;
+            }
+            if (HardwareManager != null)
+            {
+                HardwareManager.Dispose();
+                HardwareManager = null;
+            }
             BackendWrapper = null;
         }
     }

@@ -5,6 +5,8 @@ using NorleNo;
 using NorleNo.JalneMex;
 using NorleNo.Common.Base;
 using NorleNo.Framework;
+using NorleNo.Common.Debugger.Extensions.Debugger;
+using NorleNo.Common.Debugger.Controls;
 
 using EventHandler = System.EventHandler;
 using Thread = System.Threading.Thread;

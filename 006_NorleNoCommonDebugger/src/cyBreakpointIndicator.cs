@@ -10,6 +10,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
 using NorleNo.Common.Debugger.Properties;
 using NorleNo.Framework.DocumentManager;
+using NorleNo.Common.Debugger.Controls;
 
 namespace NorleNo.Common.Debugger
 {

@@ -93,6 +93,44 @@ namespace NorleNo.Common.Debugger
 
         internal static string hardwaremgr_unable_release { get { return ResourceManager.GetString("hardwaremgr_unable_release", Culture); } }
 
+        internal static string debugplugin_output_debug { get { return ResourceManager.GetString("debugplugin_output_debug", Culture); } }
+
+        internal static string interfacemgr_title_debug { get { return ResourceManager.GetString("interfacemgr_title_debug", Culture); } }
+
+        internal static string interfacemgr_elf_desc { get { return ResourceManager.GetString("interfacemgr_elf_desc", Culture); } }
+
+        internal static string interfacemgr_error_startsession { get { return ResourceManager.GetString("interfacemgr_error_startsession", Culture); } }
+
+        internal static string interfacemgr_programmer { get { return ResourceManager.GetString("interfacemgr_programmer", Culture); } }
+
+        internal static string interfacemgr_running_continue { get { return ResourceManager.GetString("interfacemgr_running_continue", Culture); } }
+
+        internal static string interfacemgr_selectTarget { get { return ResourceManager.GetString("interfacemgr_selectTarget", Culture); } }
+
+        internal static string interfacemgr_status_debug { get { return ResourceManager.GetString("interfacemgr_status_debug", Culture); } }
+
+        internal static string interfacemgr_status_halt { get { return ResourceManager.GetString("interfacemgr_status_halt", Culture); } }
+
+        internal static string interfacemgr_status_run { get { return ResourceManager.GetString("interfacemgr_status_run", Culture); } }
+
+        internal static string interfacemgr_stopped_location { get { return ResourceManager.GetString("interfacemgr_stopped_location", Culture); } }
+
+        internal static string interfacemgr_titlebar_debugging { get { return ResourceManager.GetString("interfacemgr_titlebar_debugging", Culture); } }
+
+        internal static string interfacemgr_window_breakpoint { get { return ResourceManager.GetString("interfacemgr_window_breakpoint", Culture); } }
+
+        internal static string interfacemgr_window_callstack { get { return ResourceManager.GetString("interfacemgr_window_callstack", Culture); } }
+
+        internal static string interfacemgr_window_disassembly { get { return ResourceManager.GetString("interfacemgr_window_disassembly", Culture); } }
+
+        internal static string interfacemgr_window_locals { get { return ResourceManager.GetString("interfacemgr_window_locals", Culture); } }
+
+        internal static string interfacemgr_window_memory { get { return ResourceManager.GetString("interfacemgr_window_memory", Culture); } }
+
+        internal static string interfacemgr_window_register { get { return ResourceManager.GetString("interfacemgr_window_register", Culture); } }
+
+        internal static string interfacemgr_window_watch { get { return ResourceManager.GetString("interfacemgr_window_watch", Culture); } }
+
         /// <summary>
         /// The debugger's image strip, one 16x16 frame per GarneZaImage.
         /// </summary>

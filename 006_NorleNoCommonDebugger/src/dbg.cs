@@ -190,5 +190,255 @@ namespace NorleNo.Common.Debugger
         {
             return M0008(msgMgr);
         }
+
+        /// <summary>
+        /// The target could not be run or stepped; the reason is given.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0009(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Unable to run the target. {0}";
+            const string desc = "The run or step command was not carried out; the target stays as it was.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0009", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0009", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0009", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0009", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult RunRequestFailed(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0009(msgMgr, reason);
+        }
+
+        /// <summary>
+        /// The debug session could not be started; the reason is given.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0010(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Unable to start the debug session. {0}";
+            const string desc = "The debugger, the debug server or the connection to the target could not be started.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0010", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0010", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0010", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0010", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult StartRequestFailed(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0010(msgMgr, reason);
+        }
+
+        /// <summary>
+        /// Asks whether to attach when the project of the debug file does not open.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0011(CyStsMsgMgr msgMgr, string file)
+        {
+            const string summary = "Unable to open the project of {0}. Do you want to attach without it?";
+            const string desc = "Without its project the debugger has the debug file's symbols but not the project's breakpoints and settings.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0011", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0011", desc);
+
+            string msg = string.Format(localizedSummary, file);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0011", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0011", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.YES_NO, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult LoadProjectFailed(CyStsMsgMgr msgMgr, string file)
+        {
+            return M0011(msgMgr, file);
+        }
+
+        /// <summary>
+        /// Asks whether to show the disassembly where the halt location has no source.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0012(CyStsMsgMgr msgMgr)
+        {
+            const string summary = "No source is available for the current location. Do you want to show the disassembly?";
+            const string desc = "The program halted in code that has no source line, for example in a library or a startup routine.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0012", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0012", desc);
+
+            string msg = localizedSummary;
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0012", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0012", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.YES_NO, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult NoSourceAvailable(CyStsMsgMgr msgMgr)
+        {
+            return M0012(msgMgr);
+        }
+
+        /// <summary>
+        /// Programming could not be cancelled; the reason is given.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0013(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Unable to cancel programming. {0}";
+            const string desc = "The programming goes on until it finishes.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0013", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0013", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0013", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0013", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult ProgramCancelError(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0013(msgMgr, reason);
+        }
+
+        /// <summary>
+        /// The clipboard could not be written; the reason is given.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0014(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Unable to copy to the clipboard. {0}";
+            const string desc = "The clipboard may be in use by another program.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0014", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0014", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0014", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0014", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult CopyToClipboardFailed(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0014(msgMgr, reason);
+        }
+
+        /// <summary>
+        /// Warns that the device's revision is outdated.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0015(CyStsMsgMgr msgMgr)
+        {
+            const string summary = "The target device is an early silicon revision that the debugger no longer supports fully.";
+            const string desc = "Some debugger features may not work on this device. Use a device of a later revision.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0015", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0015", desc);
+
+            string msg = localizedSummary;
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0015", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0015", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult OutdatedDeviceRev(CyStsMsgMgr msgMgr)
+        {
+            return M0015(msgMgr);
+        }
+
+        /// <summary>
+        /// The design's debug configuration is locked.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0016(CyStsMsgMgr msgMgr, string product, string tool)
+        {
+            const string summary = "The design is locked; {0} cannot use {1} on it.";
+            const string desc = "The device's debug configuration locks the design against reprogramming and debugging.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0016", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0016", desc);
+
+            string msg = string.Format(localizedSummary, product, tool);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0016", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0016", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult DesignLocked(CyStsMsgMgr msgMgr, string product, string tool)
+        {
+            return M0016(msgMgr, product, tool);
+        }
+
+        /// <summary>
+        /// Programming the device failed; the reason is given.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0017(CyStsMsgMgr msgMgr, string reason)
+        {
+            const string summary = "Unable to program the device. {0}";
+            const string desc = "Check the connection to the target and that the project was built.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0017", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0017", desc);
+
+            string msg = string.Format(localizedSummary, reason);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0017", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0017", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.ERROR,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult ProgrammingDeviceFailed(CyStsMsgMgr msgMgr, string reason)
+        {
+            return M0017(msgMgr, reason);
+        }
+
+        /// <summary>
+        /// Asks before all breakpoints are deleted.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0018(CyStsMsgMgr msgMgr)
+        {
+            const string summary = "Do you want to delete all breakpoints?";
+            const string desc = "Every breakpoint of the project is removed. The debugger options say whether this question is asked.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0018", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0018", desc);
+
+            string msg = localizedSummary;
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0018", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0018", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.YES_NO, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult DeleteAllBreakpoints(CyStsMsgMgr msgMgr)
+        {
+            return M0018(msgMgr);
+        }
     }
 }

@@ -25,7 +25,9 @@ namespace NorleNo.Framework {
         PartProgrammed,
         DebuggerRun,
         ResourceMeterUsed,
-        PrjSettingsModified
+        PrjSettingsModified,
+        CY_ACHIEVEMENTS_PROGRAMMED_DEVICE = PartProgrammed,
+        CY_ACHIEVEMENTS_DEBUGGING = DebuggerRun
     }
 
     public interface ICyAchievementSupport {

@@ -36,6 +36,14 @@ namespace NorleNo.Framework
             return (CyButtonCommand)command;
         }
 
+        /// <summary>
+        /// The index in the framework's images of the image at index in the strip imageID.
+        /// </summary>
+        public int ConvertToGlobalImageIndex(NorleNoFramework framework, int index, CyUniqueID imageID)
+        {
+            return index == -1 ? -1 : framework.pvt_GetOffset(imageID) + index;
+        }
+
         public BarCommandLink CreateCommandLink(bool beginGroup)
         {
             BarCommandLink link = CreateCommandLink();

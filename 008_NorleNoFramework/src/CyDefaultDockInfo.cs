@@ -1,3 +1,4 @@
+using System.Drawing;
 using ActiproSoftware.UIStudio.Dock;
 
 namespace NorleNo.Framework
@@ -16,9 +17,28 @@ namespace NorleNo.Framework
             m_operation = operation;
         }
 
+        /// <summary>
+        /// A window docked where the dock manager puts it by default.
+        /// </summary>
+        public CyDefaultDockInfo(ToolWindowState state)
+        {
+        }
+
+        /// <summary>
+        /// The size the window takes when docked; empty for its own size.
+        /// </summary>
+        public Size DockedSize { get; set; }
+
         public void Apply(ToolWindow window)
         {
-            window.DockTo(m_target, m_operation);
+            if (!DockedSize.IsEmpty)
+            {
+                window.Size = DockedSize;
+            }
+            if (m_target != null)
+            {
+                window.DockTo(m_target, m_operation);
+            }
         }
     }
 }

@@ -10,5 +10,6 @@ namespace NorleNo.Framework {
         Readonly      = 0x01,
         Debugging     = 0x02,
         InstalledFile = 0x04,
+        CANNOT_EDIT   = Debugging,
     }
 }

@@ -34,6 +34,11 @@ namespace NorleNo.Framework
                 new CySCCPropertyEditor(CyApp.AquireSettings<CySCCSettings>()), CyHelpTopics.OptionsSourceControl));
         }
 
+        /// <summary>
+        /// A file was opened in a new document.
+        /// </summary>
+        public event EventHandler<CyDocumentEventArgs> FileOpened;
+
         internal void pvt_AddOpenFileFilter(string filter)
         {
             m_openFilters.Add(filter);
@@ -42,6 +47,33 @@ namespace NorleNo.Framework
         internal void pvt_AddDefaultOpenFilter(string filter)
         {
             m_defaultFilters.Add(filter);
+        }
+
+        /// <summary>
+        /// Restrictions on every open document, e.g. no editing while debugging.
+        /// </summary>
+        public CyDocRestrictions GlobalRestrictions { get; private set; }
+
+        public void AddGlobalRestriction(CyDocRestrictions restriction)
+        {
+            GlobalRestrictions |= restriction;
+            Array.ForEach(GetOpenDocuments(), d => d.RestrictionsUpdated(false));
+        }
+
+        public void RemoveGlobalRestriction(CyDocRestrictions restriction)
+        {
+            GlobalRestrictions &= ~restriction;
+            Array.ForEach(GetOpenDocuments(), d => d.RestrictionsUpdated(false));
+        }
+
+        public ICyDocument GetSelectedDocument()
+        {
+            return m_framework.SelectedDocument;
+        }
+
+        public ICyDocument FindOpenDocumentByCanonicalName(string canonicalName)
+        {
+            return GetOpenDocuments().FirstOrDefault(d => string.Equals(d.CanonicalName, canonicalName, StringComparison.OrdinalIgnoreCase));
         }
 
         public ICyDocument[] GetOpenDocuments()
@@ -69,6 +101,7 @@ namespace NorleNo.Framework
                     return null;
                 }
                 doc.OpenedInDocMgr();
+                CyBasic.RaiseEvent(FileOpened, this, new CyDocumentEventArgs(doc.CanonicalName));
             }
             doc.ShowDoc(true);
             return doc;

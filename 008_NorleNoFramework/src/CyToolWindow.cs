@@ -32,6 +32,15 @@ namespace NorleNo.Framework
         /// </summary>
         public bool UserActivated { get; set; }
 
+        /// <summary>
+        /// Shows the window as the user asked for it, so it stays open on mode changes.
+        /// </summary>
+        public void UserActivate(bool focus)
+        {
+            UserActivated = true;
+            Activate(focus);
+        }
+
         public virtual IEnumerable<StatusBarPanel> StatusPanels
         {
             get { return new StatusBarPanel[0]; }

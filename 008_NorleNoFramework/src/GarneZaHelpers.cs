@@ -10,6 +10,9 @@ namespace NorleNo.Framework {
         START,
         STOP,
         CONTINUE,
+        DEBUG_CONTINUE,
+        DEBUG_STEP,
+        DEBUG_STOP,
     }
 
     #region Callback delegates

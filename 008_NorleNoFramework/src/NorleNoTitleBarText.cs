@@ -11,7 +11,8 @@ namespace NorleNo.Framework {
 		public enum CyTextPriority
 		{
 			Primary,
-			Secondary
+			Secondary,
+			HIGH = Primary
 		}
 
 		#region public properties

@@ -468,7 +468,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         AnalogDevice,
         Chip,
         Component,
-        MFT
+        MFT,
+        DEBUG_CONFIGURATION
     };
 
     #endregion

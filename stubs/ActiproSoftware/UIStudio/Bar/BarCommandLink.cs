@@ -217,7 +217,25 @@ namespace ActiproSoftware.UIStudio.Bar
             CommandLinks.Changed += delegate { UpdateItems(); };
         }
 
+        /// <summary>
+        /// A popup link with a popup command of its own.
+        /// </summary>
+        public BarPopupButtonLink(string category, string name, string text, int imageIndex, bool enabled, bool beginAGroup)
+            : this(new BarPopupButtonCommand(category, name, text, imageIndex))
+        {
+            CommandCore.Enabled = enabled;
+            BeginAGroup = beginAGroup;
+        }
+
         public BarCommandLinkCollection CommandLinks { get; private set; }
+
+        /// <summary>
+        /// Shows the child links as they are now.
+        /// </summary>
+        public void UpdateLayout()
+        {
+            UpdateItems();
+        }
 
         public override BarCommandLink Clone()
         {
@@ -321,6 +339,25 @@ namespace ActiproSoftware.UIStudio.Bar
         public int IndexOf(BarCommandLink link)
         {
             return m_links.IndexOf(link);
+        }
+
+        /// <summary>
+        /// The index of the first link whose command has the full name, or -1.
+        /// </summary>
+        public int IndexOf(string key, bool ignoreCase)
+        {
+            return m_links.FindIndex(l => string.Equals(l.Key, key, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));
+        }
+
+        public void RemoveAt(int index)
+        {
+            m_links.RemoveAt(index);
+            OnChanged();
+        }
+
+        public BarCommandLink[] ToArray()
+        {
+            return m_links.ToArray();
         }
 
         public BarCommandLink[] CloneToArray()
