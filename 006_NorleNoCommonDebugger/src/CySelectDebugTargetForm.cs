@@ -245,10 +245,11 @@ namespace NorleNo.Common.Debugger
                     IEnumerable<CyAutoDbgProtocol> types = channel.SupportedTransferTypes;
                     foreach( CyAutoDbgProtocol type in types )
                     {
-                        // A probe is listed only if at least one of its transfer types is one of
-                        // these two protocols; probes with none are hidden together with all their
-                        // chips.
-                        supported |= ( type == CyAutoDbgProtocol.R8051_Debugger || type == CyAutoDbgProtocol.KIT051_Bootloader );
+                        // A probe is listed only if at least one of its transfer types is a debug
+                        // protocol (SWD/JTAG of the ARM targets, or the 8051 ones); probes with none
+                        // are hidden together with all their chips.
+                        supported |= ( type == CyAutoDbgProtocol.R8051_Debugger || type == CyAutoDbgProtocol.KIT051_Bootloader ||
+                                       type == CyAutoDbgProtocol.SWD || type == CyAutoDbgProtocol.JTAG );
                     }
 
                     if( supported )

@@ -133,7 +133,7 @@ namespace NorleNo.Common.Debugger
                 if (CyAutoDbgRunState.PausedUser == m_backendWrapper.RunStatus
                     || CyAutoDbgRunState.PausedBreakpoint == m_backendWrapper.RunStatus)
                 {
-                    err = m_backendWrapper.ReadMemory(dbgAddr.AddressSpace, address, size,
+                    err = m_backendWrapper.ReadMemory(dbgAddr.AddressSpace, dbgAddr.Offset, size,
                         delegate(CyCompletedCommandStatus<CyCachedMemory, object> status)
                         {
                             cb.Invoke(status.Error, address, status.Data.Data);
@@ -162,7 +162,7 @@ namespace NorleNo.Common.Debugger
                 if (CyAutoDbgRunState.PausedUser == m_backendWrapper.RunStatus
                     || CyAutoDbgRunState.PausedBreakpoint == m_backendWrapper.RunStatus)
                 {
-                    err = m_backendWrapper.WriteMemory(dbgAddr.AddressSpace, address, data,
+                    err = m_backendWrapper.WriteMemory(dbgAddr.AddressSpace, dbgAddr.Offset, data,
                         delegate(CyCompletedCommandStatus<CyCachedMemory, object> status)
                         {
                             cb.Invoke(status.Error);
