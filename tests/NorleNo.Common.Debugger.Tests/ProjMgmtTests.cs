@@ -58,10 +58,13 @@ namespace NorleNo.Common.Debugger.Tests
 
         private const string MAIN = "int add(int a, int b);\nint main(void)\n{\n    return add(1, 2);\n}\n";
 
-        private static bool Build(CyPrjMgmtDebugBuildProvider provider)
+        /// <summary>
+        /// Builds the debug project as the Debug menu does and waits for BuildDone.
+        /// </summary>
+        private static bool Build(CyProjectDebugData projectData)
         {
             bool? result = null;
-            Assert.True(provider.BuildProject(success => result = success));
+            Assert.True(projectData.BuildProject(success => result = success));
             DateTime end = DateTime.Now.AddSeconds(60);
             while (result == null && DateTime.Now < end)
             {
@@ -108,6 +111,27 @@ namespace NorleNo.Common.Debugger.Tests
         }
 
         [Fact]
+        public void TheDebugMenusProjectDataComeFromTheOpenProject()
+        {
+            using (NorleNoFramework fwk = Start())
+            {
+                string path = WriteProject(MAIN);
+                string dir = Path.GetDirectoryName(path);
+                CyProjectDebugData projectData = GarneZaPlugin.GetAppPlugin().ProjectData;
+                Assert.Equal(string.Empty, projectData.ProjectPath);
+
+                Assert.True(CyPrjMgr.GetAppPlugin().OpenItem(path));
+                Assert.Equal(path, projectData.ProjectPath);
+                Assert.Equal(Path.Combine(dir, "out", "prog.hex"), projectData.HexFile);
+                Assert.Equal(Path.Combine(dir, "out", "prog.elf"), projectData.DebugFile);
+                Assert.Equal("/usr/bin", projectData.ToolchainBinDirectory);
+                Assert.Equal(new[] { dir }, projectData.SourcePaths);
+                Assert.Equal(CyDcPlugin.GetAppPlugin().DeviceCatalog.GetDevices().First().PartNumber, projectData.SelectedDevice.PartNumber);
+                Assert.Equal(new[] { projectData.DebugFile, projectData.HexFile }, projectData.BuildFiles);
+            }
+        }
+
+        [Fact]
         public void ATwoFileProjectBuildsToElfAndHexAndIsThenUpToDateUntilASourceChanges()
         {
             using (NorleNoFramework fwk = Start())
@@ -115,17 +139,16 @@ namespace NorleNo.Common.Debugger.Tests
                 CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
                 string path = WriteProject(MAIN);
                 Assert.True(prjMgr.OpenItem(path));
-                CyPrjMgmtProjectPrivoNoExe project = (CyPrjMgmtProjectPrivoNoExe)prjMgr.CurrentWrkspc.CurrentProject;
-                CyPrjMgmtDebugBuildProvider provider = new CyPrjMgmtDebugBuildProvider(prjMgr.CurrentWrkspc, project);
-                Assert.Equal(CyPrjMgmtBuildStatus.OutOfDate, provider.IsProjectUpToDate());
+                CyProjectDebugData projectData = GarneZaPlugin.GetAppPlugin().ProjectData;
+                Assert.True(projectData.IsProjectOutOfDate);
 
-                Assert.True(Build(provider), string.Join("\n", prjMgr.BuildOutput.Pane.Lines));
-                Assert.True(provider.DoesBuildFileExist());
-                Assert.StartsWith(":", File.ReadAllText(project.HexFile));
-                Assert.Equal(CyPrjMgmtBuildStatus.UpToDate, provider.IsProjectUpToDate());
+                Assert.True(Build(projectData), string.Join("\n", prjMgr.BuildOutput.Pane.Lines));
+                Assert.True(projectData.DoesBuildFileExist);
+                Assert.StartsWith(":", File.ReadAllText(projectData.HexFile));
+                Assert.False(projectData.IsProjectOutOfDate);
 
-                File.SetLastWriteTimeUtc(project.Items[1].VirtualName, DateTime.UtcNow.AddMinutes(1));
-                Assert.Equal(CyPrjMgmtBuildStatus.OutOfDate, provider.IsProjectUpToDate());
+                File.SetLastWriteTimeUtc(Path.Combine(Path.GetDirectoryName(path), "util.c"), DateTime.UtcNow.AddMinutes(1));
+                Assert.True(projectData.IsProjectOutOfDate);
             }
         }
 
@@ -137,10 +160,10 @@ namespace NorleNo.Common.Debugger.Tests
                 CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
                 string path = WriteProject("int main(void)\n{\n    return 1 +;\n}\n");
                 Assert.True(prjMgr.OpenItem(path));
-                CyPrjMgmtDebugBuildProvider provider = new CyPrjMgmtDebugBuildProvider(prjMgr.CurrentWrkspc, prjMgr.CurrentWrkspc.CurrentProject);
-                Assert.False(Build(provider));
+                CyProjectDebugData projectData = GarneZaPlugin.GetAppPlugin().ProjectData;
+                Assert.False(Build(projectData));
                 Assert.Contains(prjMgr.BuildOutput.Pane.Lines, l => l.Contains("main.c:3") && l.Contains("error"));
-                Assert.False(provider.DoesBuildFileExist());
+                Assert.False(projectData.DoesBuildFileExist);
             }
         }
     }
