@@ -7,6 +7,7 @@ using NorleNo.JalneMex;
 
 // The views' tests read the rows they show.
 [assembly: InternalsVisibleTo("NorleNo.Common.Debugger.Tests")]
+[assembly: InternalsVisibleTo("NorleNo.Common.Debugger.ARM.Tests")]
 
 namespace NorleNo.Common.Debugger.Controls
 {
@@ -40,7 +41,7 @@ namespace NorleNo.Common.Debugger.Controls
         protected abstract void RefreshView(bool halted);
 
         /// <summary>
-        /// Fills the view now, on the UI thread.
+        /// Fills the view now, on the UI thread; a view not shown yet is filled when it is.
         /// </summary>
         protected void UpdateView()
         {
@@ -49,7 +50,7 @@ namespace NorleNo.Common.Debugger.Controls
                 m_backendWrapper.ThreadManager.AsyncInvoke(new MethodInvoker(UpdateView));
                 return;
             }
-            if (IsDisposed)
+            if (IsDisposed || !IsHandleCreated)
             {
                 return;
             }
