@@ -12,6 +12,7 @@ namespace NorleNo.Common.Debugger
     /// The breakpoints of a project, in the order they were added. The project keeps it as its
     /// custom data and saves it with itself as XML.
     /// </summary>
+    [CyTypeMapper]
     [Guid("B5E2C0A1-3D47-4C8E-9F16-2A7D90C4E853")]
     public class CyBreakpointList : List<CyBreakpoint>, IXmlSerializable
     {

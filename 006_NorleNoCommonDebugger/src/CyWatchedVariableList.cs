@@ -11,6 +11,7 @@ namespace NorleNo.Common.Debugger
     /// <summary>
     /// The expressions of the watch windows of a project, saved with the project as XML.
     /// </summary>
+    [CyTypeMapper]
     [Guid("6C1F8E27-94B3-4D05-A2E8-0F5B3C7D9A16")]
     public class CyWatchedVariableList : List<string>, IXmlSerializable
     {

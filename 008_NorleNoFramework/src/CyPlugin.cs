@@ -83,6 +83,8 @@ namespace NorleNo.Framework
             CyPluginDirectory plugins = new CyPluginDirectory();
             foreach (Assembly assembly in assemblies.Values.OrderBy(a => Depth(a, assemblies)))
             {
+                // The project files name the plug-ins' types by their Guids.
+                CyTypeMapper.pvt_MapTypesFromAssembly(assembly);
                 Type[] types;
                 try
                 {
