@@ -59,19 +59,18 @@ namespace NorleNo.Common.ProjMgmt.Model
         /// <summary>
         /// The data kept under the ID, or null.
         /// </summary>
-        public virtual IXmlSerializable GetCustomData(Guid id)
+        public IXmlSerializable GetCustomData(Guid id)
         {
             IXmlSerializable data;
             return m_customData.TryGetValue(id, out data) ? data : null;
         }
 
         /// <summary>
-        /// Keeps the data under the ID and saves it with the project.
+        /// Keeps the data under the ID; Save writes it into the project file.
         /// </summary>
         public void RegisterCustomData(Guid id, IXmlSerializable data)
         {
             m_customData[id] = data;
-            Save();
         }
 
         /// <summary>

@@ -21,8 +21,8 @@ namespace NorleNo.Common.ProjMgmt.Model
     ///   &lt;CustomData guid="..." type="..."&gt;the data's own element&lt;/CustomData&gt;
     /// &lt;/Project&gt;
     /// </code>
-    /// Relative paths resolve against the project file's folder. The custom data stays as XML
-    /// until a plug-in asks for it by its ID.
+    /// Relative paths resolve against the project file's folder. The custom data is read into
+    /// objects of the types it names; a project whose data can't be read is refused.
     /// </summary>
     public class CyPrjMgmtProjectPrivoNoExe : CyPrjMgmtProjectExe
     {
@@ -126,6 +126,15 @@ namespace NorleNo.Common.ProjMgmt.Model
                 prj.Items.Add(new CyPrjMgmtItem(Resolve(dir, file.InnerText.Trim())));
             }
 
+            foreach (XmlElement element in root.SelectNodes(XML_CUSTOM_DATA))
+            {
+                CyErr err = prj.ReadCustomData(element);
+                if (err.IsNotOk)
+                {
+                    return new CyErr("The project file \"{0}\" could not be read: {1}", path, err.Message);
+                }
+            }
+
             string binDir = Text(root, XML_TOOLCHAIN_BIN);
             binDir = string.IsNullOrEmpty(binDir) ? CyExternalExecutables.ARM_BIN : Resolve(dir, binDir);
             prj.m_toolchain = new CyArmGccToolchain(Guid.NewGuid(), binDir);
@@ -140,6 +149,45 @@ namespace NorleNo.Common.ProjMgmt.Model
             return CyErr.OK;
         }
 
+        /// <summary>
+        /// Reads one CustomData element into an object of its recorded type. Data of a type that
+        /// no loaded assembly holds stays as XML and is written back as it was.
+        /// </summary>
+        private CyErr ReadCustomData(XmlElement element)
+        {
+            Guid guid;
+            if (!Guid.TryParse(element.GetAttribute(XML_GUID), out guid))
+            {
+                return new CyErr("<{0}> has no valid {1} attribute.", XML_CUSTOM_DATA, XML_GUID);
+            }
+            Type type = Type.GetType(element.GetAttribute(XML_TYPE));
+            if (type == null)
+            {
+                return CyErr.OK;
+            }
+            // The data wrote its own element inside the CustomData element, and reads from it.
+            XmlNode content = element.FirstChild;
+            while (content != null && content.NodeType != XmlNodeType.Element)
+            {
+                content = content.NextSibling;
+            }
+            try
+            {
+                IXmlSerializable data = (IXmlSerializable)Activator.CreateInstance(type);
+                using (XmlReader reader = new XmlNodeReader(content ?? element))
+                {
+                    reader.MoveToContent();
+                    data.ReadXml(reader);
+                }
+                m_customData[guid] = data;
+                return CyErr.OK;
+            }
+            catch (Exception e)
+            {
+                return new CyErr(e, "{0} {1}", type.FullName, e.Message);
+            }
+        }
+
         private static string Text(XmlElement root, string name)
         {
             XmlNode node = root.SelectSingleNode(name);
@@ -149,42 +197,6 @@ namespace NorleNo.Common.ProjMgmt.Model
         private static string Resolve(string dir, string path)
         {
             return Path.GetFullPath(Path.Combine(dir, CyPathUtil.MakeSlashesUniform(path)));
-        }
-
-        /// <summary>
-        /// Custom data still held as XML is read into an object of its recorded type on the first
-        /// request.
-        /// </summary>
-        public override IXmlSerializable GetCustomData(Guid id)
-        {
-            IXmlSerializable data = base.GetCustomData(id);
-            if (data == null)
-            {
-                foreach (XmlElement element in m_doc.DocumentElement.SelectNodes(XML_CUSTOM_DATA))
-                {
-                    Guid guid;
-                    Type type = Type.GetType(element.GetAttribute(XML_TYPE));
-                    if (Guid.TryParse(element.GetAttribute(XML_GUID), out guid) && guid == id && type != null)
-                    {
-                        data = (IXmlSerializable)Activator.CreateInstance(type);
-                        // The data wrote its own element inside the CustomData element, and
-                        // reads from it.
-                        XmlNode content = element.FirstChild;
-                        while (content != null && content.NodeType != XmlNodeType.Element)
-                        {
-                            content = content.NextSibling;
-                        }
-                        using (XmlReader reader = new XmlNodeReader(content ?? element))
-                        {
-                            reader.MoveToContent();
-                            data.ReadXml(reader);
-                        }
-                        m_customData[id] = data;
-                        break;
-                    }
-                }
-            }
-            return data;
         }
 
         /// <summary>
