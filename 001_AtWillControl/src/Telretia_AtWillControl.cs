@@ -46,6 +46,8 @@ namespace AtWillControl
                     g.DrawPath(new Pen(Color.Red, 1), path);
 
                     path.AddLines(dat.ToArray()); //轮廓点连线
+                    // An open figure gives an empty region under libgdiplus.
+                    path.CloseFigure();
 
                     // Source and destination are the same size, so the picture is drawn unscaled.
                     g.DrawImage(BackBitamp, new Rectangle(0, 0, width, height), new Rectangle(0, 0, width, height), GraphicsUnit.Pixel);
@@ -141,7 +143,7 @@ namespace AtWillControl
             //==============================================================
             dat.Clear();
             // Corners go in this order so the outline runs round the shape without crossing
-            // itself. Adding the first corner again closes the outline.
+            // itself. Adding the first corner again brings the outline back to its start.
             dat.Add(leftTopPoint);
             dat.Add(leftBottomPoint);
             dat.Add(rightBottomPoint);

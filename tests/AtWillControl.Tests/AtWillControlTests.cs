@@ -42,6 +42,8 @@ namespace AtWillControl.Tests
                     Assert.True(control.Region.IsVisible(new Point(20, 15)));
                     Assert.False(control.Region.IsVisible(new Point(50, 30)));
                     Assert.False(control.Region.IsVisible(new Point(5, 2)));
+                    // The region is handed to the window as its rectangles; an open outline gave none.
+                    Assert.NotEmpty(control.Region.GetRegionScans(new System.Drawing.Drawing2D.Matrix()));
                 }
             }
             finally
