@@ -116,9 +116,9 @@ namespace M700Test
             setScore_X(XScore);//设置等分的格数
             set_btSpace(X_score, Y_score);//获得XY坐标点间隔
 
-            for (int i = 0; i < YValus.Length - 1; i++)
+            for (int i = 0; i < YValus.Length; i++)
             {
-                if (YValus[i] > YValus[i + 1])
+                if (YValus[i] > maxYValus)
                 {
                     maxYValus = YValus[i];
                 }
@@ -138,11 +138,11 @@ namespace M700Test
             // DrawLines needs at least two points, so XScore must be 2 or more.
             g.DrawLines(p, bPoint);//画线，连接所有计算点
 
-            PointF lPoint = new PointF(0, 0);
-            for (int i = 0; i < bPoint.Length - 1; i++)
+            PointF lPoint = bPoint[0];
+            for (int i = 1; i < bPoint.Length; i++)
             {
                 // Screen Y grows downward, so the smaller Y is the higher point.
-                if (bPoint[i].Y < bPoint[i + 1].Y)
+                if (bPoint[i].Y < lPoint.Y)
                 {
 
                     lPoint = bPoint[i];
