@@ -937,7 +937,8 @@ namespace NorleNo.Common.Base
 
         /// <summary>
         /// Fixup calls gathered while reading, run in the order they were added, children before
-        /// the objects that hold them. A struct held in a field is assigned again after its fixup.
+        /// the objects that hold them. A struct held in a field or an array is assigned again after
+        /// its fixup.
         /// </summary>
         internal class CyDeserFixupMgr
         {
@@ -946,6 +947,7 @@ namespace NorleNo.Common.Base
             private List<MethodInfo> m_handlers = new List<MethodInfo>();
             private Dictionary<CyInstanceDesc, List<KeyValuePair<CyInstanceDesc, FieldInfo>>> m_structAssignments =
                 new Dictionary<CyInstanceDesc, List<KeyValuePair<CyInstanceDesc, FieldInfo>>>();
+            private List<Tuple<CyInstanceDesc, Array, int[]>> m_elementAssignments = new List<Tuple<CyInstanceDesc, Array, int[]>>();
 
             /// <summary>
             /// Queues a CyOnDeserializationFixup handler of the older formats.
@@ -973,6 +975,14 @@ namespace NorleNo.Common.Base
                 owners.Add(new KeyValuePair<CyInstanceDesc, FieldInfo>(owner, fi));
             }
 
+            /// <summary>
+            /// Queues the copy of a struct into its array element, made after every fixup.
+            /// </summary>
+            internal void DeferElementAssignment(CyInstanceDesc structInst, Array arr, int[] index)
+            {
+                m_elementAssignments.Add(new Tuple<CyInstanceDesc, Array, int[]>(structInst, arr, index));
+            }
+
             internal void Run()
             {
                 for (int i = 0; i < m_insts.Count; ++i)
@@ -994,6 +1004,11 @@ namespace NorleNo.Common.Base
                 m_cds.Clear();
                 m_handlers.Clear();
                 m_structAssignments.Clear();
+                foreach (Tuple<CyInstanceDesc, Array, int[]> element in m_elementAssignments)
+                {
+                    element.Item2.SetValue(element.Item1.m_instance, element.Item3);
+                }
+                m_elementAssignments.Clear();
             }
         }
 

@@ -283,16 +283,15 @@ namespace NorleNo.Common.Base
         /// <param name="mi">Refelcted MethodInfo of the test method</param>
         private void ValidTestSignature(MethodInfo mi)
         {
-            // The error texts are built but neither thrown nor reported, so an invalid signature
-            // still surfaces only when Invoke fails.
+            // Reported here; the test itself then fails when Invoke throws.
             if (!mi.IsStatic)
             {
-                string errStr = String.Format("{0}.{1} must be static", mi.DeclaringType.Name, mi.Name);
+                m_listener.Write("{0}.{1} must be static{2}", mi.DeclaringType.Name, mi.Name, Environment.NewLine);
             }
             ParameterInfo[] parms = mi.GetParameters();
             if (parms.Length != 1 || parms[0].ParameterType != typeof(ICyTestHarness))
             {
-                string errStr = String.Format("{0}.{1} must take a single ICyTestHarness parameter", mi.DeclaringType.Name, mi.Name);
+                m_listener.Write("{0}.{1} must take a single ICyTestHarness parameter{2}", mi.DeclaringType.Name, mi.Name, Environment.NewLine);
             }
         }
 
@@ -471,7 +470,7 @@ namespace NorleNo.Common.Base
         {
             this.InitSuite(suiteName);
             m_listener.SuiteStarted(this);
-            todo.RunUnits(RunFixture);
+            ReportUnsatisfied(todo.RunUnits(RunFixture));
             m_listener.SuiteFinished(this);
         }
 
@@ -577,12 +576,24 @@ namespace NorleNo.Common.Base
                 todo.MakeFinally(finallyFinish-1);
             }
 
-            todo.RunUnits(RunTest);
+            ReportUnsatisfied(todo.RunUnits(RunTest));
 
             m_listener.FixtureFinished(this);
 
             //Reset environment variable CYDATATOOL_DISABLE.
             Environment.SetEnvironmentVariable("CYDATATOOL_DISABLE", null);
+        }
+
+        /// <summary>
+        /// Units left over because a dependency never ran count as one failure.
+        /// </summary>
+        private void ReportUnsatisfied(string report)
+        {
+            if (report != null)
+            {
+                m_listener.Write("{0}", report);
+                m_suiteFail++;
+            }
         }
 
         /// <summary>
@@ -709,9 +720,11 @@ namespace NorleNo.Common.Base
                 m_testFailException = tie.InnerException;                
                 m_testFailStackTrace = m_testFailException.StackTrace;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // Swallow other exceptions
+                // Invoke's own errors, such as a test of the wrong signature, fail the test.
+                m_testFailException = e;
+                m_testFailStackTrace = e.StackTrace;
             }
             finally
             {

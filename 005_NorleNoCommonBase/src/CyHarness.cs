@@ -75,7 +75,11 @@ namespace NorleNo.Common.Base
 			m_deps[item] = fd.ToArray();
 		}
 
-		public void RunUnits(CyHarnessWorkAction<TWrk,TMisc> action) {
+		/// <summary>
+		/// Runs every unit whose dependencies have run; returns the report of the units left over,
+		/// or null when all ran.
+		/// </summary>
+		public string RunUnits(CyHarnessWorkAction<TWrk,TMisc> action) {
 			SortedList<string, object> sl = new SortedList<string, object>();
 			bool reduced = true;
 			// Repeats passes until one runs nothing; units whose dependencies never appear are
@@ -103,8 +107,6 @@ namespace NorleNo.Common.Base
 					}
 				}
 			}
-			// The report text is built but not returned or thrown, so leftover units fail
-			// silently.
 			if (m_names.Count > 0) {
 				StringBuilder sb = new StringBuilder();
 
@@ -118,7 +120,9 @@ namespace NorleNo.Common.Base
 					}
 					sb.Append("\n");
 				}
+				return sb.ToString();
 			}
+			return null;
 		}
 
 		private void RemoveUnit(string wrkName) {

@@ -1138,6 +1138,12 @@ namespace NorleNo.Common.Base
                             // Their fix-up happens later through FixupInstanceHelper.
                             instDesc.pvt_MakeInstance(ar);
                             val = instDesc.m_instance;
+                            // A struct goes in as a copy: it is copied again once its fix-up has
+                            // filled it.
+                            if (CyClassDesc.IsStructType(val.GetType()))
+                            {
+                                ar.GetDeserFixupMgr().DeferElementAssignment(instDesc, arr, (int[])tuple.Clone());
+                            }
                         }
                         arr.SetValue(val, tuple);
                     }

@@ -23,7 +23,11 @@ namespace NorleNo.Common.Base
             if (item == null)
                 return null;
 
-            if (item.ExprType.IsErrorType)
+            // Evaluated where it was found, as the evaluator does with the names it reads.
+            if (!item.IsEvaluated)
+                CyExprEval.Create(m_mgr).Evaluate(item, parent);
+
+            if (item.ValueType.IsErrorType)
                 return item.GetValueAsError().Message;
 
             return item.GetValueAsString();

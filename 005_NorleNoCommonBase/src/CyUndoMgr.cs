@@ -71,10 +71,9 @@ namespace NorleNo.Common.Base
             m_active[id] = newItem;
 
             CyUndoItem<Tdata, Ttag> item = new CyUndoItem<Tdata, Ttag>(CyUndoOperation.Insert, action, newItem, tag, m_isModified);
-            // New edits are pushed without clearing m_redo, so earlier redo items remain
-            // available.
             m_undo.Push(item);
-            // Do not use m_redo
+            // A new edit ends the redo history, whose items may name items no longer live.
+            m_redo.Clear();
 
             m_isModified = true;
         }
@@ -98,7 +97,7 @@ namespace NorleNo.Common.Base
 
             CyUndoItem<Tdata, Ttag> item = new CyUndoItem<Tdata, Ttag>(CyUndoOperation.Remove, action, removedItem, tag, m_isModified);
             m_undo.Push(item);
-            // Do not use m_redo
+            m_redo.Clear();
 
             m_isModified = true;
         }
@@ -128,7 +127,7 @@ namespace NorleNo.Common.Base
 
             CyUndoItem<Tdata, Ttag> item = new CyUndoItem<Tdata, Ttag>(CyUndoOperation.Modify, action, undoDataCopyBeforeChange, tag, m_isModified);
             m_undo.Push(item);
-            // Do not use m_redo
+            m_redo.Clear();
 
             m_isModified = true;
         }

@@ -93,6 +93,19 @@ namespace NorleNo.Common.Base.Tests
             Assert.Equal(-2f, copy[0].Y);
         }
 
+        [Theory]
+        [InlineData(CyArchiveType.XML)]
+        [InlineData(CyArchiveType.GZIP_XML)]
+        [InlineData(CyArchiveType.BINARY)]
+        [InlineData(CyArchiveType.BINARY_V2)]
+        public void StructsInAnArrayRoundTrip(CyArchiveType type)
+        {
+            CyPointF[] points = { new CyPointF(1.5f, -2f), new CyPointF(3f, 4f) };
+            CyPointF[] copy = (CyPointF[])Read(Write(type, points));
+            Assert.Equal(1.5f, copy[0].X);
+            Assert.Equal(4f, copy[1].Y);
+        }
+
         [Fact]
         public void TruncatedStreamFails()
         {

@@ -19,6 +19,36 @@ namespace NorleNo.Common.Base.Tests
             Assert.Equal("#define UART_1_BITS (16)", res);
         }
 
+        /// <summary>
+        /// A caller's context: "$n" holds an expression that is not evaluated yet.
+        /// </summary>
+        private class Ctx : ICyExprContext
+        {
+            public CyExprItem Lookup(string name, CyExprTypeMgr typeMgr, out ICyExprContext newCtx)
+            {
+                newCtx = this;
+                return name == "$n" ? new CyExprItem(typeMgr.IntType, "4 * 2") : null;
+            }
+
+            public CyExprItem CallFunction(string name, CyExprTypeMgr typeMgr, params CyExprItem[] args)
+            {
+                return null;
+            }
+
+            public string GetEnumName(string enumType, int enumValue)
+            {
+                return string.Empty;
+            }
+        }
+
+        [Fact]
+        public void ExpandStringWithExprEvaluatesTheNamesItLooksUp()
+        {
+            string res = new CyTemplateWithExpr().ExpandStringWithExpr("pins `$n`, doubled `=$n*2`", new CyExprTypeMgr("test"), new Ctx());
+
+            Assert.Equal("pins 8, doubled 16", res);
+        }
+
         [Fact]
         public void MergeKeepsUserCode()
         {

@@ -51,6 +51,27 @@ namespace NorleNo.Common.Base.Tests
         }
 
         [Fact]
+        public void AnEditAfterUndoEndsTheRedoHistory()
+        {
+            Doc doc = new Doc();
+            CyUndoMgr<Item> undo = new CyUndoMgr<Item>();
+            Item a = new Item("a");
+            doc.Items.Add(a);
+            undo.DidInsert(doc, a);
+            undo.AboutToModify(doc, a);
+            a.Text = "b";
+            undo.Undo();
+
+            Item restored = doc.Items[0];
+            doc.Items.Remove(restored);
+            undo.DidRemove(doc, restored);
+            Assert.False(undo.CanRedo());
+            undo.Redo();
+            undo.Undo();
+            Assert.Equal("a", doc.Text);
+        }
+
+        [Fact]
         public void GraphSortsTopologicallyAndFindsCycles()
         {
             CyGraph<string, object> g = new CyGraph<string, object>();

@@ -101,6 +101,24 @@ namespace NorleNo.Common.Base.Tests
         }
     }
 
+    [CyTestFixture]
+    public class FoundationUnrunnableFixture
+    {
+        [CyTest]
+        public void NotStatic(ICyTestHarness h)
+        {
+        }
+    }
+
+    [CyTestFixture]
+    public class FoundationMissingDependencyFixture
+    {
+        [CyTest("NoSuchTest")]
+        public static void NeverRuns(ICyTestHarness h)
+        {
+        }
+    }
+
     public class FoundationHarnessTests
     {
         [Fact]
@@ -110,6 +128,13 @@ namespace NorleNo.Common.Base.Tests
             Assert.True(CyHarness.RunFixture(typeof(FoundationHarnessFixture), new string[0]));
             Assert.Equal(2, FoundationHarnessFixture.Runs);
             Assert.False(CyHarness.RunFixture(typeof(FoundationFailingFixture), new string[0]));
+        }
+
+        [Fact]
+        public void HarnessFailsTestsItCannotRun()
+        {
+            Assert.False(CyHarness.RunFixture(typeof(FoundationUnrunnableFixture), new string[0]));
+            Assert.False(CyHarness.RunFixture(typeof(FoundationMissingDependencyFixture), new string[0]));
         }
     }
 }
