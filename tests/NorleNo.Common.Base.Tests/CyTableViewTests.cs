@@ -130,5 +130,53 @@ namespace NorleNo.Common.Base.Tests
                 Assert.Same(first, table.HitTest(p, CyTableViewBase.CyHitTestSource.Mouse).Cell);
             }
         }
+
+        /// <summary>
+        /// A page that makes its handle in its constructor, as the BLE options page does.
+        /// </summary>
+        private class Page : UserControl
+        {
+            public readonly Panel Devices = new Panel { Location = new System.Drawing.Point(7, 120), Size = new System.Drawing.Size(186, 74) };
+
+            public Page()
+            {
+                Size = new System.Drawing.Size(200, 216);
+                Controls.Add(Devices);
+                CreateHandle();
+            }
+        }
+
+        [Fact]
+        public void GridFilledBeforeItIsSizedSurvives()
+        {
+            using (Form form = new Form { Width = 400, Height = 300 })
+            {
+                Page page = new Page();
+                CyTableView<CyTableViewRowSelector> table = new CyTableView<CyTableViewRowSelector> { Dock = DockStyle.Fill };
+                table.RowHeadersVisible = false;
+                table.ColumnHeadersVisible = false;
+                table.Columns.Add(new CyTableViewColumn { SizeMode = CyTableViewSizeMode.Fill });
+                page.Devices.Controls.Add(table);
+                table.SuspendLayout();
+                for (int i = 0; i < 20; i++)
+                {
+                    table.Rows.Add(Row("device " + i, false));
+                }
+                table.ResumeLayout();
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+
+                Assert.False(table.IsDisposed);
+                Assert.True(table.VerticalScrollVisible);
+                Assert.Same(table.Rows[0], table.FirstDisplayedCell.OwningRow);
+                page.Devices.Size = new System.Drawing.Size(10, 5);
+                Application.DoEvents();
+                table.Rows.Add(Row("late", false));
+                page.Devices.Size = new System.Drawing.Size(186, 74);
+                Application.DoEvents();
+                Assert.True(table.VerticalScrollVisible);
+            }
+        }
     }
 }

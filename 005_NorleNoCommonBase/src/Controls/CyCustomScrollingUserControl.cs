@@ -53,7 +53,12 @@ namespace NorleNo.Common.Base.Controls
 
         protected override void OnLayout(LayoutEventArgs e)
         {
-            base.OnLayout(e);
+            // Under Mono a scroll bar laid out in a client area smaller than the bars gets a
+            // negative range and throws on every later layout; the layout runs once it is sized.
+            if (ClientSize.Width >= SystemInformation.VerticalScrollBarWidth && ClientSize.Height >= SystemInformation.HorizontalScrollBarHeight)
+            {
+                base.OnLayout(e);
+            }
             CheckScrollPosition();
         }
 
