@@ -80,6 +80,27 @@ namespace NorleNo.Common.Db.DeviceDb.Tests
         }
 
         [Fact]
+        public void NegativeValuesAndMatchKeywordsSurviveAWriteAndRead()
+        {
+            CyControlFile cf = null;
+            CyErr err = null;
+            // A negative value used to make the lexer loop for ever.
+            Assert.True(System.Threading.Tasks.Task.Run(() =>
+            {
+                cf = Read("attribute drive of a is -3;\ncsattribute drive of B : signal is 1;\nfixedattribute drive of c : signal is 2;\n", out err);
+            }).Wait(10000));
+            Assert.True(err.IsOK, err.Message);
+            Assert.Equal(3, cf.AttributeCount);
+            Assert.Equal(-3, cf[0].IntValue);
+
+            cf.Write();
+            CyControlFile again = Read(File.ReadAllText(cf.Filename), out err);
+            Assert.True(err.IsOK, err.Message);
+            Assert.Equal(3, again.AttributeCount);
+            Assert.Equal(-3, again[0].IntValue);
+        }
+
+        [Fact]
         public void CheckerRejectsValuesAndNamesOutsideTheTable()
         {
             CyErr err;

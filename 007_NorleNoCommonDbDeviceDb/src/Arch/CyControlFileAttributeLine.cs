@@ -472,15 +472,15 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                         break;
                 }
                 // Uses the original match type so the rule is written back with the keyword it was
-                // read with. Example: "cs attribute drive of a* : signal is 3;" followed by a
+                // read with. Example: "csattribute drive of a* : signal is 3;" followed by a
                 // newline.
                 switch (m_originalMatchType)
                 {
                     case MatchTypes.Case:
-                        answer = string.Format("cs attribute {0} of {1} : {2} is {3};{4}", m_name, m_pattern, m_class, answer, Environment.NewLine);
+                        answer = string.Format("csattribute {0} of {1} : {2} is {3};{4}", m_name, m_pattern, m_class, answer, Environment.NewLine);
                         break;
                     case MatchTypes.Exact:
-                        answer = string.Format("fixed attribute {0} of {1} : {2} is {3};{4}", m_name, m_pattern, m_class, answer, Environment.NewLine);
+                        answer = string.Format("fixedattribute {0} of {1} : {2} is {3};{4}", m_name, m_pattern, m_class, answer, Environment.NewLine);
                         break;
                     case MatchTypes.NoCase:
                     default:

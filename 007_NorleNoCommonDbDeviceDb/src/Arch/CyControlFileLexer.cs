@@ -314,8 +314,8 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
             {
                 int ch = GetChar();
                 // EOF (-1) cast to char is not a digit, so it ends the number. The pushback then
-                // does nothing, because -1 never matches a stored char.
-                if (!Char.IsDigit((char)ch))
+                // does nothing, because -1 never matches a stored char. A '-' may lead.
+                if (!Char.IsDigit((char)ch) && !('-' == ch && m_token.Length == 0))
                 {
                     PushBackChar(ch);
                     break;
