@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using NorleNo.Common.Base;
 
 namespace NorleNo.Framework
@@ -8,6 +9,7 @@ namespace NorleNo.Framework
     /// The framework's own plug-in that creates the Output tool window, shown by default at the
     /// bottom of the main window. Plug-ins add their panes to it.
     /// </summary>
+    [Guid("6A0C2C31-2F7B-4D1E-9C55-0B8E4F7D2A61")]
     public class CyOutputPlugin : ICyPlugin
     {
         private static readonly Guid m_guid = new Guid("{6A0C2C31-2F7B-4D1E-9C55-0B8E4F7D2A61}");

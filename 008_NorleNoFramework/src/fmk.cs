@@ -51,5 +51,20 @@ namespace NorleNo.Framework
             return msgMgr.ShowMsg("fmk", "ErrorOpeningFile", msgFull, msg, localizedDesc, null, CyStsMsgLevel.LEVEL_0,
                                   CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc);
         }
+
+        public static CyStsMsgDisp.CyDialogResult ErrorSavingFile(CyStsMsgMgr msgMgr, string file, string details)
+        {
+            const string summary = "The file \"{0}\" could not be saved: {1}";
+            const string desc = "The file could not be saved. The details tell why.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("fmk", "ErrorSavingFile", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("fmk", "ErrorSavingFile", desc);
+            string msg = string.Format(localizedSummary, file, details);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "fmk", "ErrorSavingFile", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("fmk", "ErrorSavingFile", msgFull, msg, localizedDesc, null, CyStsMsgLevel.LEVEL_0,
+                                  CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc);
+        }
     }
 }

@@ -123,8 +123,8 @@ namespace NorleNo.Framework.Tests
         {
             using (NorleNoFramework fwk = Start())
             {
-                CyTestEditorFactory factory = new CyTestEditorFactory();
-                fwk.RegisterEditorFactory(factory);
+                System.IO.File.WriteAllText("/tmp/a.txt", "a");
+                System.IO.File.WriteAllText("/tmp/c.txt", "c");
                 DataObject data = new DataObject(DataFormats.FileDrop, new[] { "/tmp/a.txt", "/tmp/b.cyprj", "/tmp/c.txt" });
                 typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                     .Invoke(fwk.Form, new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
@@ -147,7 +147,7 @@ namespace NorleNo.Framework.Tests
         {
             using (NorleNoFramework fwk = Start())
             {
-                fwk.DefaultEditor = new CyTestEditorFactory();
+                System.IO.File.WriteAllText("/tmp/main.c", "a\nb\nc\n");
                 CyOutputToolWindow output = CyOutputPlugin.GetAppPlugin().OutputWindow;
                 CyOutputWindowPane pane = new CyOutputWindowPane(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug.ToString());
                 output.AddOutputLog(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug, pane, true);
@@ -165,7 +165,7 @@ namespace NorleNo.Framework.Tests
                 typeof(Control).GetMethod("OnMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                     .Invoke(pane.Pane, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
                 Assert.Equal("/tmp/main.c", fwk.GetSelectedFileName());
-                Assert.Equal("3", ((CyTestDocument)fwk.SelectedDocument).Locations.Single().Info);
+                Assert.Equal(3, ((CyTextDocument)fwk.SelectedDocument).CurrentLine);
 
                 Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Output", "ClearAll")));
                 Assert.Equal(0, pane.Pane.Document.Length);
@@ -196,70 +196,6 @@ namespace NorleNo.Framework.Tests
             Assert.Contains(Application.OpenForms.Cast<Form>(), f => f is CySplashScreenForm);
             CySplashScreen.CloseSplashScreen();
             Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is CySplashScreenForm);
-        }
-    }
-
-    /// <summary>
-    /// A document tab for a file, recording the locations it is sent to.
-    /// </summary>
-    internal class CyTestDocument : CyDocumentWindow, ICyLocDocument
-    {
-        public readonly System.Collections.Generic.List<CyDocLoc> Locations = new System.Collections.Generic.List<CyDocLoc>();
-
-        public CyTestDocument(NorleNoFramework fwk, string path) : base(fwk, path, System.IO.Path.GetFileName(path)) { CanonicalName = path; }
-
-        public string CanonicalName { get; private set; }
-        public string ShortName { get { return Text; } }
-        public string TabText { get { return Text; } set { Text = value; } }
-        public string Mode { get { return null; } }
-        public DateTime TimeStamp { get { return DateTime.Now; } }
-        public bool IsModified { get { return false; } }
-        public bool IsReloadable { get { return false; } }
-        public bool IsSaveAsMenuItemCurrentlyValid { get { return false; } }
-        public void ShowDoc(bool giveFocus) { Activate(giveFocus); }
-        public void CloseDoc() { Close(); }
-        public void GoToLocs(System.Collections.Generic.IList<CyDocLoc> locations) { Locations.AddRange(locations); }
-        public void ReloadFile() { }
-        public void Save() { }
-        public bool ValidAsRecentFile() { return true; }
-        public void SuspendMouseDownHandling() { }
-        public void ResumeMouseDownHandling() { }
-        public void SetAsFocused() { }
-        public void RenameDoc(string newName, bool canonical) { }
-        public NorleNo.JalneMex.CyAutoFwkSaveAsInfo GetSaveAsInfo() { return null; }
-        public NorleNo.JalneMex.CyAutoFwkSaveAsInfo GetSaveAsInfo(string canonicalName) { return null; }
-        public NorleNo.JalneMex.CyAutoErr SaveAs(NorleNo.JalneMex.CyAutoFwkSaveAsInfo info) { return null; }
-        public void RestrictionsUpdated(bool clearCache) { }
-        public void OpenedInDocMgr() { }
-        public NorleNo.JalneMex.ICyAutoFwkDoc CreateAutomationProxy() { return null; }
-        public void GoToLocRange(CyDocLoc begin, CyDocLoc end) { }
-        public void ShowLocs(System.Collections.Generic.IList<CyDocLoc> locations) { }
-        public void HideLocs(System.Collections.Generic.IList<CyDocLoc> locations) { }
-    }
-
-    /// <summary>
-    /// An editor factory that records the files it is asked to open.
-    /// </summary>
-    internal class CyTestEditorFactory : ICyEditorFactory
-    {
-        public readonly System.Collections.Generic.List<string> Opened = new System.Collections.Generic.List<string>();
-        public event EventHandler ExtensionsHandledChanged;
-        public bool SupportsFindReplace { get { return false; } }
-        public string Filter { get { return "Text (*.txt)|*.txt"; } }
-        public string FileTypeHandled { get { return "Text"; } }
-        public System.Collections.Generic.IEnumerable<string> Extensions { get { return new[] { ".txt" }; } }
-        public bool ProvidesDefaultFilter { get { return true; } }
-        public FindReplace.ICyFindReplaceDoc CreateFindReplaceProxyDoc(string canonicalFileName) { return null; }
-        public bool NewFileFromTemplate(string filename, string templateFile, out ICyDocument document, out CyErr err) { document = null; err = CyErr.OK; return false; }
-        public ICyDocument NewFile(string filename, string canonicalName, out CyErr err) { err = CyErr.OK; return null; }
-        public void Dispose() { }
-
-        public bool OpenFile(string pathname, out ICyDocument document, out CyErr err)
-        {
-            Opened.Add(pathname);
-            document = new CyTestDocument(NorleNoFramework.MainFramework, pathname);
-            err = CyErr.OK;
-            return true;
         }
     }
 }

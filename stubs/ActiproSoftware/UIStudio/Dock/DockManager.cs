@@ -347,6 +347,11 @@ namespace ActiproSoftware.UIStudio.Dock
             TabPage page = window.m_page;
             TabControl tabs = TabsOf(window);
             window.m_page = null;
+            // The neighbouring tab is selected before the page goes, so that its window is shown.
+            if (tabs.SelectedTab == page && tabs.TabCount > 1)
+            {
+                tabs.SelectedIndex = tabs.SelectedIndex > 0 ? tabs.SelectedIndex - 1 : 1;
+            }
             page.Controls.Remove(window);
             tabs.TabPages.Remove(page);
             page.Dispose();
