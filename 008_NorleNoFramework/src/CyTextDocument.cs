@@ -487,6 +487,7 @@ namespace NorleNo.Framework
             m_newLine = text.Contains("\r\n") ? "\r\n" : Environment.NewLine;
             m_loading = true;
             m_editor.Document.Text = text.Replace("\r\n", "\n");
+            m_editor.ClearUndo();
             m_loading = false;
             if (m_fileName != null && File.Exists(m_fileName))
             {

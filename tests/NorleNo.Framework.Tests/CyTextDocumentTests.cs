@@ -168,8 +168,9 @@ namespace NorleNo.Framework.Tests
                 CyTextDocument doc = (CyTextDocument)fwk.DocumentManager.OpenFile(path, out err);
                 fwk.UpdateCommandValidity();
                 Assert.All(ids, id => Assert.True(fwk.GetCommand(id).Enabled));
-                // Copy and Cut wait for a selection.
+                // Copy and Cut wait for a selection, Undo for an edit.
                 Assert.False(fwk.GetCommand(CyCommandIDs.EditCopy).Enabled);
+                Assert.False(fwk.GetCommand(CyCommandIDs.EditUndo).Enabled);
 
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.EditSelectAll));
                 fwk.UpdateCommandValidity();
