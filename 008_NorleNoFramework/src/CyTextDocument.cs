@@ -378,15 +378,16 @@ namespace NorleNo.Framework
             {
                 return editable && m_editor.CanRedo;
             }
-            if (commandId == CyCommandIDs.EditCut)
+            if (commandId == CyCommandIDs.EditCut || commandId == CyCommandIDs.EditDelete)
             {
+                // Without a selection the Delete key is left to the editor itself.
                 return editable && m_editor.SelectionLength > 0;
             }
             if (commandId == CyCommandIDs.EditCopy)
             {
                 return m_editor.SelectionLength > 0;
             }
-            if (commandId == CyCommandIDs.EditPaste || commandId == CyCommandIDs.EditDelete)
+            if (commandId == CyCommandIDs.EditPaste)
             {
                 return editable;
             }

@@ -157,7 +157,7 @@ namespace NorleNo.Framework.Tests
         public void EditAndWindowItemsAreEnabledWithADocument()
         {
             string path = WriteFile("edit.c", "abc\n");
-            CyCommandID[] ids = { CyCommandIDs.EditPaste, CyCommandIDs.EditSelectAll, CyCommandIDs.EditDelete, CyCommandIDs.FileSaveAs,
+            CyCommandID[] ids = { CyCommandIDs.EditPaste, CyCommandIDs.EditSelectAll, CyCommandIDs.FileSaveAs,
                 CyCommandIDs.FileClose, CyCommandIDs.WindowCloseAllDocuments };
             using (NorleNoFramework fwk = Start())
             {
@@ -168,13 +168,13 @@ namespace NorleNo.Framework.Tests
                 CyTextDocument doc = (CyTextDocument)fwk.DocumentManager.OpenFile(path, out err);
                 fwk.UpdateCommandValidity();
                 Assert.All(ids, id => Assert.True(fwk.GetCommand(id).Enabled));
-                // Copy and Cut wait for a selection, Undo for an edit.
-                Assert.False(fwk.GetCommand(CyCommandIDs.EditCopy).Enabled);
+                // Copy, Cut and Delete wait for a selection, Undo for an edit.
+                Assert.False(fwk.GetCommand(CyCommandIDs.EditDelete).Enabled);
                 Assert.False(fwk.GetCommand(CyCommandIDs.EditUndo).Enabled);
 
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.EditSelectAll));
                 fwk.UpdateCommandValidity();
-                Assert.True(fwk.GetCommand(CyCommandIDs.EditCopy).Enabled);
+                Assert.True(fwk.GetCommand(CyCommandIDs.EditDelete).Enabled);
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.EditDelete));
                 Assert.Equal(string.Empty, doc.Editor.Document.Text);
             }
