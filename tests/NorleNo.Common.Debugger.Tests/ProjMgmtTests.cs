@@ -89,7 +89,12 @@ namespace NorleNo.Common.Debugger.Tests
                 Assert.True(err.IsOk, err.Message);
                 CyPrjMgmtProjectPrivoNoExe project = (CyPrjMgmtProjectPrivoNoExe)prjMgr.CurrentWrkspc.CurrentProject;
                 Assert.Equal(path, project.VirtualName);
-                Assert.Equal(new[] { "main.c", "util.c" }, prjMgr.ExplorerWindow.Tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                TreeView tree = prjMgr.ExplorerWindow.Tree;
+                Assert.Equal(new[] { "main.c", "util.c" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                // A double-click on a file opens it in the editor.
+                typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(tree.Nodes[0].Nodes[1], MouseButtons.Left, 2, 0, 0) });
+                Assert.Equal(Path.Combine(Path.GetDirectoryName(path), "util.c"), fwk.GetSelectedFileName());
 
                 // A malformed file is refused and the project stays open.
                 string bad = Path.Combine(Path.GetDirectoryName(path), "bad.cyprj");
