@@ -1,7 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Common.Base;
@@ -90,14 +90,13 @@ namespace NorleNo.Common.Debugger.Tests
                 CyIndicatorManager indicators = plugin.DebugInterfaceMgr.AutoDbgBrkPtMgr;
                 CyBreakpointMgrView list = new CyBreakpointMgrView(fwk, plugin.BackendWrapper, indicators, indicators.BrkPtMenu);
                 string file = Path.Combine(Path.GetTempPath(), "views-main.c");
-                CyMarginDocument doc = new CyMarginDocument(fwk, file);
-                doc.ShowDoc(true);
+                File.WriteAllText(file, string.Join("\n", Enumerable.Range(1, 10).Select(i => "int v" + i + ";")) + "\n");
+                CyErr err;
+                ICyMarginIndicatorDocument doc = (ICyMarginIndicatorDocument)fwk.DocumentManager.OpenFile(file, out err);
                 Application.DoEvents();
 
-                doc.ClickMargin(7, MouseButtons.Left);
-                Application.DoEvents();
-                CyBreakpointIndicator mark = doc.Indicators.OfType<CyBreakpointIndicator>().Single();
-                Assert.Equal(7, mark.LineNumber);
+                ClickMargin(doc, 7);
+                CyBreakpointIndicator mark = doc.GetIndicatorsAt<CyBreakpointIndicator>(7).Single();
                 Assert.NotNull(mark.GetDisplayImage());
                 ListViewItem row = list.List.Items.Cast<ListViewItem>().Single();
                 Assert.Same(mark.Breakpoint, row.Tag);
@@ -107,58 +106,24 @@ namespace NorleNo.Common.Debugger.Tests
                 // The box disables it; a second click removes the mark and the row.
                 row.Checked = false;
                 Assert.False(mark.Breakpoint.Enabled);
-                doc.ClickMargin(7, MouseButtons.Left);
-                Application.DoEvents();
-                Assert.Empty(doc.Indicators);
+                ClickMargin(doc, 7);
+                Assert.Empty(doc.GetIndicatorsAt<CyBreakpointIndicator>(7));
                 Assert.Empty(list.List.Items);
             }
         }
-    }
 
-    /// <summary>
-    /// A document tab of a file with a margin: keeps the indicators it is given and reports
-    /// margin clicks. (The editor stands in its place in the program.)
-    /// </summary>
-    internal class CyMarginDocument : CyDocumentWindow, ICyMarginIndicatorDocument
-    {
-        public readonly List<ICyMarginIndicator> Indicators = new List<ICyMarginIndicator>();
-
-        public CyMarginDocument(NorleNoFramework fwk, string path) : base(fwk, path, Path.GetFileName(path)) { CanonicalName = path; }
-
-        public event EventHandler<CyMarginClickedEventArgs> MarginClicked;
-
-        public void ClickMargin(int line, MouseButtons button)
+        /// <summary>
+        /// Presses the left mouse button in the editor's margin beside the line (from 1).
+        /// </summary>
+        private static void ClickMargin(ICyMarginIndicatorDocument doc, int line)
         {
-            MarginClicked(this, new CyMarginClickedEventArgs(this, line, button, 1, 0, 0, 0));
+            Control document = (Control)doc;
+            Control margin = document.Controls.Cast<Control>().Single(c => c.Dock == DockStyle.Left);
+            RichTextBox editor = document.Controls.OfType<RichTextBox>().Single();
+            int y = editor.GetPositionFromCharIndex(editor.GetFirstCharIndexFromLine(line - 1)).Y + editor.Top - margin.Top + 2;
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(margin, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 2, y, 0) });
+            Application.DoEvents();
         }
-
-        public void AddIndicator(ICyMarginIndicator indicator) { Indicators.Add(indicator); }
-        public void RemoveIndicator(ICyMarginIndicator indicator) { Indicators.Remove(indicator); }
-        public void Refresh(ICyMarginIndicator indicator) { }
-        public IEnumerable<T> GetIndicatorsAt<T>(int line) where T : ICyMarginIndicator { return Indicators.OfType<T>().Where(i => i.LineNumber == line).ToList(); }
-        public int CurrentLine { get { return 1; } }
-        public string CanonicalName { get; private set; }
-        public string ShortName { get { return Text; } }
-        public string TabText { get { return Text; } set { Text = value; } }
-        public string Mode { get { return null; } }
-        public DateTime TimeStamp { get { return DateTime.Now; } }
-        public bool IsModified { get { return false; } }
-        public bool IsReloadable { get { return false; } }
-        public bool IsSaveAsMenuItemCurrentlyValid { get { return false; } }
-        public void ShowDoc(bool giveFocus) { Activate(giveFocus); }
-        public void CloseDoc() { Close(); }
-        public void ReloadFile() { }
-        public void Save() { }
-        public bool ValidAsRecentFile() { return true; }
-        public void SuspendMouseDownHandling() { }
-        public void ResumeMouseDownHandling() { }
-        public void SetAsFocused() { }
-        public void RenameDoc(string newName, bool canonical) { }
-        public NorleNo.JalneMex.CyAutoFwkSaveAsInfo GetSaveAsInfo() { return null; }
-        public NorleNo.JalneMex.CyAutoFwkSaveAsInfo GetSaveAsInfo(string canonicalName) { return null; }
-        public NorleNo.JalneMex.CyAutoErr SaveAs(NorleNo.JalneMex.CyAutoFwkSaveAsInfo info) { return null; }
-        public void RestrictionsUpdated(bool clearCache) { }
-        public void OpenedInDocMgr() { }
-        public NorleNo.JalneMex.ICyAutoFwkDoc CreateAutomationProxy() { return null; }
     }
 }
