@@ -120,7 +120,7 @@ namespace NorleNo.Common.Base
             get { return m_dataRepository; }
         }
 
-        public CyLogMgr LogMgr { get; set; }
+        public CyLogMgr LogMgr { get; set; } = new CyLogMgr();
 
         /// <summary>
         /// True when the app shows the IDE's windows (the program sets it); false for tools and tests.

@@ -524,6 +524,11 @@ namespace NorleNo.Common.Debugger
 
         private void Backend_Stopped(object sender, CyMiRecordEventArgs e)
         {
+            if (!m_willRun && m_runStatus != CyAutoDbgRunState.RUNNING)
+            {
+                // The stop that GDB reports on connecting: the session has not run yet.
+                return;
+            }
             CyMiRecord record = e.Record;
             string reason = record.GetString("reason", String.Empty);
             if (reason.StartsWith("exited", StringComparison.Ordinal))

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Extensions.Debugger;
+using NorleNo.Common.Debugger.Properties;
 using NorleNo.Common.Transport;
 using NorleNo.Framework;
 
@@ -24,6 +25,7 @@ namespace NorleNo.Common.Debugger
         private readonly object m_lock = new object();
         private ICyProgrammer m_programmer;
         private CyStatusBarMessageSection m_status;
+        private bool m_building;
 
         public CyProgrammer(NorleNoFramework framework, CyBackendWrapper backendWrapper, CyDebugHardwareMgr hardwareMgr, CyStsMsgMgr msgMgr)
         {
@@ -42,16 +44,65 @@ namespace NorleNo.Common.Debugger
             {
                 lock (m_lock)
                 {
-                    return m_programmer != null;
+                    return m_building || m_programmer != null;
                 }
             }
         }
 
         /// <summary>
-        /// Starts programming the hex file of the debug project into the selected target. cb gets
-        /// run and the result once it has finished.
+        /// Starts programming the hex file of the debug project into the selected target, after
+        /// building the project when it is out of date. cb gets run and the result once it has
+        /// finished.
         /// </summary>
         public CyErr Program(ActionDoneCallback<bool> cb, bool run)
+        {
+            if (m_hardwareMgr.SelectedTarget == null)
+            {
+                return new CyErr("No target is selected.");
+            }
+            GarneZaPlugin plugin = GarneZaPlugin.GetAppPlugin();
+            CyProjectDebugData data = plugin == null ? null : plugin.ProjectData;
+            if (data == null || !data.IsProjectOutOfDate || data.BuildInProgress)
+            {
+                return ProgramHexFile(cb, run);
+            }
+            lock (m_lock)
+            {
+                if (m_building)
+                {
+                    return new CyErr("The device is being programmed already.");
+                }
+                m_building = true;
+            }
+            ShowStatus("Building the project...");
+            bool started = data.BuildProject(delegate(bool success)
+            {
+                lock (m_lock)
+                {
+                    m_building = false;
+                }
+                // A failed build stops here unless the options allow debugging the last build.
+                CyErr err = success || CyApp.AquireSettings<GarneZaSettings>().AllowDebugIfBuildFailed
+                    ? ProgramHexFile(cb, run) : new CyErr("The build failed.");
+                if (err.IsNotOk)
+                {
+                    ShowStatus(null);
+                    cb(run, err);
+                }
+            });
+            if (!started)
+            {
+                lock (m_lock)
+                {
+                    m_building = false;
+                }
+                ShowStatus(null);
+                return ProgramHexFile(cb, run);
+            }
+            return CyErr.Ok;
+        }
+
+        private CyErr ProgramHexFile(ActionDoneCallback<bool> cb, bool run)
         {
             ICySupportedTarget target = m_hardwareMgr.SelectedTarget;
             if (target == null)
