@@ -136,7 +136,7 @@ namespace NorleNo.Common.ProjMgmt.Model
             }
 
             string binDir = Text(root, XML_TOOLCHAIN_BIN);
-            binDir = string.IsNullOrEmpty(binDir) ? CyExternalExecutables.ARM_BIN : Resolve(dir, binDir);
+            binDir = string.IsNullOrEmpty(binDir) ? CyPathUtil.MakeSlashesUniform(CyExternalExecutables.ARM_BIN) : Resolve(dir, binDir);
             prj.m_toolchain = new CyArmGccToolchain(Guid.NewGuid(), binDir);
             prj.CurrentToolchainContext = new CyToolchainContext(prj.m_toolchain.ID);
             CyToolchainMgr toolchains = CyToolchainMgr.GetAppPlugin();
