@@ -97,10 +97,10 @@ namespace NorleNo.Common.Debugger.Controls
             {
                 text = text.Substring(2);
             }
-            uint address;
+            ulong address;
             CyDebugAddress dbgAddr = null;
             CyErr err;
-            if (!uint.TryParse(text, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out address))
+            if (!ulong.TryParse(text, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out address))
             {
                 err = new CyErr("\"{0}\" is not a hexadecimal address.", text);
             }
@@ -108,15 +108,20 @@ namespace NorleNo.Common.Debugger.Controls
             {
                 err = new CyErr("No debug target is loaded.");
             }
+            else if (address > UInt32.MaxValue)
+            {
+                err = new CyErr("Address 0x{0:X} is in no address space of the device.", address);
+            }
             else
             {
-                err = m_backendWrapper.DeviceHardware.CreateAddressFromHardware(address, out dbgAddr);
+                err = m_backendWrapper.DeviceHardware.CreateAddressFromHardware((uint)address, out dbgAddr);
             }
             m_message.Text = err.IsOk ? string.Empty : err.Message;
             if (err.IsOk)
             {
                 m_space = dbgAddr.AddressSpace;
                 m_offset = dbgAddr.Offset;
+                m_address.Text = dbgAddr.ToString();
                 UpdateView();
             }
             return err;
