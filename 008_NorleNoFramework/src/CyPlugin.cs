@@ -83,6 +83,8 @@ namespace NorleNo.Framework
             CyPluginDirectory plugins = new CyPluginDirectory();
             foreach (Assembly assembly in assemblies.Values.OrderBy(a => Depth(a, assemblies)))
             {
+                // The types the plug-ins save (settings, archives) are looked up by their GUIDs.
+                CyTypeMapper.pvt_MapTypesFromAssembly(assembly);
                 Type[] types;
                 try
                 {

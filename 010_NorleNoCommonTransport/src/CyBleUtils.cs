@@ -404,14 +404,60 @@ namespace NorleNo.Common.Transport
             return null;
         }
 
+        /// <summary>
+        /// Takes from the list the events that answer the command: its expected events (only the
+        /// first unless multiple; for a scan every scan result) and its command-complete event. The
+        /// list is left as it was, and an empty list returned, until that command-complete event
+        /// has arrived (a scan's results are taken as they come).
+        /// </summary>
         static IList<CyBleEventPacket> ProcessResponse(IList<CyBleEventPacket> responses, ushort cmdOpCode, bool isScan, bool multiple, params ushort[] evtOpCodes)
         {
-            return null;
+            List<CyBleEventPacket> answer = new List<CyBleEventPacket>();
+            bool complete = false;
+            foreach (CyBleEventPacket packet in responses)
+            {
+                CyBleEvtCmdComplete cmdComplete = packet as CyBleEvtCmdComplete;
+                if (cmdComplete != null && cmdComplete.CommandOpCode == cmdOpCode && !complete)
+                {
+                    answer.Add(packet);
+                    complete = true;
+                }
+                else if (isScan ? packet is CyBleEvtScanProgressResult
+                    : (!complete && Array.IndexOf(evtOpCodes, packet.OpCode) >= 0 && (multiple || answer.Count == 0)))
+                {
+                    answer.Add(packet);
+                }
+            }
+            if (!complete && !isScan)
+            {
+                answer.Clear();
+            }
+            foreach (CyBleEventPacket packet in answer)
+            {
+                responses.Remove(packet);
+            }
+            return answer;
         }
 
+        /// <summary>
+        /// For commands that have no command-complete event: takes every event of the given op codes
+        /// from the list.
+        /// </summary>
         static IList<CyBleEventPacket> ProcessNoCmdCompleteResponse(IList<CyBleEventPacket> responses, ushort cmdOpCode, params ushort[] evtOpCodes)
         {
-            return null;
+            List<CyBleEventPacket> answer = new List<CyBleEventPacket>();
+            foreach (CyBleEventPacket packet in responses)
+            {
+                if (Array.IndexOf(evtOpCodes, packet.OpCode) >= 0)
+                {
+                    answer.Add(packet);
+                }
+            }
+            foreach (CyBleEventPacket packet in answer)
+            {
+                responses.Remove(packet);
+            }
+            return answer;
         }
 
         /// <summary>

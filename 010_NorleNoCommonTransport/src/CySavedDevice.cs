@@ -44,8 +44,7 @@ namespace NorleNo.Common.Transport
 
             /// <summary>
             /// Reverses ToString. Input without ':' makes Substring throw, and so does a null
-            /// string. Only "0:0" maps to the shared NOT_AVAILABLE, so NOT_AVAILABLE itself,
-            /// written as "0:1", reads back as a new instance with IrSize 0.
+            /// string. An IR size of 0 ("0:1" as written, or "0:0") maps to the shared NOT_AVAILABLE.
             /// </summary>
             public static explicit operator CyJtagOptions(string s)
             {
@@ -53,7 +52,7 @@ namespace NorleNo.Common.Transport
                 uint irSize = UInt32.Parse(s.Substring(0, s.IndexOf(':')), NumberStyles.HexNumber);
                 uint drSize = UInt32.Parse(s.Substring(s.IndexOf(':') + 1), NumberStyles.HexNumber);
 
-                if (irSize != 0 || drSize != 0)
+                if (irSize != 0)
                 {
                     CyJtagOptions j = new CyJtagOptions(irSize);
                     return j;
