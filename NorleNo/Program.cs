@@ -26,6 +26,7 @@ namespace NorleNo
             using (NorleNoFramework fwk = new NorleNoFramework())
             {
                 app.AppForm = fwk.Form;
+                app.MessageManager.AddAttendedDisplay(new CyStsMsgDispMessageBox(fwk.Form));
                 NorleNoFramework.MainFramework = fwk;
                 fwk.LoadPlugins();
                 fwk.StartNewPerspective(NorleNoFramework.DefaultPerspectiveName);

@@ -50,6 +50,19 @@ namespace NorleNo.Common.Base
             }
         }
 
+        /// <summary>
+        /// Attaches a display that asks the user; its answer is the answer of a message.
+        /// </summary>
+        public void AddAttendedDisplay(ICyStsMsgDisp disp)
+        {
+            disp.ResponseMode = CyStsMsgDisp.CyUserResponseMode.ATTENDED;
+            disp.Owner = this;
+            lock (m_lock)
+            {
+                m_displays.Add(disp);
+            }
+        }
+
         public void RemoveUnattendedDisplay(ICyStsMsgDisp disp)
         {
             lock (m_lock)
@@ -144,8 +157,8 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
-        /// Builds the message and offers it to every display; the first display that shows it
-        /// gives the answer, else the message's default result.
+        /// Builds the message and offers it to every display; an attended display that shows it
+        /// gives the answer, else the first display that shows it, else the message's default result.
         /// </summary>
         public CyStsMsgDisp.CyDialogResult ShowMsg(string module, string msgId, string msgFull, string msgSummary,
             string msgDesc, string custUI, CyStsMsgLevel level, CyStsMsgType type, CyStsMsgResult result, CyDocLoc docLoc)
@@ -166,7 +179,8 @@ namespace NorleNo.Common.Base
             foreach (ICyStsMsgDisp d in Displays)
             {
                 CyStsMsgDisp.CyDialogResult r = d.DisplayMsg(this, module, msg, msgSummary, msgDesc);
-                if (answer == null && r != null && r != CyStsMsgDisp.CyDialogResult.NOT_DISPLAYED)
+                if (r != null && r != CyStsMsgDisp.CyDialogResult.NOT_DISPLAYED &&
+                    (answer == null || d.ResponseMode == CyStsMsgDisp.CyUserResponseMode.ATTENDED))
                 {
                     answer = r;
                 }

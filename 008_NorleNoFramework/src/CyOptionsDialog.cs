@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace NorleNo.Framework
 {
     /// <summary>
     /// The Tools > Options dialog: the page tree on the left, the selected page on the right.
-    /// OK applies every page that was changed; Reset puts the shown page back to its defaults.
+    /// OK applies every page that was changed, any other close undoes the edits that live pages
+    /// applied at once; Reset puts the shown page back to its defaults.
     /// </summary>
     public class CyOptionsDialog : Form
     {
@@ -88,6 +90,10 @@ namespace NorleNo.Framework
             if (DialogResult == DialogResult.OK)
             {
                 m_dirty.ForEach(c => c.OnApplyOk());
+            }
+            else
+            {
+                m_dirty.OfType<ICyLiveOptionsControl>().ToList().ForEach(c => c.OnApplyCancel());
             }
             base.OnFormClosed(e);
         }

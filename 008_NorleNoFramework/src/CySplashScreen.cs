@@ -9,12 +9,14 @@ namespace NorleNo.Framework
 	{
 		private static Thread m_splashThread;
 		private static CySplashScreenForm m_form;
+		private static readonly ManualResetEvent m_shown = new ManualResetEvent(false);
 
 		static CySplashScreen() { }
 
 		/// <summary>
-		/// The form runs modally on its own background STA thread, so the startup thread is not
-		/// blocked. Calls made while the thread field is set start nothing new.
+		/// The form runs modally on its own background STA thread; the startup thread waits only
+		/// until it is shown, so SetMessage reaches it. Calls made while the thread field is set
+		/// start nothing new.
 		/// </summary>
 		public static void ShowSplashScreen()
 		{
@@ -24,13 +26,16 @@ namespace NorleNo.Framework
 				m_splashThread.IsBackground = true;
 				m_splashThread.SetApartmentState(ApartmentState.STA);
 				m_splashThread.Name = "Splash Screen";
+				m_shown.Reset();
 				m_splashThread.Start();
+				m_shown.WaitOne();
 			}
 		}
 
 		private static void _showSplashScreen()
 		{
 			m_form = new CySplashScreenForm();
+			m_form.Shown += delegate { m_shown.Set(); };
 			m_form.ShowDialog();
 		}
 

@@ -115,11 +115,12 @@ namespace PP_Accessor
         }
 
         /// <summary>
-        /// An empty path restores the defaults; otherwise the settings file is read.
+        /// An empty path, or a settings file not saved yet, restores the defaults; otherwise the
+        /// settings file is read.
         /// </summary>
         public int RestoreSettings(string path)
         {
-            if (String.IsNullOrEmpty(path))
+            if (String.IsNullOrEmpty(path) || !File.Exists(path))
             {
                 RestoreDefaults();
             }
