@@ -1,8 +1,8 @@
 // Stand-in: the open probe port of the probe library PP_Accessor. No device is driven: one target chip is
 // modelled in memory (silicon ID 0x04C81193): an SWD debug port with a memory access port over a word
 // memory, a JTAG TAP (4-bit IR, IDCODE/BYPASS, 32-bit data register), an I2C slave at 0x08 with 256
-// bytes, and an SPI shift register. Methods return 0 on success, otherwise -1 with the reason in
-// LastError.
+// bytes, and an SPI shift register. Programming writes an Intel hex file into that memory. Methods return 0
+// on success, otherwise -1 with the reason in LastError.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -342,7 +342,9 @@ namespace PP_Accessor
         }
 
         /// <summary>
-        /// Programs the file in the background, reporting each status through OnProgrammingStatusChanged.
+        /// Programs the Intel hex file in the background: its data records are written into the
+        /// chip's memory, a status each PROGRAM_CHUNK bytes written; a malformed file ends with an
+        /// error status. Each status goes through OnProgrammingStatusChanged.
         /// </summary>
         public int Program(string file, int index, int[] irPattern)
         {
@@ -353,22 +355,104 @@ namespace PP_Accessor
             m_abort = false;
             m_programThread = new Thread(() =>
             {
-                CyProgrammingStatus[] steps = { CyProgrammingStatus.CY_PROG_STATUS_STARTED, CyProgrammingStatus.CY_PROG_STATUS_PREPARING,
-                    CyProgrammingStatus.CY_PROG_STATUS_LOADING, CyProgrammingStatus.CY_PROG_STATUS_PARSING, CyProgrammingStatus.CY_PROG_STATUS_PROGRAMMING,
-                    CyProgrammingStatus.CY_PROG_STATUS_VERIFYING, CyProgrammingStatus.CY_PROG_STATUS_PROTECTING };
-                foreach (CyProgrammingStatus step in steps)
+                if (!Report(CyProgrammingStatus.CY_PROG_STATUS_STARTED, "Programming started") ||
+                    !Report(CyProgrammingStatus.CY_PROG_STATUS_PREPARING, "Preparing the target") ||
+                    !Report(CyProgrammingStatus.CY_PROG_STATUS_LOADING, "Loading " + file))
+                    return;
+                string[] lines = File.ReadAllLines(file);
+                if (!Report(CyProgrammingStatus.CY_PROG_STATUS_PARSING, "Parsing " + file))
+                    return;
+                var image = new SortedDictionary<uint, byte>();
+                string error = ParseHex(lines, image);
+                if (error != null)
                 {
-                    Thread.Sleep(20);
-                    if (m_abort)
-                        return;
-                    DelegateProgrammingStatusChanged handler = OnProgrammingStatusChanged;
-                    if (handler != null)
-                        handler(step, step.ToString());
+                    Report(CyProgrammingStatus.CY_PROG_STATUS_ERROR_EXTERNAL, error);
+                    return;
                 }
+                var bytes = new List<KeyValuePair<uint, byte>>(image);
+                int done = 0;
+                do
+                {
+                    for (int end = Math.Min(done + PROGRAM_CHUNK, bytes.Count); done < end; done++)
+                        WriteByte(bytes[done].Key, bytes[done].Value);
+                    if (!Report(CyProgrammingStatus.CY_PROG_STATUS_PROGRAMMING, String.Format("Programmed {0} of {1} bytes", done, bytes.Count)))
+                        return;
+                } while (done < bytes.Count);
+                if (Report(CyProgrammingStatus.CY_PROG_STATUS_VERIFYING, "Verifying"))
+                    Report(CyProgrammingStatus.CY_PROG_STATUS_PROTECTING, "Protecting");
             });
             m_programThread.IsBackground = true;
             m_programThread.Start();
             return 0;
+        }
+
+        private const int PROGRAM_CHUNK = 256;
+
+        /// <summary>
+        /// Raises one status after a short pause, unless programming was aborted (false).
+        /// </summary>
+        private bool Report(CyProgrammingStatus status, string message)
+        {
+            Thread.Sleep(20);
+            if (m_abort)
+                return false;
+            DelegateProgrammingStatusChanged handler = OnProgrammingStatusChanged;
+            if (handler != null)
+                handler(status, message);
+            return true;
+        }
+
+        /// <summary>
+        /// Reads Intel hex records (data, end of file, extended segment and linear addresses, start
+        /// addresses) into address/byte pairs; returns the first fault found, or null.
+        /// </summary>
+        private static string ParseHex(string[] lines, IDictionary<uint, byte> image)
+        {
+            uint upper = 0;
+            bool eof = false;
+            for (int n = 0; n < lines.Length && !eof; n++)
+            {
+                string line = lines[n].Trim();
+                if (line.Length == 0)
+                    continue;
+                if (line[0] != ':' || line.Length < 11 || line.Length % 2 == 0)
+                    return String.Format("Line {0}: not a hex record", n + 1);
+                byte[] rec = new byte[(line.Length - 1) / 2];
+                byte sum = 0;
+                for (int i = 0; i < rec.Length; i++)
+                {
+                    if (!Uri.IsHexDigit(line[1 + 2 * i]) || !Uri.IsHexDigit(line[2 + 2 * i]))
+                        return String.Format("Line {0}: not a hex record", n + 1);
+                    rec[i] = Convert.ToByte(line.Substring(1 + 2 * i, 2), 16);
+                    sum += rec[i];
+                }
+                if (rec.Length != rec[0] + 5)
+                    return String.Format("Line {0}: record length {1} does not match its data", n + 1, rec[0]);
+                if (sum != 0)
+                    return String.Format("Line {0}: checksum error", n + 1);
+                if ((rec[3] == 2 || rec[3] == 4) && rec[0] != 2)
+                    return String.Format("Line {0}: an address record holds 2 bytes", n + 1);
+                uint address = (uint)(rec[1] << 8 | rec[2]);
+                switch (rec[3])
+                {
+                    case 0:
+                        for (int i = 0; i < rec[0]; i++)
+                            image[upper + address + (uint)i] = rec[4 + i];
+                        break;
+                    case 1: eof = true; break;
+                    case 2: upper = (uint)(rec[4] << 8 | rec[5]) << 4; break;
+                    case 4: upper = (uint)(rec[4] << 8 | rec[5]) << 16; break;
+                    case 3: case 5: break;
+                    default: return String.Format("Line {0}: unknown record type {1}", n + 1, rec[3]);
+                }
+            }
+            return eof ? null : "The file has no end-of-file record";
+        }
+
+        private void WriteByte(uint address, byte value)
+        {
+            int shift = (int)(address & 3) * 8;
+            m_memory[address & ~3u] = (ReadMemory(address) & ~(0xFFu << shift)) | ((uint)value << shift);
         }
 
         public int AbortProgramming()

@@ -14,7 +14,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
     /// The probe plug-in as the program loads it: its channel manager in the transport manager, the
     /// stand-in probe's channel, packets, port settings and the programmer.
     /// </summary>
-    public class PPDeviceIOTests : IDisposable
+    public partial class PPDeviceIOTests : IDisposable
     {
         private const uint SILICON_ID = 0x04C81193;
         private static readonly IBrinoVexChannel s_channel;
@@ -154,7 +154,11 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
 
             Assert.True(((ICyConfigurableChannel)s_channel).SetParameter("SWD", "FREQUENCY", "fast").IsNotOk);
             Assert.True(((ICyConfigurableChannel)s_channel).SetParameter("USB", "FREQUENCY", "1").IsNotOk);
-            Assert.True(mgr.PortMgrWrapper.RestoreSettings(Path.Combine(Path.GetTempPath(), "none.xml")).IsNotOk);
+            // A settings file not saved yet gives the defaults; a damaged one is refused.
+            Assert.True(mgr.PortMgrWrapper.RestoreSettings(Path.Combine(Path.GetTempPath(), "none.xml")).IsOk);
+            string damaged = Path.GetTempFileName();
+            File.WriteAllText(damaged, "not xml");
+            Assert.True(mgr.PortMgrWrapper.RestoreSettings(damaged).IsNotOk);
         }
 
         [Fact]
@@ -163,6 +167,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             var target = (ICyUsableTarget)Open(CyAutoDbgProtocol.JTAG);
             ICyProgrammer programmer = s_channel.CreateProgrammer();
             string file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { ":040100001122334451", ":00000001FF" });
             var progress = new List<int>();
             programmer.StatusChanged += (s, e) => { lock (progress) progress.Add(e.Progress); };
             var done = new ManualResetEvent(false);
