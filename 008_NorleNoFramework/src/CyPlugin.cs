@@ -83,7 +83,7 @@ namespace NorleNo.Framework
             CyPluginDirectory plugins = new CyPluginDirectory();
             foreach (Assembly assembly in assemblies.Values.OrderBy(a => Depth(a, assemblies)))
             {
-                // The project files name the plug-ins' types by their Guids.
+                // The types the plug-ins save (settings, archives) are looked up by their GUIDs.
                 CyTypeMapper.pvt_MapTypesFromAssembly(assembly);
                 Type[] types;
                 try
