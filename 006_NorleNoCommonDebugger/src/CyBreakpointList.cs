@@ -60,6 +60,10 @@ namespace NorleNo.Common.Debugger
                 }
                 CyXmlSerializableTools.ReadToContent(reader);
                 CyXmlSerializableTools.ReadXmlListNoCount<CyBreakpoint>(reader, ListTag, this);
+                if (reader.NodeType == XmlNodeType.EndElement && reader.LocalName == ListTag)
+                {
+                    CyXmlSerializableTools.ReadToContent(reader);
+                }
                 CyXmlSerializableTools.CheckEndElement(reader, name);
                 CyXmlSerializableTools.ReadToContent(reader);
             }

@@ -36,6 +36,7 @@ namespace NorleNo.Common.Debugger
                 }
                 CyXmlSerializableTools.ReadToContent(reader);
                 AddRange(CyXmlSerializableTools.ReadStringListNoCount(reader, ListTag));
+                CyXmlSerializableTools.ReadToContent(reader);
                 CyXmlSerializableTools.CheckEndElement(reader, name);
                 CyXmlSerializableTools.ReadToContent(reader);
             }
