@@ -85,9 +85,17 @@ namespace NorleNo.Common.Debugger.Controls
             ICyLocDocument doc = docMgr.OpenFile(file, out err) as ICyLocDocument;
             if (doc != null)
             {
-                doc.GoToLocs(new List<CyDocLoc> { new CyDocLoc(file, line.ToString(), String.Format("line {0}", line)) });
+                doc.GoToLocs(new List<CyDocLoc> { CreateDocLoc(file, line) });
             }
             return err;
+        }
+
+        /// <summary>
+        /// The location of a line (from 1) of the file.
+        /// </summary>
+        internal static CyDocLoc CreateDocLoc(string file, int line)
+        {
+            return new CyDocLoc(file, line.ToString(), String.Format("line {0}", line));
         }
     }
 }

@@ -210,6 +210,13 @@ namespace NorleNo.Common.Debugger.Controls
             CyCurrentLineIndicator current = CyCurrentLineIndicator.Current;
             if (current != null)
             {
+                // Going to the stopped line marked it in the document; the mark goes with the
+                // indicator.
+                ICyLocDocument doc = current.Document as ICyLocDocument;
+                if (doc != null && !(doc is Control && ((Control)doc).IsDisposed))
+                {
+                    doc.HideLocs(new List<CyDocLoc> { CyCurrentLineIndicator.CreateDocLoc(current.CanonicalDocName, current.LineNumber) });
+                }
                 Place(current, null);
                 CyCurrentLineIndicator.Current = null;
             }

@@ -33,7 +33,10 @@ namespace NorleNo.Common.Debugger.Controls
             {
                 if (e.ColumnIndex == EXPRESSION)
                 {
-                    Evaluate(m_grid.Rows[e.RowIndex]);
+                    // The grid stores a typed value only after this event, so the row is
+                    // evaluated once it has.
+                    DataGridViewRow row = m_grid.Rows[e.RowIndex];
+                    BeginInvoke(new MethodInvoker(delegate { Evaluate(row); }));
                 }
             };
             Controls.Add(m_grid);
