@@ -16,9 +16,9 @@ namespace NorleNo.Common.Debugger
     /// <summary>
     /// The on-chip debugger plug-in. The framework creates it with the other plug-ins and keeps
     /// it in the application's data repository under its Guid, where GetAppPlugin finds it. Init
-    /// builds the debugger's parts: the hardware manager, the backend wrapper, the interface
-    /// manager with the Debug menu and windows, the provider for the editors and the project's
-    /// debug data. The debugger of a device (its GDB back end) and the target providers come
+    /// builds the hardware manager and the backend wrapper; once every plug-in is in, the
+    /// interface manager with the Debug menu and windows, the provider for the editors and the
+    /// project's debug data follow. The debugger of a device (its GDB back end) and the target providers come
     /// from the architecture assemblies of the install, found by their types.
     /// </summary>
     [Guid("3E0F6B2A-8C4D-4F7A-9B1E-5D2C7A6F0B34")]
@@ -26,6 +26,7 @@ namespace NorleNo.Common.Debugger
     {
         private readonly object m_backendLock = new object();
         private readonly List<ICyTargetProvider> m_targetProviders = new List<ICyTargetProvider>();
+        private NorleNoFramework m_framework;
 
         public GarneZaPlugin()
         {
@@ -77,9 +78,7 @@ namespace NorleNo.Common.Debugger
             DebugMessageMgr = CyApp.GetCurrentApp().MessageManager;
             HardwareManager = new CyDebugHardwareMgr(m_backendLock);
             BackendWrapper = new CyBackendWrapper();
-            DebugInterfaceMgr = new CyInterfaceMgr(HardwareManager, BackendWrapper, framework, DebugMessageMgr, m_backendLock);
-            DebuggerProvider = new GarneZaProvider(BackendWrapper, framework, DebugMessageMgr, DebugInterfaceMgr, m_backendLock);
-            ProjectData = new CyProjectDebugData(HandleProjectChanged, DebuggerProvider);
+            m_framework = framework;
             framework.RegisterOptionsPage(CreateOptionsNode);
         }
 
@@ -183,10 +182,15 @@ namespace NorleNo.Common.Debugger
         }
 
         /// <summary>
-        /// The target providers of the architecture assemblies refine the probes' targets.
+        /// Once every plug-in has its toolbars and menus (the project manager's Build toolbar gets
+        /// the debugger's buttons): the interface manager, the provider and the project's debug
+        /// data. The target providers of the architecture assemblies refine the probes' targets.
         /// </summary>
         public void PostPluginsLoadedInit()
         {
+            DebugInterfaceMgr = new CyInterfaceMgr(HardwareManager, BackendWrapper, m_framework, DebugMessageMgr, m_backendLock);
+            DebuggerProvider = new GarneZaProvider(BackendWrapper, m_framework, DebugMessageMgr, DebugInterfaceMgr, m_backendLock);
+            ProjectData = new CyProjectDebugData(HandleProjectChanged, DebuggerProvider);
             foreach (Type type in FindTypes(typeof(ICyTargetProvider)))
             {
                 if (type.GetConstructor(Type.EmptyTypes) != null)
