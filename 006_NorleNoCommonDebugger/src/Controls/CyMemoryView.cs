@@ -57,16 +57,16 @@ namespace NorleNo.Common.Debugger.Controls
             label.Dock = DockStyle.Left;
             m_message = new Label();
             m_message.AutoSize = true;
-            m_message.Dock = DockStyle.Right;
+            m_message.Dock = DockStyle.Bottom;
             Panel top = new Panel();
             top.Dock = DockStyle.Top;
             top.Height = m_address.PreferredHeight;
             top.Controls.Add(m_address);
-            top.Controls.Add(m_message);
             top.Controls.Add(label);
 
             Controls.Add(m_grid);
             Controls.Add(top);
+            Controls.Add(m_message);
         }
 
         /// <summary>
