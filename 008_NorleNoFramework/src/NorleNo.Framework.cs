@@ -2244,6 +2244,12 @@ namespace NorleNo.Framework
         /// </summary>
         protected virtual void ApplicationIdled(object sender, EventArgs e)
         {
+            // Application.Idle is raised for every thread's message loop (the splash screen has
+            // one); only the main window's thread updates the commands and owns their timer.
+            if (Form != null && Form.InvokeRequired)
+            {
+                return;
+            }
             CyBasic.RaiseEvent(m_idle, this, e);
 
             if (this.Form != null && Form.WindowState != FormWindowState.Minimized)
