@@ -183,6 +183,38 @@ namespace NorleNo.Common.Debugger.Tests
         }
 
         [Fact]
+        public void GdbRecordsAreReadWithTheirTuplesListsAndEscapes()
+        {
+            NorleNo.Common.Debugger.GDB.CyMiRecord stopped = NorleNo.Common.Debugger.GDB.CyMiRecord.Parse(
+                "*stopped,reason=\"breakpoint-hit\",disp=\"del\",bkptno=\"2\",frame={addr=\"0x0000000e\",func=\"main\",args=[],file=\"main.c\",line=\"16\"}");
+            Assert.Equal("stopped", stopped.Class);
+            Assert.Equal("del", stopped.GetString("disp"));
+            Assert.Equal(0xeUL, stopped.GetTuple("frame").GetNumber("addr"));
+            Assert.Equal(16UL, stopped.GetTuple("frame").GetNumber("line"));
+            Assert.Empty(stopped.GetTuple("frame").GetList("args"));
+
+            // Lists of results keep the values; strings lose their escapes.
+            NorleNo.Common.Debugger.GDB.CyMiRecord frames = NorleNo.Common.Debugger.GDB.CyMiRecord.Parse(
+                "^done,stack=[frame={level=\"0\",func=\"add_step\"},frame={level=\"1\",func=\"main\"}],value=\"\\\"a\\tb\\\"\\101\"");
+            Assert.Equal("done", frames.Class);
+            Assert.Equal(new[] { "add_step", "main" }, frames.GetList("stack").Cast<NorleNo.Common.Debugger.GDB.CyMiRecord>().Select(f => f.GetString("func")));
+            Assert.Equal("\"a\tb\"A", frames.GetString("value"));
+            Assert.Null(frames.GetString("missing"));
+            Assert.Equal(7UL, frames.GetNumber("missing", 7));
+        }
+
+        [Fact]
+        public void StopAddressesAreWrittenInTheRadixAndWidth()
+        {
+            Assert.Equal("0x0000007a", CyRadixConverter.SetRadix(0x7a, CyAutoDbgRadix.RADIX_HEX, CyIntegerSize.INT, CyVariableType.BaseType.UNSIGNED_INTEGER));
+            Assert.Equal("0xffffffff", CyRadixConverter.SetRadix(-1, CyAutoDbgRadix.Hex, CyIntegerSize.INT, CyVariableType.BaseType.SIGNED_INTEGER));
+            Assert.Equal("-1", CyRadixConverter.SetRadix(0xff, CyAutoDbgRadix.Dec, CyIntegerSize.CHAR, CyVariableType.BaseType.SIGNED_INTEGER));
+            Assert.Equal("255", CyRadixConverter.SetRadix(0xff, CyAutoDbgRadix.Dec, CyIntegerSize.CHAR, CyVariableType.BaseType.UNSIGNED_INTEGER));
+            Assert.Equal("0b00000101", CyRadixConverter.SetRadix(5, CyAutoDbgRadix.Bin, CyIntegerSize.CHAR, CyVariableType.BaseType.UNSIGNED_INTEGER));
+            Assert.Equal("017", CyRadixConverter.SetRadix(15, CyAutoDbgRadix.Oct, CyIntegerSize.SHORT, CyVariableType.BaseType.UNSIGNED_INTEGER));
+        }
+
+        [Fact]
         public void TheProgramsStartLoadsTheDebuggerPlugin()
         {
             CyApp app = new CyApp(new string[0]) { IsGraphical = true };
