@@ -86,6 +86,14 @@ namespace NorleNo.Common.Debugger.Tests
                 Backend.StopSession();
             }
             m_fwk.Dispose();
+            try
+            {
+                Directory.Delete(m_dir, true);
+            }
+            catch (IOException)
+            {
+                // A file still in use stays in the temp folder.
+            }
         }
 
         private static string FindProgramFolder()
