@@ -354,6 +354,11 @@ namespace NorleNo.Common.Debugger
                     dbg.UnableToChangeTarget(m_msgMgr, err.Message);
                 }
             }
+            else
+            {
+                DialogResult = DialogResult.OK;
+                Close();
+            }
         }
 
         private void OnRefreshButtonClick(object sender, EventArgs e)
@@ -396,7 +401,9 @@ namespace NorleNo.Common.Debugger
             // m_btnOk
             //
             resources.ApplyResources(m_btnOk, "m_btnOk");
-            m_btnOk.DialogResult = DialogResult.OK;
+            // The click handler closes the dialog once the target is taken (a button result would
+            // close it first, and the close releases the probe).
+            m_btnOk.DialogResult = DialogResult.None;
             m_btnOk.Name = "m_btnOk";
             m_btnOk.UseVisualStyleBackColor = true;
             m_btnOk.Click += m_btnOk_Click;

@@ -8,6 +8,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Db.DeviceDb.Catalog;
 using NorleNo.Common.Debugger.GDB;
 using NorleNo.Common.Debugger.Properties;
+using NorleNo.JalneMex;
 using NorleNo.Common.Transport;
 using NorleNo.Framework;
 
@@ -88,6 +89,11 @@ namespace NorleNo.Common.Debugger
         /// </summary>
         private void HandleProjectChanged(ICyDcDevice newDevice)
         {
+            // A running session (an attach with only a debug file has no project) keeps its debugger.
+            if (newDevice == null && BackendWrapper.RunStatus != CyAutoDbgRunState.NONE && BackendWrapper.RunStatus != CyAutoDbgRunState.UNINITIALIZED)
+            {
+                return;
+            }
             LoadDebugger(newDevice);
             CyBreakpointList breakpoints = ProjectData.Breakpoints;
             if (breakpoints == null && newDevice != null)
