@@ -74,6 +74,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
                 Backend.StopSession();
             }
             m_fwk.Dispose();
+            Directory.Delete(m_dir, true);
         }
 
         private static void WaitFor(Func<bool> condition, int seconds = 60)
