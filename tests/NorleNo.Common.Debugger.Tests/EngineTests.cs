@@ -57,15 +57,8 @@ namespace NorleNo.Common.Debugger.Tests
 
         public EngineTests()
         {
-            CyApp app = new CyApp(new string[0]) { IsGraphical = true };
-            m_fwk = new NorleNoFramework();
-            app.AppForm = m_fwk.Form;
-            NorleNoFramework.MainFramework = m_fwk;
-            m_fwk.LoadPlugins();
-            m_fwk.StartNewPerspective(NorleNoFramework.DefaultPerspectiveName);
-            m_fwk.Form.Show();
-            Application.DoEvents();
-            app.MessageManager.AddUnattenedDisplay(m_output);
+            m_fwk = ViewsTests.Start();
+            CyApp.GetCurrentApp().MessageManager.AddUnattenedDisplay(m_output);
             CyApp.AquireSettings<NorleNo.Common.Debugger.Properties.GarneZaSettings>().RunTo = NorleNo.Common.Debugger.Properties.CyRunDebugTill.MAIN;
 
             // A copy of the ARM tests' program and its project file, opened as the user does.

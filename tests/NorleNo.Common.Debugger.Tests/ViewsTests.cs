@@ -23,7 +23,10 @@ namespace NorleNo.Common.Debugger.Tests
             CyTypeMapper.pvt_MapTypesFromAssembly(typeof(CyBreakpoint).Assembly);
         }
 
-        private static NorleNoFramework Start()
+        /// <summary>
+        /// Starts the framework and its plug-ins as the program does, with the main window shown.
+        /// </summary>
+        internal static NorleNoFramework Start()
         {
             CyApp app = new CyApp(new string[0]) { IsGraphical = true };
             NorleNoFramework fwk = new NorleNoFramework();

@@ -22,19 +22,6 @@ namespace NorleNo.Framework.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "NorleNo.Framework.Tests"));
         }
 
-        private static NorleNoFramework Start()
-        {
-            CyApp app = new CyApp(new string[0]) { IsGraphical = true };
-            NorleNoFramework fwk = new NorleNoFramework();
-            app.AppForm = fwk.Form;
-            NorleNoFramework.MainFramework = fwk;
-            fwk.LoadPlugins();
-            fwk.StartNewPerspective(NorleNoFramework.DefaultPerspectiveName);
-            fwk.Form.Show();
-            Application.DoEvents();
-            return fwk;
-        }
-
         private static string WriteFile(string name, string text)
         {
             string dir = Path.Combine(Path.GetTempPath(), "CyTextDocumentTests", Guid.NewGuid().ToString("N"));
@@ -87,7 +74,7 @@ namespace NorleNo.Framework.Tests
         {
             string dropped = WriteFile("hello.c", "int main(void)\n{\n    return 0;\n}\n");
             string opened = WriteFile("start.s", "loop:\n    b loop\n");
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 Drop(fwk, dropped);
                 WhenDialogShows(fwk, dialog =>
@@ -110,7 +97,7 @@ namespace NorleNo.Framework.Tests
         public void AnEditIsSavedAndShowsAfterClosingAndReopening()
         {
             string path = WriteFile("main.c", "int x;\r\n");
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 CyErr err;
                 CyTextDocument doc = (CyTextDocument)fwk.DocumentManager.OpenFile(path, out err);
@@ -137,7 +124,7 @@ namespace NorleNo.Framework.Tests
         public void FileThatCannotBeWrittenIsReportedAndStaysModified()
         {
             string path = WriteFile("gone.c", "int x;\n");
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 CyOutputWindowPane pane = new CyOutputWindowPane(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug.ToString());
                 CyApp.CurrentMsgMgr.AddUnattenedDisplay(new CyStsMsgDispOutputLog(pane));
@@ -159,7 +146,7 @@ namespace NorleNo.Framework.Tests
             string path = WriteFile("edit.c", "abc\n");
             CyCommandID[] ids = { CyCommandIDs.EditPaste, CyCommandIDs.EditSelectAll, CyCommandIDs.FileSaveAs,
                 CyCommandIDs.FileClose, CyCommandIDs.WindowCloseAllDocuments };
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 fwk.UpdateCommandValidity();
                 Assert.All(ids, id => Assert.False(fwk.GetCommand(id).Enabled));
@@ -184,7 +171,7 @@ namespace NorleNo.Framework.Tests
         public void FileNewMakesAnUntitledFileThatSaveAsNames()
         {
             string path = Path.Combine(Path.GetDirectoryName(WriteFile("x.txt", "")), "first.c");
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 string[] kinds = null;
                 WhenDialogShows(fwk, dialog =>
@@ -213,7 +200,7 @@ namespace NorleNo.Framework.Tests
         public void AFileNoEditorHandlesGivesTheFrameworksMessage()
         {
             string path = WriteFile("notes.xyz", "text");
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 CyOutputWindowPane pane = new CyOutputWindowPane(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug.ToString());
                 CyApp.CurrentMsgMgr.AddUnattenedDisplay(new CyStsMsgDispOutputLog(pane));
@@ -227,7 +214,7 @@ namespace NorleNo.Framework.Tests
         public void IndicatorsShowInTheMarginByPrecedenceAndAMarginClickNamesTheLine()
         {
             string path = WriteFile("marks.c", "a\nb\nc\nd\ne\n");
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 CyErr err;
                 CyTextDocument doc = (CyTextDocument)fwk.DocumentManager.OpenFile(path, out err);
@@ -268,7 +255,7 @@ namespace NorleNo.Framework.Tests
         public void GoingToALocationPutsTheCaretThere()
         {
             string path = WriteFile("locs.c", "one\ntwo\nthree\n");
-            using (NorleNoFramework fwk = Start())
+            using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 fwk.DocLocMgr.HandleDocLocs(new List<CyDocLoc> { new CyDocLoc(path, "3,2", "line 3") }, true, true, (d, locs) => d.GoToLocs(locs));
                 CyTextDocument doc = (CyTextDocument)fwk.SelectedDocument;

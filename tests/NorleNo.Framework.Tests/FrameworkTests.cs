@@ -22,7 +22,10 @@ namespace NorleNo.Framework.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NorleNo.Framework.Tests"));
         }
 
-        private static NorleNoFramework Start(params string[] args)
+        /// <summary>
+        /// Starts the framework and its plug-ins as the program does, with the main window shown.
+        /// </summary>
+        internal static NorleNoFramework Start(params string[] args)
         {
             CyApp app = new CyApp(args) { IsGraphical = true };
             NorleNoFramework fwk = new NorleNoFramework();
