@@ -23,6 +23,9 @@ namespace NorleNo.Common.Debugger.Tests
         {
             // The settings files go to a folder of the tests, not the user's.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "NorleNo.Common.Debugger.Tests"));
+            // Mono's file dialog starts in the desktop folder when the folder it last showed is gone,
+            // and stops on a message box when that does not exist either.
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.GetTempPath());
             CyTypeMapper.pvt_MapTypesFromAssembly(typeof(CyBreakpoint).Assembly);
         }
 
