@@ -7,11 +7,11 @@ namespace NorleNo.Common.Debugger.ARM
     /// </summary>
     internal static class resource
     {
-        private static ResourceManager s_resourceManager;
+        private static ResourceManager m_resourceManager;
 
         internal static ResourceManager ResourceManager
         {
-            get { return s_resourceManager ?? (s_resourceManager = new ResourceManager("NorleNo.Common.Debugger.ARM.resource", typeof(resource).Assembly)); }
+            get { return m_resourceManager ?? (m_resourceManager = new ResourceManager("NorleNo.Common.Debugger.ARM.resource", typeof(resource).Assembly)); }
         }
 
         internal static string HardwareMemoryDesc { get { return ResourceManager.GetString("HardwareMemoryDesc"); } }

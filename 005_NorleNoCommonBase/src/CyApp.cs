@@ -14,8 +14,8 @@ namespace NorleNo.Common.Base
     /// </summary>
     public class CyApp
     {
-        private static CyApp s_current;
-        private static readonly Dictionary<Type, ApplicationSettingsBase> s_settings = new Dictionary<Type, ApplicationSettingsBase>();
+        private static CyApp m_current;
+        private static readonly Dictionary<Type, ApplicationSettingsBase> m_settings = new Dictionary<Type, ApplicationSettingsBase>();
 
         private readonly string[] m_args;
         private readonly Dictionary<string, object> m_dataRepository = new Dictionary<string, object>();
@@ -25,17 +25,17 @@ namespace NorleNo.Common.Base
         public CyApp(string[] args)
         {
             m_args = args ?? new string[0];
-            s_current = this;
+            m_current = this;
         }
 
         public static CyApp GetCurrentApp()
         {
-            return s_current;
+            return m_current;
         }
 
         public static CyApp Current
         {
-            get { return s_current; }
+            get { return m_current; }
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace NorleNo.Common.Base
         /// </summary>
         public static CyStsMsgMgr CurrentMsgMgr
         {
-            get { return s_current != null ? s_current.MessageManager : null; }
+            get { return m_current != null ? m_current.MessageManager : null; }
         }
 
         /// <summary>
@@ -155,14 +155,14 @@ namespace NorleNo.Common.Base
             get { return m_rfrMgr; }
         }
 
-        private static Guid s_userRegistrationID = Guid.NewGuid();
+        private static Guid m_userRegistrationID = Guid.NewGuid();
 
         /// <summary>
         /// The id under which this user's installation is registered.
         /// </summary>
         public static Guid UserRegistrationID
         {
-            get { return s_userRegistrationID; }
+            get { return m_userRegistrationID; }
         }
 
         public CyPathUtil PathUtil
@@ -195,13 +195,13 @@ namespace NorleNo.Common.Base
         /// </summary>
         public static T AquireSettings<T>() where T : ApplicationSettingsBase, new()
         {
-            lock (s_settings)
+            lock (m_settings)
             {
                 ApplicationSettingsBase s;
-                if (!s_settings.TryGetValue(typeof(T), out s))
+                if (!m_settings.TryGetValue(typeof(T), out s))
                 {
                     s = new T();
-                    s_settings.Add(typeof(T), s);
+                    m_settings.Add(typeof(T), s);
                 }
                 return (T)s;
             }
@@ -212,9 +212,9 @@ namespace NorleNo.Common.Base
         /// </summary>
         public static void SaveAllSettings()
         {
-            lock (s_settings)
+            lock (m_settings)
             {
-                foreach (ApplicationSettingsBase settings in s_settings.Values)
+                foreach (ApplicationSettingsBase settings in m_settings.Values)
                 {
                     settings.Save();
                 }

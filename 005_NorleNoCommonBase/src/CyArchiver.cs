@@ -181,17 +181,17 @@ namespace NorleNo.Common.Base
             FIXUP_END,
         }
 
-        private static readonly byte[] s_magic = { (byte)'C', (byte)'Y', (byte)'A', (byte)'R' };
-        private static readonly Type[] s_specialTypes =
+        private static readonly byte[] m_magic = { (byte)'C', (byte)'Y', (byte)'A', (byte)'R' };
+        private static readonly Type[] m_specialTypes =
         {
             typeof(bool), typeof(byte), typeof(sbyte), typeof(char), typeof(short), typeof(ushort), typeof(int),
             typeof(uint), typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal), typeof(string),
         };
         private const BindingFlags ALL_INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        private static readonly MethodInfo s_serObj = typeof(CyArchiver).GetMethod("SerializeV2Object", ALL_INSTANCE);
-        private static readonly MethodInfo s_deSerObj = typeof(CyArchiver).GetMethod("DeSerializeV2Object", ALL_INSTANCE);
-        private static readonly MethodInfo s_clonedItem = typeof(CyArchiver).GetMethod("GetClonedItem", ALL_INSTANCE);
-        private static readonly MethodInfo s_dbgField = typeof(CyArchiver).GetMethod("DbgTraceField", ALL_INSTANCE);
+        private static readonly MethodInfo m_serObj = typeof(CyArchiver).GetMethod("SerializeV2Object", ALL_INSTANCE);
+        private static readonly MethodInfo m_deSerObj = typeof(CyArchiver).GetMethod("DeSerializeV2Object", ALL_INSTANCE);
+        private static readonly MethodInfo m_clonedItem = typeof(CyArchiver).GetMethod("GetClonedItem", ALL_INSTANCE);
+        private static readonly MethodInfo m_dbgField = typeof(CyArchiver).GetMethod("DbgTraceField", ALL_INSTANCE);
 
         private Stream m_stream;
         private CyArchiveType m_archiveType;
@@ -393,20 +393,20 @@ namespace NorleNo.Common.Base
         {
             if (m_headerDone)
                 return;
-            m_stream.Write(s_magic, 0, s_magic.Length);
+            m_stream.Write(m_magic, 0, m_magic.Length);
             m_stream.WriteByte((byte)m_archiveType);
             m_headerDone = true;
         }
 
         private void ReadHeader()
         {
-            byte[] head = ReadBytes(s_magic.Length + 1);
-            for (int i = 0; i < s_magic.Length; ++i)
+            byte[] head = ReadBytes(m_magic.Length + 1);
+            for (int i = 0; i < m_magic.Length; ++i)
             {
-                if (head[i] != s_magic[i])
+                if (head[i] != m_magic[i])
                     throw new CySerializationException("The stream does not hold an archive.");
             }
-            m_archiveType = (CyArchiveType)head[s_magic.Length];
+            m_archiveType = (CyArchiveType)head[m_magic.Length];
             m_headerDone = true;
 
             switch (m_archiveType)
@@ -429,7 +429,7 @@ namespace NorleNo.Common.Base
                 }
                 break;
             default:
-                throw new CySerializationException("Unknown archive type " + head[s_magic.Length]);
+                throw new CySerializationException("Unknown archive type " + head[m_magic.Length]);
             }
         }
 
@@ -536,7 +536,7 @@ namespace NorleNo.Common.Base
 
         public static SerV2Types GetV2ArchiverType(Type type)
         {
-            int idx = Array.IndexOf(s_specialTypes, type);
+            int idx = Array.IndexOf(m_specialTypes, type);
             if (idx >= 0)
                 return (SerV2Types)(idx + (int)SerV2Types.tBool);
             if (type.IsEnum)
@@ -555,7 +555,7 @@ namespace NorleNo.Common.Base
 
         public static Type TryGetSpecialType(SerV2Types type)
         {
-            return IsSerV2Special(type) ? s_specialTypes[type - SerV2Types.tBool] : null;
+            return IsSerV2Special(type) ? m_specialTypes[type - SerV2Types.tBool] : null;
         }
 
         public static void SerializeItemV2Byte(CyArchiver ar, byte value)
@@ -1063,7 +1063,7 @@ namespace NorleNo.Common.Base
                 return;
             il.Emit(OpCodes.Ldarg_0);
             il.Emit(OpCodes.Ldstr, name);
-            il.Emit(OpCodes.Call, s_dbgField);
+            il.Emit(OpCodes.Call, m_dbgField);
         }
 
         private static void EmitCall(ILGenerator il, Type type, MethodInfo mi)
@@ -1087,7 +1087,7 @@ namespace NorleNo.Common.Base
                 il.Emit(OpCodes.Ldfld, fi);
                 if (fi.FieldType.IsValueType)
                     il.Emit(OpCodes.Box, fi.FieldType);
-                il.Emit(OpCodes.Call, s_serObj);
+                il.Emit(OpCodes.Call, m_serObj);
             }
             il.Emit(OpCodes.Ret);
             return (DnyamicSerDelegateV2)dm.CreateDelegate(typeof(DnyamicSerDelegateV2));
@@ -1112,7 +1112,7 @@ namespace NorleNo.Common.Base
                 if (assign)
                     EmitLoadAs(il, 1, type);
                 il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Call, s_deSerObj);
+                il.Emit(OpCodes.Call, m_deSerObj);
                 if (assign)
                 {
                     il.Emit(OpCodes.Unbox_Any, fi.FieldType);
@@ -1145,7 +1145,7 @@ namespace NorleNo.Common.Base
                 il.Emit(OpCodes.Ldfld, fi);
                 if (fi.FieldType.IsValueType)
                     il.Emit(OpCodes.Box, fi.FieldType);
-                il.Emit(OpCodes.Call, s_clonedItem);
+                il.Emit(OpCodes.Call, m_clonedItem);
                 il.Emit(OpCodes.Unbox_Any, fi.FieldType);
                 il.Emit(OpCodes.Stfld, fi);
             }

@@ -9,17 +9,17 @@ namespace NorleNo.Common.Base
     /// </summary>
     internal class CyCmBaseResources
     {
-        private static ResourceManager s_resMgr;
+        private static ResourceManager m_resMgr;
 
         internal static ResourceManager ResourceManager
         {
             get
             {
-                if (s_resMgr == null)
+                if (m_resMgr == null)
                 {
-                    s_resMgr = new ResourceManager("NorleNo.Common.Base.CyCmBaseResources", typeof(CyCmBaseResources).Assembly);
+                    m_resMgr = new ResourceManager("NorleNo.Common.Base.CyCmBaseResources", typeof(CyCmBaseResources).Assembly);
                 }
-                return s_resMgr;
+                return m_resMgr;
             }
         }
 

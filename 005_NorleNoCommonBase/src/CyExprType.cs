@@ -12,8 +12,8 @@ namespace NorleNo.Common.Base
     [CySerializable, CyTypeMapper, Guid("CF80F3D8-DA24-451C-82DD-BB560E7F0988"), DebuggerDisplay("Name={Name}")]
     public abstract class CyExprType
     {
-        private static readonly Regex s_intLiteral = new Regex(@"^[+-]?(0[xX][0-9a-fA-F]+|[0-9]+)([uU]?)$");
-        private static readonly Regex s_floatLiteral = new Regex(@"^[+-]?([0-9]+\.[0-9]*|\.[0-9]+|[0-9]+(?=[eE]))([eE][+-]?[0-9]+)?$");
+        private static readonly Regex m_intLiteral = new Regex(@"^[+-]?(0[xX][0-9a-fA-F]+|[0-9]+)([uU]?)$");
+        private static readonly Regex m_floatLiteral = new Regex(@"^[+-]?([0-9]+\.[0-9]*|\.[0-9]+|[0-9]+(?=[eE]))([eE][+-]?[0-9]+)?$");
 
         private CyExprKind m_kind;
         private string m_name;
@@ -110,12 +110,12 @@ namespace NorleNo.Common.Base
             {
                 return CyExprStringType.BOOL;
             }
-            Match m = s_intLiteral.Match(s);
+            Match m = m_intLiteral.Match(s);
             if (m.Success)
             {
                 return (m.Groups[2].Length > 0) ? CyExprStringType.UINT32 : CyExprStringType.INT;
             }
-            return s_floatLiteral.IsMatch(s) ? CyExprStringType.FLOAT : CyExprStringType.OTHER;
+            return m_floatLiteral.IsMatch(s) ? CyExprStringType.FLOAT : CyExprStringType.OTHER;
         }
     }
 }

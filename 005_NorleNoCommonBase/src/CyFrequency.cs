@@ -22,7 +22,7 @@ namespace NorleNo.Common.Base
             public const byte Phz = 5;
         }
 
-        private static readonly string[] s_unitNames = { "Hz", "kHz", "MHz", "GHz", "THz", "PHz" };
+        private static readonly string[] m_unitNames = { "Hz", "kHz", "MHz", "GHz", "THz", "PHz" };
 
         private readonly double m_value;
         private readonly byte m_unit;
@@ -66,7 +66,7 @@ namespace NorleNo.Common.Base
 
         public override string ToString()
         {
-            return m_value.ToString(CultureInfo.InvariantCulture) + " " + s_unitNames[m_unit];
+            return m_value.ToString(CultureInfo.InvariantCulture) + " " + m_unitNames[m_unit];
         }
     }
 }

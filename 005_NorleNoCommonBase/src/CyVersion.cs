@@ -9,7 +9,7 @@ namespace NorleNo.Common.Base
     [CySerializable(Version = 1)]
     public class CyVersion : IComparable<CyVersion>
     {
-        private static readonly Regex s_format = new Regex(@"^v?(\d+)[._](\d+)$", RegexOptions.IgnoreCase);
+        private static readonly Regex m_format = new Regex(@"^v?(\d+)[._](\d+)$", RegexOptions.IgnoreCase);
 
         private int m_major;
         private int m_minor;
@@ -33,7 +33,7 @@ namespace NorleNo.Common.Base
         /// </summary>
         public static CyVersion Create(string text)
         {
-            Match m = text == null ? Match.Empty : s_format.Match(text.Trim());
+            Match m = text == null ? Match.Empty : m_format.Match(text.Trim());
             return m.Success ? new CyVersion(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value)) : null;
         }
 

@@ -18,7 +18,7 @@ namespace NorleNo.Common.Debugger
         private static readonly CyUniqueID DEBUGGER_ID = new CyUniqueID("Debugger",
                                                                         new Guid("5B7E2D91-4C3A-4E8F-A1D6-9F0B3C2E7A54"),
                                                                         "Debugger Images");
-        private static readonly Bitmap s_strip = cydebugmsg.breakpoints;
+        private static readonly Bitmap m_strip = cydebugmsg.breakpoints;
 
         public static readonly GarneZaImage AttachDebugTarget = new GarneZaImage(0);
         public static readonly GarneZaImage Break = new GarneZaImage(1);
@@ -91,12 +91,12 @@ namespace NorleNo.Common.Debugger
         /// </summary>
         public static void AddImageStrips(CyImageStripDirectory direct)
         {
-            direct.Add(DEBUGGER_ID, s_strip);
+            direct.Add(DEBUGGER_ID, m_strip);
         }
 
         private GarneZaImage(int index)
         {
-            ImageList = s_strip;
+            ImageList = m_strip;
             Id = DEBUGGER_ID;
             Index = index;
         }

@@ -8,17 +8,17 @@ namespace NorleNo.Common.Debugger
     /// </summary>
     internal class cydebugviewmsg
     {
-        private static ResourceManager s_resMgr;
+        private static ResourceManager m_resMgr;
 
         internal static ResourceManager ResourceManager
         {
             get
             {
-                if (s_resMgr == null)
+                if (m_resMgr == null)
                 {
-                    s_resMgr = new ResourceManager("NorleNo.Common.Debugger.cydebugviewmsg", typeof(cydebugviewmsg).Assembly);
+                    m_resMgr = new ResourceManager("NorleNo.Common.Debugger.cydebugviewmsg", typeof(cydebugviewmsg).Assembly);
                 }
-                return s_resMgr;
+                return m_resMgr;
             }
         }
 

@@ -8,7 +8,7 @@ namespace NorleNo.Framework
     /// </summary>
     public sealed class CyCommandID
     {
-        private static readonly Dictionary<string, CyCommandID> s_ids = new Dictionary<string, CyCommandID>();
+        private static readonly Dictionary<string, CyCommandID> m_ids = new Dictionary<string, CyCommandID>();
         private readonly string m_category;
         private readonly string m_name;
 
@@ -28,14 +28,14 @@ namespace NorleNo.Framework
 
         public static CyCommandID ObtainID(string category, string name)
         {
-            lock (s_ids)
+            lock (m_ids)
             {
                 CyCommandID id;
                 string key = category + "." + name;
-                if (!s_ids.TryGetValue(key, out id))
+                if (!m_ids.TryGetValue(key, out id))
                 {
                     id = new CyCommandID(category, name);
-                    s_ids.Add(key, id);
+                    m_ids.Add(key, id);
                 }
                 return id;
             }

@@ -9,13 +9,13 @@ namespace NorleNo.Framework
     /// </summary>
     public class CyDockableToolBar : DockableToolBar
     {
-        private static int s_count;
+        private static int m_count;
 
         public CyDockableToolBar(NorleNoFramework framework, CyUniqueID id, int row)
             : base(id.Id, id.Id.Substring(id.Id.LastIndexOf('.') + 1))
         {
             DefaultRow = row;
-            DefaultColumn = s_count++;
+            DefaultColumn = m_count++;
             Modes = new List<string>();
             framework.ToolBars.Add(this);
         }
@@ -47,7 +47,7 @@ namespace NorleNo.Framework
 
         internal static void pvt_resetCount()
         {
-            s_count = 0;
+            m_count = 0;
         }
     }
 }

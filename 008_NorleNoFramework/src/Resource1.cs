@@ -9,11 +9,11 @@ namespace NorleNo.Framework
     /// </summary>
     internal static class Resource1
     {
-        private static ResourceManager s_resourceManager;
+        private static ResourceManager m_resourceManager;
 
         internal static ResourceManager ResourceManager
         {
-            get { return s_resourceManager ?? (s_resourceManager = new ResourceManager("NorleNo.Framework.Resource1", typeof(Resource1).Assembly)); }
+            get { return m_resourceManager ?? (m_resourceManager = new ResourceManager("NorleNo.Framework.Resource1", typeof(Resource1).Assembly)); }
         }
 
         internal static string MainMenuText { get { return ResourceManager.GetString("MainMenuText"); } }

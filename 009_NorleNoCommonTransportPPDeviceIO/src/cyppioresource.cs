@@ -7,11 +7,11 @@ namespace NorleNo.Common.Transport.PPDeviceIO
     /// </summary>
     internal static class cyppioresource
     {
-        private static ResourceManager s_resourceManager;
+        private static ResourceManager m_resourceManager;
 
         internal static ResourceManager ResourceManager
         {
-            get { return s_resourceManager ?? (s_resourceManager = new ResourceManager("NorleNo.Common.Transport.PPDeviceIO.cyppioresource", typeof(cyppioresource).Assembly)); }
+            get { return m_resourceManager ?? (m_resourceManager = new ResourceManager("NorleNo.Common.Transport.PPDeviceIO.cyppioresource", typeof(cyppioresource).Assembly)); }
         }
 
         internal static string PluginName { get { return ResourceManager.GetString("PluginName"); } }

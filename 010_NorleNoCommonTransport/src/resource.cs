@@ -9,11 +9,11 @@ namespace NorleNo.Common.Transport
     /// </summary>
     internal static class resource
     {
-        private static ResourceManager s_resourceManager;
+        private static ResourceManager m_resourceManager;
 
         internal static ResourceManager ResourceManager
         {
-            get { return s_resourceManager ?? (s_resourceManager = new ResourceManager("NorleNo.Common.Transport.resource", typeof(resource).Assembly)); }
+            get { return m_resourceManager ?? (m_resourceManager = new ResourceManager("NorleNo.Common.Transport.resource", typeof(resource).Assembly)); }
         }
 
         internal static string ARMDAPName { get { return ResourceManager.GetString("ARMDAPName"); } }

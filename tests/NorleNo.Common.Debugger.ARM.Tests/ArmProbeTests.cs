@@ -16,7 +16,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
     /// </summary>
     public class ArmProbeTests : IDisposable
     {
-        private static readonly IBrinoVexChannel s_channel;
+        private static readonly IBrinoVexChannel m_channel;
 
         static ArmProbeTests()
         {
@@ -24,23 +24,23 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             new CyApp(new string[0]) { IsUnitTest = true };
             CyPlugin.Load<BrinoVexPlugin>().PostPluginsLoadedInit();
             CyPlugin.Load<SolmeRexPlugin>().PostPluginsLoadedInit();
-            s_channel = BrinoVexPlugin.GetAppPlugin().TransportManager.ChannelManagers.OfType<CyPPIOChannelMgr>().Single().Channels.Single();
+            m_channel = BrinoVexPlugin.GetAppPlugin().TransportManager.ChannelManagers.OfType<CyPPIOChannelMgr>().Single().Channels.Single();
         }
 
         public void Dispose()
         {
-            s_channel.UnacquireChannel();
+            m_channel.UnacquireChannel();
         }
 
         [Fact]
         public void MemoryWrittenAndReadBackOverSwd()
         {
-            Assert.True(s_channel.AcquireChannel().IsOk);
-            Assert.True(s_channel.SetActiveTransferType(CyAutoDbgProtocol.SWD).IsOk);
+            Assert.True(m_channel.AcquireChannel().IsOk);
+            Assert.True(m_channel.SetActiveTransferType(CyAutoDbgProtocol.SWD).IsOk);
             bool changed;
-            Assert.True(s_channel.EnumerateDevices(true, out changed).IsOk);
-            var channel = (ICySwdChannel)s_channel;
-            var target = s_channel.Targets.Single() as ICySwdTarget;
+            Assert.True(m_channel.EnumerateDevices(true, out changed).IsOk);
+            var channel = (ICySwdChannel)m_channel;
+            var target = m_channel.Targets.Single() as ICySwdTarget;
             var csw = new CyArmApaccCtrlStatWrdRegister();
 
             var write = CyArmV6mTarget.MemoryWrite_Swd(0x20000100, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, csw).Value;

@@ -18,7 +18,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
     /// </summary>
     public class ArmTargetTests : IDisposable
     {
-        private static readonly IBrinoVexChannel s_channel;
+        private static readonly IBrinoVexChannel m_channel;
         private readonly CyArmTarget m_target;
 
         static ArmTargetTests()
@@ -32,23 +32,23 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             CyPlugin.Load<BrinoVexPlugin>().PostPluginsLoadedInit();
             CyPlugin.Load<SolmeRexPlugin>().PostPluginsLoadedInit();
             BrinoVexPlugin.GetAppPlugin().TransportManager.RegisterTargetProvider(new CyArmTargetProvider());
-            s_channel = BrinoVexPlugin.GetAppPlugin().TransportManager.ChannelManagers.OfType<CyPPIOChannelMgr>().Single().Channels.Single();
+            m_channel = BrinoVexPlugin.GetAppPlugin().TransportManager.ChannelManagers.OfType<CyPPIOChannelMgr>().Single().Channels.Single();
         }
 
         public ArmTargetTests()
         {
-            Assert.True(s_channel.AcquireChannel().IsOk);
-            Assert.True(s_channel.SetActiveTransferType(CyAutoDbgProtocol.SWD).IsOk);
+            Assert.True(m_channel.AcquireChannel().IsOk);
+            Assert.True(m_channel.SetActiveTransferType(CyAutoDbgProtocol.SWD).IsOk);
             bool changed;
-            Assert.True(s_channel.EnumerateDevices(true, out changed).IsOk);
-            m_target = Assert.IsType<CyArmCortexM0Target>(s_channel.Targets.Single());
+            Assert.True(m_channel.EnumerateDevices(true, out changed).IsOk);
+            m_target = Assert.IsType<CyArmCortexM0Target>(m_channel.Targets.Single());
             Assert.True(m_target.Initialize(1).IsOk);
         }
 
         public void Dispose()
         {
             m_target.UnInitialize();
-            s_channel.UnacquireChannel();
+            m_channel.UnacquireChannel();
         }
 
         private uint ReadWord(uint address)

@@ -17,7 +17,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
     public partial class PPDeviceIOTests : IDisposable
     {
         private const uint SILICON_ID = 0x04C81193;
-        private static readonly IBrinoVexChannel s_channel;
+        private static readonly IBrinoVexChannel m_channel;
 
         static PPDeviceIOTests()
         {
@@ -27,50 +27,50 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             CyPlugin.Load<BrinoVexPlugin>().PostPluginsLoadedInit();
             CyPlugin.Load<SolmeRexPlugin>().PostPluginsLoadedInit();
             ICyChannelMgr mgr = BrinoVexPlugin.GetAppPlugin().TransportManager.ChannelManagers.OfType<CyPPIOChannelMgr>().Single();
-            s_channel = mgr.Channels.Single();
+            m_channel = mgr.Channels.Single();
             // A JTAG chain needs the IR size of its device: the user defines it.
             BrinoVexPlugin.GetAppPlugin().TransportManager.AddUserDefinedDevice(new CySavedDevice("Target", SILICON_ID, new CySavedDevice.CyJtagOptions(4)), false);
         }
 
         public void Dispose()
         {
-            s_channel.UnacquireChannel();
+            m_channel.UnacquireChannel();
         }
 
         private static IBrinoVexTarget Open(CyAutoDbgProtocol protocol)
         {
-            Assert.True(s_channel.AcquireChannel().IsOk);
-            Assert.True(s_channel.SetActiveTransferType(protocol).IsOk);
+            Assert.True(m_channel.AcquireChannel().IsOk);
+            Assert.True(m_channel.SetActiveTransferType(protocol).IsOk);
             bool changed;
-            Assert.True(s_channel.EnumerateDevices(true, out changed).IsOk);
-            return s_channel.Targets.Single();
+            Assert.True(m_channel.EnumerateDevices(true, out changed).IsOk);
+            return m_channel.Targets.Single();
         }
 
         [Fact]
         public void ChannelMgrListsTheProbeAndItsTarget()
         {
-            Assert.Equal("PPIO:PrivoNo3/0A1B2C3D", s_channel.Serialize);
-            Assert.True(s_channel.AcquireChannel().IsOk);
+            Assert.Equal("PPIO:PrivoNo3/0A1B2C3D", m_channel.Serialize);
+            Assert.True(m_channel.AcquireChannel().IsOk);
             Assert.Equal(new[] { CyAutoDbgProtocol.I2C, CyAutoDbgProtocol.JTAG, CyAutoDbgProtocol.SPI, CyAutoDbgProtocol.SWD, CyAutoDbgProtocol.SWV },
-                         s_channel.SupportedTransferTypes.ToArray());
+                         m_channel.SupportedTransferTypes.ToArray());
             // With no protocol chosen for the port type, SWD is applied.
             SolmeRexPlugin.GetAppPlugin().SetupSettingsForUnitTest(new Dictionary<string, PP_Accessor.CyTransferProtocol>());
-            Assert.True(s_channel.ApplyAllProperties());
-            Assert.True(s_channel.IsTransportActive<ICySwdChannel>());
+            Assert.True(m_channel.ApplyAllProperties());
+            Assert.True(m_channel.IsTransportActive<ICySwdChannel>());
             bool changed;
-            Assert.True(s_channel.EnumerateDevices(false, out changed).IsOk);
-            Assert.Equal(SILICON_ID, s_channel.Targets.Single().SiliconID);
-            Assert.Contains("firmware version", s_channel.GetStatusReport(true));
+            Assert.True(m_channel.EnumerateDevices(false, out changed).IsOk);
+            Assert.Equal(SILICON_ID, m_channel.Targets.Single().SiliconID);
+            Assert.Contains("firmware version", m_channel.GetStatusReport(true));
 
             // Closed, the channel loses its targets and refuses packets and protocols.
-            s_channel.UnacquireChannel();
-            Assert.True(s_channel.EnumerateDevices(false, out changed).IsNotOk);
+            m_channel.UnacquireChannel();
+            Assert.True(m_channel.EnumerateDevices(false, out changed).IsNotOk);
             Assert.True(changed);
-            Assert.Empty(s_channel.Targets);
-            Assert.True(s_channel.SetActiveTransferType(CyAutoDbgProtocol.SWD).IsNotOk);
-            Assert.True(((ICySwdChannel)s_channel).SendPacket(null, new CySwdPacket[0]).IsNotOk);
-            Assert.True(s_channel.AcquireChannel().IsOk);
-            Assert.True(s_channel.SetActiveTransferType(CyAutoDbgProtocol.CMSIS_DAP).IsNotOk);
+            Assert.Empty(m_channel.Targets);
+            Assert.True(m_channel.SetActiveTransferType(CyAutoDbgProtocol.SWD).IsNotOk);
+            Assert.True(((ICySwdChannel)m_channel).SendPacket(null, new CySwdPacket[0]).IsNotOk);
+            Assert.True(m_channel.AcquireChannel().IsOk);
+            Assert.True(m_channel.SetActiveTransferType(CyAutoDbgProtocol.CMSIS_DAP).IsNotOk);
         }
 
         private static CySwdPacket Swd(bool ap, byte addr, uint? write = null)
@@ -86,7 +86,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             // (posted), DP RDBUFF.
             CySwdPacket[] packets = { Swd(false, 0), Swd(false, 2, 0), Swd(true, 0, 0x12), Swd(true, 1, 0x20000000), Swd(true, 3, 0xDEADBEEF),
                                       Swd(true, 3, 0x12345678), Swd(true, 1, 0x20000000), Swd(true, 3), Swd(true, 3), Swd(false, 3) };
-            Assert.True(((ICySwdChannel)s_channel).SendPacket(null, packets).IsOk);
+            Assert.True(((ICySwdChannel)m_channel).SendPacket(null, packets).IsOk);
             Assert.All(packets, p => Assert.True(p.Error.IsOk));
             Assert.Equal(0x0BB11477u, BitConverter.ToUInt32(packets[0].Data, 0));
             Assert.Equal(0xDEADBEEFu, BitConverter.ToUInt32(packets[8].Data, 0));
@@ -112,7 +112,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             var read = new CyJtagPacket(CyJtagState.SHIFT_DR, 0, 32, Bits(0, 32));
             var packets = new[] { new CyJtagPacket(CyJtagState.SHIFT_IR, 0, 0, Bits(0xE, 4)), idcode,
                                   new CyJtagPacket(CyJtagState.SHIFT_IR, 0, 0, Bits(0x2, 4)), write, read };
-            Assert.True(((ICyJtagChannel)s_channel).SendPacket(target, packets).IsOk);
+            Assert.True(((ICyJtagChannel)m_channel).SendPacket(target, packets).IsOk);
             Assert.Equal(SILICON_ID, Value(idcode.Result));
             Assert.Equal(0xA5A5F00Fu, Value(read.Result));
         }
@@ -120,7 +120,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
         [Fact]
         public void I2cPacketsWriteAndReadTheSlave()
         {
-            var channel = (ICyI2cChannel)s_channel;
+            var channel = (ICyI2cChannel)m_channel;
             Open(CyAutoDbgProtocol.I2C);
             var write = new CyI2cPacket(0x08, false, new byte[] { 0x10, 1, 2, 3 });
             Assert.True(channel.SendPacket(null, write).IsOk);
@@ -139,21 +139,21 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
         public void PortSettingsAreSavedLoadedAndReset()
         {
             Open(CyAutoDbgProtocol.SWD);
-            var mgr = (CyPPIOChannelMgr)s_channel.ChannelMgr;
-            Assert.True(((ICyConfigurableChannel)s_channel).SetParameter("SWD", "FREQUENCY", "2000000").IsOk);
+            var mgr = (CyPPIOChannelMgr)m_channel.ChannelMgr;
+            Assert.True(((ICyConfigurableChannel)m_channel).SetParameter("SWD", "FREQUENCY", "2000000").IsOk);
             // A property change saves the settings file.
-            s_channel.VisualIdentify = true;
-            Assert.True(s_channel.VisualIdentify);
+            m_channel.VisualIdentify = true;
+            Assert.True(m_channel.VisualIdentify);
             Assert.True(File.Exists(mgr.SettingsFilePath));
-            Assert.True(((ICyConfigurableChannel)s_channel).SetParameter("SWD", "FREQUENCY", "3000000").IsOk);
-            Assert.Equal(3.0, s_channel.OperatingFrequency);
+            Assert.True(((ICyConfigurableChannel)m_channel).SetParameter("SWD", "FREQUENCY", "3000000").IsOk);
+            Assert.Equal(3.0, m_channel.OperatingFrequency);
             Assert.True(mgr.PortMgrWrapper.RestoreSettings(mgr.SettingsFilePath).IsOk);
-            Assert.Equal(2.0, s_channel.OperatingFrequency);
+            Assert.Equal(2.0, m_channel.OperatingFrequency);
             Assert.True(mgr.PortMgrWrapper.RestoreSettings(String.Empty).IsOk);
-            Assert.Equal(1.5, s_channel.OperatingFrequency);
+            Assert.Equal(1.5, m_channel.OperatingFrequency);
 
-            Assert.True(((ICyConfigurableChannel)s_channel).SetParameter("SWD", "FREQUENCY", "fast").IsNotOk);
-            Assert.True(((ICyConfigurableChannel)s_channel).SetParameter("USB", "FREQUENCY", "1").IsNotOk);
+            Assert.True(((ICyConfigurableChannel)m_channel).SetParameter("SWD", "FREQUENCY", "fast").IsNotOk);
+            Assert.True(((ICyConfigurableChannel)m_channel).SetParameter("USB", "FREQUENCY", "1").IsNotOk);
             // A settings file not saved yet gives the defaults; a damaged one is refused.
             Assert.True(mgr.PortMgrWrapper.RestoreSettings(Path.Combine(Path.GetTempPath(), "none.xml")).IsOk);
             string damaged = Path.GetTempFileName();
@@ -165,7 +165,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
         public void ProgrammerReportsProgressAndCanBeAborted()
         {
             var target = (ICyUsableTarget)Open(CyAutoDbgProtocol.JTAG);
-            ICyProgrammer programmer = s_channel.CreateProgrammer();
+            ICyProgrammer programmer = m_channel.CreateProgrammer();
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, new[] { ":040100001122334451", ":00000001FF" });
             var progress = new List<int>();

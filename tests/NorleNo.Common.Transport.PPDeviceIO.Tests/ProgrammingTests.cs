@@ -24,7 +24,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
         private static CyErr ProgramFile(IList<string> messages, params string[] lines)
         {
             var target = (ICyUsableTarget)Open(CyAutoDbgProtocol.JTAG);
-            ICyProgrammer programmer = s_channel.CreateProgrammer();
+            ICyProgrammer programmer = m_channel.CreateProgrammer();
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, lines);
             programmer.StatusChanged += (s, e) => { lock (messages) messages.Add(e.Status); };
@@ -39,7 +39,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
         {
             Open(CyAutoDbgProtocol.SWD);
             CySwdPacket[] packets = { Swd(false, 2, 0), Swd(true, 0, 0x02), Swd(true, 1, address), Swd(true, 3), Swd(false, 3) };
-            Assert.True(((ICySwdChannel)s_channel).SendPacket(null, packets).IsOk);
+            Assert.True(((ICySwdChannel)m_channel).SendPacket(null, packets).IsOk);
             return BitConverter.ToUInt32(packets[4].Data, 0);
         }
 

@@ -25,7 +25,7 @@ namespace NorleNo.Common.Base.Dialogs
         private readonly TextBox m_tbMinus = new TextBox();
         private readonly Label m_lblMessage = new Label { AutoSize = true };
 
-        private static readonly string[] s_units = { "Hz", "kHz", "MHz", "GHz", "THz", "PHz" };
+        private static readonly string[] m_units = { "Hz", "kHz", "MHz", "GHz", "THz", "PHz" };
 
         private CyClockControl.CyClockType m_clockType;
         private CyInputClock m_sourceClk;
@@ -33,7 +33,7 @@ namespace NorleNo.Common.Base.Dialogs
 
         public CyBaseClockControl()
         {
-            m_cbUnit.Items.AddRange(s_units);
+            m_cbUnit.Items.AddRange(m_units);
             m_cbUnit.SelectedIndex = CyFrequency.Units.Mhz;
             TableLayoutPanel table = new TableLayoutPanel { ColumnCount = 3, Dock = DockStyle.Fill, AutoSize = true };
             table.Controls.Add(new Label { Text = "Source:", AutoSize = true }, 0, 0);

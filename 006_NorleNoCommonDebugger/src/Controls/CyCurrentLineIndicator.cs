@@ -16,7 +16,7 @@ namespace NorleNo.Common.Debugger.Controls
     /// </summary>
     public class CyCurrentLineIndicator : CyMarginIndicator, ICySpanIndicator
     {
-        private static ImageList s_images;
+        private static ImageList m_images;
 
         public CyCurrentLineIndicator(string fullname, int lineNumber)
             : base(lineNumber)
@@ -55,12 +55,12 @@ namespace NorleNo.Common.Debugger.Controls
 
         public override Image GetDisplayImage()
         {
-            if (s_images == null)
+            if (m_images == null)
             {
-                s_images = new ImageList();
-                s_images.Images.AddStrip(GarneZaImage.CurrentLine.ImageList);
+                m_images = new ImageList();
+                m_images.Images.AddStrip(GarneZaImage.CurrentLine.ImageList);
             }
-            return s_images.Images[GarneZaImage.CurrentLine.Index];
+            return m_images.Images[GarneZaImage.CurrentLine.Index];
         }
 
         /// <summary>

@@ -8,17 +8,17 @@ namespace NorleNo.Common.Debugger.Preferences
     /// </summary>
     internal class cypreferencemsg
     {
-        private static ResourceManager s_resMgr;
+        private static ResourceManager m_resMgr;
 
         internal static ResourceManager ResourceManager
         {
             get
             {
-                if (s_resMgr == null)
+                if (m_resMgr == null)
                 {
-                    s_resMgr = new ResourceManager("NorleNo.Common.Debugger.Preferences.cypreferencemsg", typeof(cypreferencemsg).Assembly);
+                    m_resMgr = new ResourceManager("NorleNo.Common.Debugger.Preferences.cypreferencemsg", typeof(cypreferencemsg).Assembly);
                 }
-                return s_resMgr;
+                return m_resMgr;
             }
         }
 

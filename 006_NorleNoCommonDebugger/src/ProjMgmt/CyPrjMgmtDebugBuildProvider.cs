@@ -16,7 +16,7 @@ namespace NorleNo.Common.ProjMgmt
     /// </summary>
     public class CyPrjMgmtDebugBuildProvider : ICyCheckBuild
     {
-        private static int s_buildsInProgress;
+        private static int m_buildsInProgress;
 
         private readonly CyPrjMgmtWrkspc m_wrkspc;
         private readonly CyPrjMgmtProject m_project;
@@ -74,7 +74,7 @@ namespace NorleNo.Common.ProjMgmt
 
         public bool BuildInProgress
         {
-            get { return s_buildsInProgress > 0; }
+            get { return m_buildsInProgress > 0; }
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace NorleNo.Common.ProjMgmt
         public bool BuildProject(BuildDone callback)
         {
             ICyToolChain toolchain = m_project.GetCurrentToolchain();
-            if (toolchain == null || Interlocked.CompareExchange(ref s_buildsInProgress, 1, 0) != 0)
+            if (toolchain == null || Interlocked.CompareExchange(ref m_buildsInProgress, 1, 0) != 0)
             {
                 return false;
             }
@@ -135,7 +135,7 @@ namespace NorleNo.Common.ProjMgmt
                 }
                 finally
                 {
-                    Interlocked.Exchange(ref s_buildsInProgress, 0);
+                    Interlocked.Exchange(ref m_buildsInProgress, 0);
                 }
                 if (callback != null)
                 {

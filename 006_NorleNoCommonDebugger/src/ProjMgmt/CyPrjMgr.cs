@@ -21,8 +21,8 @@ namespace NorleNo.Common.ProjMgmt
     public class CyPrjMgr : ICyPlugin, ICyCommandTarget
     {
         public static readonly CyUniqueID BuildToolbarID = new CyUniqueID("Build", typeof(CyPrjMgr).GUID, "Build");
-        private static readonly CyUniqueID s_explorerID = new CyUniqueID("Workspace", typeof(CyPrjMgr).GUID, "Workspace Explorer");
-        private static readonly CyCommandID s_buildID = CyCommandID.ObtainID("Build", "Build");
+        private static readonly CyUniqueID m_explorerID = new CyUniqueID("Workspace", typeof(CyPrjMgr).GUID, "Workspace Explorer");
+        private static readonly CyCommandID m_buildID = CyCommandID.ObtainID("Build", "Build");
 
         private NorleNoFramework m_framework;
         private CyOutputWindowPane m_buildOutput;
@@ -67,11 +67,11 @@ namespace NorleNo.Common.ProjMgmt
         {
             m_framework = framework;
 
-            ExplorerWindow = new CyPrjMgmtExplorerWindow(framework, s_explorerID, this);
+            ExplorerWindow = new CyPrjMgmtExplorerWindow(framework, m_explorerID, this);
             framework.RequestVisible(ExplorerWindow);
 
-            CyButtonCommand build = CyButtonCommand.Obtain(framework, s_buildID, "&Build");
-            framework.RegisterCommandHandler(s_buildID, this, BuildClicked);
+            CyButtonCommand build = CyButtonCommand.Obtain(framework, m_buildID, "&Build");
+            framework.RegisterCommandHandler(m_buildID, this, BuildClicked);
             CyDockableToolBar toolbar = new CyDockableToolBar(framework, BuildToolbarID);
             toolbar.CommandLinks.Add(build.CreateCommandLink());
             toolbar.DefaultCommandLinks.AddRange(toolbar.CommandLinks.CloneToArray());
@@ -215,7 +215,7 @@ namespace NorleNo.Common.ProjMgmt
 
         public bool IsValid(CyCommandID commandId)
         {
-            return commandId == s_buildID && CurrentWrkspc != null &&
+            return commandId == m_buildID && CurrentWrkspc != null &&
                    !new CyPrjMgmtDebugBuildProvider(CurrentWrkspc, CurrentWrkspc.CurrentProject).BuildInProgress;
         }
     }

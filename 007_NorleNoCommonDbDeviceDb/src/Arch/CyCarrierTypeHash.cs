@@ -10,17 +10,17 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
     /// </summary>
     public static class CyCarrierTypeHash
     {
-        private static readonly Dictionary<Type, ushort> s_hashes = new Dictionary<Type, ushort>();
+        private static readonly Dictionary<Type, ushort> m_hashes = new Dictionary<Type, ushort>();
 
         public static ushort GetHash(Type carrierType)
         {
-            lock (s_hashes)
+            lock (m_hashes)
             {
                 ushort h;
-                if (!s_hashes.TryGetValue(carrierType, out h))
+                if (!m_hashes.TryGetValue(carrierType, out h))
                 {
-                    h = (ushort)(s_hashes.Count + 1);
-                    s_hashes.Add(carrierType, h);
+                    h = (ushort)(m_hashes.Count + 1);
+                    m_hashes.Add(carrierType, h);
                 }
                 return h;
             }

@@ -8,11 +8,11 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
     /// </summary>
     internal static class Resource1
     {
-        private static ResourceManager s_resourceManager;
+        private static ResourceManager m_resourceManager;
 
         internal static ResourceManager ResourceManager
         {
-            get { return s_resourceManager ?? (s_resourceManager = new ResourceManager("NorleNo.Common.Db.DeviceDb.Catalog.Resource1", typeof(Resource1).Assembly)); }
+            get { return m_resourceManager ?? (m_resourceManager = new ResourceManager("NorleNo.Common.Db.DeviceDb.Catalog.Resource1", typeof(Resource1).Assembly)); }
         }
 
         internal static string ANALOGBLOCKS_COUNT { get { return ResourceManager.GetString("ANALOGBLOCKS_COUNT"); } }

@@ -7,11 +7,11 @@ namespace NorleNo.Framework.SCCMgr
     /// </summary>
     internal static class Resource1
     {
-        private static ResourceManager s_resourceManager;
+        private static ResourceManager m_resourceManager;
 
         internal static ResourceManager ResourceManager
         {
-            get { return s_resourceManager ?? (s_resourceManager = new ResourceManager("NorleNo.Framework.SCCMgr.Resource1", typeof(Resource1).Assembly)); }
+            get { return m_resourceManager ?? (m_resourceManager = new ResourceManager("NorleNo.Framework.SCCMgr.Resource1", typeof(Resource1).Assembly)); }
         }
 
         internal static string LogSCCActionsPropName { get { return ResourceManager.GetString("LogSCCActionsPropName"); } }
