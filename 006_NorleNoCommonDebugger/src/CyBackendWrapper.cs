@@ -30,6 +30,10 @@ namespace NorleNo.Common.Debugger
         private ICySupportedTarget m_target;
         private CyAutoDbgRunState m_runStatus = CyAutoDbgRunState.NONE;
         private bool m_willRun;
+        /// <summary>
+        /// The user was warned of a software breakpoint in this session.
+        /// </summary>
+        private bool m_swBreakpointWarned;
         private CyDebugState m_pendingState = CyDebugState.DEBUG_CONTINUE;
         private CyReturnedBreakPoint m_stoppedLocation;
         private CyCallStack[] m_stack = new CyCallStack[0];
@@ -289,6 +293,7 @@ namespace NorleNo.Common.Debugger
             m_target = null;
             DebugFile = null;
             m_willRun = false;
+            m_swBreakpointWarned = false;
             m_stoppedLocation = null;
             m_stack = new CyCallStack[0];
             m_runStatus = m_backend == null ? CyAutoDbgRunState.NONE : CyAutoDbgRunState.UNINITIALIZED;
@@ -701,14 +706,12 @@ namespace NorleNo.Common.Debugger
                     }
                     string name = variable.GetString("name");
                     string value = variable.GetString("value");
-                    if (value == null)
+                    CyVariableValue aggregate;
+                    if (value == null && GetVariable(name, frame, out aggregate).IsOk)
                     {
                         // Aggregates come without a value.
-                        CyMiRecord eval;
-                        if (m_backend.Execute(String.Format("-data-evaluate-expression --thread 1 --frame {0} {1}", frame, Quote(name)), out eval).IsOk)
-                        {
-                            value = eval.GetString("value");
-                        }
+                        values.Add(aggregate);
+                        continue;
                     }
                     values.Add(new CyVariableValue(name, value, variable.GetString("type")));
                 }
@@ -718,6 +721,59 @@ namespace NorleNo.Common.Debugger
                 cb(new CyCompletedCommandStatus<IList<CyVariableValue>, T>(tag, err, err.IsOk ? values : null));
             }
             return err;
+        }
+
+        /// <summary>
+        /// An expression of the halted target in the frame (-1: the selected one) through a GDB
+        /// variable object: its value and type, and the members of a struct, union or array as
+        /// its children, as many in all as the Expand children option says.
+        /// </summary>
+        public CyErr GetVariable(string expression, int frame, out CyVariableValue variable)
+        {
+            variable = null;
+            CyErr err = CheckHalted();
+            CyMiRecord result = null;
+            if (err.IsOk)
+            {
+                err = m_backend.Execute("-var-create " + (frame < 0 ? String.Empty : String.Format("--thread 1 --frame {0} ", frame)) + "- * " + Quote(expression), out result);
+            }
+            if (err.IsOk)
+            {
+                string name = result.GetString("name");
+                variable = new CyVariableValue(expression, result.GetString("value"), result.GetString("type"));
+                int left = Settings.ExpandChildren;
+                if (result.GetNumber("numchild", 0) > 0)
+                {
+                    variable.Children = GetChildren(name, ref left);
+                }
+                m_backend.Execute("-var-delete " + name, out result);
+            }
+            return err;
+        }
+
+        private IList<CyVariableValue> GetChildren(string varName, ref int left)
+        {
+            List<CyVariableValue> children = new List<CyVariableValue>();
+            CyMiRecord result;
+            if (m_backend.Execute("-var-list-children --all-values " + varName, out result).IsOk)
+            {
+                foreach (object item in result.GetList("children"))
+                {
+                    CyMiRecord child = item as CyMiRecord;
+                    if (child == null || left <= 0)
+                    {
+                        continue;
+                    }
+                    left--;
+                    CyVariableValue value = new CyVariableValue(child.GetString("exp"), child.GetString("value"), child.GetString("type"));
+                    if (child.GetNumber("numchild", 0) > 0)
+                    {
+                        value.Children = GetChildren(child.GetString("name"), ref left);
+                    }
+                    children.Add(value);
+                }
+            }
+            return children;
         }
 
         /// <summary>
@@ -1175,6 +1231,12 @@ namespace NorleNo.Common.Debugger
             }
             err = m_backend.Execute("-break-insert " + options + location, out result);
             CyMiRecord bkpt = err.IsOk ? result.GetTuple("bkpt") : null;
+            CySwBreakpointWarnLevel warn = Settings.BreakpointWarnings;
+            if (bkpt != null && !bpt.Hardware && (warn == CySwBreakpointWarnLevel.ON_EACH || (warn == CySwBreakpointWarnLevel.ON_FIRST && !m_swBreakpointWarned)))
+            {
+                m_swBreakpointWarned = true;
+                dbg.SoftwareBreakpointInserted(CyApp.CurrentMsgMgr, bpt.Location);
+            }
             Placed(bpt, bkpt == null ? null : bkpt.GetString("number"),
                    bkpt == null ? null : new CyReturnedBreakPoint(bkpt.GetString("fullname", bkpt.GetString("file")), (int)bkpt.GetNumber("line"),
                                                                   bkpt.GetString("func"), bkpt.GetNumber("addr")));

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Common.Debugger
@@ -76,6 +77,34 @@ namespace NorleNo.Common.Debugger
                     return type == CyVariableType.BaseType.SIGNED_INTEGER ? ((Int64)raw).ToString(CultureInfo.InvariantCulture)
                                                                           : raw.ToString(CultureInfo.InvariantCulture);
             }
+        }
+
+        /// <summary>
+        /// A value as GDB writes it, in the radix when it is an integer of a C integer type (for
+        /// example "-3" of an int in Hex gives "0xfffffffd"); any other value as it is.
+        /// </summary>
+        public static String FormatValue(String value, String type, CyAutoDbgRadix radix)
+        {
+            Int64 number;
+            UInt64 unsignedNumber;
+            type = type.Trim();
+            if (!Regex.IsMatch(type, @"^((const|volatile|signed|unsigned|short|long|int)\s*)+$|^(const |volatile )*u?int(8|16|32|64)_t$"))
+            {
+                return value;
+            }
+            if (!Int64.TryParse(value, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out number))
+            {
+                if (!TryParseUnsignedInt(value, out unsignedNumber))
+                {
+                    return value;
+                }
+                number = (Int64)unsignedNumber;
+            }
+            CyIntegerSize size = type.Contains("int8") ? CyIntegerSize.CHAR
+                : type.Contains("short") || type.Contains("int16") ? CyIntegerSize.SHORT
+                : type.Contains("long long") || type.Contains("int64") ? CyIntegerSize.LONG : CyIntegerSize.INT;
+            bool unsigned = type.Contains("unsigned") || type.Contains("uint");
+            return SetRadix(number, radix, size, unsigned ? CyVariableType.BaseType.UNSIGNED_INTEGER : CyVariableType.BaseType.SIGNED_INTEGER);
         }
     }
 }

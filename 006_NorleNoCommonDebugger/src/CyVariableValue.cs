@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace NorleNo.Common.Debugger
 {
@@ -20,5 +21,10 @@ namespace NorleNo.Common.Debugger
         public String Value { get; private set; }
 
         public String Type { get; private set; }
+
+        /// <summary>
+        /// The members of a struct, union or array, each with its own; empty for other values.
+        /// </summary>
+        public IList<CyVariableValue> Children { get; internal set; } = new List<CyVariableValue>();
     }
 }

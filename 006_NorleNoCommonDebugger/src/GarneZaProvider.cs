@@ -464,16 +464,8 @@ namespace NorleNo.Common.Debugger
             lock (m_backendLock)
             {
                 m_result = null;
+                // The command's own result is the reply: the target runs on and halts there.
                 err = m_backendWrapper.Jump(file, line);
-                if (err.IsOk)
-                {
-                    m_err = null;
-                    while (null != m_err)
-                    {
-                        Thread.Sleep(100);
-                    }
-                    err = m_err;
-                }
             }
             return err;
         }
@@ -484,16 +476,8 @@ namespace NorleNo.Common.Debugger
             lock (m_backendLock)
             {
                 m_result = null;
+                // The command's own result is the reply: the target runs on and halts there.
                 err = m_backendWrapper.ExecUntil( file, line);
-                if (err.IsOk)
-                {
-                    m_err = null;
-                    while (null != m_err)
-                    {
-                        Thread.Sleep(100);
-                    }
-                    err = m_err;
-                }
             }
             return err;
         }

@@ -171,6 +171,8 @@ namespace NorleNo.Common.Debugger
             CanonicalAnchor = Path.GetDirectoryName(fullname);
 
             m_bpt = bpt;
+            // The document finds the breakpoint of its mark through this.
+            DocumentData = bpt;
 
             // The colours are refreshed whenever the settings are saved. The handler is also
             // called once here so the colours are set before the first paint.

@@ -440,5 +440,30 @@ namespace NorleNo.Common.Debugger
         {
             return M0018(msgMgr);
         }
+
+        /// <summary>
+        /// A software breakpoint was inserted: it is written into the program's memory.
+        /// </summary>
+        public static CyStsMsgDisp.CyDialogResult M0019(CyStsMsgMgr msgMgr, string location)
+        {
+            const string summary = "A software breakpoint was inserted at {0}.";
+            const string desc = "A software breakpoint replaces an instruction in the program's memory; in flash it may not be hit. Make it a hardware breakpoint from its menu. The debugger options say when this warning is given.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0019", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0019", desc);
+
+            string msg = string.Format(localizedSummary, location);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "dbg", "M0019", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("dbg", "M0019", msgFull, msg,
+                                  localizedDesc, null, CyStsMsgLevel.LEVEL_0, CyStsMsgType.WARNING,
+                                  CyStsMsgResult.OK, docLoc);
+        }
+
+        public static CyStsMsgDisp.CyDialogResult SoftwareBreakpointInserted(CyStsMsgMgr msgMgr, string location)
+        {
+            return M0019(msgMgr, location);
+        }
     }
 }

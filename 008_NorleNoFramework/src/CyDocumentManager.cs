@@ -100,6 +100,8 @@ namespace NorleNo.Framework
                 {
                     return null;
                 }
+                // Shown first, so those told of the opening find it among the open documents.
+                doc.ShowDoc(true);
                 doc.OpenedInDocMgr();
                 CyBasic.RaiseEvent(FileOpened, this, new CyDocumentEventArgs(doc.CanonicalName));
             }

@@ -15,7 +15,7 @@ namespace NorleNo.Framework
     /// beside its lines. Lines are numbered from 1, as in CySyntaxEditor.GetTextRange, for the
     /// indicators, CurrentLine, MarginClicked and the "line[,column]" of a CyDocLoc's Info.
     /// </summary>
-    public class CyTextDocument : CyDocumentWindow, ICyLocDocument, ICyMarginIndicatorDocument, ICyCommandTarget
+    public class CyTextDocument : CyDocumentWindow, ICyLocDocument, ICyMarginIndicatorDocument, ICyCommandTarget, IGarneZaClient
     {
         private const int MarginWidth = 20;
         private static readonly CyCommandID[] m_commandIds = { CyCommandIDs.FileSaveAs, CyCommandIDs.EditUndo, CyCommandIDs.EditRedo,
@@ -221,12 +221,17 @@ namespace NorleNo.Framework
             Close();
         }
 
+        /// <summary>
+        /// The text is read-only while the documents may not be edited (during a debug session).
+        /// </summary>
         public void RestrictionsUpdated(bool clearCache)
         {
+            m_editor.Document.ReadOnly = (m_framework.DocumentManager.GlobalRestrictions & CyDocRestrictions.CANNOT_EDIT) != 0;
         }
 
         public void OpenedInDocMgr()
         {
+            RestrictionsUpdated(false);
         }
 
         /// <summary>
@@ -437,6 +442,199 @@ namespace NorleNo.Framework
             else if (id == CyCommandIDs.EditSelectAll)
             {
                 m_editor.SelectedView.Selection.SelectAll();
+            }
+        }
+
+        #endregion
+
+        #region IGarneZaClient
+
+        private IGarneZaProvider m_provider;
+
+        /// <summary>
+        /// Offers the provider's debugging actions: their menu on a right-click of the text in a
+        /// halted session, the breakpoint menu on a right-click of a margin mark and the value of
+        /// a variable that the mouse rests on.
+        /// </summary>
+        public void AttachProvider(IGarneZaProvider provider)
+        {
+            DetachProvider();
+            m_provider = provider;
+            m_editor.ContextMenuStrip = m_debugMenu;
+            m_debugMenu.Opening += DebugMenu_Opening;
+            m_editor.MouseMove += Editor_DebugMouseMove;
+            m_hoverTimer.Tick += HoverTimer_Tick;
+            MarginClicked += Document_DebugMarginClicked;
+        }
+
+        public void DetachProvider()
+        {
+            m_editor.ContextMenuStrip = null;
+            m_debugMenu.Opening -= DebugMenu_Opening;
+            m_editor.MouseMove -= Editor_DebugMouseMove;
+            m_hoverTimer.Tick -= HoverTimer_Tick;
+            MarginClicked -= Document_DebugMarginClicked;
+            m_hoverTimer.Stop();
+            HideValue();
+            m_provider = null;
+        }
+
+        /// <summary>
+        /// No automation view of the debugging actions is offered.
+        /// </summary>
+        public ICyAutoDbgClient CreateAutomationDbgClientProxy()
+        {
+            return null;
+        }
+
+        #endregion
+
+        #region Debugging actions
+
+        private readonly ContextMenuStrip m_debugMenu = new ContextMenuStrip();
+        private readonly Timer m_hoverTimer = new Timer { Interval = 500 };
+        private Point m_hoverPoint;
+        private Control m_valueControl;
+
+        /// <summary>
+        /// Fills the menu with the actions at the caret's line and for the name at the caret (or
+        /// the selected expression); shown only in a halted session.
+        /// </summary>
+        private void DebugMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            m_debugMenu.Items.Clear();
+            if (m_provider == null || !m_provider.DebuggerReady || m_fileName == null)
+            {
+                e.Cancel = true;
+                return;
+            }
+            string file = m_fileName;
+            int line = CurrentLine;
+            string name = m_editor.SelectionLength > 0 ? m_editor.SelectedText.Trim() : m_editor.SelectedView.GetCurrentWordText();
+            bool variable = m_provider.IsVariable(name);
+            AddDebugItem(m_debugMenu.Items, "Set Breakpoint", m_provider.SetBreakpointIcon, true, () => m_provider.SetBreakpoint(file, line, false));
+            AddDebugItem(m_debugMenu.Items, "Set Temporary Breakpoint", m_provider.SetTempBreakpointIcon, true, () => m_provider.SetBreakpoint(file, line, true));
+            AddDebugItem(m_debugMenu.Items, "Run To Cursor", m_provider.RunToInstrIcon, true, () => m_provider.RunToInstruction(file, line));
+            AddDebugItem(m_debugMenu.Items, "Set Next Instruction", m_provider.SetNextInstrIcon, true, () => m_provider.SetNextInstruction(file, line));
+            m_debugMenu.Items.Add(new ToolStripSeparator());
+            AddDebugItem(m_debugMenu.Items, string.Format("Add Watch '{0}'", name), m_provider.AddWatchIcon, variable, () => m_provider.AddWatch(name));
+            ToolStripMenuItem watchpoints = new ToolStripMenuItem(string.Format("Watchpoint '{0}'", name), DebugIcon(m_provider.WatchpointIcon));
+            watchpoints.Enabled = variable && m_provider.CanAddWatchPoint;
+            AddDebugItem(watchpoints.DropDownItems, "Read", m_provider.WatchpointReadIcon, true, () => m_provider.AddWatchPoint(name, FileAccess.Read));
+            AddDebugItem(watchpoints.DropDownItems, "Write", m_provider.WatchpointWriteIcon, true, () => m_provider.AddWatchPoint(name, FileAccess.Write));
+            AddDebugItem(watchpoints.DropDownItems, "Access", m_provider.WatchpointAccessIcon, true, () => m_provider.AddWatchPoint(name, FileAccess.ReadWrite));
+            m_debugMenu.Items.Add(watchpoints);
+            e.Cancel = false;
+        }
+
+        /// <summary>
+        /// An item that runs the action and reports its error.
+        /// </summary>
+        private void AddDebugItem(ToolStripItemCollection items, string text, CyPair<CyUniqueID, int> icon, bool enabled, Func<CyErr> action)
+        {
+            ToolStripMenuItem item = new ToolStripMenuItem(text, DebugIcon(icon));
+            item.Enabled = enabled;
+            item.Click += delegate
+            {
+                CyErr err = action();
+                if (err.IsNotOk)
+                {
+                    MessageBox.Show(m_framework.Form, err.Message, CyApp.GetCurrentApp().ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            };
+            items.Add(item);
+        }
+
+        /// <summary>
+        /// The image of an icon given as an image strip of the framework and an index into it.
+        /// </summary>
+        private Image DebugIcon(CyPair<CyUniqueID, int> icon)
+        {
+            int offset;
+            return m_framework.ImageStrips.Offset.TryGetValue(icon.First, out offset) ? m_framework.ImageStrips.Images.Images[offset + icon.Second] : null;
+        }
+
+        /// <summary>
+        /// A right-click of a breakpoint mark opens the menu of the breakpoints at its address (or
+        /// of the mark's own breakpoints while they have none).
+        /// </summary>
+        private void Document_DebugMarginClicked(object sender, CyMarginClickedEventArgs e)
+        {
+            if (e.Button != MouseButtons.Right)
+            {
+                return;
+            }
+            List<ICyBreakpoint> breakpoints = new List<ICyBreakpoint>();
+            foreach (ICyMarginIndicator mark in GetIndicatorsAt<ICyMarginIndicator>(e.LineClicked))
+            {
+                ICyBreakpoint breakpoint = mark.DocumentData as ICyBreakpoint;
+                ulong address;
+                if (breakpoint != null)
+                {
+                    ICollection<ICyBreakpoint> atAddress = breakpoint.GetHardwareAddress(out address).IsOk
+                        ? m_provider.GetBreakpointsAt(address) : new ICyBreakpoint[] { breakpoint };
+                    breakpoints.AddRange(atAddress.Where(b => !breakpoints.Contains(b)));
+                }
+            }
+            if (breakpoints.Count > 0)
+            {
+                m_provider.GetBreakpointMenu(breakpoints).Show(Cursor.Position);
+            }
+        }
+
+        private void Editor_DebugMouseMove(object sender, MouseEventArgs e)
+        {
+            if (Math.Abs(e.X - m_hoverPoint.X) + Math.Abs(e.Y - m_hoverPoint.Y) > 4)
+            {
+                HideValue();
+                m_hoverPoint = e.Location;
+                m_hoverTimer.Stop();
+                m_hoverTimer.Start();
+            }
+        }
+
+        /// <summary>
+        /// The mouse rested: in a halted session, the value of the variable under it is shown
+        /// beside it.
+        /// </summary>
+        private void HoverTimer_Tick(object sender, EventArgs e)
+        {
+            m_hoverTimer.Stop();
+            if (m_provider == null || !m_provider.DebuggerReady || m_valueControl != null)
+            {
+                return;
+            }
+            string text = m_editor.Text;
+            int start = m_editor.GetCharIndexFromPosition(m_hoverPoint);
+            int end = start;
+            while (start > 0 && (char.IsLetterOrDigit(text[start - 1]) || text[start - 1] == '_'))
+            {
+                start--;
+            }
+            while (end < text.Length && (char.IsLetterOrDigit(text[end]) || text[end] == '_'))
+            {
+                end++;
+            }
+            string name = text.Substring(start, end - start);
+            string value;
+            ICyIntelliPromptControl control;
+            if (m_provider.IsVariable(name) && m_provider.GetValue(name, out value).IsOk && value != null
+                && m_provider.GetControl(name, out control).IsOk && control is Control)
+            {
+                m_valueControl = (Control)control;
+                m_valueControl.Location = new Point(m_editor.Left + m_hoverPoint.X + 8, m_editor.Top + m_hoverPoint.Y + 16);
+                Controls.Add(m_valueControl);
+                m_valueControl.BringToFront();
+            }
+        }
+
+        private void HideValue()
+        {
+            if (m_valueControl != null)
+            {
+                Controls.Remove(m_valueControl);
+                m_valueControl.Dispose();
+                m_valueControl = null;
             }
         }
 

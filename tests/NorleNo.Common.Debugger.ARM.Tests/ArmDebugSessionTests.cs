@@ -8,6 +8,7 @@ using ActiproSoftware.UIStudio.Dock;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Controls;
 using NorleNo.Common.Debugger.Extensions.Debugger;
+using NorleNo.Common.Debugger.Properties;
 using NorleNo.Common.ProjMgmt;
 using NorleNo.Common.Transport;
 using NorleNo.Common.Transport.PPDeviceIO;
@@ -304,11 +305,11 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             WaitHalted();
             ListView locals = Window<CyLocalsView>().List;
             DataGridView watch = Window<CyWatchView>().Grid;
-            WaitFor(() => Value(locals, "sum") == "0" && Convert.ToString(watch.Rows[0].Cells[1].Value) == "0");
+            WaitFor(() => Value(locals, "sum") == "0x00000000" && Convert.ToString(watch.Rows[0].Cells[1].Value) == "0x00000000");
 
             Command("Step Over");
             WaitHalted();
-            WaitFor(() => Value(locals, "sum") == "1" && Convert.ToString(watch.Rows[0].Cells[1].Value) == "1");
+            WaitFor(() => Value(locals, "sum") == "0x00000001" && Convert.ToString(watch.Rows[0].Cells[1].Value) == "0x00000001");
         }
 
         [Fact]
@@ -441,6 +442,96 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             WaitFor(() => OutputText().Contains("Programming finished."));
             Assert.Equal(CyAutoDbgRunState.UNINITIALIZED, Backend.RunStatus);
             Assert.Equal(0, ProcessesOn(Elf));
+        }
+
+        private static GarneZaSettings Options
+        {
+            get { return CyApp.AquireSettings<GarneZaSettings>(); }
+        }
+
+        private static string Cell(DataGridView grid, int row, int column)
+        {
+            return grid.Rows.Count > row ? Convert.ToString(grid.Rows[row].Cells[column].Value) : null;
+        }
+
+        private CyTextDocument OpenDocument(string file)
+        {
+            CyErr err;
+            return Assert.IsType<CyTextDocument>(m_fwk.DocumentManager.OpenFile(Path.Combine(m_dir, file), out err));
+        }
+
+        [Fact]
+        public void AWatchShowsAnIntegerInTheChosenRadixAndFollowsAChange()
+        {
+            StartSession();
+            Command(CyCommandID.ObtainID("WatchMenu", "1"));
+            DataGridView watch = Window<CyWatchView>().Grid;
+            Window<CyWatchView>().AddWatch("g_origin.y");
+            WaitFor(() => Cell(watch, 0, 1) == "0xfffffffd");
+            try
+            {
+                ((ICyRadixPreference)Options).DefaultRadix = CyAutoDbgRadix.Oct;
+                WaitFor(() => Cell(watch, 0, 1) == "037777777775");
+            }
+            finally
+            {
+                Options.DefaultRadix = CyAutoDbgRadix.Hex;
+            }
+        }
+
+        [Fact]
+        public void AWatchedStructShowsItsMembersAsChildRowsUpToTheOption()
+        {
+            StartSession();
+            Command(CyCommandID.ObtainID("WatchMenu", "1"));
+            DataGridView watch = Window<CyWatchView>().Grid;
+            Window<CyWatchView>().AddWatch("g_origin");
+            WaitFor(() => Cell(watch, 1, 0) == "    x" && Cell(watch, 1, 1) == "0x00000007" && Cell(watch, 2, 0) == "    y" && Cell(watch, 2, 1) == "0xfffffffd");
+            try
+            {
+                Options.ExpandChildren = 1;
+                WaitFor(() => Cell(watch, 1, 0) == "    x" && Cell(watch, 2, 0) != "    y");
+            }
+            finally
+            {
+                Options.ExpandChildren = 100;
+            }
+        }
+
+        [Fact]
+        public void SourcesAreReadOnlyDuringASessionWhenTheOptionSaysSo()
+        {
+            Options.SourceMatch = true;
+            try
+            {
+                CyTextDocument main = OpenDocument("main.c");
+                Assert.False(main.Editor.ReadOnly);
+                StartSession();
+                Assert.True(main.Editor.ReadOnly);
+                Command(STOP);
+                WaitFor(() => Backend.RunStatus == CyAutoDbgRunState.UNINITIALIZED);
+                Assert.False(main.Editor.ReadOnly);
+            }
+            finally
+            {
+                Options.SourceMatch = false;
+            }
+        }
+
+        [Fact]
+        public void RunToCursorFromTheEditorsMenuHaltsAtTheCaretLine()
+        {
+            StartSession();
+            Assert.NotEqual(18, Backend.StoppedLocation.LineNumber);
+            CyTextDocument main = OpenDocument("main.c");
+            main.Editor.Select(main.Editor.GetFirstCharIndexFromLine(17), 0);
+            ContextMenuStrip menu = main.Editor.ContextMenuStrip;
+            menu.Show(main.Editor, new System.Drawing.Point(1, 1));
+            menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Run To Cursor").PerformClick();
+            menu.Close();
+            WaitHalted();
+            Assert.Equal("main.c", Path.GetFileName(Backend.StoppedLocation.FileName));
+            Assert.Equal(18, Backend.StoppedLocation.LineNumber);
         }
     }
 }

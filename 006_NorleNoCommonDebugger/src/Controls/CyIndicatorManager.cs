@@ -10,8 +10,8 @@ namespace NorleNo.Common.Debugger.Controls
 {
     /// <summary>
     /// Shows the file line breakpoints and the line where the target stopped in the margins of
-    /// the open documents. A left click in a margin toggles a breakpoint on the line; a right
-    /// click on a line with breakpoints opens the breakpoint menu for them. When the target halts
+    /// the open documents. A left click in a margin toggles a breakpoint on the line (the
+    /// document itself opens the breakpoint menu of a mark). When the target halts
     /// at a source line, that file opens at the line.
     /// </summary>
     public class CyIndicatorManager : IDisposable
@@ -105,19 +105,6 @@ namespace NorleNo.Common.Debugger.Controls
             if (e.Button == MouseButtons.Left)
             {
                 m_backendWrapper.ToggleBreakpoint(e.Document.CanonicalName, e.LineClicked, false);
-            }
-            else if (e.Button == MouseButtons.Right)
-            {
-                List<CyBreakpoint> bpts = new List<CyBreakpoint>();
-                foreach (CyBreakpointIndicator indicator in e.Document.GetIndicatorsAt<CyBreakpointIndicator>(e.LineClicked))
-                {
-                    bpts.Add(indicator.Breakpoint);
-                }
-                if (bpts.Count > 0)
-                {
-                    m_breakpointMenu.Selected = bpts.ToArray();
-                    m_breakpointMenu.Show(Cursor.Position);
-                }
             }
         }
 

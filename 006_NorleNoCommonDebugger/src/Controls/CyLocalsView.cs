@@ -5,7 +5,8 @@ using NorleNo.Common.Base;
 namespace NorleNo.Common.Debugger.Controls
 {
     /// <summary>
-    /// The locals of the frame the target halted in: name, value and type.
+    /// The locals of the frame the target halted in: name, value and type, the members of a
+    /// struct or array in indented rows below it.
     /// </summary>
     public class CyLocalsView : CyDebugView
     {
@@ -38,7 +39,11 @@ namespace NorleNo.Common.Debugger.Controls
                     {
                         foreach (CyVariableValue var in st.Data)
                         {
-                            m_list.Items.Add(new ListViewItem(new string[] { var.Name, var.Value, var.Type }));
+                            m_list.Items.Add(new ListViewItem(new string[] { var.Name, Format(var.Value, var.Type), var.Type }));
+                            foreach (string[] row in ChildRows(var, "    "))
+                            {
+                                m_list.Items.Add(new ListViewItem(row));
+                            }
                         }
                     }
                 }, null);

@@ -37,7 +37,7 @@ namespace NorleNo.Common.Debugger.Controls
             {
                 foreach (CyVariableValue register in registers)
                 {
-                    m_list.Items.Add(new ListViewItem(new string[] { register.Name, register.Value }));
+                    m_list.Items.Add(new ListViewItem(new string[] { register.Name, Format(register.Value, "unsigned int") }));
                 }
             }
         }

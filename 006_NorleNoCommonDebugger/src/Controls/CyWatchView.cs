@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 
@@ -5,7 +6,8 @@ namespace NorleNo.Common.Debugger.Controls
 {
     /// <summary>
     /// Expressions the user types, each evaluated in the halted target; an expression that does
-    /// not evaluate shows the evaluator's error as its value.
+    /// not evaluate shows the evaluator's error as its value. The members of a struct or array
+    /// follow it in read-only rows.
     /// </summary>
     public class CyWatchView : CyDebugView
     {
@@ -62,17 +64,26 @@ namespace NorleNo.Common.Debugger.Controls
 
         protected override void RefreshView(bool halted)
         {
-            foreach (DataGridViewRow row in m_grid.Rows)
+            foreach (DataGridViewRow row in m_grid.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).ToList())
             {
-                if (!row.IsNewRow)
+                if (row.Tag == null)
                 {
                     Evaluate(row);
+                }
+                else if (((DataGridViewRow)row.Tag).DataGridView == null)
+                {
+                    // The members of a row the user deleted.
+                    m_grid.Rows.Remove(row);
                 }
             }
         }
 
         private void Evaluate(DataGridViewRow row)
         {
+            foreach (DataGridViewRow child in m_grid.Rows.Cast<DataGridViewRow>().Where(r => r.Tag == row).ToList())
+            {
+                m_grid.Rows.Remove(child);
+            }
             string expression = row.Cells[EXPRESSION].Value as string;
             row.Cells[VALUE].Value = null;
             if (string.IsNullOrEmpty(expression) || !IsHalted)
@@ -89,6 +100,18 @@ namespace NorleNo.Common.Debugger.Controls
         private void EvaluateDone(CyCompletedCommandStatus<CyReturnedData, DataGridViewRow> st)
         {
             st.Tag.Cells[VALUE].Value = st.Error.IsOk ? st.Data.Data : st.Error.Message;
+            CyVariableValue variable;
+            if (st.Error.IsOk && m_backendWrapper.GetVariable(st.Data.Expression, -1, out variable).IsOk)
+            {
+                st.Tag.Cells[VALUE].Value = Format(variable.Value, variable.Type);
+                int index = st.Tag.Index;
+                foreach (string[] member in ChildRows(variable, "    "))
+                {
+                    m_grid.Rows.Insert(++index, member[0], member[1]);
+                    m_grid.Rows[index].Tag = st.Tag;
+                    m_grid.Rows[index].ReadOnly = true;
+                }
+            }
         }
     }
 }

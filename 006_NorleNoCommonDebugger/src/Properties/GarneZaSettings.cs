@@ -7,12 +7,13 @@ namespace NorleNo.Common.Debugger.Properties
     /// <summary>
     /// The debugger's general options (Tools > Options), persisted per user through
     /// CyLocalFileSettingsProvider. The property names are the setting names that
-    /// GarneZaGeneralOptionsControl resets.
+    /// GarneZaGeneralOptionsControl resets. The views of values take their radix from it, and
+    /// follow its PropertyChanged.
     /// </summary>
     [SettingsProvider(typeof(CyLocalFileSettingsProvider))]
-    public sealed class GarneZaSettings : CyApplicationSettingsBase
+    public sealed class GarneZaSettings : CyApplicationSettingsBase, ICyRadixPreference
     {
-        /// <summary>Breakpoints match source files by name only, not by path.</summary>
+        /// <summary>Source files are read-only while a debug session runs.</summary>
         [UserScopedSetting]
         [DefaultSettingValue("false")]
         public bool SourceMatch
@@ -61,6 +62,24 @@ namespace NorleNo.Common.Debugger.Properties
         {
             get { return (CyAutoDbgRadix)this["DefaultRadix"]; }
             set { this["DefaultRadix"] = value; }
+        }
+
+        public string DefaultRadixName
+        {
+            get
+            {
+                switch (DefaultRadix)
+                {
+                    case CyAutoDbgRadix.Bin:
+                        return cydebugviewmsg.generic_menu_bin;
+                    case CyAutoDbgRadix.Oct:
+                        return cydebugviewmsg.generic_menu_oct;
+                    case CyAutoDbgRadix.Dec:
+                        return cydebugviewmsg.generic_menu_dec;
+                    default:
+                        return cydebugviewmsg.generic_menu_hex;
+                }
+            }
         }
 
         [UserScopedSetting]

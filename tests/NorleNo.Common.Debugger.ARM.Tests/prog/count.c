@@ -6,3 +6,12 @@ int add_step(int total, int step)
     sum = total + step;
     return sum;
 }
+
+/* A struct the debugger's tests watch. */
+struct point
+{
+    int x;
+    int y;
+};
+
+const struct point g_origin = { 7, -3 };
