@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Base.Controls;
+using NorleNo.Framework.FindReplace;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Framework
@@ -15,7 +16,7 @@ namespace NorleNo.Framework
     /// beside its lines. Lines are numbered from 1, as in CySyntaxEditor.GetTextRange, for the
     /// indicators, CurrentLine, MarginClicked and the "line[,column]" of a CyDocLoc's Info.
     /// </summary>
-    public class CyTextDocument : CyDocumentWindow, ICyLocDocument, ICyMarginIndicatorDocument, ICyCommandTarget
+    public class CyTextDocument : CyDocumentWindow, ICyLocDocument, ICyMarginIndicatorDocument, ICyCommandTarget, ICyFindReplaceDoc
     {
         private const int MarginWidth = 20;
         private static readonly CyCommandID[] m_commandIds = { CyCommandIDs.FileSaveAs, CyCommandIDs.EditUndo, CyCommandIDs.EditRedo,
@@ -438,6 +439,92 @@ namespace NorleNo.Framework
             {
                 m_editor.SelectedView.Selection.SelectAll();
             }
+        }
+
+        #endregion
+
+        #region ICyFindReplaceDoc
+
+        /// <summary>
+        /// Raised when the selection moves.
+        /// </summary>
+        public event EventHandler SelectionInfoChanged
+        {
+            add { m_editor.SelectionChanged += value; }
+            remove { m_editor.SelectionChanged -= value; }
+        }
+
+        string ICyFindReplaceDoc.Name
+        {
+            get { return m_fileName ?? m_shortName; }
+        }
+
+        public bool IsFile
+        {
+            get { return m_fileName != null; }
+        }
+
+        public bool IsReplaceSupported
+        {
+            get { return !m_editor.Document.ReadOnly; }
+        }
+
+        public bool HasAreaSelected
+        {
+            get { return m_editor.SelectionLength > 0; }
+        }
+
+        /// <summary>
+        /// The selection alone, or the text from the caret on and then the text before it (before
+        /// it first, searching backwards); no text is hidden.
+        /// </summary>
+        public IEnumerable<CyFindReplaceBlock> GetBlocksToSearch(bool includeHidden, bool reverse, bool justSelection)
+        {
+            string text = m_editor.Document.Text;
+            int start = m_editor.SelectionStart;
+            if (justSelection)
+            {
+                return new[] { new CyFindReplaceBlock(this, text, start, m_editor.SelectionLength) };
+            }
+            int caret = reverse ? start : start + m_editor.SelectionLength;
+            CyFindReplaceBlock before = new CyFindReplaceBlock(this, text, 0, caret);
+            CyFindReplaceBlock after = new CyFindReplaceBlock(this, text, caret, text.Length - caret);
+            return reverse ? new[] { before, after } : new[] { after, before };
+        }
+
+        /// <summary>
+        /// Replaces the text from the first location to the last in one edit, which Undo takes
+        /// back.
+        /// </summary>
+        public CyErr Replace(IDictionary<object, IList<CyFindReplaceLocation>> locations, string replacement)
+        {
+            List<CyFindReplaceLocation> all = locations.Values.SelectMany(l => l).OrderBy(l => l.Offset).ToList();
+            if (all.Count > 0)
+            {
+                int start = all[0].Offset;
+                int end = all[all.Count - 1].Offset + all[all.Count - 1].Length;
+                string text = CyFindReplaceLocation.ReplaceIn(m_editor.Document.Text, start, end, all, replacement);
+                m_editor.Select(start, end - start);
+                m_editor.SelectedText = text;
+                m_editor.Select(start, text.Length);
+            }
+            return CyErr.OK;
+        }
+
+        public CyRsltOrErr<IList<CyDocLoc>> GetDocLoc(CyFindReplaceBlock block, int startOffset, int len)
+        {
+            return new CyRsltOrErr<IList<CyDocLoc>>(block.GetDocLocs(((ICyFindReplaceDoc)this).Name, startOffset, len));
+        }
+
+        /// <summary>
+        /// Shows the document with the text from the first location to the last selected and in
+        /// view; returns where the selection starts on the screen.
+        /// </summary>
+        public Rectangle DisplayResults(IList<CyDocLoc> docLocs)
+        {
+            ShowDoc(false);
+            GoToLocRange(docLocs[0], docLocs[docLocs.Count - 1]);
+            return new Rectangle(m_editor.PointToScreen(m_editor.GetPositionFromCharIndex(m_editor.SelectionStart)), new Size(1, m_editor.Font.Height));
         }
 
         #endregion

@@ -24,17 +24,17 @@ namespace NorleNo.Framework
             m_framework = framework;
         }
 
-        /// <summary>
-        /// False: the documents offer no find and replace proxy.
-        /// </summary>
         public bool SupportsFindReplace
         {
-            get { return false; }
+            get { return true; }
         }
 
+        /// <summary>
+        /// Searches and changes the file on disk, for a file that is not open.
+        /// </summary>
         public ICyFindReplaceDoc CreateFindReplaceProxyDoc(string canonicalFileName)
         {
-            return null;
+            return new CyTextFindReplaceProxyDoc(m_framework, canonicalFileName);
         }
 
         public string Filter
