@@ -75,6 +75,76 @@ namespace NorleNo.Framework.Tests
             }
         }
 
+        [Fact]
+        public void ReplaceAllChangesTheDocumentInOneEditThatUndoTakesBack()
+        {
+            string text = "int a;\nint ab;\na = a + 1;\n";
+            string path = WriteFile(NewFolder(), "main.c", text);
+            using (NorleNoFramework fwk = FrameworkTests.Start())
+            {
+                CyTextDocument doc = Open(fwk, path);
+                CyFindReplaceQuery query = Query(fwk, "a", CyFindReplaceSearchOptions.MATCH_WHOLE_WORD, CyFindReplaceUseType.LITERAL);
+                query.ReplaceWith = "count";
+                Assert.Equal(3, fwk.FindReplaceManager.Execute(CyFindReplaceOperation.REPLACE_ALL, query));
+                Assert.Equal("int count;\nint ab;\ncount = count + 1;\n", doc.Editor.Document.Text);
+                Assert.Equal("main.c*", doc.TabText);
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.EditUndo));
+                Assert.Equal(text, doc.Editor.Document.Text);
+            }
+        }
+
+        [Fact]
+        public void FindInFilesListsEachMatchOfAFolderAndADoubleClickOpensTheFileAtIt()
+        {
+            string dir = NewFolder();
+            WriteFile(dir, "a.c", "int x;\n");
+            string nested = WriteFile(dir, Path.Combine("sub", "b.h"), "/* x */\nextern int counter;\n");
+            WriteFile(dir, "notes.bin", "int counter;\n");
+            using (NorleNoFramework fwk = FrameworkTests.Start())
+            {
+                CyApp.AquireSettings<CyFindReplaceSettings>().ShowInfoMessages = false;
+                CyFindReplaceQuery query = Query(fwk, "counter", CyFindReplaceSearchOptions.SEARCH_SUB_FOLDERS, CyFindReplaceUseType.LITERAL);
+                query.Scope = fwk.FindReplaceManager.CreateFolderScope(dir, true);
+                query.ResultOptions = CyFindReplaceResultOptions.RESULT_WINDOW_2;
+                Assert.Equal(1, fwk.FindReplaceManager.Execute(CyFindReplaceOperation.FIND_ALL, query));
+
+                CyFindResultsToolWindow window = (CyFindResultsToolWindow)fwk.FindReplaceManager.GetResultsWindow(CyFindReplaceResultOptions.RESULT_WINDOW_2);
+                Assert.True(window.Active);
+                Assert.Equal(new[] { "Find all \"counter\", Subfolders, \"" + dir + "\"",
+                                     nested + "(2,12): extern int counter;",
+                                     "Total found: 1    Matching files: 1    Total files searched: 2" }, window.Lines);
+
+                ActiproSoftware.SyntaxEditor.SyntaxEditor pane = window.Controls.OfType<ActiproSoftware.SyntaxEditor.SyntaxEditor>().Single();
+                pane.Caret.Offset = pane.GetFirstCharIndexFromLine(1) + 3;
+                typeof(Control).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(pane, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
+                CyTextDocument doc = (CyTextDocument)fwk.SelectedDocument;
+                Assert.Equal(nested, doc.CanonicalName);
+                Assert.Equal("counter", doc.Editor.SelectedText);
+                Assert.Equal(2, doc.CurrentLine);
+            }
+        }
+
+        [Fact]
+        public void MatchesFollowCaseWholeWordWildcardsAndRegularExpressions()
+        {
+            string path = WriteFile(NewFolder(), "notes.txt", "Led led1 LED_on led\nled2 lead 42\n");
+            using (NorleNoFramework fwk = FrameworkTests.Start())
+            {
+                Open(fwk, path);
+                Func<string, CyFindReplaceSearchOptions, CyFindReplaceUseType, string[]> find = (what, options, useType) =>
+                    fwk.FindReplaceManager.FindAll(Query(fwk, what, options, useType)).Select(l => l.Block.Text.Substring(l.Offset, l.Length)).ToArray();
+                Assert.Equal(new[] { "Led", "led", "LED", "led", "led" }, find("led", CyFindReplaceSearchOptions.NONE, CyFindReplaceUseType.LITERAL));
+                Assert.Equal(new[] { "led", "led", "led" }, find("led", CyFindReplaceSearchOptions.MATCH_CASE, CyFindReplaceUseType.LITERAL));
+                Assert.Equal(new[] { "Led", "led" }, find("led", CyFindReplaceSearchOptions.MATCH_WHOLE_WORD, CyFindReplaceUseType.LITERAL));
+                Assert.Equal(new[] { "led1", "led2" }, find("l?d#", CyFindReplaceSearchOptions.MATCH_CASE, CyFindReplaceUseType.WILDCARD));
+                Assert.Equal(new[] { "LED_on" }, find("[!l]ED*n", CyFindReplaceSearchOptions.MATCH_CASE, CyFindReplaceUseType.WILDCARD));
+                Assert.Equal(new[] { "Led", "led2" }, find(@"^l\w+", CyFindReplaceSearchOptions.NONE, CyFindReplaceUseType.REGEX));
+                Assert.Equal(new[] { "led1", "led2" }, find(@"led\d", CyFindReplaceSearchOptions.MATCH_CASE, CyFindReplaceUseType.REGEX));
+                Assert.Equal(new string[0], find(@"led\d", CyFindReplaceSearchOptions.MATCH_CASE, CyFindReplaceUseType.LITERAL));
+            }
+        }
+
         private static Button FindButton(Control parent, string text)
         {
             foreach (Control c in parent.Controls)

@@ -1,8 +1,10 @@
 // Stand-in for the syntax editor control, built on a WinForms RichTextBox: the text lives in a
 // Document kept in step with the box, with views, selection, caret, a member-list popup and
 // margin/renderer options. A line that the document's language gives a style is shown in its
-// colour.
+// colour. Undo and Redo step through the texts of the edits made in the box (the box's own undo
+// loses text when a selection is replaced), not through the document's own changes.
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 
 namespace ActiproSoftware.SyntaxEditor
@@ -13,6 +15,10 @@ namespace ActiproSoftware.SyntaxEditor
         private bool m_syncing;
         private int m_clicks;
         private DateTime m_lastClick;
+        private readonly Stack<string> m_undo = new Stack<string>();
+        private readonly Stack<string> m_redo = new Stack<string>();
+        private string m_lastText = string.Empty;
+        private bool m_undoing;
 
         public SyntaxEditor()
         {
@@ -124,7 +130,57 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 m_document.SetText(base.Text, false);
             }
+            if (!m_syncing && !m_undoing && base.Text != m_lastText)
+            {
+                m_undo.Push(m_lastText);
+                m_redo.Clear();
+            }
+            m_lastText = base.Text;
             base.OnTextChanged(e);
+        }
+
+        public new bool CanUndo
+        {
+            get { return m_undo.Count > 0; }
+        }
+
+        public new bool CanRedo
+        {
+            get { return m_redo.Count > 0; }
+        }
+
+        public new void Undo()
+        {
+            if (CanUndo)
+            {
+                m_redo.Push(base.Text);
+                Restore(m_undo.Pop());
+            }
+        }
+
+        public new void Redo()
+        {
+            if (CanRedo)
+            {
+                m_undo.Push(base.Text);
+                Restore(m_redo.Pop());
+            }
+        }
+
+        public new void ClearUndo()
+        {
+            m_undo.Clear();
+            m_redo.Clear();
+            base.ClearUndo();
+        }
+
+        private void Restore(string text)
+        {
+            int caret = SelectionStart;
+            m_undoing = true;
+            base.Text = text;
+            m_undoing = false;
+            Select(Math.Min(caret, TextLength), 0);
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
