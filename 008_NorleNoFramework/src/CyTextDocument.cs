@@ -475,8 +475,8 @@ namespace NorleNo.Framework
         }
 
         /// <summary>
-        /// The selection alone, or the text from the caret on and then the text before it (before
-        /// it first, searching backwards); no text is hidden.
+        /// The selection alone, or the text after the caret (before it, searching backwards) and
+        /// then the whole text, to wrap round; no text is hidden.
         /// </summary>
         public IEnumerable<CyFindReplaceBlock> GetBlocksToSearch(bool includeHidden, bool reverse, bool justSelection)
         {
@@ -487,9 +487,8 @@ namespace NorleNo.Framework
                 return new[] { new CyFindReplaceBlock(this, text, start, m_editor.SelectionLength) };
             }
             int caret = reverse ? start : start + m_editor.SelectionLength;
-            CyFindReplaceBlock before = new CyFindReplaceBlock(this, text, 0, caret);
-            CyFindReplaceBlock after = new CyFindReplaceBlock(this, text, caret, text.Length - caret);
-            return reverse ? new[] { before, after } : new[] { after, before };
+            return new[] { reverse ? new CyFindReplaceBlock(this, text, 0, caret) : new CyFindReplaceBlock(this, text, caret, text.Length - caret),
+                           new CyFindReplaceBlock(this, text, 0, text.Length) };
         }
 
         /// <summary>
@@ -522,6 +521,8 @@ namespace NorleNo.Framework
         /// </summary>
         public Rectangle DisplayResults(IList<CyDocLoc> docLocs)
         {
+            // The selection stays shown while the find window has the focus.
+            m_editor.HideSelection = false;
             ShowDoc(false);
             GoToLocRange(docLocs[0], docLocs[docLocs.Count - 1]);
             return new Rectangle(m_editor.PointToScreen(m_editor.GetPositionFromCharIndex(m_editor.SelectionStart)), new Size(1, m_editor.Font.Height));

@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
 using NorleNo.Framework;
+using NorleNo.Framework.FindReplace;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Common.ProjMgmt
@@ -85,6 +87,10 @@ namespace NorleNo.Common.ProjMgmt
             }
 
             framework.RegisterEditorFactory(new CyPrjMgmtFileFactory(this));
+            framework.FindReplaceManager.AddScope(new CyFindReplaceScope("Project", "Current Project", true, false,
+                state => CurrentWrkspc != null,
+                () => CurrentWrkspc == null ? new ICyFindReplaceDoc[0] :
+                      CurrentWrkspc.CurrentProject.Items.Select(i => framework.FindReplaceManager.GetDocument(i.VirtualName)).Where(d => d != null)));
             // The framework's own drop handler leaves project files to the project manager.
             framework.Form.DragDrop += FormDragDrop;
         }

@@ -14,10 +14,10 @@ namespace NorleNo.Framework.FindReplace
     {
         private readonly CyFindReplaceMgr m_mgr;
         private readonly RadioButton[] m_states;
-        private readonly ComboBox m_findWhat = new ComboBox { Width = 380 };
+        private readonly ComboBox m_findWhat = new ComboBox { Width = 300 };
         private readonly Label m_replaceLabel = new Label { Text = "Re&place with:", AutoSize = true };
-        private readonly ComboBox m_replaceWith = new ComboBox { Width = 380 };
-        private readonly ComboBox m_lookIn = new ComboBox { Width = 340 };
+        private readonly ComboBox m_replaceWith = new ComboBox { Width = 300 };
+        private readonly ComboBox m_lookIn = new ComboBox { Width = 264 };
         private readonly Button m_browse = new Button { Text = "...", Width = 32 };
         private readonly CheckBox m_subFolders = new CheckBox { Text = "Include sub-fol&ders", AutoSize = true, Checked = true };
         private readonly CheckBox m_matchCase = new CheckBox { Text = "Match &case", AutoSize = true };
@@ -42,7 +42,7 @@ namespace NorleNo.Framework.FindReplace
             Text = "Find and Replace";
             FormBorderStyle = FormBorderStyle.FixedToolWindow;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.Manual;
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             KeyPreview = true;
@@ -107,7 +107,8 @@ namespace NorleNo.Framework.FindReplace
             ICyFindReplaceScope scope = m_lookIn.Items.Cast<ICyFindReplaceScope>().FirstOrDefault(s => s.DisplayName == lookIn);
             if (scope != null || !inFiles || !Directory.Exists(lookIn))
             {
-                m_lookIn.SelectedItem = scope ?? m_lookIn.Items.Cast<object>().FirstOrDefault();
+                // Files are looked for in the widest scope at first: the project's, when open.
+                m_lookIn.SelectedItem = scope ?? (inFiles ? m_lookIn.Items.Cast<object>().LastOrDefault() : m_lookIn.Items.Cast<object>().FirstOrDefault());
             }
             if (!string.IsNullOrEmpty(findWhat))
             {
@@ -116,6 +117,8 @@ namespace NorleNo.Framework.FindReplace
             if (!Visible)
             {
                 Show();
+                // At the main window's top right, off the start of the text.
+                Location = new System.Drawing.Point(Owner.Right - Width - 24, Owner.Top + 96);
             }
             Activate();
             m_findWhat.Focus();

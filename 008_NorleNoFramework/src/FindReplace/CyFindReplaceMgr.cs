@@ -274,7 +274,7 @@ namespace NorleNo.Framework.FindReplace
             for (int i = 1; i < docs.Count; i++)
             {
                 ICyFindReplaceDoc doc = docs[(current + (reverse ? docs.Count - i : i)) % docs.Count];
-                order = order.Concat(doc.GetBlocksToSearch(hidden, reverse, false).OrderBy(b => reverse ? -b.StartOffset : b.StartOffset));
+                order = order.Concat(doc.GetBlocksToSearch(hidden, reverse, false).OrderByDescending(b => b.Length).Take(1));
             }
             foreach (CyFindReplaceBlock block in order.Concat(blocks.Skip(1)))
             {
@@ -296,10 +296,18 @@ namespace NorleNo.Framework.FindReplace
             return query.Scope.GetDocuments().SelectMany(d => FindAll(regex, query, d)).ToList();
         }
 
+        /// <summary>
+        /// The matches in the stretch of the document's text that its blocks cover.
+        /// </summary>
         private static List<CyFindReplaceLocation> FindAll(Regex regex, CyFindReplaceQuery query, ICyFindReplaceDoc doc)
         {
-            return doc.GetBlocksToSearch(query.HasOption(CyFindReplaceSearchOptions.SEARCH_HIDDEN_TEXT), false, false)
-                      .OrderBy(b => b.StartOffset).SelectMany(b => Find(regex, query.UseType, b)).ToList();
+            List<CyFindReplaceBlock> blocks = doc.GetBlocksToSearch(query.HasOption(CyFindReplaceSearchOptions.SEARCH_HIDDEN_TEXT), false, false).ToList();
+            if (blocks.Count == 0)
+            {
+                return new List<CyFindReplaceLocation>();
+            }
+            int start = blocks.Min(b => b.StartOffset);
+            return Find(regex, query.UseType, new CyFindReplaceBlock(doc, blocks[0].Text, start, blocks.Max(b => b.StartOffset + b.Length) - start));
         }
 
         private static List<CyFindReplaceLocation> Find(Regex regex, CyFindReplaceUseType useType, CyFindReplaceBlock block)

@@ -12,7 +12,8 @@ namespace NorleNo.Framework.FindReplace
         private readonly Func<IEnumerable<ICyFindReplaceDoc>> m_getDocuments;
         private readonly Func<CyFindReplaceState, bool> m_isValid;
 
-        public event EventHandler Changed;
+        // The documents are asked for at each search, so no change needs telling.
+        public event EventHandler Changed { add { } remove { } }
 
         public CyFindReplaceScope(string key, string displayName, bool multiFile, bool subFolders,
                                   Func<CyFindReplaceState, bool> isValid, Func<IEnumerable<ICyFindReplaceDoc>> getDocuments)
@@ -41,17 +42,6 @@ namespace NorleNo.Framework.FindReplace
         public IEnumerable<ICyFindReplaceDoc> GetDocuments()
         {
             return m_getDocuments();
-        }
-
-        /// <summary>
-        /// Tells the users of the scope that its documents have changed.
-        /// </summary>
-        public void OnChanged()
-        {
-            if (Changed != null)
-            {
-                Changed(this, EventArgs.Empty);
-            }
         }
 
         /// <summary>
