@@ -183,6 +183,29 @@ namespace ActiproSoftware.SyntaxEditor
             Select(Math.Min(caret, TextLength), 0);
         }
 
+        /// <summary>
+        /// Ctrl+Z and Ctrl+Y step through the same undo as Undo and Redo, not the box's own.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (keyData == (Keys.Control | Keys.Z) || keyData == (Keys.Control | Keys.Y))
+            {
+                if (!ReadOnly)
+                {
+                    if (keyData == (Keys.Control | Keys.Z))
+                    {
+                        Undo();
+                    }
+                    else
+                    {
+                        Redo();
+                    }
+                }
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             if (IntelliPrompt.MemberList.Visible && (e.KeyCode == Keys.Up || e.KeyCode == Keys.Down))
