@@ -1,12 +1,21 @@
 using System;
+using NorleNo.JalneMex;
 
 namespace NorleNo.Framework
 {
     /// <summary>
-    /// The application as the automation client sees it.
+    /// The application as the automation client sees it: the object handed to a plug-in's
+    /// Initialize and Execute.
     /// </summary>
-    public class CyAutoApp
+    public class CyAutoApp : ICyAutoApp, ICyAutoAppInit
     {
+        private readonly NorleNoFramework m_framework;
+
+        public CyAutoApp(NorleNoFramework framework)
+        {
+            m_framework = framework;
+        }
+
         /// <summary>
         /// True once the program has loaded its plug-ins and can take automation requests.
         /// </summary>
@@ -18,6 +27,40 @@ namespace NorleNo.Framework
         {
             IsReadyForAutomation = true;
             ReadyForAutomation?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The debugger's services, set by the debugger plug-in once it is loaded.
+        /// </summary>
+        public IGarneZaProvider DebuggerProvider { get; set; }
+
+        /// <summary>
+        /// Gives the debug target selected in the debugger, or null; set by the debugger plug-in.
+        /// </summary>
+        public Func<ICyAutoDbgTarget> SelectedDebugTargetSource { get; set; }
+
+        public ICyAutoFwkDocMgr DocumentManager
+        {
+            get { return new CyAutoFwkDocMgr(m_framework); }
+        }
+
+        public ICyAutoFwkOutputWindow OutputWindow
+        {
+            get
+            {
+                CyOutputPlugin output = CyOutputPlugin.GetAppPlugin();
+                return output == null ? null : new CyAutoFwkOutputWindow(output.OutputWindow);
+            }
+        }
+
+        public ICyAutoDbgClient DebuggerClient
+        {
+            get { return DebuggerProvider == null ? null : new CyAutoDbgClient(m_framework, DebuggerProvider); }
+        }
+
+        public ICyAutoDbgTarget SelectedDebugTarget
+        {
+            get { return SelectedDebugTargetSource == null ? null : SelectedDebugTargetSource(); }
         }
     }
 }

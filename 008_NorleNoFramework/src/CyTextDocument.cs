@@ -230,11 +230,11 @@ namespace NorleNo.Framework
         }
 
         /// <summary>
-        /// No automation view of the text is offered.
+        /// The automation face of the document.
         /// </summary>
         public ICyAutoFwkDoc CreateAutomationProxy()
         {
-            return null;
+            return new CyAutoFwkTextDoc(this);
         }
 
         #endregion

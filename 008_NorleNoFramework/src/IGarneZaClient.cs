@@ -1,5 +1,6 @@
 using System.Xml.Serialization;
 using NorleNo.Common.Base;
+using NorleNo.JalneMex;
 
 namespace NorleNo.Framework {
     /// <summary>

@@ -66,5 +66,20 @@ namespace NorleNo.Framework
             return msgMgr.ShowMsg("fmk", "ErrorSavingFile", msgFull, msg, localizedDesc, null, CyStsMsgLevel.LEVEL_0,
                                   CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc);
         }
+
+        public static CyStsMsgDisp.CyDialogResult AutomationFailed(CyStsMsgMgr msgMgr, string file, string details)
+        {
+            const string summary = "Automation with \"{0}\" failed: {1}";
+            const string desc = "The automation data file given with -.automator names a plug-in assembly, whose automation plug-ins run once the program is ready. The details tell what went wrong.";
+
+            string localizedSummary = msgMgr.GetLocalizedSummary("fmk", "AutomationFailed", summary);
+            string localizedDesc = msgMgr.GetLocalizedDesc("fmk", "AutomationFailed", desc);
+            string msg = string.Format(localizedSummary, file, details);
+
+            CyDocLoc docLoc;
+            string msgFull = msgMgr.CyFormatMsg(out docLoc, "fmk", "AutomationFailed", CyStsMsgFormat.APPLICATION, msg);
+            return msgMgr.ShowMsg("fmk", "AutomationFailed", msgFull, msg, localizedDesc, null, CyStsMsgLevel.LEVEL_0,
+                                  CyStsMsgType.ERROR, CyStsMsgResult.OK, docLoc);
+        }
     }
 }

@@ -1,6 +1,4 @@
-using NorleNo.JalneMex;
-
-namespace NorleNo.Framework {
+namespace NorleNo.JalneMex {
     /// <summary>
     /// Debugger commands exposed to automation; each returns an automation error status.
     /// </summary>
