@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.JalneMex;
@@ -18,6 +19,7 @@ namespace NorleNo.Framework
     {
         private readonly NorleNoFramework m_framework;
         private readonly CyAutoApp m_app;
+        private Thread m_mainThread;
 
         public CyAutoHost(NorleNoFramework framework)
         {
@@ -36,11 +38,20 @@ namespace NorleNo.Framework
         {
             AutomationDataFile = dataFilePath;
             CyApp.CurrentMsgMgr.WriteLine("Automation data file: {0}", dataFilePath);
+            m_mainThread = Thread.CurrentThread;
             Application.Idle += RunAutomation;
         }
 
+        /// <summary>
+        /// Runs the plug-ins when the main window's thread is idle; the splash screen's thread is
+        /// idle too, and is passed over.
+        /// </summary>
         private void RunAutomation(object sender, EventArgs e)
         {
+            if (Thread.CurrentThread != m_mainThread)
+            {
+                return;
+            }
             Application.Idle -= RunAutomation;
             CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
             string dataFile = AutomationDataFile;
