@@ -9,7 +9,8 @@ namespace NorleNo.JalneMex
         ICyAutoFwkDocMgr DocumentManager { get; }
         ICyAutoFwkOutputWindow OutputWindow { get; }
         /// <summary>
-        /// Acts on the caret line of the active document in a halted debug session.
+        /// The debugging actions at the caret line of the active document, in a halted debug
+        /// session; null when the active document takes no debugging actions.
         /// </summary>
         ICyAutoDbgClient DebuggerClient { get; }
         ICyAutoDbgTarget SelectedDebugTarget { get; }

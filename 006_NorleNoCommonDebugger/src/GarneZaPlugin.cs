@@ -197,7 +197,6 @@ namespace NorleNo.Common.Debugger
             DebugInterfaceMgr = new CyInterfaceMgr(HardwareManager, BackendWrapper, m_framework, DebugMessageMgr, m_backendLock);
             DebuggerProvider = new GarneZaProvider(BackendWrapper, m_framework, DebugMessageMgr, DebugInterfaceMgr, m_backendLock);
             ProjectData = new CyProjectDebugData(HandleProjectChanged, DebuggerProvider);
-            m_framework.AutomationApp.DebuggerProvider = DebuggerProvider;
             m_framework.AutomationApp.SelectedDebugTargetSource = () => HardwareManager.SelectedTarget == null ? null : HardwareManager.SelectedTarget.CreateAutomationProxy();
             foreach (Type type in FindTypes(typeof(ICyTargetProvider)))
             {

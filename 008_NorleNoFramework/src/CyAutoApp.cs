@@ -30,11 +30,6 @@ namespace NorleNo.Framework
         }
 
         /// <summary>
-        /// The debugger's services, set by the debugger plug-in once it is loaded.
-        /// </summary>
-        public IGarneZaProvider DebuggerProvider { get; set; }
-
-        /// <summary>
         /// Gives the debug target selected in the debugger, or null; set by the debugger plug-in.
         /// </summary>
         public Func<ICyAutoDbgTarget> SelectedDebugTargetSource { get; set; }
@@ -55,7 +50,11 @@ namespace NorleNo.Framework
 
         public ICyAutoDbgClient DebuggerClient
         {
-            get { return DebuggerProvider == null ? null : new CyAutoDbgClient(m_framework, DebuggerProvider); }
+            get
+            {
+                IGarneZaClient client = m_framework.DocumentManager.GetSelectedDocument() as IGarneZaClient;
+                return client == null ? null : client.CreateAutomationDbgClientProxy();
+            }
         }
 
         public ICyAutoDbgTarget SelectedDebugTarget

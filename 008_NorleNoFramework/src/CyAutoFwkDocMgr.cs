@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
+using NorleNo.Framework.FindReplace;
 using NorleNo.JalneMex;
 
 namespace NorleNo.Framework
@@ -92,11 +93,46 @@ namespace NorleNo.Framework
             return ToAutoErr(m_framework.CloseAllExcept(keep));
         }
 
+        /// <summary>
+        /// A search through the Find and Replace engine, in the scope of <paramref name="src"/>
+        /// that is open now; refused when there is none, or for an empty or invalid search text.
+        /// </summary>
         public CyAutoErr FindReplace(CyAutoFwkFindLookIn src, CyAutoFwkFindInfo info, out ICyAutoFwkFindEngine engine)
         {
-            // TODO find-replace engine
             engine = null;
-            return new CyAutoErr(new NotImplementedException("Find and Replace is not open to automation yet."));
+            CyFindReplaceMgr mgr = m_framework.FindReplaceManager;
+            ICyFindReplaceScope scope = src == CyAutoFwkFindLookIn.Folder ? mgr.CreateFolderScope(info.Folder ?? string.Empty, info.IncludeSubFolders)
+                                                                          : mgr.Scopes.FirstOrDefault(s => s.Key == src.ToString());
+            if (scope == null || !scope.IsValid(CyFindReplaceState.FIND_IN_FILES))
+            {
+                return new CyAutoErr(new InvalidOperationException("There is nothing to search in " + src + "."));
+            }
+            CyFindReplaceQuery query = new CyFindReplaceQuery
+            {
+                FindWhat = info.FindWhat,
+                ReplaceWith = info.ReplaceWith,
+                Options = (info.MatchCase ? CyFindReplaceSearchOptions.MATCH_CASE : 0) |
+                          (info.MatchWholeWord ? CyFindReplaceSearchOptions.MATCH_WHOLE_WORD : 0) |
+                          (info.SearchUp ? CyFindReplaceSearchOptions.SEARCH_BACKWARDS : 0) |
+                          (info.IncludeSubFolders ? CyFindReplaceSearchOptions.SEARCH_SUB_FOLDERS : 0),
+                UseType = info.UseRegularExpressions ? CyFindReplaceUseType.REGEX :
+                          info.UseWildcards ? CyFindReplaceUseType.WILDCARD : CyFindReplaceUseType.LITERAL,
+                Scope = scope,
+            };
+            try
+            {
+                if (string.IsNullOrEmpty(info.FindWhat))
+                {
+                    throw new ArgumentException("The search text is empty.");
+                }
+                query.CreateRegex();
+            }
+            catch (ArgumentException ex)
+            {
+                return new CyAutoErr(ex);
+            }
+            engine = new CyAutoFwkFindEngine(mgr, query);
+            return CyAutoErr.Ok;
         }
 
         public CyAutoErr ShowHelp(string helpFilePath, string topic)

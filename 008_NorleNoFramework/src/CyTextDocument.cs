@@ -482,11 +482,11 @@ namespace NorleNo.Framework
         }
 
         /// <summary>
-        /// No automation view of the debugging actions is offered.
+        /// The automation view of the debugging actions at the caret; null with no debugger attached.
         /// </summary>
         public ICyAutoDbgClient CreateAutomationDbgClientProxy()
         {
-            return null;
+            return m_provider == null ? null : new CyAutoDbgClient(m_framework, m_provider);
         }
 
         #endregion

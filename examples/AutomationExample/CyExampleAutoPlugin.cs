@@ -52,8 +52,8 @@ namespace AutomationExample
             // Run to cursor is refused until the session halts at main.
             WaitFor(() =>
             {
-                ICyAutoDbgClient client = app.DebuggerClient;
                 doc.Activate();
+                ICyAutoDbgClient client = app.DebuggerClient;
                 doc.AsTextDocument.SetCursorPosition(LoopLine, 0);
                 CyAutoErr result = client.RunToCursor();
                 return result.IsOk ? result : null;

@@ -14,6 +14,7 @@ namespace NorleNo.Framework.Tests
     /// </summary>
     public class AutomationTests
     {
+        internal static List<string> m_replaced;
         internal static readonly string m_sourceFile = Path.Combine(Path.GetTempPath(), "NorleNo.Framework.Tests", "auto.c");
 
         /// <summary>
@@ -36,7 +37,8 @@ namespace NorleNo.Framework.Tests
             {
                 // The program runs the plug-in once its message loop is idle.
                 Application.RaiseIdle(EventArgs.Empty);
-                Assert.Equal("// edited\nint main(void)\n{\n}\n", File.ReadAllText(m_sourceFile));
+                Assert.Equal("// edited\nint start(void)\n{\n}\n", File.ReadAllText(m_sourceFile));
+                Assert.Equal(new[] { m_sourceFile + "(2,5): int main(void)" }, m_replaced);
                 Assert.Equal(new[] { m_sourceFile }, fwk.GetOpenFileNames());
             }
         }
@@ -69,7 +71,8 @@ namespace NorleNo.Framework.Tests
     }
 
     /// <summary>
-    /// The automation plug-in of the tests: puts a comment line at the top of a source file.
+    /// The automation plug-in of the tests: puts a comment line at the top of a source file and
+    /// renames main with Replace All.
     /// </summary>
     public class CyEditingAutoPlugin : ICyAutoPlugin
     {
@@ -83,6 +86,12 @@ namespace NorleNo.Framework.Tests
             app.DocumentManager.Open(AutomationTests.m_sourceFile, out doc);
             doc.AsTextDocument.SetCursorPosition(0, 0);
             doc.AsTextDocument.InsertTextAtCursor("// edited\n");
+            ICyAutoFwkFindEngine engine;
+            List<string> replaced;
+            app.DocumentManager.FindReplace(CyAutoFwkFindLookIn.CurrentDocument,
+                new CyAutoFwkFindInfo { FindWhat = "main", ReplaceWith = "start", MatchWholeWord = true }, out engine);
+            engine.ReplaceAll(out replaced);
+            AutomationTests.m_replaced = replaced;
             doc.Save();
         }
 

@@ -326,7 +326,7 @@ namespace NorleNo.Framework.FindReplace
         /// <summary>
         /// Replaces the selection of the current document when it is a match.
         /// </summary>
-        private int ReplaceSelection(CyFindReplaceQuery query)
+        internal int ReplaceSelection(CyFindReplaceQuery query)
         {
             ICyFindReplaceDoc doc = m_framework.SelectedDocument as ICyFindReplaceDoc;
             if (doc == null || !doc.HasAreaSelected || !doc.IsReplaceSupported)
@@ -342,7 +342,7 @@ namespace NorleNo.Framework.FindReplace
             return ReplaceResult(doc, new[] { match }, query.ReplaceWith, false).IsOk ? 1 : 0;
         }
 
-        private int ReplaceAll(CyFindReplaceQuery query)
+        internal int ReplaceAll(CyFindReplaceQuery query)
         {
             int count = 0;
             foreach (IGrouping<ICyFindReplaceDoc, CyFindReplaceLocation> doc in FindAll(query).GroupBy(l => l.Document))
