@@ -200,14 +200,14 @@ namespace NorleNo.Common.Debugger
                             }
 
                             // The device filter applies only with a project open and a device
-                            // selected; otherwise every supported target is listed. Only Family or
-                            // DeviceRev matches pass.
+                            // selected; otherwise every supported target is listed. Only compatible
+                            // or exact matches pass.
                             if (GarneZaPlugin.GetAppPlugin().ProjectData != null)
                             {
                                 if (m_hwMgr.SelectedDevice != null)
                                 {
-                                    if (m_hwMgr.IdMatch(m_hwMgr.SelectedDevice, target) != NorleNo.Common.Db.DeviceDb.Catalog.CyIdMatchType.Family &&
-                                        m_hwMgr.IdMatch(m_hwMgr.SelectedDevice, target) != NorleNo.Common.Db.DeviceDb.Catalog.CyIdMatchType.DeviceRev)
+                                    if (m_hwMgr.IdMatch(m_hwMgr.SelectedDevice, target) != NorleNo.Common.Db.DeviceDb.Catalog.CyIdMatchType.CompatibleMatch &&
+                                        m_hwMgr.IdMatch(m_hwMgr.SelectedDevice, target) != NorleNo.Common.Db.DeviceDb.Catalog.CyIdMatchType.ExactMatch)
                                     {
                                         continue;
                                     }

@@ -30,6 +30,7 @@ namespace NorleNo.Common.Debugger
         private ICySupportedTarget m_target;
         private CyAutoDbgRunState m_runStatus = CyAutoDbgRunState.NONE;
         private bool m_willRun;
+        private bool m_attached;
         private CyDebugState m_pendingState = CyDebugState.DEBUG_CONTINUE;
         private CyReturnedBreakPoint m_stoppedLocation;
         private CyCallStack[] m_stack = new CyCallStack[0];
@@ -219,7 +220,8 @@ namespace NorleNo.Common.Debugger
 
         /// <summary>
         /// Starts the debug server and GDB on the project's debug file and places the breakpoints.
-        /// The target stays halted at reset (INITIALIZED) until Run.
+        /// The target stays halted (INITIALIZED) until Run: at reset, or, when attaching (not
+        /// reprogrammed), where its program was.
         /// </summary>
         public CyErr StartSession(ICySupportedTarget target, bool reprogrammed)
         {
@@ -238,7 +240,7 @@ namespace NorleNo.Common.Debugger
                 return new CyErr("The debug file {0} does not exist.", debugFile);
             }
             string remote;
-            CyErr err = m_backend.StartServer(debugFile, out remote);
+            CyErr err = m_backend.StartServer(debugFile, !reprogrammed, out remote);
             if (err.IsOk)
             {
                 err = m_backend.StartSession(debugFile, remote);
@@ -251,6 +253,7 @@ namespace NorleNo.Common.Debugger
             m_target = target;
             DebugFile = debugFile;
             m_willRun = false;
+            m_attached = !reprogrammed;
             m_stoppedLocation = null;
             m_stack = new CyCallStack[0];
             m_runStatus = CyAutoDbgRunState.INITIALIZED;
@@ -310,7 +313,7 @@ namespace NorleNo.Common.Debugger
 
         /// <summary>
         /// The first run of the session, as far as the Run To setting says: main, the first
-        /// breakpoint, or not at all (the reset vector).
+        /// breakpoint, or not at all (the reset vector). An attached program runs on.
         /// </summary>
         public CyErr Run()
         {
@@ -318,7 +321,7 @@ namespace NorleNo.Common.Debugger
             {
                 return new CyErr("The debug session has started already.");
             }
-            CyRunDebugTill runTo = Settings.RunTo;
+            CyRunDebugTill runTo = m_attached ? CyRunDebugTill.FIRST_BREAKPOINT : Settings.RunTo;
             if (runTo == CyRunDebugTill.RESET_VECTOR)
             {
                 return ReadStopLocation();

@@ -1105,6 +1105,10 @@ namespace NorleNo.Common.Debugger
 
                 if (err.IsNotOk || !sessionstarted)
                 {
+                    if (err.IsNotOk)
+                    {
+                        dbg.ProgrammingDeviceFailed(m_msgMgr, err.Message);
+                    }
                     // Only a debug start creates the "debugging" status message, so only that path
                     // clears it on failure.
                     if (run && m_statusbarDebug != null)

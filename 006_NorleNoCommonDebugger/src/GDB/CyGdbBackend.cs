@@ -109,9 +109,10 @@ namespace NorleNo.Common.Debugger.GDB
 
         /// <summary>
         /// Starts the debug server on the debug file, listening on a free loopback port, and gives
-        /// the target GDB connects to ("localhost:PORT").
+        /// the target GDB connects to ("localhost:PORT"). The server holds the chip at reset, or,
+        /// for an attach, lets its program run on ("attach" as the third argument).
         /// </summary>
-        public CyErr StartServer(String debugFile, out String remoteTarget)
+        public CyErr StartServer(String debugFile, bool attach, out String remoteTarget)
         {
             remoteTarget = null;
             String exe = GetExePath(CyGdbDebuggerExe.GDB_SERVER);
@@ -127,7 +128,7 @@ namespace NorleNo.Common.Debugger.GDB
             StopServer();
             try
             {
-                ProcessStartInfo info = new ProcessStartInfo(exe, String.Format("\"{0}\" {1}", debugFile, port))
+                ProcessStartInfo info = new ProcessStartInfo(exe, String.Format("\"{0}\" {1}{2}", debugFile, port, attach ? " attach" : String.Empty))
                 {
                     UseShellExecute = false,
                     RedirectStandardInput = true,

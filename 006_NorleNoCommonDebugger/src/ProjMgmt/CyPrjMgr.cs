@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.ProjMgmt.Model;
@@ -23,6 +24,8 @@ namespace NorleNo.Common.ProjMgmt
         public static readonly CyUniqueID BuildToolbarID = new CyUniqueID("Build", typeof(CyPrjMgr).GUID, "Build");
         private static readonly CyUniqueID m_explorerID = new CyUniqueID("Workspace", typeof(CyPrjMgr).GUID, "Workspace Explorer");
         private static readonly CyCommandID m_buildID = CyCommandID.ObtainID("Build", "Build");
+        // gcc's "file:line:column:" at the start of a message line.
+        private static readonly Regex m_gccLocation = new Regex(@"^(.+?):(\d+):(\d+):");
 
         private NorleNoFramework m_framework;
         private CyOutputWindowPane m_buildOutput;
@@ -81,7 +84,7 @@ namespace NorleNo.Common.ProjMgmt
             if (output != null)
             {
                 m_buildOutput = new CyOutputWindowPane(CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Build.ToString());
-                output.OutputWindow.AddOutputLog(CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Build, m_buildOutput, false);
+                output.OutputWindow.AddOutputLog(CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Build, m_buildOutput, true);
             }
 
             framework.RegisterEditorFactory(new CyPrjMgmtFileFactory(this));
@@ -166,13 +169,21 @@ namespace NorleNo.Common.ProjMgmt
         }
 
         /// <summary>
-        /// Adds a line of a build's output to the Build pane; any thread may call it.
+        /// Adds a line of a build's output to the Build pane; any thread may call it. A line
+        /// that starts with gcc's "file:line:column:" leads to that place on a double-click.
         /// </summary>
         internal void WriteBuildOutput(string line)
         {
             if (m_buildOutput != null)
             {
-                m_buildOutput.WriteMethod(line, null);
+                Match match = m_gccLocation.Match(line);
+                CyDocLoc[] locs = null;
+                if (match.Success && CurrentWrkspc != null)
+                {
+                    string file = Path.Combine(CurrentWrkspc.CurrentProject.VirtualDirectoryName, match.Groups[1].Value);
+                    locs = new CyDocLoc[] { new CyDocLoc(file, match.Groups[2].Value + "," + match.Groups[3].Value, "line " + match.Groups[2].Value) };
+                }
+                m_buildOutput.WriteMethod(line, locs);
             }
         }
 
@@ -205,7 +216,16 @@ namespace NorleNo.Common.ProjMgmt
 
         private void BuildClicked(object sender, CyCommandClickedEventArgs e)
         {
-            new CyPrjMgmtDebugBuildProvider(CurrentWrkspc, CurrentWrkspc.CurrentProject).BuildProject(null);
+            CyPrjMgmtDebugBuildProvider provider = new CyPrjMgmtDebugBuildProvider(CurrentWrkspc, CurrentWrkspc.CurrentProject);
+            if (provider.IsProjectUpToDate() == CyPrjMgmtBuildStatus.UpToDate)
+            {
+                StartBuildOutput();
+                WriteBuildOutput(string.Format("{0} is up to date.", Path.GetFileName(CurrentWrkspc.CurrentProject.VirtualName)));
+            }
+            else
+            {
+                provider.BuildProject(null);
+            }
         }
 
         public void Execute(EventHandler<CyCommandClickedEventArgs> handler, object sender, CyCommandClickedEventArgs e)

@@ -522,11 +522,8 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         NoMatch,
         ExactMatch,
         CompatibleMatch,
-        // Results the debugger (part 006) gives besides the catalog's own: no device to compare,
-        // same family only, other device revision.
-        Unknown,
-        Family,
-        DeviceRev
+        // The result the debugger (part 006) gives besides the catalog's own: no device to compare.
+        Unknown
     }
     #endregion
 
