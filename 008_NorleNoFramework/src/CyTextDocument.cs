@@ -322,6 +322,7 @@ namespace NorleNo.Framework
             }
             indicator.Document = this;
             m_margin.Invalidate();
+            HighlightSpans();
         }
 
         public void RemoveIndicator(ICyMarginIndicator indicator)
@@ -331,6 +332,7 @@ namespace NorleNo.Framework
                 indicator.Document = null;
             }
             m_margin.Invalidate();
+            HighlightSpans();
         }
 
         /// <summary>
@@ -339,6 +341,7 @@ namespace NorleNo.Framework
         public void Refresh(ICyMarginIndicator indicator)
         {
             m_margin.Invalidate();
+            HighlightSpans();
         }
 
         public IEnumerable<T> GetIndicatorsAt<T>(int line) where T : ICyMarginIndicator
@@ -352,6 +355,52 @@ namespace NorleNo.Framework
         public int CurrentLine
         {
             get { return m_editor.SelectedView.CurrentDisplayLine.DocumentLineIndex + 1; }
+        }
+
+        #endregion
+
+        #region Span indicators
+
+        private readonly List<int> m_spanLines = new List<int>();
+
+        /// <summary>
+        /// Colours the line of each span indicator with its foreground and background, the highest
+        /// precedence on top, and gives the lines that lost theirs the editor's colours again.
+        /// </summary>
+        private void HighlightSpans()
+        {
+            int selStart = m_editor.SelectionStart;
+            int selLength = m_editor.SelectionLength;
+            bool loading = m_loading;
+            m_loading = true;
+            foreach (int line in m_spanLines)
+            {
+                ColorLine(line, m_editor.ForeColor, m_editor.BackColor);
+            }
+            m_spanLines.Clear();
+            foreach (DocumentManager.ICySpanIndicator indicator in m_indicators.OfType<DocumentManager.ICySpanIndicator>().OrderBy(i => i.Precedence))
+            {
+                if (ColorLine(indicator.LineNumber, indicator.ForeGround, indicator.BackGround))
+                {
+                    m_spanLines.Add(indicator.LineNumber);
+                }
+            }
+            m_editor.Select(selStart, selLength);
+            m_loading = loading;
+        }
+
+        private bool ColorLine(int line, Color foreGround, Color backGround)
+        {
+            ActiproSoftware.SyntaxEditor.DocumentLineCollection lines = m_editor.Document.Lines;
+            if (line < 1 || line > lines.Count)
+            {
+                return false;
+            }
+            ActiproSoftware.SyntaxEditor.TextRange range = lines[line - 1].TextRange;
+            m_editor.Select(range.StartOffset, range.EndOffset - range.StartOffset);
+            m_editor.SelectionColor = foreGround;
+            m_editor.SelectionBackColor = backGround;
+            return true;
         }
 
         #endregion

@@ -234,7 +234,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         /// Debug > Attach Target: the dialog gets the debug file, the probe's target (as the
         /// dialog lists it) and halt, then OK.
         /// </summary>
-        private void Attach(string debugFile)
+        private void Attach(string debugFile, bool halt = true)
         {
             int seen = 0;
             using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
@@ -247,7 +247,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
                     {
                         form.DebugFile = debugFile;
                         form.SelectedTarget = (ICySupportedTarget)Probe().Targets.Single();
-                        form.HaltExecution = true;
+                        form.HaltExecution = halt;
                         ((Button)form.AcceptButton).PerformClick();
                     }
                 };
@@ -399,6 +399,20 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             Assert.Equal(Elf, Backend.DebugFile);
             Assert.NotNull(Backend.StoppedLocation.FunctionName);
             Assert.Equal(1, ProcessesOn(Elf));
+        }
+
+        [Fact]
+        public void AnAttachWithoutHaltLeavesTheProgramRunningUntilBreak()
+        {
+            CompileElf();
+            ConnectProbe();
+            Attach(Elf, false);
+            WaitFor(() => Backend.RunStatus == CyAutoDbgRunState.RUNNING);
+            Command("Break");
+            WaitHalted();
+            // Stopped in the program's loop, which has counted since the chip started.
+            Assert.Contains(Backend.StoppedLocation.FunctionName, new[] { "main", "add_step" });
+            Assert.NotEqual("0", Evaluate("g_total"));
         }
 
         [Fact]

@@ -161,7 +161,30 @@ namespace NorleNo.Common.Debugger.Tests
         }
 
         [Fact]
-        public void ASyntaxErrorFailsTheBuildWithTheCompilersMessageInTheOutputWindow()
+        public void TheBuildButtonSaysAnUpToDateProjectIsUpToDateAndLeavesItsOutputs()
+        {
+            using (NorleNoFramework fwk = Start())
+            {
+                CyPrjMgr prjMgr = CyPrjMgr.GetAppPlugin();
+                Assert.True(prjMgr.OpenItem(WriteProject(MAIN)));
+                CyProjectDebugData projectData = GarneZaPlugin.GetAppPlugin().ProjectData;
+                Assert.True(Build(projectData));
+                DateTime built = File.GetLastWriteTimeUtc(projectData.DebugFile);
+
+                Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Build", "Build")));
+                DateTime end = DateTime.Now.AddSeconds(60);
+                while (projectData.BuildInProgress && DateTime.Now < end)
+                {
+                    System.Threading.Thread.Sleep(10);
+                }
+                Application.DoEvents();
+                Assert.Contains(prjMgr.BuildOutput.Pane.Lines, l => l.Contains("up to date"));
+                Assert.Equal(built, File.GetLastWriteTimeUtc(projectData.DebugFile));
+            }
+        }
+
+        [Fact]
+        public void ASyntaxErrorFailsTheBuildWithTheCompilersMessageThatADoubleClickFollows()
         {
             using (NorleNoFramework fwk = Start())
             {
@@ -172,6 +195,14 @@ namespace NorleNo.Common.Debugger.Tests
                 Assert.False(Build(projectData));
                 Assert.Contains(prjMgr.BuildOutput.Pane.Lines, l => l.Contains("main.c:3") && l.Contains("error"));
                 Assert.False(projectData.DoesBuildFileExist);
+
+                // A double-click on the message opens the file at its line.
+                ActiproSoftware.SyntaxEditor.SyntaxEditor pane = prjMgr.BuildOutput.Pane;
+                pane.Select(pane.GetFirstCharIndexFromLine(Array.FindIndex(pane.Lines, l => l.Contains("main.c:3"))), 0);
+                typeof(Control).GetMethod("OnMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(pane, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
+                Assert.Equal(Path.Combine(Path.GetDirectoryName(path), "main.c"), fwk.GetSelectedFileName());
+                Assert.Equal(3, ((CyTextDocument)fwk.SelectedDocument).CurrentLine);
             }
         }
     }
