@@ -57,6 +57,7 @@ namespace NorleNo.Framework
             m_editor.Resize += Editor_Scrolled;
 
             m_margin = new CyIndicatorMargin(this);
+            m_spanPainter = new CySpanPainter(this);
             m_margin.Dock = DockStyle.Left;
             m_margin.Width = MarginWidth;
 
@@ -322,7 +323,7 @@ namespace NorleNo.Framework
             }
             indicator.Document = this;
             m_margin.Invalidate();
-            HighlightSpans();
+            m_editor.Invalidate();
         }
 
         public void RemoveIndicator(ICyMarginIndicator indicator)
@@ -332,7 +333,7 @@ namespace NorleNo.Framework
                 indicator.Document = null;
             }
             m_margin.Invalidate();
-            HighlightSpans();
+            m_editor.Invalidate();
         }
 
         /// <summary>
@@ -341,7 +342,7 @@ namespace NorleNo.Framework
         public void Refresh(ICyMarginIndicator indicator)
         {
             m_margin.Invalidate();
-            HighlightSpans();
+            m_editor.Invalidate();
         }
 
         public IEnumerable<T> GetIndicatorsAt<T>(int line) where T : ICyMarginIndicator
@@ -361,46 +362,58 @@ namespace NorleNo.Framework
 
         #region Span indicators
 
-        private readonly List<int> m_spanLines = new List<int>();
+        private CySpanPainter m_spanPainter;
 
         /// <summary>
-        /// Colours the line of each span indicator with its foreground and background, the highest
-        /// precedence on top, and gives the lines that lost theirs the editor's colours again.
+        /// Draws the line of each span indicator in its foreground and background over the editor's
+        /// own painting, the highest precedence on top.
         /// </summary>
-        private void HighlightSpans()
-        {
-            int selStart = m_editor.SelectionStart;
-            int selLength = m_editor.SelectionLength;
-            bool loading = m_loading;
-            m_loading = true;
-            foreach (int line in m_spanLines)
-            {
-                ColorLine(line, m_editor.ForeColor, m_editor.BackColor);
-            }
-            m_spanLines.Clear();
-            foreach (DocumentManager.ICySpanIndicator indicator in m_indicators.OfType<DocumentManager.ICySpanIndicator>().OrderBy(i => i.Precedence))
-            {
-                if (ColorLine(indicator.LineNumber, indicator.ForeGround, indicator.BackGround))
-                {
-                    m_spanLines.Add(indicator.LineNumber);
-                }
-            }
-            m_editor.Select(selStart, selLength);
-            m_loading = loading;
-        }
-
-        private bool ColorLine(int line, Color foreGround, Color backGround)
+        private void PaintSpans()
         {
             ActiproSoftware.SyntaxEditor.DocumentLineCollection lines = m_editor.Document.Lines;
-            if (line < 1 || line > lines.Count)
+            using (Graphics g = m_editor.CreateGraphics())
             {
-                return false;
+                foreach (DocumentManager.ICySpanIndicator indicator in m_indicators.OfType<DocumentManager.ICySpanIndicator>().OrderBy(i => i.Precedence))
+                {
+                    int line = indicator.LineNumber;
+                    int offset = line < 1 || line > lines.Count ? -1 : m_editor.GetFirstCharIndexFromLine(line - 1);
+                    if (offset >= 0)
+                    {
+                        Point start = m_editor.GetPositionFromCharIndex(offset);
+                        using (SolidBrush brush = new SolidBrush(indicator.BackGround))
+                        {
+                            g.FillRectangle(brush, 0, start.Y, m_editor.ClientSize.Width, m_editor.Font.Height);
+                        }
+                        TextRenderer.DrawText(g, lines[line - 1].Text, m_editor.Font, start, indicator.ForeGround,
+                                              TextFormatFlags.NoPadding | TextFormatFlags.ExpandTabs);
+                    }
+                }
             }
-            ActiproSoftware.SyntaxEditor.TextRange range = lines[line - 1].TextRange;
-            m_editor.Select(range.StartOffset, range.EndOffset - range.StartOffset);
-            m_editor.SelectionColor = foreGround;
-            m_editor.SelectionBackColor = backGround;
-            return true;
+        }
+
+        /// <summary>
+        /// Paints the span indicators each time the editor has painted itself.
+        /// </summary>
+        private class CySpanPainter : NativeWindow
+        {
+            private const int WM_PAINT = 0x000F;
+            private readonly CyTextDocument m_document;
+
+            public CySpanPainter(CyTextDocument document)
+            {
+                m_document = document;
+                document.m_editor.HandleCreated += delegate { AssignHandle(document.m_editor.Handle); };
+                document.m_editor.HandleDestroyed += delegate { ReleaseHandle(); };
+            }
+
+            protected override void WndProc(ref Message m)
+            {
+                base.WndProc(ref m);
+                if (m.Msg == WM_PAINT)
+                {
+                    m_document.PaintSpans();
+                }
+            }
         }
 
         #endregion
