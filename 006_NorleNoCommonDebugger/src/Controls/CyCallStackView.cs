@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using NorleNo.Common.Base;
 using NorleNo.Framework;
 
 namespace NorleNo.Common.Debugger.Controls
@@ -34,13 +35,18 @@ namespace NorleNo.Common.Debugger.Controls
         }
 
         /// <summary>
-        /// Opens the frame's source file at its line; a frame without source shows nothing.
+        /// Opens the frame's source file at its line, which a caller's frame marks in its colours;
+        /// a frame without source shows nothing.
         /// </summary>
         internal void ShowFrame(CyCallStack frame)
         {
             if (frame.FileName != string.Empty)
             {
-                CyCurrentLineIndicator.ShowLine(NorleNoFramework.MainFramework.DocumentManager, frame.FileName, frame.LineNumber);
+                CyDocumentManager docMgr = NorleNoFramework.MainFramework.DocumentManager;
+                CyCurrentLineIndicator.ShowLine(docMgr, frame.FileName, frame.LineNumber);
+                CyErr err;
+                ICyMarginIndicatorDocument doc = frame.Level > 0 ? docMgr.OpenFile(frame.FileName, out err) as ICyMarginIndicatorDocument : null;
+                CyCurrentLineIndicator.SetFrame(doc, frame.FileName, frame.LineNumber);
             }
         }
 

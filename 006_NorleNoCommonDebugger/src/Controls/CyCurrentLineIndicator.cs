@@ -12,11 +12,13 @@ namespace NorleNo.Common.Debugger.Controls
 {
     /// <summary>
     /// Marks the source line where the target stopped. There is at most one: Current, null
-    /// while the target is not halted at a source line.
+    /// while the target is not halted at a source line. Frame marks, in the same way, the line
+    /// of the call stack frame selected last.
     /// </summary>
     public class CyCurrentLineIndicator : CyMarginIndicator, ICySpanIndicator
     {
         private static ImageList m_images;
+        private bool m_frame;
 
         public CyCurrentLineIndicator(string fullname, int lineNumber)
             : base(lineNumber)
@@ -30,19 +32,46 @@ namespace NorleNo.Common.Debugger.Controls
         /// </summary>
         internal static CyCurrentLineIndicator Current { get; set; }
 
+        /// <summary>
+        /// The indicator of the selected call stack frame's line, or null.
+        /// </summary>
+        internal static CyCurrentLineIndicator Frame { get; private set; }
+
         public CySpanIndicatorType Type
         {
-            get { return CySpanIndicatorType.CurrentLine; }
+            get { return m_frame ? CySpanIndicatorType.CurrentStackFrame : CySpanIndicatorType.CurrentLine; }
         }
 
         public Color ForeGround
         {
-            get { return CyApp.AquireSettings<CyIndicatorSettings>().CurrentLine.Foreground; }
+            get { return Colors.Foreground; }
         }
 
         public Color BackGround
         {
-            get { return CyApp.AquireSettings<CyIndicatorSettings>().CurrentLine.Background; }
+            get { return Colors.Background; }
+        }
+
+        private Framework.FontColor.CyFontColor Colors
+        {
+            get { return m_frame ? CyApp.AquireSettings<CyIndicatorSettings>().CurrentStack : CyApp.AquireSettings<CyIndicatorSettings>().CurrentLine; }
+        }
+
+        /// <summary>
+        /// Marks the line of the selected call stack frame in the document, in place of the line
+        /// marked before; a null document takes the mark away.
+        /// </summary>
+        internal static void SetFrame(ICyMarginIndicatorDocument doc, string file, int line)
+        {
+            if (Frame != null && Frame.Document != null)
+            {
+                Frame.Document.RemoveIndicator(Frame);
+            }
+            Frame = doc == null ? null : new CyCurrentLineIndicator(file, line) { m_frame = true };
+            if (Frame != null)
+            {
+                doc.AddIndicator(Frame);
+            }
         }
 
         /// <summary>

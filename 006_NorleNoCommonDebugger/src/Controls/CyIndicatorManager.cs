@@ -207,6 +207,7 @@ namespace NorleNo.Common.Debugger.Controls
 
         private void RemoveCurrentLine()
         {
+            CyCurrentLineIndicator.SetFrame(null, null, 0);
             CyCurrentLineIndicator current = CyCurrentLineIndicator.Current;
             if (current != null)
             {
