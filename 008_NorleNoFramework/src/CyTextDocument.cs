@@ -59,6 +59,7 @@ namespace NorleNo.Framework
             m_editor.Resize += Editor_Scrolled;
 
             m_margin = new CyIndicatorMargin(this);
+            m_spanPainter = new CySpanPainter(this);
             m_margin.Dock = DockStyle.Left;
             m_margin.Width = MarginWidth;
 
@@ -329,6 +330,7 @@ namespace NorleNo.Framework
             }
             indicator.Document = this;
             m_margin.Invalidate();
+            m_editor.Invalidate();
         }
 
         public void RemoveIndicator(ICyMarginIndicator indicator)
@@ -338,6 +340,7 @@ namespace NorleNo.Framework
                 indicator.Document = null;
             }
             m_margin.Invalidate();
+            m_editor.Invalidate();
         }
 
         /// <summary>
@@ -346,6 +349,7 @@ namespace NorleNo.Framework
         public void Refresh(ICyMarginIndicator indicator)
         {
             m_margin.Invalidate();
+            m_editor.Invalidate();
         }
 
         public IEnumerable<T> GetIndicatorsAt<T>(int line) where T : ICyMarginIndicator
@@ -359,6 +363,64 @@ namespace NorleNo.Framework
         public int CurrentLine
         {
             get { return m_editor.SelectedView.CurrentDisplayLine.DocumentLineIndex + 1; }
+        }
+
+        #endregion
+
+        #region Span indicators
+
+        private CySpanPainter m_spanPainter;
+
+        /// <summary>
+        /// Draws the line of each span indicator in its foreground and background over the editor's
+        /// own painting, the highest precedence on top.
+        /// </summary>
+        private void PaintSpans()
+        {
+            ActiproSoftware.SyntaxEditor.DocumentLineCollection lines = m_editor.Document.Lines;
+            using (Graphics g = m_editor.CreateGraphics())
+            {
+                foreach (DocumentManager.ICySpanIndicator indicator in m_indicators.OfType<DocumentManager.ICySpanIndicator>().OrderBy(i => i.Precedence))
+                {
+                    int line = indicator.LineNumber;
+                    int offset = line < 1 || line > lines.Count ? -1 : m_editor.GetFirstCharIndexFromLine(line - 1);
+                    if (offset >= 0)
+                    {
+                        Point start = m_editor.GetPositionFromCharIndex(offset);
+                        using (SolidBrush brush = new SolidBrush(indicator.BackGround))
+                        {
+                            g.FillRectangle(brush, 0, start.Y, m_editor.ClientSize.Width, m_editor.Font.Height);
+                        }
+                        TextRenderer.DrawText(g, lines[line - 1].Text, m_editor.Font, start, indicator.ForeGround,
+                                              TextFormatFlags.NoPadding | TextFormatFlags.ExpandTabs);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Paints the span indicators each time the editor has painted itself.
+        /// </summary>
+        private class CySpanPainter : NativeWindow
+        {
+            private const int WM_PAINT = 0x000F;
+            private readonly CyTextDocument m_document;
+
+            public CySpanPainter(CyTextDocument document)
+            {
+                m_document = document;
+                document.m_editor.HandleCreated += delegate { AssignHandle(document.m_editor.Handle); };
+                document.m_editor.HandleDestroyed += delegate { ReleaseHandle(); };
+            }
+
+            protected override void WndProc(ref Message m)
+            {
+                base.WndProc(ref m);
+                if (m.Msg == WM_PAINT)
+                {
+                    m_document.PaintSpans();
+                }
+            }
         }
 
         #endregion
