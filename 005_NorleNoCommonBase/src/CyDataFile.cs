@@ -92,11 +92,16 @@ namespace NorleNo.Common.Base
 
           try
           {
-            outStream = new GZipInputStream(ms);
+            // Unpacked here, so that a damaged (e.g. truncated) body is reported as a file of the
+            // wrong format instead of failing in the caller's reads.
+            outStream = new MemoryStream();
+            new GZipInputStream(ms).CopyTo(outStream);
+            outStream.Position = 0;
           }
-          catch(Exception e)
+          catch(Exception)
           {
-            err = new CyErr(e);
+            outStream = null;
+            err = new CyErr(MiroVikResources.InvalidCyDataFileFormat);
           }
         }
         else

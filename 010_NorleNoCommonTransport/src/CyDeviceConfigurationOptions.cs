@@ -134,6 +134,8 @@ namespace NorleNo.Common.Transport
             // Uses the same 8-digit hex form as Configure.
             m_txtId.Text = "0x" + device.ID.ToString("x8");
             m_chkJtag.Checked = device.JTAG != CySavedDevice.CyJtagOptions.NOT_AVAILABLE;
+            // A saved device keeps no SWD flag: one without JTAG is an SWD device.
+            m_chkSwd.Checked = !m_chkJtag.Checked;
             if (m_chkJtag.Checked)
             {
                 m_txtIrSize.Text = device.JTAG.IrSize.ToString();

@@ -167,5 +167,21 @@ namespace NorleNo.Common.Db.DeviceDb.Tests
             Assert.Equal("DataFileParseError", msg.MsgId);
             Assert.NotNull(cat.GetDevice(PART));
         }
+
+        [Fact]
+        public void TruncatedDeviceFileIsReportedAsDamagedAndTheCatalogStillLoads()
+        {
+            WriteDataFile("cut.cydata", string.Concat(Enumerable.Range(0, 100).Select(i => Guid.NewGuid() + ",")));
+            string file = Path.Combine(m_dir, "cut.cydata");
+            File.WriteAllBytes(file, File.ReadAllBytes(file).Take(60).ToArray());
+            CyApp app = new CyApp(new[] { "-devices", m_dir });
+            RecordingDisp disp = new RecordingDisp();
+            app.MessageManager.AddUnattenedDisplay(disp);
+
+            ICyDcCatalog cat = Load(app);
+
+            Assert.Contains("not in the expected data file format", Assert.Single(disp.Shown).MsgSummary);
+            Assert.NotNull(cat.GetDevice(PART));
+        }
     }
 }
