@@ -30,7 +30,11 @@ namespace NorleNo.Framework
             m_list.Items.Add(new ListViewItem(template.IconCaption) { Tag = template, ToolTipText = template.Description });
         }
 
-        protected override void OnFormClosed(FormClosedEventArgs e)
+        /// <summary>
+        /// Called once the dialog is closed, so that the new document is not shown while the modal
+        /// dialog is still closing and takes the keyboard as an opened one does.
+        /// </summary>
+        public void OpenChosenTemplate()
         {
             if (DialogResult == DialogResult.OK && m_list.SelectedItems.Count > 0)
             {
@@ -46,7 +50,6 @@ namespace NorleNo.Framework
                     }
                 }
             }
-            base.OnFormClosed(e);
         }
     }
 }

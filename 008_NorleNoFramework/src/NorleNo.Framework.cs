@@ -3498,6 +3498,7 @@ namespace NorleNo.Framework
                     dialog.AddFileTemplate(template);
                 }
                 dialog.ShowDialog();
+                dialog.OpenChosenTemplate();
             }
         }
 
