@@ -58,6 +58,23 @@ namespace AtWillControl
             }
         }
 
+        protected override void WndProc(ref Message m)
+        {
+            // 0xF is WM_PAINT. Under Mono a region clips only the paints begun after it is made, so
+            // the outline's region is made before the first paint with the picture begins, and that
+            // paint is clipped too.
+            if (m.Msg == 0xF && mAble && Region == null)
+            {
+                using (System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath())
+                {
+                    path.AddLines(dat.ToArray());
+                    path.CloseFigure();
+                    Region = new Region(path);
+                }
+            }
+            base.WndProc(ref m);
+        }
+
         /// <summary>
         /// 设置bitmap
         /// </summary>
