@@ -378,8 +378,9 @@ namespace PP_Accessor
 
         /// <summary>
         /// Programs the Intel hex file in the background: its data records are written into the
-        /// chip's memory, a status each PROGRAM_CHUNK bytes written; a malformed file ends with an
-        /// error status. Each status goes through OnProgrammingStatusChanged.
+        /// chip's memory, a status each PROGRAM_CHUNK bytes written, then read back; a malformed file
+        /// or a byte read back other than written ends with an error status. Each status goes
+        /// through OnProgrammingStatusChanged.
         /// </summary>
         public int Program(string file, int index, int[] irPattern)
         {
@@ -413,8 +414,18 @@ namespace PP_Accessor
                     if (!Report(CyProgrammingStatus.CY_PROG_STATUS_PROGRAMMING, String.Format("Programmed {0} of {1} bytes", done, bytes.Count)))
                         return;
                 } while (done < bytes.Count);
-                if (Report(CyProgrammingStatus.CY_PROG_STATUS_VERIFYING, "Verifying"))
-                    Report(CyProgrammingStatus.CY_PROG_STATUS_PROTECTING, "Protecting");
+                if (!Report(CyProgrammingStatus.CY_PROG_STATUS_VERIFYING, "Verifying"))
+                    return;
+                foreach (KeyValuePair<uint, byte> b in bytes)
+                {
+                    uint read = (ReadMemory(b.Key) >> (int)(b.Key & 3) * 8) & 0xFF;
+                    if (read != b.Value)
+                    {
+                        Report(CyProgrammingStatus.CY_PROG_STATUS_ERROR_EXTERNAL, String.Format("Verify failed at 0x{0:X8}: wrote 0x{1:X2}, read 0x{2:X2}", b.Key, b.Value, read));
+                        return;
+                    }
+                }
+                Report(CyProgrammingStatus.CY_PROG_STATUS_PROTECTING, "Protecting");
             });
             m_programThread.IsBackground = true;
             m_programThread.Start();
@@ -487,7 +498,7 @@ namespace PP_Accessor
         private void WriteByte(uint address, byte value)
         {
             int shift = (int)(address & 3) * 8;
-            m_memory[address & ~3u] = (ReadMemory(address) & ~(0xFFu << shift)) | ((uint)value << shift);
+            WriteMemory(address & ~3u, (ReadMemory(address) & ~(0xFFu << shift)) | ((uint)value << shift));
         }
 
         public int AbortProgramming()

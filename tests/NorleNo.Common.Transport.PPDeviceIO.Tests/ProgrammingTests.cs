@@ -58,6 +58,8 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             Assert.True(ProgramFile(messages, lines.ToArray()).IsOk);
             Assert.Contains("Programmed 256 of 300 bytes", messages);
             Assert.Contains("Programmed 300 of 300 bytes", messages);
+            // A byte the chip does not keep (its DWT control register takes no writes) fails the verify.
+            Assert.Contains("Verify failed at 0xE0001000: wrote 0x01, read 0x00", ProgramFile(messages, HexRecord(4, 0, 0xE0, 0x00), HexRecord(0, 0x1000, 0x01), HexRecord(1, 0)).Message);
             Assert.Equal(0x03020100u, ReadWord(0x00011000));
             Assert.Equal(0x2B2A2928u, ReadWord(0x00011128));
         }
