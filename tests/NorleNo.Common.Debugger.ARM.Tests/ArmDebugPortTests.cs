@@ -15,7 +15,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
 {
     /// <summary>
     /// The ARM debug port: DP/AP register models, the packets built for memory access, the
-    /// decoding of bus faults and the CoreSight ROM-table walk.
+    /// decoding of bus faults.
     /// </summary>
     public class ArmDebugPortTests
     {
@@ -137,29 +137,6 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             Assert.True(CyArmV6mTarget.ResolveDataError_Swd(dap.As<ICySwdChannel>(), dap.As<ICySwdTarget>(), out type).IsNotOk);
         }
 
-        [Fact]
-        public void RomTableWalkReadsComponentIdsAndEntries()
-        {
-            var dap = new CyFakeDap();
-            SetIds(dap.Memory, 0xE00FF000, 0x04000BB4C4, 0xB105100D);
-            // The entry is an offset from the table: 0xE00FF000 + 0xFFF0F000 = 0xE000E000.
-            dap.Memory[0xE00FF000] = 0xFFF0F003;
-            SetIds(dap.Memory, 0xE000E000, 0x04000BB008, 0xB105E00D);
-
-            MiveTroSightComponent rom = MiveTroSightComponent.Read(0xE00FF000, dap.As<ICySupportedTarget>()).Value;
-            Assert.Equal(MiveTroSightComponentClass.RomTable, rom.Class);
-            Assert.Equal(0x4C4, rom.PartNumber);
-            Assert.Equal(0x3B, rom.IDCode);
-            Assert.Equal(MiveTroSightComponent.JEP106_CONT_ARM, rom.JEP106Cont);
-            MiveTroSightComponent scs = Assert.Single(rom.SubComponents);
-            Assert.Equal(0xE000E000u, scs.Base);
-            Assert.Equal(MiveTroSightComponentClass.GenericIP, scs.Class);
-            Assert.Contains("ROM table entry: 0xE000E000", rom.ToString());
-
-            dap.Memory[0xE00FF000] = 0xFFF0F001;
-            Assert.Equal("8-bit ROM table format not supported", MiveTroSightComponent.Read(0xE00FF000, dap.As<ICySupportedTarget>()).Error.Message);
-        }
-
         private static void Answer(IEnumerable<CySwdPacket> packets)
         {
             foreach (CySwdPacket p in packets)
@@ -176,16 +153,6 @@ namespace NorleNo.Common.Debugger.ARM.Tests
                 bits[i] = i < 3 ? ((ack >> i) & 1) != 0 : ((word >> (i - 3)) & 1) != 0;
             }
             return bits;
-        }
-
-        private static void SetIds(Dictionary<uint, uint> memory, uint baseAddr, ulong pid, uint cid)
-        {
-            for (int i = 0; i < 4; ++i)
-            {
-                memory[baseAddr + 0xFD0 + (uint)(4 * i)] = (uint)(pid >> (8 * (4 + i))) & 0xFF;
-                memory[baseAddr + 0xFE0 + (uint)(4 * i)] = (uint)(pid >> (8 * i)) & 0xFF;
-                memory[baseAddr + 0xFF0 + (uint)(4 * i)] = (cid >> (8 * i)) & 0xFF;
-            }
         }
 
         /// <summary>

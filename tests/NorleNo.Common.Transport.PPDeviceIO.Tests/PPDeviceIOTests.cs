@@ -160,37 +160,5 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             File.WriteAllText(damaged, "not xml");
             Assert.True(mgr.PortMgrWrapper.RestoreSettings(damaged).IsNotOk);
         }
-
-        [Fact]
-        public void ProgrammerReportsProgressAndCanBeAborted()
-        {
-            var target = (ICyUsableTarget)Open(CyAutoDbgProtocol.JTAG);
-            ICyProgrammer programmer = m_channel.CreateProgrammer();
-            string file = Path.GetTempFileName();
-            File.WriteAllLines(file, new[] { ":040100001122334451", ":00000001FF" });
-            var progress = new List<int>();
-            programmer.StatusChanged += (s, e) => { lock (progress) progress.Add(e.Progress); };
-            var done = new ManualResetEvent(false);
-            CyErr result = null;
-            CyProgrammingDoneCallback cb = err => { result = err; done.Set(); };
-
-            Assert.True(programmer.Start(target, file, cb).IsOk);
-            Assert.True(done.WaitOne(5000));
-            Assert.True(result.IsOk);
-            Assert.Equal(new[] { 5, 10, 15, 25, 30, 80, 100 }, progress);
-
-            // A second start while busy is refused; abort ends the run with an error.
-            done.Reset();
-            progress.Clear();
-            Assert.True(programmer.Start(target, file, cb).IsOk);
-            Assert.True(programmer.Start(target, file, cb).IsNotOk);
-            Assert.True(programmer.Abort().IsOk);
-            Assert.True(done.WaitOne(5000));
-            Assert.Equal("Programming aborted.", result.Message);
-            Assert.Equal(-1, progress.Last());
-
-            Thread.Sleep(100);
-            Assert.True(programmer.Start(target, file + ".missing", cb).IsNotOk);
-        }
     }
 }

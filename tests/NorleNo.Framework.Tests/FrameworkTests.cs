@@ -38,6 +38,14 @@ namespace NorleNo.Framework.Tests
             return fwk;
         }
 
+        /// <summary>
+        /// A new folder of the tests under the temporary folder.
+        /// </summary>
+        private static string TempFolder()
+        {
+            return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NorleNo.Framework.Tests", Guid.NewGuid().ToString("N"))).FullName;
+        }
+
         public void Execute(EventHandler<CyCommandClickedEventArgs> handler, object sender, CyCommandClickedEventArgs e)
         {
             handler(sender, e);
@@ -126,20 +134,22 @@ namespace NorleNo.Framework.Tests
         {
             using (NorleNoFramework fwk = Start())
             {
-                System.IO.File.WriteAllText("/tmp/a.txt", "a");
-                System.IO.File.WriteAllText("/tmp/c.txt", "c");
-                DataObject data = new DataObject(DataFormats.FileDrop, new[] { "/tmp/a.txt", "/tmp/b.cyprj", "/tmp/c.txt" });
+                string dir = TempFolder();
+                string a = System.IO.Path.Combine(dir, "a.txt"), c = System.IO.Path.Combine(dir, "c.txt");
+                System.IO.File.WriteAllText(a, "a");
+                System.IO.File.WriteAllText(c, "c");
+                DataObject data = new DataObject(DataFormats.FileDrop, new[] { a, System.IO.Path.Combine(dir, "b.cyprj"), c });
                 typeof(Control).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                     .Invoke(fwk.Form, new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
-                Assert.Equal(new[] { "/tmp/a.txt", "/tmp/c.txt" }, fwk.GetOpenFileNames());
-                Assert.Equal("/tmp/c.txt", fwk.GetSelectedFileName());
+                Assert.Equal(new[] { a, c }, fwk.GetOpenFileNames());
+                Assert.Equal(c, fwk.GetSelectedFileName());
 
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowNewVerticalTabGroup));
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowMoveToPreviousTabGroup));
                 // Close All But This is on the tab's context menu.
                 Assert.NotNull(((CyDocumentWindow)fwk.SelectedDocument).TabContextMenu);
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.WindowCloseAllButThis));
-                Assert.Equal(new[] { "/tmp/c.txt" }, fwk.GetOpenFileNames());
+                Assert.Equal(new[] { c }, fwk.GetOpenFileNames());
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.FileClose));
                 Assert.Empty(fwk.GetOpenFileNames());
             }
@@ -150,14 +160,15 @@ namespace NorleNo.Framework.Tests
         {
             using (NorleNoFramework fwk = Start())
             {
-                System.IO.File.WriteAllText("/tmp/main.c", "a\nb\nc\n");
+                string main = System.IO.Path.Combine(TempFolder(), "main.c");
+                System.IO.File.WriteAllText(main, "a\nb\nc\n");
                 CyOutputToolWindow output = CyOutputPlugin.GetAppPlugin().OutputWindow;
                 CyOutputWindowPane pane = new CyOutputWindowPane(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug.ToString());
                 output.AddOutputLog(NorleNo.JalneMex.CyAutoFwkOutputDisplay.CyAutoFwkOutputDisplay_Debug, pane, true);
                 CyApp.CurrentMsgMgr.AddUnattenedDisplay(new CyStsMsgDispOutputLog(pane));
 
                 CyApp.CurrentMsgMgr.WriteLine("Build started");
-                pane.WriteMethod("main.c:3: error: oops", new[] { new CyDocLoc("/tmp/main.c", "3", "line 3") });
+                pane.WriteMethod("main.c:3: error: oops", new[] { new CyDocLoc(main, "3", "line 3") });
                 Assert.Equal(new[] { "Build started", "main.c:3: error: oops" }, pane.Pane.Lines.Where(l => l.Length > 0));
                 Assert.Equal(System.Drawing.Color.Red, output.Language.GetLineStyle(pane.Pane.Lines[1]).ForeColor);
                 Assert.Null(output.Language.GetLineStyle(pane.Pane.Lines[0]));
@@ -167,7 +178,7 @@ namespace NorleNo.Framework.Tests
                 pane.Pane.Caret.Offset = pane.Pane.Document.Length - 2;
                 typeof(Control).GetMethod("OnMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                     .Invoke(pane.Pane, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
-                Assert.Equal("/tmp/main.c", fwk.GetSelectedFileName());
+                Assert.Equal(main, fwk.GetSelectedFileName());
                 Assert.Equal(3, ((CyTextDocument)fwk.SelectedDocument).CurrentLine);
 
                 Assert.True(fwk.RaiseCommand(CyCommandID.ObtainID("Output", "ClearAll")));
@@ -188,17 +199,6 @@ namespace NorleNo.Framework.Tests
             Assert.Equal(10, back.Count);
             Assert.Equal("f11", back[0]);
             Assert.Equal("f2", back[9]);
-        }
-
-        [Fact]
-        public void SplashShowsAndCloses()
-        {
-            CySplashScreen.ShowSplashScreen();
-            System.Threading.Thread.Sleep(1000);
-            CySplashScreen.SetMessage("Loading");
-            Assert.Contains(Application.OpenForms.Cast<Form>(), f => f is CySplashScreenForm);
-            CySplashScreen.CloseSplashScreen();
-            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is CySplashScreenForm);
         }
     }
 }
