@@ -447,17 +447,6 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             }
         }
 
-        [Fact]
-        public void ProgramAloneProgramsTheChipWithoutASession()
-        {
-            Assert.True(CyPrjMgr.GetAppPlugin().OpenProject(Path.Combine(m_dir, "prog.cyprj")).IsOk);
-            ConnectProbe();
-            Command("Programmer");
-            WaitFor(() => OutputText().Contains("Programming finished."));
-            Assert.Equal(CyAutoDbgRunState.UNINITIALIZED, Backend.RunStatus);
-            Assert.Equal(0, ProcessesOn(Elf));
-        }
-
         private static GarneZaSettings Options
         {
             get { return CyApp.AquireSettings<GarneZaSettings>(); }

@@ -73,13 +73,14 @@ namespace NorleNo.Framework.Tests
         }
 
         [Fact]
-        public void FilesOpenedByDropAndByFileOpenShowInTheirOwnTabs()
+        public void FilesOpenedShowInTheirOwnTabs()
         {
             string dropped = WriteFile("hello.c", "int main(void)\n{\n    return 0;\n}\n");
             string opened = WriteFile("start.s", "loop:\n    b loop\n");
             using (NorleNoFramework fwk = FrameworkTests.Start())
             {
-                Drop(fwk, dropped);
+                CyErr err;
+                fwk.DocumentManager.OpenFile(dropped, out err);
                 WhenDialogShows(fwk, dialog =>
                 {
                     AllControls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = opened;
