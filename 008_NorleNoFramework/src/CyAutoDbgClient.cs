@@ -5,17 +5,17 @@ using NorleNo.JalneMex;
 namespace NorleNo.Framework
 {
     /// <summary>
-    /// The automation face of the debugger's editor actions: they act on the caret line of the
-    /// active document in a halted session, through the debugger's provider.
+    /// The automation face of a text document's debugging actions: they act on its caret line in a
+    /// halted session, through the debugger's provider.
     /// </summary>
     public class CyAutoDbgClient : ICyAutoDbgClient
     {
-        private readonly NorleNoFramework m_framework;
+        private readonly CyTextDocument m_document;
         private readonly IGarneZaProvider m_provider;
 
-        public CyAutoDbgClient(NorleNoFramework framework, IGarneZaProvider provider)
+        public CyAutoDbgClient(CyTextDocument document, IGarneZaProvider provider)
         {
-            m_framework = framework;
+            m_document = document;
             m_provider = provider;
         }
 
@@ -31,16 +31,15 @@ namespace NorleNo.Framework
 
         private CyAutoErr AtCaretLine(Func<string, int, CyErr> action)
         {
-            CyTextDocument doc = m_framework.DocumentManager.GetSelectedDocument() as CyTextDocument;
-            if (doc == null || doc.CanonicalName == null)
+            if (m_document.CanonicalName == null)
             {
-                return new CyAutoErr(new InvalidOperationException("No source file is the active document."));
+                return new CyAutoErr(new InvalidOperationException("The document has no file yet."));
             }
             if (!m_provider.DebuggerReady)
             {
                 return new CyAutoErr(new InvalidOperationException("No debug session is halted."));
             }
-            return CyAutoFwkDocMgr.ToAutoErr(action(doc.CanonicalName, doc.CurrentLine));
+            return CyAutoFwkDocMgr.ToAutoErr(action(m_document.CanonicalName, m_document.CurrentLine));
         }
     }
 }

@@ -84,8 +84,9 @@ namespace NorleNo.Framework
                 return Cancelled();
             }
             CyFindReplaceQuery query = WithExtensions(extensions);
-            results = m_mgr.FindAll(query).Select(Describe).ToList();
-            m_mgr.ReplaceAll(query);
+            IList<CyFindReplaceLocation> found = m_mgr.FindAll(query);
+            results = found.Select(Describe).ToList();
+            m_mgr.ReplaceAll(query, found);
             return CyAutoErr.Ok;
         }
 

@@ -166,14 +166,7 @@ namespace NorleNo.Framework
         /// </summary>
         public CyAutoErr DeleteText()
         {
-            return Edit(delegate
-            {
-                if (Editor.SelectionLength == 0 && Editor.SelectionStart < Editor.TextLength)
-                {
-                    Editor.SelectionLength = 1;
-                }
-                Editor.SelectedText = string.Empty;
-            });
+            return Edit(m_document.DeleteText);
         }
 
         public CyAutoErr Undo()

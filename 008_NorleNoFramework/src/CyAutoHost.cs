@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.JalneMex;
 
@@ -19,7 +17,6 @@ namespace NorleNo.Framework
     {
         private readonly NorleNoFramework m_framework;
         private readonly CyAutoApp m_app;
-        private Thread m_mainThread;
 
         public CyAutoHost(NorleNoFramework framework)
         {
@@ -38,21 +35,15 @@ namespace NorleNo.Framework
         {
             AutomationDataFile = dataFilePath;
             CyApp.CurrentMsgMgr.WriteLine("Automation data file: {0}", dataFilePath);
-            m_mainThread = Thread.CurrentThread;
-            Application.Idle += RunAutomation;
+            m_framework.Idle += RunAutomation;
         }
 
         /// <summary>
-        /// Runs the plug-ins when the main window's thread is idle; the splash screen's thread is
-        /// idle too, and is passed over.
+        /// Runs the plug-ins when the framework is idle, on the main window's thread.
         /// </summary>
         private void RunAutomation(object sender, EventArgs e)
         {
-            if (Thread.CurrentThread != m_mainThread)
-            {
-                return;
-            }
-            Application.Idle -= RunAutomation;
+            m_framework.Idle -= RunAutomation;
             CyStsMsgMgr msgMgr = CyApp.CurrentMsgMgr;
             string dataFile = AutomationDataFile;
             string pluginPath;

@@ -496,17 +496,24 @@ namespace NorleNo.Framework
             }
             else if (id == CyCommandIDs.EditDelete)
             {
-                // With nothing selected, Delete takes the character after the caret, as the key does.
-                if (m_editor.SelectionLength == 0 && m_editor.SelectionStart < m_editor.TextLength)
-                {
-                    m_editor.SelectionLength = 1;
-                }
-                m_editor.SelectedText = string.Empty;
+                DeleteText();
             }
             else if (id == CyCommandIDs.EditSelectAll)
             {
                 m_editor.SelectedView.Selection.SelectAll();
             }
+        }
+
+        /// <summary>
+        /// Deletes the selection; with nothing selected, the character after the caret, as the key does.
+        /// </summary>
+        internal void DeleteText()
+        {
+            if (m_editor.SelectionLength == 0 && m_editor.SelectionStart < m_editor.TextLength)
+            {
+                m_editor.SelectionLength = 1;
+            }
+            m_editor.SelectedText = string.Empty;
         }
 
         #endregion
@@ -548,7 +555,7 @@ namespace NorleNo.Framework
         /// </summary>
         public ICyAutoDbgClient CreateAutomationDbgClientProxy()
         {
-            return m_provider == null ? null : new CyAutoDbgClient(m_framework, m_provider);
+            return m_provider == null ? null : new CyAutoDbgClient(this, m_provider);
         }
 
         #endregion

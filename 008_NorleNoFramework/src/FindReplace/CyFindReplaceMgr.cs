@@ -183,27 +183,8 @@ namespace NorleNo.Framework.FindReplace
             {
                 return null;
             }
-            string text = doc.Editor.Document.Text;
-            int start = doc.Editor.SelectionStart;
-            int end = start + doc.Editor.SelectionLength;
-            if (start == end)
-            {
-                while (start > 0 && IsWordChar(text[start - 1]))
-                {
-                    start--;
-                }
-                while (end < text.Length && IsWordChar(text[end]))
-                {
-                    end++;
-                }
-            }
-            string found = text.Substring(start, end - start);
+            string found = doc.Editor.SelectionLength > 0 ? doc.Editor.SelectedText : doc.Editor.SelectedView.GetCurrentWordText();
             return found.Length > 0 && found.IndexOf('\n') < 0 ? found : null;
-        }
-
-        private static bool IsWordChar(char c)
-        {
-            return char.IsLetterOrDigit(c) || c == '_';
         }
 
         #region Searches
@@ -240,7 +221,7 @@ namespace NorleNo.Framework.FindReplace
                     count = ListAll(query);
                     break;
                 case CyFindReplaceOperation.REPLACE_ALL:
-                    count = ReplaceAll(query);
+                    count = ReplaceAll(query, FindAll(query));
                     if (count > 0)
                     {
                         DisplayInformationMessagePopup(count + " occurrence(s) replaced.");
@@ -342,10 +323,13 @@ namespace NorleNo.Framework.FindReplace
             return ReplaceResult(doc, new[] { match }, query.ReplaceWith, false).IsOk ? 1 : 0;
         }
 
-        internal int ReplaceAll(CyFindReplaceQuery query)
+        /// <summary>
+        /// Replaces the matches <paramref name="found"/> of the query; returns how many were replaced.
+        /// </summary>
+        internal int ReplaceAll(CyFindReplaceQuery query, IList<CyFindReplaceLocation> found)
         {
             int count = 0;
-            foreach (IGrouping<ICyFindReplaceDoc, CyFindReplaceLocation> doc in FindAll(query).GroupBy(l => l.Document))
+            foreach (IGrouping<ICyFindReplaceDoc, CyFindReplaceLocation> doc in found.GroupBy(l => l.Document))
             {
                 if (doc.Key.IsReplaceSupported)
                 {
