@@ -9,7 +9,7 @@ namespace AutomationExample
 {
     /// <summary>
     /// An automation plug-in, run with "NorleNo.exe -.automator auto.txt": it rewrites the first
-    /// line of prog/main.c and saves it, builds the project and prints the Build pane, then starts
+    /// line of its copy of prog/main.c (beside the plug-in in the output folder) and saves it, builds the project and prints the Build pane, then starts
     /// debugging on the stand-in chip and runs to the line in main's loop. It writes what it does
     /// to the console.
     /// </summary>
@@ -20,7 +20,7 @@ namespace AutomationExample
 
         public void Initialize(ICyAutoAppInit init)
         {
-            m_dir = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(CyExampleAutoPlugin).Assembly.Location), "..", "..", "..", "prog"));
+            m_dir = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(CyExampleAutoPlugin).Assembly.Location), "prog"));
         }
 
         public void Execute(ICyAutoApp app)
