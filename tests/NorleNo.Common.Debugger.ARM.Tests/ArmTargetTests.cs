@@ -129,6 +129,12 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             Assert.True(rom.IsOk);
             Assert.Equal(new uint[] { 0xE000E000, 0xE0001000, 0xE0002000 }, rom.Value.SubComponents.Select(c => c.Base).ToArray());
             Assert.Contains("ROM table entry: 0xE0002000", rom.Value.ToString());
+
+            // An entry of the 8-bit format is refused.
+            uint entry = ReadWord(0xE00FF000);
+            Assert.True(m_target.WriteMem(0xE00FF000, CyDebugUtil.GetBytes(entry & ~2u)).IsOk);
+            Assert.Equal("8-bit ROM table format not supported", MiveTroSightComponent.Read(baseAddr.Value, m_target).Error.Message);
+            Assert.True(m_target.WriteMem(0xE00FF000, CyDebugUtil.GetBytes(entry)).IsOk);
         }
     }
 }

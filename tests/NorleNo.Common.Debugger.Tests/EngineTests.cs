@@ -230,6 +230,20 @@ namespace NorleNo.Common.Debugger.Tests
             WaitFor(() => !Plugin.DebugInterfaceMgr.IsProgramming && Lines().Any(l => l.StartsWith("Programming finished")));
             Assert.True(File.Exists(Path.Combine(m_dir, "out", "prog.hex")));
             Assert.Contains(Lines(), l => l.Contains("%)"));
+            // Programming alone leaves no debug session, and no debug server runs on the program.
+            Assert.Equal(CyAutoDbgRunState.UNINITIALIZED, Backend.RunStatus);
+            Assert.DoesNotContain(Directory.GetDirectories("/proc"), delegate(string proc)
+            {
+                try
+                {
+                    return File.ReadAllText(Path.Combine(proc, "cmdline")).Contains(m_dir);
+                }
+                catch (IOException e)
+                {
+                    // The process has ended.
+                    return false;
+                }
+            });
 
             // Programming again, aborted at once: it ends with the programmer's error.
             lock (output) output.Clear();
