@@ -125,6 +125,25 @@ namespace NorleNo.Framework.Tests
         }
 
         [Fact]
+        public void ExitAsksAboutAModifiedDocumentAndCancelKeepsTheWindowAndTheEdit()
+        {
+            string path = WriteFile("exit.c", "int x;\n");
+            using (NorleNoFramework fwk = FrameworkTests.Start())
+            {
+                CyErr err;
+                CyTextDocument doc = (CyTextDocument)fwk.DocumentManager.OpenFile(path, out err);
+                doc.Editor.SelectedText = "// ";
+                WhenDialogShows(fwk, dialog => AllControls(dialog).OfType<Button>().Single(b => b.Text == "Cancel").PerformClick());
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.FileExit));
+
+                Assert.True(fwk.Form.Visible);
+                Assert.Same(doc, fwk.SelectedDocument);
+                Assert.Equal("// int x;\n", doc.Editor.Document.Text);
+                Assert.Equal("int x;\n", File.ReadAllText(path));
+            }
+        }
+
+        [Fact]
         public void FileThatCannotBeWrittenIsReportedAndStaysModified()
         {
             string path = WriteFile("gone.c", "int x;\n");
