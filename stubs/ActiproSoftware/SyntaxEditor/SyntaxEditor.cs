@@ -177,6 +177,8 @@ namespace ActiproSoftware.SyntaxEditor
         private void Restore(string text)
         {
             int caret = SelectionStart;
+            // A selection still shown over the old text breaks the box's painting of the new one.
+            Select(caret, 0);
             m_undoing = true;
             base.Text = text;
             m_undoing = false;
