@@ -133,6 +133,7 @@ namespace NorleNo.Framework.FindReplace
             CyDockableToolBar toolbar = new CyDockableToolBar(m_framework, NorleNoFramework.FindReplaceToolbarID, 1);
             toolbar.CommandLinks.Add(m_framework.GetCommand(m_quickFindId).CreateCommandLink());
             toolbar.DefaultCommandLinks.AddRange(toolbar.CommandLinks.CloneToArray());
+            m_framework.RequestVisible(toolbar);
         }
 
         public void Execute(EventHandler<CyCommandClickedEventArgs> handler, object sender, CyCommandClickedEventArgs e)
