@@ -139,6 +139,15 @@ namespace ActiproSoftware.SyntaxEditor
             base.OnTextChanged(e);
         }
 
+        /// <summary>
+        /// The length of the selected text (Mono's box counts each line break in it twice).
+        /// </summary>
+        public new int SelectionLength
+        {
+            get { return SelectedText.Length; }
+            set { base.SelectionLength = value; }
+        }
+
         public new bool CanUndo
         {
             get { return m_undo.Count > 0; }
