@@ -229,10 +229,19 @@ namespace ActiproSoftware.SyntaxEditor
 
         /// <summary>
         /// Counts clicks (a third quick click gives Clicks 3) and passes them to OnViewMouseDown,
-        /// which may cancel the box's own handling.
+        /// which may cancel the box's own handling. A right-click outside the selection puts the
+        /// caret at the point clicked first.
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            if (e.Button == MouseButtons.Right)
+            {
+                int clicked = GetCharIndexFromPosition(e.Location);
+                if (clicked < SelectionStart || clicked > SelectionStart + SelectionLength)
+                {
+                    Select(clicked, 0);
+                }
+            }
             DateTime now = DateTime.Now;
             m_clicks = (now - m_lastClick).TotalMilliseconds <= SystemInformation.DoubleClickTime ? m_clicks + 1 : 1;
             m_lastClick = now;
