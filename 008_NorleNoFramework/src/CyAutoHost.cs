@@ -52,7 +52,22 @@ namespace NorleNo.Framework
                 dataFile = Path.GetFullPath(dataFile);
                 pluginPath = File.ReadAllLines(dataFile).Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            catch (IOException ex)
+            {
+                fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
+                return;
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
+                return;
+            }
+            catch (ArgumentException ex)
+            {
+                fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
+                return;
+            }
+            catch (NotSupportedException ex)
             {
                 fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
                 return;

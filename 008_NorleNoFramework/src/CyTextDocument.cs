@@ -808,9 +808,13 @@ namespace NorleNo.Framework
                 File.WriteAllText(fileName, m_editor.Document.Text.Replace("\r\n", "\n").Replace("\n", m_newLine));
                 m_timeStamp = File.GetLastWriteTime(fileName);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            catch (IOException e)
             {
-                return ex;
+                return e;
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                return e;
             }
             SetModified(false);
             return null;

@@ -70,9 +70,14 @@ namespace NorleNo.Framework
             {
                 text = File.ReadAllText(fileName);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            catch (IOException e)
             {
-                err = new CyErr(ex.Message);
+                err = new CyErr(e.Message);
+                return false;
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                err = new CyErr(e.Message);
                 return false;
             }
             document = new CyTextDocument(m_framework, fileName, Path.GetFileName(fileName), text);
@@ -99,9 +104,14 @@ namespace NorleNo.Framework
                 {
                     text = File.ReadAllText(templateFile);
                 }
-                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                catch (IOException e)
                 {
-                    err = new CyErr(ex.Message);
+                    err = new CyErr(e.Message);
+                    return false;
+                }
+                catch (UnauthorizedAccessException e)
+                {
+                    err = new CyErr(e.Message);
                     return false;
                 }
             }

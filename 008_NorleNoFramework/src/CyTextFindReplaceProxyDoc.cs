@@ -56,7 +56,11 @@ namespace NorleNo.Framework
             {
                 text = File.ReadAllText(m_fileName).Replace("\r\n", "\n");
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            catch (IOException)
+            {
+                return new CyFindReplaceBlock[0];
+            }
+            catch (UnauthorizedAccessException)
             {
                 return new CyFindReplaceBlock[0];
             }
@@ -72,9 +76,13 @@ namespace NorleNo.Framework
                 text = CyFindReplaceLocation.ReplaceIn(text, 0, text.Length, locations.Values.SelectMany(l => l).OrderBy(l => l.Offset), replacement);
                 File.WriteAllText(m_fileName, raw.Contains("\r\n") ? text.Replace("\n", "\r\n") : text);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            catch (IOException e)
             {
-                return new CyErr(ex);
+                return new CyErr(e);
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                return new CyErr(e);
             }
             return CyErr.OK;
         }
