@@ -28,6 +28,8 @@ namespace NorleNo.Framework
         private readonly CyIndicatorMargin m_margin;
         private readonly List<ICyMarginIndicator> m_indicators = new List<ICyMarginIndicator>();
         private readonly List<int> m_shownLocLines = new List<int>();
+        private readonly ContextMenuStrip m_debugMenu = new ContextMenuStrip();
+        private readonly Timer m_hoverTimer = new Timer { Interval = 500 };
         private string m_fileName;
         private string m_shortName;
         private string m_newLine = Environment.NewLine;
@@ -35,6 +37,10 @@ namespace NorleNo.Framework
         private bool m_isModified;
         private bool m_loading;
         private int m_mouseDownSuspended;
+        private CySpanPainter m_spanPainter;
+        private IGarneZaProvider m_provider;
+        private Point m_hoverPoint;
+        private Control m_valueControl;
 
         public event EventHandler<CyMarginClickedEventArgs> MarginClicked;
 
@@ -369,8 +375,6 @@ namespace NorleNo.Framework
 
         #region Span indicators
 
-        private CySpanPainter m_spanPainter;
-
         /// <summary>
         /// Draws the line of each span indicator in its foreground and background over the editor's
         /// own painting, the highest precedence on top.
@@ -520,8 +524,6 @@ namespace NorleNo.Framework
 
         #region IGarneZaClient
 
-        private IGarneZaProvider m_provider;
-
         /// <summary>
         /// Offers the provider's debugging actions: their menu on a right-click of the text in a
         /// halted session, the breakpoint menu on a right-click of a margin mark and the value of
@@ -561,11 +563,6 @@ namespace NorleNo.Framework
         #endregion
 
         #region Debugging actions
-
-        private readonly ContextMenuStrip m_debugMenu = new ContextMenuStrip();
-        private readonly Timer m_hoverTimer = new Timer { Interval = 500 };
-        private Point m_hoverPoint;
-        private Control m_valueControl;
 
         /// <summary>
         /// Fills the menu with the actions at the caret's line and for the name at the caret (or
