@@ -7,6 +7,7 @@ using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Properties;
 using NorleNo.Framework;
 using NorleNo.Framework.DocumentManager;
+using NorleNo.Framework.FontColor;
 
 namespace NorleNo.Common.Debugger.Controls
 {
@@ -52,7 +53,7 @@ namespace NorleNo.Common.Debugger.Controls
             get { return Colors.Background; }
         }
 
-        private Framework.FontColor.CyFontColor Colors
+        private CyFontColor Colors
         {
             get { return m_frame ? CyApp.AquireSettings<CyIndicatorSettings>().CurrentStack : CyApp.AquireSettings<CyIndicatorSettings>().CurrentLine; }
         }
