@@ -27,9 +27,7 @@ namespace NorleNo.Framework.Tests
 
         private static string WriteFile(string name, string text)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "CyTextDocumentTests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string path = Path.Combine(dir, name);
+            string path = Path.Combine(FrameworkTests.TempFolder(), name);
             File.WriteAllText(path, text);
             return path;
         }
@@ -75,12 +73,12 @@ namespace NorleNo.Framework.Tests
         [Fact]
         public void FilesOpenedShowInTheirOwnTabs()
         {
-            string dropped = WriteFile("hello.c", "int main(void)\n{\n    return 0;\n}\n");
+            string openedDirectly = WriteFile("hello.c", "int main(void)\n{\n    return 0;\n}\n");
             string opened = WriteFile("start.s", "loop:\n    b loop\n");
             using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 CyErr err;
-                fwk.DocumentManager.OpenFile(dropped, out err);
+                fwk.DocumentManager.OpenFile(openedDirectly, out err);
                 WhenDialogShows(fwk, dialog =>
                 {
                     AllControls(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = opened;
@@ -88,7 +86,7 @@ namespace NorleNo.Framework.Tests
                 });
                 Assert.True(fwk.RaiseCommand(CyCommandIDs.FileOpen));
 
-                Assert.Equal(new[] { dropped, opened }, fwk.GetOpenFileNames());
+                Assert.Equal(new[] { openedDirectly, opened }, fwk.GetOpenFileNames());
                 CyTextDocument[] docs = fwk.DocumentManager.GetOpenDocuments().Cast<CyTextDocument>().ToArray();
                 Assert.Equal(new[] { "hello.c", "start.s" }, docs.Select(d => d.TabText));
                 Assert.Equal("int main(void)\n{\n    return 0;\n}\n", docs[0].Editor.Document.Text);

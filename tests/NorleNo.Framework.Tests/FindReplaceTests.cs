@@ -15,22 +15,12 @@ namespace NorleNo.Framework.Tests
     /// </summary>
     public class FindReplaceTests
     {
-        static FindReplaceTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "NorleNo.Framework.Tests"));
-        }
-
         private static string WriteFile(string dir, string name, string text)
         {
             string path = Path.Combine(dir, name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
             return path;
-        }
-
-        private static string NewFolder()
-        {
-            return Path.Combine(Path.GetTempPath(), "FindReplaceTests", Guid.NewGuid().ToString("N"));
         }
 
         private static CyTextDocument Open(NorleNoFramework fwk, string path)
@@ -51,7 +41,7 @@ namespace NorleNo.Framework.Tests
         [Fact]
         public void QuickFindStartsFromTheWordAtTheCaretAndFindNextSelectsEachMatch()
         {
-            string path = WriteFile(NewFolder(), "main.c", "int count;\nvoid f(void)\n{\n    count = count + 1;\n}\n");
+            string path = WriteFile(FrameworkTests.TempFolder(), "main.c", "int count;\nvoid f(void)\n{\n    count = count + 1;\n}\n");
             using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 CyTextDocument doc = Open(fwk, path);
@@ -79,7 +69,7 @@ namespace NorleNo.Framework.Tests
         public void ReplaceAllChangesTheDocumentInOneEditThatUndoTakesBack()
         {
             string text = "int a;\nint ab;\na = a + 1;\n";
-            string path = WriteFile(NewFolder(), "main.c", text);
+            string path = WriteFile(FrameworkTests.TempFolder(), "main.c", text);
             using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 CyTextDocument doc = Open(fwk, path);
@@ -96,7 +86,7 @@ namespace NorleNo.Framework.Tests
         [Fact]
         public void FindInFilesListsEachMatchOfAFolderAndADoubleClickOpensTheFileAtIt()
         {
-            string dir = NewFolder();
+            string dir = FrameworkTests.TempFolder();
             WriteFile(dir, "a.c", "int x;\n");
             string nested = WriteFile(dir, Path.Combine("sub", "b.h"), "/* x */\nextern int counter;\n");
             WriteFile(dir, "notes.bin", "int counter;\n");
@@ -128,7 +118,7 @@ namespace NorleNo.Framework.Tests
         [Fact]
         public void MatchesFollowCaseWholeWordWildcardsAndRegularExpressions()
         {
-            string path = WriteFile(NewFolder(), "notes.txt", "Led led1 LED_on led\nled2 lead 42\n");
+            string path = WriteFile(FrameworkTests.TempFolder(), "notes.txt", "Led led1 LED_on led\nled2 lead 42\n");
             using (NorleNoFramework fwk = FrameworkTests.Start())
             {
                 Open(fwk, path);

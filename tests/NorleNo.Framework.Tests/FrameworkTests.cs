@@ -41,7 +41,7 @@ namespace NorleNo.Framework.Tests
         /// <summary>
         /// A new folder of the tests under the temporary folder.
         /// </summary>
-        private static string TempFolder()
+        internal static string TempFolder()
         {
             return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "NorleNo.Framework.Tests", Guid.NewGuid().ToString("N"))).FullName;
         }

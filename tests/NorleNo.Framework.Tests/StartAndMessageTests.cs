@@ -39,6 +39,7 @@ namespace NorleNo.Framework.Tests
             {
                 CySplashScreen.CloseSplashScreen();
             }
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is CySplashScreenForm);
         }
 
         [Fact]
