@@ -139,6 +139,15 @@ namespace ActiproSoftware.SyntaxEditor
             base.OnTextChanged(e);
         }
 
+        /// <summary>
+        /// The length of the selected text (Mono's box counts each line break in it twice).
+        /// </summary>
+        public new int SelectionLength
+        {
+            get { return SelectedText.Length; }
+            set { base.SelectionLength = value; }
+        }
+
         public new bool CanUndo
         {
             get { return m_undo.Count > 0; }
@@ -177,6 +186,8 @@ namespace ActiproSoftware.SyntaxEditor
         private void Restore(string text)
         {
             int caret = SelectionStart;
+            // A selection still shown over the old text breaks the box's painting of the new one.
+            Select(caret, 0);
             m_undoing = true;
             base.Text = text;
             m_undoing = false;
@@ -218,10 +229,19 @@ namespace ActiproSoftware.SyntaxEditor
 
         /// <summary>
         /// Counts clicks (a third quick click gives Clicks 3) and passes them to OnViewMouseDown,
-        /// which may cancel the box's own handling.
+        /// which may cancel the box's own handling. A right-click outside the selection puts the
+        /// caret at the point clicked first.
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            if (e.Button == MouseButtons.Right)
+            {
+                int clicked = GetCharIndexFromPosition(e.Location);
+                if (clicked < SelectionStart || clicked > SelectionStart + SelectionLength)
+                {
+                    Select(clicked, 0);
+                }
+            }
             DateTime now = DateTime.Now;
             m_clicks = (now - m_lastClick).TotalMilliseconds <= SystemInformation.DoubleClickTime ? m_clicks + 1 : 1;
             m_lastClick = now;
