@@ -226,6 +226,11 @@ namespace NorleNo.Common.Debugger
                 HardwareManager.UnRegisterTargetProvider(provider);
             }
             m_targetProviders.Clear();
+            if (DebugInterfaceMgr != null)
+            {
+                DebugInterfaceMgr.Dispose();
+                DebugInterfaceMgr = null;
+            }
             if (ProjectData != null)
             {
                 ProjectData.Dispose();
@@ -235,11 +240,6 @@ namespace NorleNo.Common.Debugger
             {
                 DebuggerProvider.Dispose();
                 DebuggerProvider = null;
-            }
-            if (DebugInterfaceMgr != null)
-            {
-                DebugInterfaceMgr.Dispose();
-                DebugInterfaceMgr = null;
             }
             if (HardwareManager != null)
             {
