@@ -236,13 +236,6 @@ namespace NorleNo.Common.Debugger.ARM
             {
                 if (status.Error.IsOk)
                 {
-                    // The bytes are reversed on little-endian targets before conversion, which
-                    // suggests CreateNumber reads big-endian. The reversal changes the returned
-                    // buffer in place.
-                    if (Endian == CyDataEncoding.LSB)
-                    {
-                        Array.Reverse(status.Data.Data, 0, 4);
-                    }
                     UInt32 address = CyDebugUtil.CreateNumber(status.Data.Data);
                     cb((new CyCompletedCommandStatus<UInt64,T>(status.Tag, (UInt64)address)));
                 }

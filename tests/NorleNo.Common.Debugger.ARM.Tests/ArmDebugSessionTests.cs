@@ -275,6 +275,23 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         }
 
         [Fact]
+        public void RestartRunsFromTheResetHandlerAndHaltsAtMain()
+        {
+            StartSession();
+            BreakAt("count.c", 6);
+            Command(CONTINUE);
+            WaitHalted();
+            Command(CONTINUE);
+            WaitHalted();
+            Assert.Equal("1", Evaluate("g_total"));
+            Command("Reset");
+            WaitHalted();
+            Assert.Equal("main", Backend.StoppedLocation.FunctionName);
+            // The reset handler cleared the RAM again.
+            Assert.Equal("0", Evaluate("g_total"));
+        }
+
+        [Fact]
         public void StepIntoOverAndOutMoveTheCurrentLine()
         {
             StartSession();
