@@ -488,14 +488,20 @@ namespace NorleNo.Common.Debugger
         }
 
         /// <summary>
-        /// Runs until the line is reached or the current frame returns.
+        /// Runs until the line is reached, in whichever function: a temporary breakpoint there
+        /// and a continue.
         /// </summary>
         public CyErr ExecUntil(string file, int line)
         {
             CyErr err = CheckHalted();
             if (err.IsOk)
             {
-                err = Resume("-exec-until " + Location(file, line), CyDebugState.DEBUG_CONTINUE);
+                CyMiRecord result;
+                err = m_backend.Execute("-break-insert -t " + Location(file, line), out result);
+            }
+            if (err.IsOk)
+            {
+                err = Resume("-exec-continue", CyDebugState.DEBUG_CONTINUE);
             }
             return err;
         }

@@ -539,19 +539,18 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         }
 
         [Fact]
-        public void RunToCursorFromTheEditorsMenuHaltsAtTheCaretLine()
+        public void RunToCursorFromTheEditorsMenuHaltsAtTheCaretLineInACalledFunction()
         {
             StartSession();
-            Assert.NotEqual(18, Backend.StoppedLocation.LineNumber);
-            CyTextDocument main = OpenDocument("main.c");
-            main.Editor.Select(main.Editor.GetFirstCharIndexFromLine(17), 0);
-            ContextMenuStrip menu = main.Editor.ContextMenuStrip;
-            menu.Show(main.Editor, new System.Drawing.Point(1, 1));
+            CyTextDocument count = OpenDocument("count.c");
+            count.Editor.Select(count.Editor.GetFirstCharIndexFromLine(5), 0);
+            ContextMenuStrip menu = count.Editor.ContextMenuStrip;
+            menu.Show(count.Editor, new System.Drawing.Point(1, 1));
             menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Run To Cursor").PerformClick();
             menu.Close();
             WaitHalted();
-            Assert.Equal("main.c", Path.GetFileName(Backend.StoppedLocation.FileName));
-            Assert.Equal(18, Backend.StoppedLocation.LineNumber);
+            Assert.Equal("count.c", Path.GetFileName(Backend.StoppedLocation.FileName));
+            Assert.Equal(6, Backend.StoppedLocation.LineNumber);
         }
     }
 }
