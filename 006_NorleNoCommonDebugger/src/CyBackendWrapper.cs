@@ -1241,7 +1241,7 @@ namespace NorleNo.Common.Debugger
             err = m_backend.Execute("-break-insert " + options + location, out result);
             CyMiRecord bkpt = err.IsOk ? result.GetTuple("bkpt") : null;
             CySwBreakpointWarnLevel warn = Settings.BreakpointWarnings;
-            if (bkpt != null && !bpt.Hardware && (warn == CySwBreakpointWarnLevel.ON_EACH || (warn == CySwBreakpointWarnLevel.ON_FIRST && !m_swBreakpointWarned)))
+            if (bkpt != null && bpt.Enabled && !bpt.Hardware && (warn == CySwBreakpointWarnLevel.ON_EACH || (warn == CySwBreakpointWarnLevel.ON_FIRST && !m_swBreakpointWarned)))
             {
                 m_swBreakpointWarned = true;
                 dbg.SoftwareBreakpointInserted(CyApp.CurrentMsgMgr, bpt.Location);

@@ -447,7 +447,7 @@ namespace NorleNo.Common.Debugger
         public static CyStsMsgDisp.CyDialogResult M0019(CyStsMsgMgr msgMgr, string location)
         {
             const string summary = "A software breakpoint was inserted at {0}.";
-            const string desc = "A software breakpoint replaces an instruction in the program's memory; in flash it may not be hit. Make it a hardware breakpoint from its menu. The debugger options say when this warning is given.";
+            const string desc = "A software breakpoint replaces an instruction in the program's memory; in flash it may not be hit. The debugger options say when this warning is given.";
 
             string localizedSummary = msgMgr.GetLocalizedSummary("dbg", "M0019", summary);
             string localizedDesc = msgMgr.GetLocalizedDesc("dbg", "M0019", desc);
