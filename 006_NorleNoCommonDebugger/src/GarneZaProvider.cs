@@ -466,6 +466,14 @@ namespace NorleNo.Common.Debugger
                 m_result = null;
                 // The command's own result is the reply: the target runs on and halts there.
                 err = m_backendWrapper.Jump(file, line);
+                if (err.IsOk)
+                {
+                    m_err = null;
+                    while (null != m_err)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
             }
             return err;
         }
@@ -478,6 +486,14 @@ namespace NorleNo.Common.Debugger
                 m_result = null;
                 // The command's own result is the reply: the target runs on and halts there.
                 err = m_backendWrapper.ExecUntil( file, line);
+                if (err.IsOk)
+                {
+                    m_err = null;
+                    while (null != m_err)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
             }
             return err;
         }
