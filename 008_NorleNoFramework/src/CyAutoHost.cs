@@ -52,22 +52,7 @@ namespace NorleNo.Framework
                 dataFile = Path.GetFullPath(dataFile);
                 pluginPath = File.ReadAllLines(dataFile).Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0);
             }
-            catch (IOException ex)
-            {
-                fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
-                return;
-            }
-            catch (UnauthorizedAccessException ex)
-            {
-                fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
-                return;
-            }
-            catch (ArgumentException ex)
-            {
-                fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
-                return;
-            }
-            catch (NotSupportedException ex)
+            catch (Exception ex)
             {
                 fmk.ErrorOpeningFile(msgMgr, dataFile, ex.Message);
                 return;
