@@ -236,6 +236,13 @@ namespace NorleNo.Common.Debugger.ARM
             {
                 if (status.Error.IsOk)
                 {
+                    // CreateNumber reads the least significant byte first, so the bytes are reversed
+                    // on big-endian targets before conversion. The reversal changes the returned
+                    // buffer in place.
+                    if (Endian == CyDataEncoding.MSB)
+                    {
+                        Array.Reverse(status.Data.Data, 0, 4);
+                    }
                     UInt32 address = CyDebugUtil.CreateNumber(status.Data.Data);
                     cb((new CyCompletedCommandStatus<UInt64,T>(status.Tag, (UInt64)address)));
                 }

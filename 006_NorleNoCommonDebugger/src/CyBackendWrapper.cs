@@ -38,6 +38,10 @@ namespace NorleNo.Common.Debugger
         private CyDebugState m_pendingState = CyDebugState.DEBUG_CONTINUE;
         private CyReturnedBreakPoint m_stoppedLocation;
         private CyCallStack[] m_stack = new CyCallStack[0];
+        /// <summary>
+        /// GDB's number of the temporary breakpoint of Run To Cursor; null when none is placed.
+        /// </summary>
+        private string m_untilBreakpoint;
 
         public CyBackendWrapper()
         {
@@ -295,6 +299,7 @@ namespace NorleNo.Common.Debugger
             }
             m_target = null;
             DebugFile = null;
+            m_untilBreakpoint = null;
             m_willRun = false;
             m_swBreakpointWarned = false;
             m_stoppedLocation = null;
@@ -489,7 +494,7 @@ namespace NorleNo.Common.Debugger
 
         /// <summary>
         /// Runs until the line is reached, in whichever function: a temporary breakpoint there
-        /// and a continue.
+        /// and a continue. A stop before the line deletes the breakpoint.
         /// </summary>
         public CyErr ExecUntil(string file, int line)
         {
@@ -498,6 +503,10 @@ namespace NorleNo.Common.Debugger
             {
                 CyMiRecord result;
                 err = m_backend.Execute("-break-insert -t " + Location(file, line), out result);
+                if (err.IsOk)
+                {
+                    m_untilBreakpoint = result.GetTuple("bkpt").GetString("number");
+                }
             }
             if (err.IsOk)
             {
@@ -550,6 +559,14 @@ namespace NorleNo.Common.Debugger
                 m_backend.StopSession();
                 EndSession();
                 return;
+            }
+            string until = m_untilBreakpoint;
+            m_untilBreakpoint = null;
+            if (until != null && (reason != "breakpoint-hit" || record.GetString("bkptno") != until))
+            {
+                // Stopped before the Run To Cursor line: its temporary breakpoint is not kept.
+                CyMiRecord deleted;
+                m_backend.Execute("-break-delete " + until, out deleted);
             }
             if (reason == "breakpoint-hit" && record.GetString("disp") == "del")
             {

@@ -30,6 +30,7 @@ namespace NorleNo.Framework
             framework.RegisterCommandHandler(CyCommandIDs.FileSave, this, SaveClicked);
             framework.RegisterCommandHandler(CyCommandIDs.FileSaveAll, this, SaveAllClicked);
             framework.RegisterCommandHandler(CyCommandIDs.WindowCloseAllDocuments, this, CloseAllClicked);
+            framework.Closing += Framework_Closing;
             framework.RegisterOptionsPage(f => new CyOptionsTreeNode("Source Control",
                 new CySCCPropertyEditor(CyApp.AquireSettings<CySCCSettings>()), CyHelpTopics.OptionsSourceControl));
         }
@@ -111,7 +112,7 @@ namespace NorleNo.Framework
 
         /// <summary>
         /// Asks to save the modified files: Yes saves them, No drops the changes, Cancel keeps
-        /// them open (false).
+        /// them open (false), as does a file that Yes could not save.
         /// </summary>
         public bool PromptShouldClose(IEnumerable<ICyLoadedFile> files)
         {
@@ -125,7 +126,7 @@ namespace NorleNo.Framework
             {
                 case DialogResult.Yes:
                     modified.ForEach(f => f.Save());
-                    return true;
+                    return modified.All(f => !f.IsModified);
                 case DialogResult.No:
                     return true;
                 default:
@@ -138,6 +139,18 @@ namespace NorleNo.Framework
             foreach (ICyDocument doc in files.OfType<ICyDocument>().ToList())
             {
                 doc.CloseDoc();
+            }
+        }
+
+        /// <summary>
+        /// The main window closes: modified documents are prompted for before any plug-in is
+        /// asked, and Cancel keeps the window open.
+        /// </summary>
+        private void Framework_Closing(object sender, FormClosingEventArgs e)
+        {
+            if (!e.Cancel && !PromptShouldClose(GetOpenDocuments()))
+            {
+                e.Cancel = true;
             }
         }
 

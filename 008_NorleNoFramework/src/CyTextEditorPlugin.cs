@@ -13,7 +13,6 @@ namespace NorleNo.Framework
     public class CyTextEditorPlugin : ICyPlugin
     {
         private static readonly Guid m_guid = new Guid("{3F7E2B90-6C1D-4A85-B2E4-91D0C5A7E318}");
-        private NorleNoFramework m_framework;
 
         public CyTextEditorPlugin()
         {
@@ -25,7 +24,6 @@ namespace NorleNo.Framework
 
         public void Init(NorleNoFramework framework)
         {
-            m_framework = framework;
             framework.RegisterEditorFactory(new CyTextEditorFactory(framework));
             framework.RegisterFileListViewItem(new CyTextFileTemplate("C File", "main.c", "A C source file"));
             framework.RegisterFileListViewItem(new CyTextFileTemplate("Header File", "header.h", "A C header file"));
@@ -37,13 +35,9 @@ namespace NorleNo.Framework
         {
         }
 
-        /// <summary>
-        /// Modified documents are prompted for as closing them is; Cancel keeps the window open.
-        /// </summary>
         public CyClosingResult Closing()
         {
-            CyDocumentManager documents = m_framework.DocumentManager;
-            return documents.PromptShouldClose(documents.GetOpenDocuments()) ? CyClosingResult.Ok : CyClosingResult.Cancel;
+            return CyClosingResult.Ok;
         }
 
         public void Closed()

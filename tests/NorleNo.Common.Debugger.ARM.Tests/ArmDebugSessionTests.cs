@@ -538,10 +538,11 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             }
         }
 
-        [Fact]
-        public void RunToCursorFromTheEditorsMenuHaltsAtTheCaretLineInACalledFunction()
+        /// <summary>
+        /// Run To Cursor from the editor's menu, with the caret at the start of line 6 of count.c.
+        /// </summary>
+        private void RunToCountLine6()
         {
-            StartSession();
             CyTextDocument count = OpenDocument("count.c");
             count.Editor.Select(count.Editor.GetFirstCharIndexFromLine(5), 0);
             ContextMenuStrip menu = count.Editor.ContextMenuStrip;
@@ -549,8 +550,48 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Run To Cursor").PerformClick();
             menu.Close();
             WaitHalted();
+        }
+
+        [Fact]
+        public void RunToCursorFromTheEditorsMenuHaltsAtTheCaretLineInACalledFunction()
+        {
+            StartSession();
+            RunToCountLine6();
             Assert.Equal("count.c", Path.GetFileName(Backend.StoppedLocation.FileName));
             Assert.Equal(6, Backend.StoppedLocation.LineNumber);
+
+            // A breakpoint reached first stops the run, and the line no longer stops the target.
+            Assert.True(Backend.ToggleBreakpoint(Path.Combine(m_dir, "main.c"), 18, false).IsOk);
+            RunToCountLine6();
+            Assert.Equal(18, Backend.StoppedLocation.LineNumber);
+            Assert.True(Backend.ToggleBreakpoint(Path.Combine(m_dir, "main.c"), 18, false).IsOk);
+            Command(CONTINUE);
+            Thread.Sleep(500);
+            Assert.Equal(CyAutoDbgRunState.RUNNING, Backend.RunStatus);
+        }
+
+        [Fact]
+        public void ExitCancelledAtTheSavePromptKeepsTheEditAndTheHaltedSession()
+        {
+            StartSession();
+            CyTextDocument main = OpenDocument("main.c");
+            main.Editor.SelectedText = "// ";
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    Form prompt = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != m_fwk.Form && f.Visible && f.Modal);
+                    if (prompt != null)
+                    {
+                        prompt.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+                    }
+                };
+                timer.Start();
+                Command(CyCommandIDs.FileExit);
+            }
+            Assert.True(m_fwk.Form.Visible);
+            Assert.True(main.IsModified);
+            Assert.Equal(CyAutoDbgRunState.HALTED, Backend.RunStatus);
         }
     }
 }

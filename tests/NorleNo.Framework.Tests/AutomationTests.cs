@@ -15,6 +15,7 @@ namespace NorleNo.Framework.Tests
     public class AutomationTests
     {
         internal static List<string> m_replaced;
+        internal static string m_selected;
         internal static readonly string m_sourceFile = Path.Combine(Path.GetTempPath(), "NorleNo.Framework.Tests", "auto.c");
 
         /// <summary>
@@ -39,6 +40,7 @@ namespace NorleNo.Framework.Tests
                 Application.RaiseIdle(EventArgs.Empty);
                 Assert.Equal("// edited\nint start(void)\n{\n}\n", File.ReadAllText(m_sourceFile));
                 Assert.Equal(new[] { m_sourceFile + "(2,5): int main(void)" }, m_replaced);
+                Assert.Equal("int start(void)\n{\n", m_selected);
                 Assert.Equal(new[] { m_sourceFile }, fwk.GetOpenFileNames());
             }
         }
@@ -71,8 +73,8 @@ namespace NorleNo.Framework.Tests
     }
 
     /// <summary>
-    /// The automation plug-in of the tests: puts a comment line at the top of a source file and
-    /// renames main with Replace All.
+    /// The automation plug-in of the tests: puts a comment line at the top of a source file,
+    /// renames main with Replace All and selects two whole lines from the caret on the third.
     /// </summary>
     public class CyEditingAutoPlugin : ICyAutoPlugin
     {
@@ -92,6 +94,9 @@ namespace NorleNo.Framework.Tests
                 new CyAutoFwkFindInfo { FindWhat = "main", ReplaceWith = "start", MatchWholeWord = true }, out engine);
             engine.ReplaceAll(out replaced);
             AutomationTests.m_replaced = replaced;
+            doc.AsTextDocument.SetCursorPosition(3, 1);
+            doc.AsTextDocument.SelectText(1, 0, 3, 0);
+            AutomationTests.m_selected = doc.AsTextDocument.SelectedText;
             doc.Save();
         }
 

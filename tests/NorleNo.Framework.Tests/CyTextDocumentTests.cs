@@ -158,6 +158,12 @@ namespace NorleNo.Framework.Tests
                 Assert.True(doc.IsModified);
                 Assert.Contains("could not be saved", pane.Pane.Text);
                 Assert.False(doc.SaveAs(doc.GetSaveAsInfo(path)).IsOk);
+
+                // Yes on the close prompt saves nothing, so the document stays open.
+                WhenDialogShows(fwk, dialog => AllControls(dialog).OfType<Button>().Single(b => b.Text == "Yes").PerformClick());
+                Assert.True(fwk.RaiseCommand(CyCommandIDs.FileClose));
+                Assert.Same(doc, fwk.SelectedDocument);
+                Assert.True(doc.IsModified);
             }
         }
 
