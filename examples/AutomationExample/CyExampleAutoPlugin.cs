@@ -9,9 +9,9 @@ namespace AutomationExample
 {
     /// <summary>
     /// An automation plug-in, run with "NorleNo.exe -.automator auto.txt": it rewrites the first
-    /// line of its copy of prog/main.c (beside the plug-in in the output folder) and saves it, builds the project and prints the Build pane, then starts
-    /// debugging on the stand-in chip and runs to the line in main's loop. It writes what it does
-    /// to the console.
+    /// line of its copy of prog/main.c (beside the plug-in in the output folder) and saves it,
+    /// builds the project and prints the Build pane, then starts debugging on the stand-in chip and
+    /// runs to the line in main's loop. It writes what it does to the console.
     /// </summary>
     public class CyExampleAutoPlugin : ICyAutoPlugin
     {

@@ -270,8 +270,13 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         public void AFileLineBreakpointIsHit()
         {
             StartSession();
+            // A disabled breakpoint is neither hit nor warned of; the first enabled one is warned of.
+            CyFileLineBreakpoint disabled = new CyFileLineBreakpoint(Path.Combine(m_dir, "main.c"), 18, false, false, 0, String.Empty) { Enabled = false };
+            Assert.True(Backend.AddBreakpoint(disabled, true).IsOk);
             BreakAt("count.c", 6);
             Assert.Equal("add_step", Backend.StoppedLocation.FunctionName);
+            Assert.Contains("A software breakpoint was inserted at " + Path.Combine(m_dir, "count.c") + ":6", OutputText());
+            Assert.DoesNotContain(disabled.Location, OutputText());
         }
 
         [Fact]

@@ -238,7 +238,7 @@ namespace NorleNo.Common.Debugger.Tests
                 {
                     return File.ReadAllText(Path.Combine(proc, "cmdline")).Contains(m_dir);
                 }
-                catch (IOException e)
+                catch (IOException)
                 {
                     // The process has ended.
                     return false;

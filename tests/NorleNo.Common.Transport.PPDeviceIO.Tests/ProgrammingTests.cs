@@ -21,21 +21,11 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             return ":" + BitConverter.ToString(rec.Concat(new[] { checksum }).ToArray()).Replace("-", "");
         }
 
-        private static CyErr ProgramFile(params string[] lines)
+        private static string HexFile(params string[] lines)
         {
-            var target = (ICyUsableTarget)Open(CyAutoDbgProtocol.JTAG);
-            ICyProgrammer programmer = m_channel.CreateProgrammer();
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, lines);
-            var done = new ManualResetEvent(false);
-            CyErr result = null;
-            CyProgrammingDoneCallback cb = err => { result = err; done.Set(); };
-            // A missing file is refused at the start, and so is a second start while one runs.
-            Assert.True(programmer.Start(target, file + ".missing", cb).IsNotOk);
-            Assert.True(programmer.Start(target, file, cb).IsOk);
-            Assert.True(programmer.Start(target, file, cb).IsNotOk);
-            Assert.True(done.WaitOne(5000));
-            return result;
+            return file;
         }
 
         private static uint ReadWord(uint address)
@@ -57,12 +47,28 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             }
             lines.Add(HexRecord(1, 0));
 
-            Assert.True(ProgramFile(lines.ToArray()).IsOk);
+            var target = (ICyUsableTarget)Open(CyAutoDbgProtocol.JTAG);
+            ICyProgrammer programmer = m_channel.CreateProgrammer();
+            var done = new AutoResetEvent(false);
+            CyErr result = null;
+            CyProgrammingDoneCallback cb = err => { result = err; done.Set(); };
+            string file = HexFile(lines.ToArray());
+            Assert.True(programmer.Start(target, file, cb).IsOk);
+            // A second start while one runs is refused.
+            Assert.True(programmer.Start(target, file, cb).IsNotOk);
+            Assert.True(done.WaitOne(5000));
+            Assert.True(result.IsOk);
             Assert.Equal(0x03020100u, ReadWord(0x00011000));
             Assert.Equal(0x2B2A2928u, ReadWord(0x00011128));
+
             // An error that the probe library reports fails the programming with its message.
             string good = HexRecord(0, 0x2000, 0xAA, 0xBB, 0xCC, 0xDD);
-            Assert.Contains("checksum error", ProgramFile(good, good.Substring(0, good.Length - 2) + "00", HexRecord(1, 0)).Message);
+            target = (ICyUsableTarget)Open(CyAutoDbgProtocol.JTAG);
+            Assert.True(programmer.Start(target, HexFile(good, good.Substring(0, good.Length - 2) + "00", HexRecord(1, 0)), cb).IsOk);
+            Assert.True(done.WaitOne(5000));
+            Assert.Contains("checksum error", result.Message);
+            // A missing file is refused at the start.
+            Assert.True(programmer.Start(target, file + ".missing", cb).IsNotOk);
         }
     }
 }

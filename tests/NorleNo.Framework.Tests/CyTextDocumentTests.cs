@@ -19,7 +19,6 @@ namespace NorleNo.Framework.Tests
     {
         static CyTextDocumentTests()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "NorleNo.Framework.Tests"));
             // Mono's file dialog starts in the desktop folder when the folder it last showed is gone,
             // and stops on a message box when that does not exist either.
             Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.GetTempPath());
