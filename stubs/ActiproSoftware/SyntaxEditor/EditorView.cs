@@ -119,9 +119,6 @@ namespace ActiproSoftware.SyntaxEditor
             anchor = Math.Max(0, Math.Min(anchor, length));
             caret = Math.Max(0, Math.Min(caret, length));
             m_anchor = anchor;
-            // Mono's box collapses a selection whose end falls on the old end's line at the start's
-            // column; an empty selection at the start first leaves it no old end.
-            m_editor.Select(Math.Min(anchor, caret), 0);
             m_editor.Select(Math.Min(anchor, caret), Math.Abs(caret - anchor));
         }
     }

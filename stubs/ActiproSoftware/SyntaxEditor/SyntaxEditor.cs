@@ -148,6 +148,16 @@ namespace ActiproSoftware.SyntaxEditor
             set { base.SelectionLength = value; }
         }
 
+        /// <summary>
+        /// Selects the range. Mono's box collapses a selection whose end falls on the old end's line
+        /// at the start's column; an empty selection at the start first leaves it no old end.
+        /// </summary>
+        public new void Select(int start, int length)
+        {
+            base.Select(start, 0);
+            base.Select(start, length);
+        }
+
         public new bool CanUndo
         {
             get { return m_undo.Count > 0; }
