@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using NorleNo.Common.Base;
 using NorleNo.Common.Debugger.Extensions.Debugger;
 using NorleNo.Common.Debugger.GDB;
@@ -520,7 +521,11 @@ namespace NorleNo.Common.Debugger
         /// </summary>
         internal void WaitForHalt()
         {
-            m_halted.WaitOne();
+            // On the main window's thread its messages are handled meanwhile: the states are raised there.
+            while (!m_halted.WaitOne(ThreadManager.InvokeRequired ? Timeout.Infinite : 10))
+            {
+                Application.DoEvents();
+            }
         }
 
         private CyErr CheckHalted()
@@ -631,6 +636,13 @@ namespace NorleNo.Common.Debugger
 
         private void RaiseDebugState(CyDebugState state)
         {
+            if (ThreadManager.InvokeRequired)
+            {
+                // Raised on the main window's thread before GDB's next notice is handled, so the
+                // handlers see the states in the order they came.
+                ThreadManager.Invoke(new Action<CyDebugState>(RaiseDebugState), new object[] { state });
+                return;
+            }
             CyBasic.RaiseEvent(OnDebugStateChanged, this, new CyDebugStateEventArgs(state));
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -260,7 +261,13 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         [Fact]
         public void StartBuildsProgramsAndRunsToMain()
         {
+            // The states reach their handlers on the main window's thread, in the order they came.
+            List<string> states = new List<string>();
+            Thread main = Thread.CurrentThread;
+            Backend.OnDebugStateChanged += (sender, e) => states.Add(e.State + (Thread.CurrentThread == main ? "" : " off the main thread"));
             StartSession();
+            WaitFor(() => states.Count >= 3);
+            Assert.Equal(new[] { "START", "DEBUG_CONTINUE", "DEBUG_STOP" }, states);
             Assert.True(File.Exists(Elf));
             Assert.True(File.Exists(Path.Combine(m_dir, "out", "prog.hex")));
             Assert.Equal(1, ProcessesOn(Elf));
