@@ -268,15 +268,21 @@ namespace NorleNo.Framework
         }
 
         /// <summary>
-        /// Changes each line the selection touches, then selects those lines.
+        /// Changes each line that has a selected character, or the caret's line, then selects those
+        /// lines. A selection over several lines that ends at a line's start ends on the line before.
         /// </summary>
         private CyAutoErr ChangeSelectedLines(Func<string, string> change)
         {
             return Edit(delegate
             {
                 DocumentLineCollection lines = Editor.Document.Lines;
+                int end = Editor.SelectionStart + Editor.SelectionLength;
                 int first = Editor.GetLineFromCharIndex(Editor.SelectionStart);
-                int last = Editor.GetLineFromCharIndex(Editor.SelectionStart + Editor.SelectionLength);
+                int last = Editor.GetLineFromCharIndex(end);
+                if (last > first && lines[last].TextRange.StartOffset == end)
+                {
+                    last--;
+                }
                 int start = lines[first].TextRange.StartOffset;
                 Editor.Select(start, lines[last].TextRange.EndOffset - start);
                 ReplaceSelection(string.Join("\n", Enumerable.Range(first, last - first + 1).Select(i => change(lines[i].Text))));

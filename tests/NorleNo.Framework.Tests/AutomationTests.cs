@@ -38,7 +38,7 @@ namespace NorleNo.Framework.Tests
             {
                 // The program runs the plug-in once its message loop is idle.
                 Application.RaiseIdle(EventArgs.Empty);
-                Assert.Equal("// edited\nint start(void)\n{\n}\n", File.ReadAllText(m_sourceFile));
+                Assert.Equal("// edited\n//int start(void)\n//{\n}\n", File.ReadAllText(m_sourceFile));
                 Assert.Equal(new[] { m_sourceFile + "(2,5): int main(void)" }, m_replaced);
                 Assert.Equal("int start(void)\n{\n", m_selected);
                 Assert.Equal(new[] { m_sourceFile }, fwk.GetOpenFileNames());
@@ -74,7 +74,7 @@ namespace NorleNo.Framework.Tests
 
     /// <summary>
     /// The automation plug-in of the tests: puts a comment line at the top of a source file,
-    /// renames main with Replace All and selects two whole lines from the caret on the third.
+    /// renames main with Replace All, selects two whole lines from the caret on the third and comments them.
     /// </summary>
     public class CyEditingAutoPlugin : ICyAutoPlugin
     {
@@ -97,6 +97,7 @@ namespace NorleNo.Framework.Tests
             doc.AsTextDocument.SetCursorPosition(3, 1);
             doc.AsTextDocument.SelectText(1, 0, 3, 0);
             AutomationTests.m_selected = doc.AsTextDocument.SelectedText;
+            doc.AsTextDocument.CommentSelectedText();
             doc.Save();
         }
 
