@@ -253,7 +253,7 @@ namespace ActiproSoftware.UIStudio.Dock
         private TabControl NewTabControl()
         {
             TabControl tabs = new TabControl { Dock = DockStyle.Fill, ImageList = m_imageList };
-            tabs.SelectedIndexChanged += delegate
+            EventHandler activate = delegate
             {
                 if (m_groups.Contains(tabs))
                 {
@@ -261,6 +261,9 @@ namespace ActiproSoftware.UIStudio.Dock
                     CheckSelectedDocument();
                 }
             };
+            tabs.SelectedIndexChanged += activate;
+            // A press on a tab that is selected already makes its group the active one too.
+            tabs.MouseDown += delegate { activate(tabs, EventArgs.Empty); };
             tabs.MouseUp += delegate (object sender, MouseEventArgs e)
             {
                 TabPage page = PageAt(tabs, e.Location);
@@ -269,11 +272,7 @@ namespace ActiproSoftware.UIStudio.Dock
                     return;
                 }
                 TabbedMdiWindow window = (TabbedMdiWindow)page.Tag;
-                if (e.Button == MouseButtons.Middle && window is DocumentWindow)
-                {
-                    window.Close(TabbedMdiWindowCloseReason.UserInterface);
-                }
-                else if (e.Button == MouseButtons.Right)
+                if (e.Button == MouseButtons.Right)
                 {
                     if (TabbedMdiRightClickSelectsTab)
                     {

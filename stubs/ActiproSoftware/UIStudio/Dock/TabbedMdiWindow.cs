@@ -38,8 +38,7 @@ namespace ActiproSoftware.UIStudio.Dock
 
     public enum TabbedMdiWindowCloseReason
     {
-        Programmatic,
-        UserInterface
+        Programmatic
     }
 
     public abstract class TabbedMdiWindow : UserControl, IDockObject
