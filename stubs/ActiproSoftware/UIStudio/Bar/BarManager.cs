@@ -40,6 +40,10 @@ namespace ActiproSoftware.UIStudio.Bar
         private Panel m_topPanel;
         private BarCustomizeMode m_customizeMode;
         private Keys m_pendingChord = Keys.None;
+        /// <summary>
+        /// The character of a chord's second key is kept from the focused box.
+        /// </summary>
+        private bool m_dropKeyPress;
         private readonly Dictionary<string, string> m_baseline = new Dictionary<string, string>();
 
         public BarManager()
@@ -96,6 +100,7 @@ namespace ActiproSoftware.UIStudio.Bar
                 {
                     form.KeyPreview = true;
                     form.KeyDown += Host_KeyDown;
+                    form.KeyPress += Host_KeyPress;
                 }
                 foreach (DockableToolBar bar in DockableToolBars)
                 {
@@ -206,7 +211,10 @@ namespace ActiproSoftware.UIStudio.Bar
                     }
                     if (shortcut.ChordKey == chord && shortcut.Key == e.KeyData)
                     {
-                        e.Handled = e.SuppressKeyPress = true;
+                        // Not SuppressKeyPress: under Mono the form then drops every character
+                        // until it sees its next key-down, such as those typed into a Watch cell.
+                        e.Handled = true;
+                        m_dropKeyPress = chord != Keys.None;
                         OnCommandClick(command, null);
                         return;
                     }
@@ -217,6 +225,12 @@ namespace ActiproSoftware.UIStudio.Bar
                     }
                 }
             }
+        }
+
+        private void Host_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            e.Handled = m_dropKeyPress;
+            m_dropKeyPress = false;
         }
 
         /// <summary>
