@@ -41,9 +41,9 @@ namespace ActiproSoftware.UIStudio.Bar
         private BarCustomizeMode m_customizeMode;
         private Keys m_pendingChord = Keys.None;
         /// <summary>
-        /// The character of a chord's second key is kept from the focused box.
+        /// The character that the key of the shortcut just run types, kept from the focused box.
         /// </summary>
-        private bool m_dropKeyPress;
+        private char m_dropKeyChar;
         private readonly Dictionary<string, string> m_baseline = new Dictionary<string, string>();
 
         public BarManager()
@@ -201,6 +201,7 @@ namespace ActiproSoftware.UIStudio.Bar
         {
             Keys chord = m_pendingChord;
             m_pendingChord = Keys.None;
+            m_dropKeyChar = '\0';
             foreach (BarCommand command in Commands)
             {
                 foreach (BarKeyboardShortcut shortcut in command.KeyboardShortcuts)
@@ -214,7 +215,7 @@ namespace ActiproSoftware.UIStudio.Bar
                         // Not SuppressKeyPress: under Mono the form then drops every character
                         // until it sees its next key-down, such as those typed into a Watch cell.
                         e.Handled = true;
-                        m_dropKeyPress = chord != Keys.None;
+                        m_dropKeyChar = KeyChar(e.KeyData);
                         OnCommandClick(command, null);
                         return;
                     }
@@ -229,8 +230,27 @@ namespace ActiproSoftware.UIStudio.Bar
 
         private void Host_KeyPress(object sender, KeyPressEventArgs e)
         {
-            e.Handled = m_dropKeyPress;
-            m_dropKeyPress = false;
+            e.Handled = m_dropKeyChar != '\0' && char.ToLower(e.KeyChar) == m_dropKeyChar;
+            m_dropKeyChar = '\0';
+        }
+
+        /// <summary>
+        /// The character a shortcut's key types: a Ctrl+letter's control character, a letter or a
+        /// digit; none for other keys, such as F5 or Ctrl+F4.
+        /// </summary>
+        private static char KeyChar(Keys keyData)
+        {
+            Keys code = keyData & Keys.KeyCode;
+            Keys modifiers = keyData & Keys.Modifiers & ~Keys.Shift;
+            if (code >= Keys.A && code <= Keys.Z && modifiers == Keys.Control)
+            {
+                return (char)(code - Keys.A + 1);
+            }
+            if (((code >= Keys.A && code <= Keys.Z) || (code >= Keys.D0 && code <= Keys.D9)) && modifiers == Keys.None)
+            {
+                return char.ToLower((char)code);
+            }
+            return '\0';
         }
 
         /// <summary>
