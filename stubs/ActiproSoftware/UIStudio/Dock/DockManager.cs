@@ -530,20 +530,29 @@ namespace ActiproSoftware.UIStudio.Dock
             ActivateWindow(window, true);
         }
 
+        /// <summary>
+        /// Removes an empty tab group; where it was the active one or held the focus, the focus
+        /// goes to the selected document of the group that stays, since under Mono none is left.
+        /// </summary>
         private void RemoveGroup(TabControl tabs)
         {
             SplitContainer split = (SplitContainer)tabs.Parent.Parent;
             Control other = tabs.Parent == split.Panel1 ? split.Panel2.Controls[0] : split.Panel1.Controls[0];
             Control parent = split.Parent;
+            bool active = m_activeGroup == tabs || split.ContainsFocus;
             other.Parent.Controls.Remove(other);
             parent.Controls.Remove(split);
             parent.Controls.Add(other);
             m_groups.Remove(tabs);
-            if (m_activeGroup == tabs)
+            if (active)
             {
                 m_activeGroup = m_groups[0];
             }
             split.Dispose();
+            if (active && m_activeGroup.SelectedTab != null)
+            {
+                ((TabbedMdiWindow)m_activeGroup.SelectedTab.Tag).Focus();
+            }
         }
 
         /// <summary>
