@@ -643,6 +643,11 @@ namespace NorleNo.Common.Debugger
                 ThreadManager.Invoke(new Action<CyDebugState>(RaiseDebugState), new object[] { state });
                 return;
             }
+            if (state != CyDebugState.STOP && !IsSessionUp)
+            {
+                // GDB's notice came in a session that ended while it waited for this thread.
+                return;
+            }
             CyBasic.RaiseEvent(OnDebugStateChanged, this, new CyDebugStateEventArgs(state));
         }
 

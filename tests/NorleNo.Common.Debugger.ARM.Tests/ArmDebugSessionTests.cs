@@ -415,9 +415,16 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         public void StopEndsTheSessionAndTheDebugServer()
         {
             StartSession();
+            // GDB's notice of the run waits for this thread, which stops the session first: it
+            // reaches no handler after STOP.
+            List<string> states = new List<string>();
+            Backend.OnDebugStateChanged += (sender, e) => states.Add(e.State.ToString());
+            Command(CONTINUE);
+            Thread.Sleep(500);
             Command(STOP);
             WaitFor(() => Backend.RunStatus == CyAutoDbgRunState.UNINITIALIZED);
             WaitFor(() => ProcessesOn(Elf) == 0, 10);
+            Assert.Equal(new[] { "STOP" }, states);
         }
         [Fact]
         public void AttachToARunningTargetWithItsElf()
