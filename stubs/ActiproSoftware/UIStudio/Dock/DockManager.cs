@@ -531,25 +531,25 @@ namespace ActiproSoftware.UIStudio.Dock
         }
 
         /// <summary>
-        /// Removes an empty tab group; where it was the active one or held the focus, the focus
-        /// goes to the selected document of the group that stays, since under Mono none is left.
+        /// Removes an empty tab group; where it was the active one or held the focus, the focus goes
+        /// to the selected document of the active group that stays, since under Mono none is left.
         /// </summary>
         private void RemoveGroup(TabControl tabs)
         {
             SplitContainer split = (SplitContainer)tabs.Parent.Parent;
             Control other = tabs.Parent == split.Panel1 ? split.Panel2.Controls[0] : split.Panel1.Controls[0];
             Control parent = split.Parent;
-            bool active = m_activeGroup == tabs || split.ContainsFocus;
+            bool focused = m_activeGroup == tabs || split.ContainsFocus;
             other.Parent.Controls.Remove(other);
             parent.Controls.Remove(split);
             parent.Controls.Add(other);
             m_groups.Remove(tabs);
-            if (active)
+            if (m_activeGroup == tabs)
             {
                 m_activeGroup = m_groups[0];
             }
             split.Dispose();
-            if (active && m_activeGroup.SelectedTab != null)
+            if (focused && m_activeGroup.SelectedTab != null)
             {
                 ((TabbedMdiWindow)m_activeGroup.SelectedTab.Tag).Focus();
             }
