@@ -242,11 +242,12 @@ namespace ActiproSoftware.UIStudio.Bar
         {
             Keys code = keyData & Keys.KeyCode;
             Keys modifiers = keyData & Keys.Modifiers & ~Keys.Shift;
-            if (code >= Keys.A && code <= Keys.Z && modifiers == Keys.Control)
+            bool letter = code >= Keys.A && code <= Keys.Z;
+            if (letter && modifiers == Keys.Control)
             {
                 return (char)(code - Keys.A + 1);
             }
-            if (((code >= Keys.A && code <= Keys.Z) || (code >= Keys.D0 && code <= Keys.D9)) && modifiers == Keys.None)
+            if ((letter || (code >= Keys.D0 && code <= Keys.D9)) && modifiers == Keys.None)
             {
                 return char.ToLower((char)code);
             }
