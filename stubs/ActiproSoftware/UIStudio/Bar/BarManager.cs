@@ -41,7 +41,8 @@ namespace ActiproSoftware.UIStudio.Bar
         private BarCustomizeMode m_customizeMode;
         private Keys m_pendingChord = Keys.None;
         /// <summary>
-        /// The character that the key of the shortcut just run types, kept from the focused box.
+        /// The character that the key of the shortcut just run types, kept from the focused box
+        /// until that key's key-press or the next idle turn, whichever comes first.
         /// </summary>
         private char m_dropKeyChar;
         private readonly Dictionary<string, string> m_baseline = new Dictionary<string, string>();
@@ -216,6 +217,12 @@ namespace ActiproSoftware.UIStudio.Bar
                         // until it sees its next key-down, such as those typed into a Watch cell.
                         e.Handled = true;
                         m_dropKeyChar = KeyChar(e.KeyData);
+                        if (m_dropKeyChar != '\0')
+                        {
+                            // The key-press comes queued with its key-down; a box opened by the
+                            // command keeps it from the form, and its loop goes idle.
+                            Application.Idle += Application_Idle;
+                        }
                         OnCommandClick(command, null);
                         return;
                     }
@@ -231,6 +238,12 @@ namespace ActiproSoftware.UIStudio.Bar
         private void Host_KeyPress(object sender, KeyPressEventArgs e)
         {
             e.Handled = m_dropKeyChar != '\0' && char.ToLower(e.KeyChar) == m_dropKeyChar;
+            m_dropKeyChar = '\0';
+        }
+
+        private void Application_Idle(object sender, EventArgs e)
+        {
+            Application.Idle -= Application_Idle;
             m_dropKeyChar = '\0';
         }
 
