@@ -162,7 +162,7 @@ namespace ActiproSoftware.UIStudio.Bar
             items.Clear();
             foreach (ToolStripItem item in old)
             {
-                item.Dispose();
+                DisposeItem(item);
             }
             foreach (BarCommandLink link in links)
             {
@@ -172,6 +172,25 @@ namespace ActiproSoftware.UIStudio.Bar
                 }
                 items.Add(link.CreateItem(this, inMenu));
             }
+        }
+
+        /// <summary>
+        /// Disposes an item after the items of its drop-down, depth first: under Mono disposing a
+        /// menu item leaves those alive, still in their links.
+        /// </summary>
+        private static void DisposeItem(ToolStripItem item)
+        {
+            ToolStripDropDownItem dropDown = item as ToolStripDropDownItem;
+            if (dropDown != null && dropDown.HasDropDownItems)
+            {
+                ToolStripItem[] children = new ToolStripItem[dropDown.DropDownItems.Count];
+                dropDown.DropDownItems.CopyTo(children, 0);
+                foreach (ToolStripItem child in children)
+                {
+                    DisposeItem(child);
+                }
+            }
+            item.Dispose();
         }
 
         internal void OnCommandClick(BarCommand command, BarCommandLink link)
