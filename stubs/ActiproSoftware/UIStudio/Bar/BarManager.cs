@@ -157,13 +157,7 @@ namespace ActiproSoftware.UIStudio.Bar
         /// </summary>
         internal void RebuildItems(ToolStripItemCollection items, BarCommandLinkCollection links, bool inMenu)
         {
-            ToolStripItem[] old = new ToolStripItem[items.Count];
-            items.CopyTo(old, 0);
-            items.Clear();
-            foreach (ToolStripItem item in old)
-            {
-                DisposeItem(item);
-            }
+            DisposeItems(items);
             foreach (BarCommandLink link in links)
             {
                 if (link.BeginAGroup && items.Count > 0)
@@ -175,22 +169,23 @@ namespace ActiproSoftware.UIStudio.Bar
         }
 
         /// <summary>
-        /// Disposes an item after the items of its drop-down, depth first: under Mono disposing a
-        /// menu item leaves those alive, still in their links.
+        /// Takes the items out and disposes them, the items of their drop-downs first: under Mono
+        /// disposing a menu item leaves those alive, still in their links.
         /// </summary>
-        private static void DisposeItem(ToolStripItem item)
+        private static void DisposeItems(ToolStripItemCollection items)
         {
-            ToolStripDropDownItem dropDown = item as ToolStripDropDownItem;
-            if (dropDown != null && dropDown.HasDropDownItems)
+            ToolStripItem[] old = new ToolStripItem[items.Count];
+            items.CopyTo(old, 0);
+            items.Clear();
+            foreach (ToolStripItem item in old)
             {
-                ToolStripItem[] children = new ToolStripItem[dropDown.DropDownItems.Count];
-                dropDown.DropDownItems.CopyTo(children, 0);
-                foreach (ToolStripItem child in children)
+                ToolStripDropDownItem dropDown = item as ToolStripDropDownItem;
+                if (dropDown != null && dropDown.HasDropDownItems)
                 {
-                    DisposeItem(child);
+                    DisposeItems(dropDown.DropDownItems);
                 }
+                item.Dispose();
             }
-            item.Dispose();
         }
 
         internal void OnCommandClick(BarCommand command, BarCommandLink link)
