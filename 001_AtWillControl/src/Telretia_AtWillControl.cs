@@ -180,7 +180,8 @@ namespace AtWillControl
 
         private void Telretia_AtWillControl_Load(object sender, EventArgs e)
         {
-            SetBitmap(new Bitmap(@"E:\激活2.png"));
+            if (System.IO.File.Exists(@"E:\激活2.png"))
+                SetBitmap(new Bitmap(@"E:\激活2.png"));
         }
     }
 }
