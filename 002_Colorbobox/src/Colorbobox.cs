@@ -1021,9 +1021,16 @@ namespace Colorbobox
 
         private void Colorbobox_Load(object sender, EventArgs e)
         {
-            // Exceptions from loading escape the Load handler. The stops appear only after Load
-            // returns, because InputBar posts its work.
-            this.LoadColorInfoXml();
+            // A missing configuration file leaves the bar without stops; other load exceptions
+            // escape the Load handler. The stops appear only after Load returns, because InputBar
+            // posts its work.
+            try
+            {
+                this.LoadColorInfoXml();
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+            }
             this.InputBar(SerObject);
         }
       
