@@ -15,7 +15,7 @@ namespace NorleNo.Common.Debugger.ARM
         /// </summary>
         private const byte CLROVRERR_ENABLE = 16;
         private const byte CLROVRERR_MASK = unchecked((byte)~CLROVRERR_ENABLE);
-        private const byte CLRWDERR_ENABLE = 128;
+        private const byte CLRWDERR_ENABLE = 8;
         private const byte CLRWDERR_MASK = unchecked((byte)~CLRWDERR_ENABLE);
         private const byte CLRSTKERR_ENABLE = 4;
         private const byte CLRSTKERR_MASK = unchecked((byte)~CLRSTKERR_ENABLE);
@@ -144,13 +144,13 @@ namespace NorleNo.Common.Debugger.ARM
         /// <returns>True if the register parsed the value correctly, else false</returns>
         public bool ParseValue(byte[] value)
         {
-            // A null array throws here. Bytes 1 and 2 must be zero and bits 1..3 of byte 0 must be
-            // clear, so a value with ClearStickyErr (4) or ClearStickyCompare (2) set is rejected.
+            // A null array throws here. Bytes 1 and 2 must be zero and the reserved bits 5..7 of
+            // byte 0 must be clear.
             // Byte 3 is not checked.
             bool valid = (value.Length == 4) &&
                          (value[2] == 0) &&
                          (value[1] == 0) &&
-                         ((value[0] & 14) == 0);
+                         ((value[0] & 224) == 0);
 
             if (valid)
             {

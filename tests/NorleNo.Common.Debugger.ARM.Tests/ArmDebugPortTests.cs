@@ -38,7 +38,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             Assert.True(csw.APnDP && !cs.APnDP);
 
             var abort = new CyArmDpaccAbortRegister { ClearStickyErr = true, ClearWriteDataErr = true, ClearOverrunErr = true };
-            Assert.Equal(new byte[] { 0x94, 0, 0, 0 }, abort.Value);
+            Assert.Equal(new byte[] { 0x1C, 0, 0, 0 }, abort.Value);
             var wire = new CyArmDpaccWireCtrlRegister { TurnCycles = CyTurnAroundTime.THREE_CYCLES, WireMode = 1 };
             Assert.Equal(new byte[] { 0x40, 2, 0, 0 }, wire.Value);
         }
@@ -52,6 +52,8 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             Assert.True(cs.SysPowerReq);
             Assert.False(new CyArmApaccCtrlStatWrdRegister().ParseValue(new byte[] { 0, 0x10, 0, 0 }));
             Assert.False(new CyArmDpaccWireCtrlRegister().ParseValue(new byte[] { 0, 1, 0, 0 }));
+            Assert.False(new CyArmDpaccAbortRegister().ParseValue(new byte[] { 0x20, 0, 0, 0 }));
+            Assert.True(new CyArmDpaccAbortRegister().ParseValue(new byte[] { 0x1E, 0, 0, 0 }));
         }
 
         [Fact]
@@ -126,7 +128,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             var abort = (CySwdPacket)dap.Sent.Last();
             Assert.False(abort.Header.Read || abort.Header.Apndp);
             Assert.Equal(0, abort.Header.Addr);
-            Assert.Equal(0x94, abort.Data[0]);
+            Assert.Equal(0x1C, abort.Data[0]);
 
             dap = new CyFakeDap { Jtag = true, ReadValue = new byte[] { 0x01, 0, 0, 0 } };
             Assert.True(CyArmV6mTarget.ResolveDataError_Jtag(dap.As<ICyJtagChannel>(), dap.As<ICyJtagTarget>(), out type).IsOk);
