@@ -117,12 +117,12 @@ namespace NorleNo.Common.Debugger.ARM
         /// <returns>True if the register parsed the value correctly, else false</returns>
         public bool ParseValue(byte[] value)
         {
-            // A null array throws here. Bytes 1 and 2 must be zero and bits 1..3 of byte 0 must be
-            // clear. A value with any turnaround bit set in byte 1 is therefore rejected, and the
+            // A null array throws here. Byte 2 must be zero, byte 1 may hold only the turnaround
+            // bits, and bits 1..3 of byte 0 must be clear. Any other value is rejected, and the
             // old value stays.
             bool valid = (value.Length == 4) &&
                          (value[2] == 0) &&
-                         (value[1] == 0) &&
+                         ((value[1] & TURN_CYCLE_MASK) == 0) &&
                          ((value[0] & 14) == 0);
 
             if (valid)

@@ -51,7 +51,10 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             Assert.False(cs.ParseValue(new byte[3]));
             Assert.True(cs.SysPowerReq);
             Assert.False(new CyArmApaccCtrlStatWrdRegister().ParseValue(new byte[] { 0, 0x10, 0, 0 }));
-            Assert.False(new CyArmDpaccWireCtrlRegister().ParseValue(new byte[] { 0, 1, 0, 0 }));
+            Assert.False(new CyArmDpaccWireCtrlRegister().ParseValue(new byte[] { 0, 4, 0, 0 }));
+            var wcr = new CyArmDpaccWireCtrlRegister();
+            Assert.True(wcr.ParseValue(new byte[] { 0, 1, 0, 0 }));
+            Assert.Equal(CyTurnAroundTime.TWO_CYCLES, wcr.TurnCycles);
             Assert.False(new CyArmDpaccAbortRegister().ParseValue(new byte[] { 0x20, 0, 0, 0 }));
             Assert.True(new CyArmDpaccAbortRegister().ParseValue(new byte[] { 0x1E, 0, 0, 0 }));
         }
