@@ -309,21 +309,28 @@ namespace NorleNo.Common.Debugger.ARM
             var xferSizeRegister = Hardware.DebugTransferSizeRegister;
             if (Channel.IsTransportActive<ICyJtagChannel>())
             {
-                // Unlike ReadMem, the result's Error is not checked before sending, so the packets
-                // are sent as the builder returned them.
+                // As in ReadMem, the result's Error is checked before the packets are sent.
                 var jtagResult = CyArmV6mTarget.MemoryWrite_Jtag(addr, buf, xferSizeRegister, accessRequest);
+                err = jtagResult.Error;
 
-                err = ((ICyJtagChannel) Channel).SendPacket(this, jtagResult.Value);
+                if (err.IsOk)
+                {
+                    err = ((ICyJtagChannel) Channel).SendPacket(this, jtagResult.Value);
 
-                if (err.IsNotOk) dataError = true;
+                    if (err.IsNotOk) dataError = true;
+                }
             }
             else if(Channel.IsTransportActive<ICySwdChannel>())
             {
                 var swdResult = CyArmV6mTarget.MemoryWrite_Swd(addr, buf, xferSizeRegister, accessRequest);
+                err = swdResult.Error;
 
-                err = ((ICySwdChannel)Channel).SendPacket(this, swdResult.Value);
+                if (err.IsOk)
+                {
+                    err = ((ICySwdChannel)Channel).SendPacket(this, swdResult.Value);
 
-                if (err.IsNotOk) dataError = true;
+                    if (err.IsNotOk) dataError = true;
+                }
 
                 if (err.IsOk)
                 {
@@ -649,19 +656,19 @@ namespace NorleNo.Common.Debugger.ARM
                     }
 
                     // The values 0x5, 0x6 and 0x7 are the DWT FUNCTION encodings chosen here for
-                    // write, access and read respectively. They replace the enum value, which is
+                    // read, write and access respectively. They replace the enum value, which is
                     // only a fallback.
                     uint type2 = ((uint)type);
                     switch (type)
                     {
                         case CyHardwareBreakpointType.Access:
-                            type2 = 0x6;
+                            type2 = 0x7;
                             break;
                         case CyHardwareBreakpointType.Write:
-                            type2 = 0x5;
+                            type2 = 0x6;
                             break;
                         case CyHardwareBreakpointType.Read:
-                            type2 = 0x7;
+                            type2 = 0x5;
                             break;
                     }
 
@@ -747,8 +754,8 @@ namespace NorleNo.Common.Debugger.ARM
                     uint addr = m_breakpoints.Watchpoints[bptData.Index] + 8;
                     byte[] readBuf;
                     err = ReadMem(addr, 4, out readBuf);
-                    // If ReadMem fails, readBuf may be empty and indexing it throws. The err from
-                    // the read is also overwritten by later iterations.
+                    // If ReadMem fails, the search stops and the read error is returned.
+                    if (err.IsNotOk) break;
                     byte compValue = (byte)(readBuf[3] & 0x1);
                     if (compValue == 1)
                     {

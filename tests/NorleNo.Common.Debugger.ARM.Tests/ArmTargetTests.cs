@@ -96,12 +96,19 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         }
 
         [Fact]
+        public void WriteMemReportsAWriteItCannotPlan()
+        {
+            Assert.True(m_target.WriteMem(0x20000001, new byte[] { 1, 2 }, 4).IsNotOk);
+            Assert.True(m_target.WriteMem(0x20000000, new byte[0]).IsNotOk);
+        }
+
+        [Fact]
         public void BreakpointsAndWatchpointsProgramTheComparators()
         {
             Assert.True(m_target.InsertBreakpoint(CyHardwareBreakpointType.Instruction, Address(0x104), 2).IsOk);
             Assert.NotEqual(0u, ReadWord(0xE0002008) & 1);
             Assert.True(m_target.InsertBreakpoint(CyHardwareBreakpointType.Write, Address(0x20000010), 4).IsOk);
-            Assert.Equal(new uint[] { 0x20000010, 2, 5 }, new[] { ReadWord(0xE0001020), ReadWord(0xE0001024), ReadWord(0xE0001028) });
+            Assert.Equal(new uint[] { 0x20000010, 2, 6 }, new[] { ReadWord(0xE0001020), ReadWord(0xE0001024), ReadWord(0xE0001028) });
             Assert.True(m_target.InsertBreakpoint(CyHardwareBreakpointType.Read, Address(0x20000002), 4).IsNotOk);
 
             CyPair<CyHaltReason, CyDebugAddress> reason;
