@@ -270,6 +270,10 @@ namespace NorleNo.Common.Debugger.ARM
             {
                 byte[] buf;
                 err = ReadSingleRegister(Hardware.ProgramCounterIndex, out buf);
+                if (err.IsNotOk)
+                {
+                    return err;
+                }
                 uint eip = CyDebugUtil.CreateNumber(buf);
                 lock (m_bptLock)
                 {
