@@ -548,6 +548,11 @@ namespace NorleNo.Common.Debugger.ARM
                         //8-bit format is not supported
                         return new CyRsltOrErr<MiveTroSightComponent>(new CyErr("8-bit ROM table format not supported"));
                     }
+                    else if ((entry & 0x01) == 0)
+                    {
+                        //Entry present bit is clear -> no component here, skip it
+                        continue;
+                    }
 
                     subTableRaw.Add(entry);
                 }
