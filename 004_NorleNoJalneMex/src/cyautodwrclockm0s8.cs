@@ -516,7 +516,7 @@ namespace NorleNo.JalneMex {
         }
 
         public static CyAutoDwrClockM0S8TimerInfo CreateEnabledCfg() {
-                return new CyAutoDwrClockM0S8TimerInfo();
+                return new CyAutoDwrClockM0S8TimerInfo() { Enabled = true };
         }
 
         private CyAutoDwrClockM0S8TimerInfo() {
