@@ -205,6 +205,7 @@ namespace NorleNo.JalneMex {
             double sourceSignalFrequency, CyAutoDwrClockFrequencyUnit sourceSignalFrequencyUnit,
             double sourceSignalPlusAccuracy, double sourceSignalMinusAccuracy, CyAutoDwrClockAccuracyUnit sourceSignalAccuracyUnit,
             DivideBy2 div2) {
+            UsbSource = Source.Signal;
             SourceSignalName = sourceSignalName;
             SourceSignalFrequency = sourceSignalFrequency;
             SourceSignalFrequencyUnit = sourceSignalFrequencyUnit;
