@@ -79,7 +79,8 @@ namespace NorleNo.JalneMex {
 	    public CyAutoGdeParamDefInfo(ICyAutoGdeParamDef paramDef) {
 		    ParamDefName = paramDef.ParamDefName;
 		    Type = paramDef.Type;
-		    EnumType = paramDef.EnumType;
+		    if (paramDef.EnumType != null)
+			    EnumType = paramDef.EnumType;
 		    DefaultExpression = paramDef.DefaultExpression;
 
 		    Category = paramDef.Category;
