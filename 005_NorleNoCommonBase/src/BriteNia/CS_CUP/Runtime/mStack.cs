@@ -12,9 +12,9 @@ namespace BriteNia.CS_CUP.Runtime
     {
         /// <summary>
         /// Stack(ICollection) pushes items in the order the source enumerates them. A source Stack
-        /// enumerates from the top, so the copy holds the items in reversed order.
+        /// enumerates from the top, so the items are reversed first to keep the source's order.
         /// </summary>
-        public mStack(Stack origin) : base(origin) { }
+        public mStack(Stack origin) : base(origin.ToArray().Reverse().ToArray()) { }
 
         public object elementAt(int index)
         {
