@@ -30,9 +30,9 @@ namespace NorleNo.Common.Base.CParser
 
         public override void AcceptChildren(CyCVisitor visitor)
         {
-            // The nested m_pointer is not visited here; visitors reach it through
-            // VisitPointerPointer.
+            // The nested m_pointer is visited after the outer level's own children.
             base.AcceptChildren(visitor);
+            m_pointer.Accept(visitor);
         }
     }
 }
