@@ -59,8 +59,8 @@ namespace NorleNo.Common.Base.Controls
 		/// <returns></returns>
 		public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, System.Attribute[] attributes)
 		{
-			// For a brush that is neither hatch nor solid, pd stays null and the collection holds
-			// a single null entry.
+			// For a brush that is neither hatch nor solid, pd stays null and the collection is
+			// empty.
 			CyPropDescriptor pd = null;
 			if (value is HatchBrush) 
 			{
@@ -75,6 +75,10 @@ namespace NorleNo.Common.Base.Controls
 				// Remembers the brush being edited so a later ConvertFrom of the same type name
 				// returns it instead of the seeded default.
 				m_brushes [value.GetType ()] = (Brush) value;
+			}
+			if (pd == null)
+			{
+				return PropertyDescriptorCollection.Empty;
 			}
 			return new PropertyDescriptorCollection (new PropertyDescriptor [] {pd});								
 		}
