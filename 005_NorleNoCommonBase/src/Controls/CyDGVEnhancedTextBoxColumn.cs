@@ -18,6 +18,10 @@ namespace NorleNo.Common.Base.Controls
         /// Set once a DataGridView is attached and the CellBeginEdit handler has been subscribed.
         /// </summary>
         bool m_addedEventHandler;
+        /// <summary>
+        /// The grid whose CellBeginEdit currently has the handler.
+        /// </summary>
+        DataGridView m_subscribedGrid;
     
         /// <summary>
         /// Custom accessors take m_lock so subscribing and unsubscribing from several threads
@@ -87,9 +91,16 @@ namespace NorleNo.Common.Base.Controls
         {
             // Runs whenever the column joins or leaves a grid; only a non-null grid gets the
             // handler.
+            if (m_addedEventHandler)
+            {
+                m_subscribedGrid.CellBeginEdit -= DataGridView_CellBeginEdit;
+                m_subscribedGrid = null;
+                m_addedEventHandler = false;
+            }
             if (this.DataGridView != null)
             {
                 m_addedEventHandler = true;
+                m_subscribedGrid = this.DataGridView;
                 this.DataGridView.CellBeginEdit += DataGridView_CellBeginEdit;
             }
             base.OnDataGridViewChanged();
