@@ -11,7 +11,7 @@ namespace NorleNo.Common.Base.Controls
 
         /// <summary>
         /// Static, so all file path cells share one editing control and its Filter; creating a cell
-        /// replaces it.
+        /// with a filter replaces it.
         /// </summary>
         static CyFilePathEditingControl m_editingControl;
 
@@ -45,8 +45,9 @@ namespace NorleNo.Common.Base.Controls
         }
 
         public CyFilePathCell()
-            : this(string.Empty)
         {
+            if (m_editingControl == null)
+                m_editingControl = new CyFilePathEditingControl();
         }
         #endregion
 
