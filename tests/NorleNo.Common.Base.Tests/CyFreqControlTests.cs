@@ -26,6 +26,22 @@ namespace NorleNo.Common.Base.Tests
                 freq.MaximumFreq = freq.MaximumFreq;
                 Assert.Equal(48, freq.Frequency.FreqValue);
                 Assert.Equal("48", box.Text);
+
+                // Under a culture with a decimal comma, a fraction is shown and read back in it.
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try
+                {
+                    freq.Frequency = new CyFrequency(2.5, CyFrequency.Units.Mhz);
+                    Assert.Equal("2,5", box.Text);
+                    box.Text = "1,5";
+                    form.ValidateChildren();
+                    Assert.Equal(1.5, freq.Frequency.FreqValue);
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                }
             }
         }
     }

@@ -196,14 +196,15 @@ namespace NorleNo.Common.Base.Controls
 		private void m_freqTextBox_Validated(object sender, EventArgs e)
 		{
 			double newFreqVal;
-			// This uses the current culture, while the text is written with the invariant culture.
+			// This uses the current culture, as the text is checked and written with.
 			// Text that fails to parse leaves the frequency unchanged and raises no event.
 			bool success = double.TryParse(m_freqTextBox.Text, out newFreqVal);
 			if (success)
 			{
-				// The frequency is not clamped here. Clamping happens on the next sync, which this
-				// handler does not start.
+				// The frequency is clamped to the limits and the UI is synced before the event is raised.
 				m_currentFrequency = new CyFrequency(newFreqVal, m_currentFrequency.Unit);
+				EnsureFreqIsInRange();
+				SyncUI();
 				OnFrequencyChanged(EventArgs.Empty);
 			}
 		}
@@ -222,29 +223,25 @@ namespace NorleNo.Common.Base.Controls
 				EnsureFreqIsInRange();
 			}
 
-			m_freqTextBox.Text = m_currentFrequency.FreqValue.ToString(CultureInfo.InvariantCulture);
+			m_freqTextBox.Text = m_currentFrequency.FreqValue.ToString(CultureInfo.CurrentCulture);
 			
 			m_unitList = new List<CyPair<string, byte>>();
 			if (m_displayHzAsOption || m_currentFrequency.Unit == CyFrequency.Units.Hz)
 			{
 				m_unitList.Add(new CyPair<string, byte>("Hz", CyFrequency.Units.Hz));
 			}
-			// kHz is listed unless both limits are set and neither limit, in kHz, lies in [1,
-			// 1000). For example, a minimum of 500 Hz (0.5 kHz) and a maximum of 2 MHz (2000 kHz)
-			// drop kHz from the list.
-			if (!(m_min != null && m_max != null && !(m_min.GetFrequencyIn(CyFrequency.Units.Khz) >= 1 &&
-			                                          m_min.GetFrequencyIn(CyFrequency.Units.Khz) < 1000)
-			      && !(m_max.GetFrequencyIn(CyFrequency.Units.Khz) >= 1 &&
-			           m_max.GetFrequencyIn(CyFrequency.Units.Khz) < 1000)))
+			// kHz is listed unless both limits are set and the range between them, in kHz, does not
+			// overlap [1, 1000). For example, a minimum of 2 MHz (2000 kHz) and a maximum of 5 MHz
+			// (5000 kHz) drop kHz from the list.
+			if (!(m_min != null && m_max != null && (m_max.GetFrequencyIn(CyFrequency.Units.Khz) < 1 ||
+			                                         m_min.GetFrequencyIn(CyFrequency.Units.Khz) >= 1000)))
 			{
 				m_unitList.Add(new CyPair<string, byte>("kHz", CyFrequency.Units.Khz));
 			}
-			// The same rule applies for MHz: it is dropped only when both limits exist and neither
-			// falls in [1, 1000) MHz.
-			if (!(m_min != null && m_max != null && !(m_min.GetFrequencyIn(CyFrequency.Units.Mhz) >= 1 &&
-			                                          m_min.GetFrequencyIn(CyFrequency.Units.Mhz) < 1000)
-			      && !(m_max.GetFrequencyIn(CyFrequency.Units.Mhz) >= 1 &&
-			           m_max.GetFrequencyIn(CyFrequency.Units.Mhz) < 1000)))
+			// The same rule applies for MHz: it is dropped only when both limits exist and the range
+			// between them does not overlap [1, 1000) MHz.
+			if (!(m_min != null && m_max != null && (m_max.GetFrequencyIn(CyFrequency.Units.Mhz) < 1 ||
+			                                         m_min.GetFrequencyIn(CyFrequency.Units.Mhz) >= 1000)))
 			{
 				m_unitList.Add(new CyPair<string, byte>("MHz", CyFrequency.Units.Mhz));
 			}
