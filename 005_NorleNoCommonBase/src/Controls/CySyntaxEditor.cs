@@ -115,9 +115,9 @@ namespace NorleNo.Common.Base.Controls
 
         protected override bool IsInputKey(Keys keyData)
         {
-            // A Tab key is an input key only while the document is editable
+            // A Tab key is an input key only while tabs are accepted and the document is editable
             if (keyData == Keys.Tab)
-                return !Document.ReadOnly;
+                return AcceptsTab && !Document.ReadOnly;
             return base.IsInputKey(keyData);
         }
         #endregion
