@@ -474,6 +474,7 @@ namespace NorleNo.Common.Base.Controls
             // The menu opens downward and to the left from the cell's bottom-right corner.
             Rectangle r = ClientBounds();
             strip.Opened += new EventHandler(menu_Opened);
+            strip.Closed += new ToolStripDropDownClosedEventHandler(menu_Closed);
             // Show returns without waiting for a selection; the item handlers apply the chosen
             // value later.
             strip.Show(OwningTable, new Point(r.Right, r.Bottom), ToolStripDropDownDirection.BelowLeft);
@@ -489,6 +490,17 @@ namespace NorleNo.Common.Base.Controls
             // Unhooked on first use so the focus call runs only once per menu.
             menu.Opened -= menu_Opened;
             menu.Focus();
+        }
+
+        /// <summary>
+        /// Clears the menu flag when the menu closes other than by a click outside it.
+        /// </summary>
+        private void menu_Closed(object sender, ToolStripDropDownClosedEventArgs e)
+        {
+            if (e.CloseReason != ToolStripDropDownCloseReason.AppClicked)
+            {
+                m_menuDisplayed = false;
+            }
         }
 
         /// <summary>
