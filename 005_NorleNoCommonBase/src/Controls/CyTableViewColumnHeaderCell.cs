@@ -385,9 +385,9 @@ namespace NorleNo.Common.Base.Controls
         protected override void DrawContents( Graphics g, Rectangle clipBounds, Rectangle contentBounds, CyTableViewStyle style )
         {
             Rectangle checkBounds = CalcCheckBoxBounds( contentBounds );
-            // Text is narrowed by the checkbox width but keeps the original X, so it is not
-            // shifted right past the box.
-            Rectangle textBounds = new Rectangle( contentBounds.X, contentBounds.Y, contentBounds.Width - checkBounds.Width, contentBounds.Height );
+            // Text starts at the checkbox's right edge and is narrowed by the same amount, so it
+            // is drawn beside the box.
+            Rectangle textBounds = new Rectangle( checkBounds.Right, contentBounds.Y, contentBounds.Width - checkBounds.Right, contentBounds.Height );
 
             CheckBoxState state = GetState();
 
