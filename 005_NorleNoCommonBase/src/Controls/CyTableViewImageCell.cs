@@ -93,6 +93,8 @@ namespace NorleNo.Common.Base.Controls
             s_picBox.BackColor = backColor;
 
             // Width or height of zero makes the Bitmap constructor throw.
+            if (contentBounds.Width <= 0 || contentBounds.Height <= 0)
+                return;
             using (Bitmap bm = new Bitmap(contentBounds.Width, contentBounds.Height))
             {
                 s_picBox.DrawToBitmap(bm, new Rectangle(Point.Empty, contentBounds.Size));
