@@ -101,8 +101,8 @@ namespace NorleNo.Common.Base.Controls
             // Calculate available displayable area
             Rectangle activeMonitor = Screen.GetWorkingArea(Cursor.Position);
             // The height is the space from the show point down to the bottom of the monitor; it is
-            // measured from the working-area height, not its top.
-            int height = activeMonitor.Height - m_showLocInScreen.Y;
+            // measured from the working-area bottom edge.
+            int height = activeMonitor.Bottom - m_showLocInScreen.Y;
             // With the default of 50 on a 1920-wide working area, text wraps at 960.
             int width = activeMonitor.Width * m_screenPercent / 100;
 
