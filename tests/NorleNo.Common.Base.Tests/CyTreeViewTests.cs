@@ -42,6 +42,7 @@ namespace NorleNo.Common.Base.Tests
                 tree.Sort();
                 Assert.Equal(new[] { "chips", "probes" }, tree.Nodes.Select(n => n.Text));
                 Assert.Equal(new[] { "psoc4", "psoc5" }, tree.Nodes[0].Nodes.Select(n => n.Text));
+                Assert.Equal("chips", tree.TopNode.Text);
 
                 // The user types a label and presses Enter; a handler may send the edit back.
                 string reported = null;

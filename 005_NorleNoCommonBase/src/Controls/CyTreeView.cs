@@ -855,8 +855,8 @@ namespace NorleNo.Common.Base.Controls
                     CyTableViewState.Frozen | CyTableViewState.AncestorCollapsed))
                 {
                     // Returns the first displayed, unfrozen, uncollapsed row whose client top is
-                    // above the table's top edge. Returns null when no row qualifies.
-                    if (row.ClientBounds().Top < m_tv.Bounds.Top)
+                    // at or below the table's top edge. Returns null when no row qualifies.
+                    if (row.ClientBounds().Top >= m_tv.Bounds.Top)
                     {
                         return GetNodeFrom(row);
                     }
