@@ -69,17 +69,18 @@ namespace NorleNo.Common.Base.Controls
             _updateRowAndChildrensCheckedState( e.Row, checkedState );
 
             // 2) now updating
-            if( e.Row.ParentRow != null )
+            CyTableViewRow row = e.Row;
+            while( row.ParentRow != null )
             {
                 // it's in a nested set
                 bool changedState = false;
                 // Every sibling, including the changed row, must match checkedState; otherwise the
                 // parent becomes indeterminate.
-                foreach( CyTableViewRow childRow in e.Row.ParentRow.Rows )
+                foreach( CyTableViewRow childRow in row.ParentRow.Rows )
                 {
                     if( childRow.CheckStateIndeterminate || ( checkedState != childRow.Checked ) )
                     {
-                        e.Row.ParentRow.CheckStateIndeterminate = true;
+                        row.ParentRow.CheckStateIndeterminate = true;
                         changedState = true;
                         break;
                     }
@@ -87,10 +88,11 @@ namespace NorleNo.Common.Base.Controls
 
                 if( !changedState )
                 {
-                    // The parent is set without looking at its own parent, so the state is not
-                    // passed further up than one level.
-                    e.Row.ParentRow.Checked = checkedState;
+                    // The parent is set here; the loop then repeats the check for its own parent.
+                    row.ParentRow.Checked = checkedState;
                 }
+
+                row = row.ParentRow;
             }
 
             if( resumeLater )
