@@ -174,28 +174,27 @@ namespace NorleNo.Common.Base
             // If the second range is completely outside the first one, return the first
             if( ( r1.Start > r2.End ) || ( r1.End < r2.Start ) )
             {
-                // AddRange here is given a start address and an end address, not a start and a
-                // size.
-                rangesinp.AddRange( r1.Start, r1.End );
+                // AddRange here is given a start address and a size.
+                rangesinp.AddRange( r1.Start, r1.Size );
                 return rangesinp;
             }
 
             // If second range is completely inside first, return two ranges
             if( ( r1.Start < r2.Start ) && ( r1.End > r2.End ) )
             {
-                // The bounds used here include r2.Start and r2.End themselves.
-                rangesinp.AddRange( r1.Start, r2.Start );
-                rangesinp.AddRange( r2.End, r1.End );
+                // The pieces exclude r2.Start and r2.End themselves.
+                rangesinp.AddRange( r1.Start, r2.Start - r1.Start );
+                rangesinp.AddRange( r2.End + 1, r1.End - r2.End );
                 return rangesinp;
             }
 
             // At this point, the two ranges have to have a single intersecting part in the middle or at some end
             // Find start of range within the second range
-            ulong rangestart = ( r1.Start < r2.Start ) ? r1.Start : r2.End;
+            ulong rangestart = ( r1.Start < r2.Start ) ? r1.Start : r2.End + 1;
             // Find the end of range within the second range
-            ulong rangeend = ( rangestart == r1.Start ) ? r2.End : r1.End;
+            ulong rangeend = ( rangestart == r1.Start ) ? r2.Start - 1 : r1.End;
             // assign the new range
-            rangesinp.AddRange( rangestart, rangeend );
+            rangesinp.AddRange( rangestart, rangeend - rangestart + 1 );
             return rangesinp;
         }
     }
