@@ -97,7 +97,7 @@ namespace NorleNo.Common.Base
             this.Dispose( false );
             // The finalizer only calls Dispose(false), which leaves the listener list unchanged,
             // so suppression stays in place until Dispose is called explicitly.
-            throw new Exception( "This should have been properly disposed! Asserts were never restored" );
+            Trace.WriteLine( "This should have been properly disposed! Asserts were never restored" );
         }
     }
 }
