@@ -170,7 +170,11 @@ namespace NorleNo.Common.Base
       if (canRemoveAll)
       {
         foreach (T item in otherBag)
+        {
           m_dict[item] -= otherBag.m_dict[item];
+          if (m_dict[item] == 0)
+            m_dict.Remove(item);
+        }
       }
 
       return canRemoveAll;
