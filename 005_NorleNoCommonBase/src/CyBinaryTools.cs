@@ -293,16 +293,30 @@ namespace NorleNo.Common.Base
             return ret;
         }
 
+        /// <summary>
+        /// Reads count bytes into buffer, calling Read until they are all there or the stream ends.
+        /// </summary>
+        internal static void ReadAll(Stream stream, byte[] buffer, int count)
+        {
+            int offset = 0;
+            while (offset < count)
+            {
+                int n = stream.Read(buffer, offset, count - offset);
+                if (n <= 0) break;
+                offset += n;
+            }
+        }
+
         static double GetDoubleFromStream(Stream stream)
         {
             byte[] dat = new byte[8];
-            stream.Read(dat, 0, 8);
+            ReadAll(stream, dat, 8);
             return BitConverter.ToDouble(dat, 0);
         }
         static float GetFloatFromStream(Stream stream)
         {
             byte[] dat = new byte[4];
-            stream.Read(dat, 0, 4);
+            ReadAll(stream, dat, 4);
             return BitConverter.ToSingle(dat, 0);
         }
         public static bool ReadBool(Stream stream)
@@ -313,7 +327,7 @@ namespace NorleNo.Common.Base
         public static bool GetBoolFromStream(Stream stream)
         {
             byte[] dat = new byte[1];
-            stream.Read(dat, 0, 1);
+            ReadAll(stream, dat, 1);
             return BitConverter.ToBoolean(dat, 0);
         }
         static decimal GetDecimalFromStream(Stream stream)
@@ -324,31 +338,31 @@ namespace NorleNo.Common.Base
         static ulong GetULongFromStream(Stream stream)
         {
             byte[] dat = new byte[8];
-            stream.Read(dat, 0, 8);
+            ReadAll(stream, dat, 8);
             return BitConverter.ToUInt64(dat, 0);
         }
         static long GetLongFromStream(Stream stream)
         {
             byte[] dat = new byte[8];
-            stream.Read(dat, 0, 8);
+            ReadAll(stream, dat, 8);
             return BitConverter.ToInt64(dat, 0);
         }
         static ushort GetUShortFromStream(Stream stream)
         {
             byte[] dat = new byte[2];
-            stream.Read(dat, 0, 2);
+            ReadAll(stream, dat, 2);
             return BitConverter.ToUInt16(dat, 0);
         }
         static short GetShortFromStream(Stream stream)
         {
             byte[] dat = new byte[2];
-            stream.Read(dat, 0, 2);
+            ReadAll(stream, dat, 2);
             return BitConverter.ToInt16(dat, 0);
         }
         static char GetCharFromStream(Stream stream)
         {
             byte[] dat = new byte[2];
-            stream.Read(dat, 0, 2);
+            ReadAll(stream, dat, 2);
             return BitConverter.ToChar(dat, 0);
         }
         static byte GetByteFromStream(Stream stream)
@@ -364,7 +378,7 @@ namespace NorleNo.Common.Base
         static uint GetUIntFromStream(Stream stream)
         {
             byte[] dat = new byte[4];
-            stream.Read(dat, 0, 4);
+            ReadAll(stream, dat, 4);
             return BitConverter.ToUInt32(dat, 0);
         }
         public static string ReadString(Stream stream)
@@ -377,7 +391,7 @@ namespace NorleNo.Common.Base
         {
             int stringSize = GetIntFromStream(stream);
             byte[] readIn = new byte[stringSize];
-            stream.Read(readIn, 0, stringSize);
+            ReadAll(stream, readIn, stringSize);
             UnicodeEncoding uni = new UnicodeEncoding();
             return uni.GetString(readIn);
         }
@@ -389,7 +403,7 @@ namespace NorleNo.Common.Base
         static int GetIntFromStream(Stream stream)
         {
             byte[] readInt = new byte[4];
-            stream.Read(readInt, 0, 4);
+            ReadAll(stream, readInt, 4);
             return BitConverter.ToInt32(readInt, 0);
         }
         public static uint ReadUInt(Stream stream)
@@ -421,7 +435,7 @@ namespace NorleNo.Common.Base
                 if (!knownTypes.TryGetValue(position, out ret))
                 {
                     byte[] rawGuid = new byte[GUID_SIZE];
-                    stream.Read(rawGuid, 0, GUID_SIZE);
+                    ReadAll(stream, rawGuid, GUID_SIZE);
                     Guid g = new Guid(rawGuid);
                     ret = mapper.MapType(g);
                     knownTypes.Add(position, ret);
@@ -450,7 +464,7 @@ namespace NorleNo.Common.Base
             if (att.Length != 1) throw new CySerializationException("GUID attribute not found");
 
             byte[] rawGuid = new byte[16];
-            stream.Read(rawGuid, 0, 16);
+            ReadAll(stream, rawGuid, 16);
             Guid g = new Guid(rawGuid);
 
             if (!theType.GUID.Equals(g))

@@ -942,7 +942,7 @@ namespace NorleNo.Common.Base
                 CyTypeMapper tm = CyTypeMapper.GetInstance();
                 byte[] guidBuf = new byte[16];
                 // Reads exactly the 16 Guid bytes written by WriteBinObject.
-                stream.Read(guidBuf, 0, 16);
+                CyBinaryTools.ReadAll(stream, guidBuf, 16);
                 Guid guid = new Guid(guidBuf);
 
                 Type t = tm.MapType(guid);
