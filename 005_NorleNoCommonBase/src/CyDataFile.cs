@@ -31,9 +31,9 @@ namespace NorleNo.Common.Base
       // is flushed into memStrm.
       inZipStrm.Close();
 
-      // GetBuffer returns the whole internal array, which can be longer than memStrm.Length. Any
-      // unused tail bytes are written out after the data.
-      buffer = memStrm.GetBuffer();
+      // ToArray returns only the bytes written to memStrm, without the unused tail of the internal
+      // array.
+      buffer = memStrm.ToArray();
 
       // Only the first KEY_STR.Length bytes are XORed, and fewer if the buffer is shorter.
       // ReadFile reverses exactly this step.
