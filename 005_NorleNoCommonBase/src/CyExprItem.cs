@@ -745,6 +745,10 @@ namespace NorleNo.Common.Base
                     t = TypeMgr.BoolType;
                     o = (v1 <= v2);
                     break;
+                case CyIntFloatOps.LSH:
+                case CyIntFloatOps.RSH:
+                    Morph(TypeMgr.ErrorType, new CyErr("Shift can't be used with floating point types"));
+                    return;
                 }
 
                 Morph(t, o);

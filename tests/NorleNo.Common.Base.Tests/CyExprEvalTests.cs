@@ -80,6 +80,7 @@ namespace NorleNo.Common.Base.Tests
             Assert.StartsWith("Type mismatch", mismatch.GetValueAsError().Message);
 
             Assert.Equal("Unknown name 'y'", ee.Evaluate("y + 1", null).GetValueAsError().Message);
+            Assert.Equal("Shift can't be used with floating point types", ee.Evaluate("1.5 << 2", null).GetValueAsError().Message);
             Assert.Throws<FormatException>(() => ee.Interpolate("`=1 / 0`", null));
         }
     }
