@@ -763,6 +763,7 @@ namespace NorleNo.Common.Base
                         // cached position and buffer are reloaded before peeking. A true result
                         // means no further input, so there is no \n to look at.
                         bool eof = zzRefill();
+                        zzEndReadL = zzEndRead;
                         zzMarkedPosL = zzMarkedPos;
                         zzBufferL = zzBuffer;
                         zzPeek = (!eof) && (zzBufferL[zzMarkedPosL] == '\n');
