@@ -33,12 +33,12 @@ namespace NorleNo.Common.Base
 			else if ( src is Boolean )
 			{
 				// Booleans map to 1 or 0.
-				retVal = ( (bool)src ) ? 1 : 0;
+				retVal = ( (bool)src ) ? 1u : 0u;
 			}
 			// Source is an enum?
 			else if ( src is CyExprEnumValue )
 			{
-				retVal = ( (CyExprEnumValue)src ).Value;
+				retVal = ConvertValue( ( (CyExprEnumValue)src ).Value );
 			}
 			// Source is a verilog error?
 			else if ( src is CyErr )
@@ -142,7 +142,7 @@ namespace NorleNo.Common.Base
 						break;
 					default:
 						// Text of any other recognized kind yields 0.
-						retVal = 0;
+						retVal = 0u;
 						break;
 				}
 			}

@@ -60,6 +60,7 @@ namespace NorleNo.Common.Base.Tests
         {
             ICyExprEval ee = CyExprEval.Create(m_mgr);
             Assert.Equal((ushort)2, ee.Evaluate(m_mgr.UInt16Type, "true + 1", null).GetValueAsUInt16());
+            Assert.Equal(1u, ee.Evaluate(m_mgr.UInt32Type, "2 > 1", null).GetValueAsUInt32());
             Assert.Equal("a3b", ee.Interpolate("a`=1 + 2`b", null));
 
             CyExprTypeEnum color = new CyExprTypeEnum("color", m_mgr, new Dictionary<string, int> { { "red", 0 }, { "green", 1 } });
