@@ -317,10 +317,14 @@ namespace NorleNo.Common.Base
          }
          else
          {
-            // Any other node is cut out to the root list with the reserved key; then its real key
-            // is restored and the old minimum is put back.
+            // Any other node is cut out to the root list with the reserved key and its children are
+            // moved there too; then its real key is restored and the old minimum is put back.
             CyFibHeapNode<T> saveNode = m_min;
             this.pvt_DecreaseKey(node, RESERVED_KEY_VAL);
+            while (node.Child != null)
+            {
+               Cut(node.Child, node);
+            }
             node.Key = key;
             m_min = saveNode;
          }
