@@ -122,7 +122,7 @@ namespace NorleNo.Common.Base
 			foreach (CyGraphNode<N, E> node in m_graph.Nodes)
 			{
 				// Only nodes not reached by an earlier tree start a new one.
-				if (color[node.Id] == Color.WHITE)
+				if (node != null && color[node.Id] == Color.WHITE)
 				{
 					LinkedList<CyGraphNode<N, E>> nodeStack = new LinkedList<CyGraphNode<N, E>>();
 					// Push start node onto the front of the stack

@@ -125,6 +125,11 @@ namespace NorleNo.Common.Base
             // Contents
             foreach( CyGraphNode<N, E> node in g.Nodes )
             {
+                // A removed node leaves a null slot, which has nothing to print.
+                if( node == null )
+                {
+                    continue;
+                }
                 string srcLabel;
                 // A labeled node prints its escaped label. Without a label it uses "n" plus its
                 // Id, so node 7 becomes n7. Both forms are quoted later in the output.
