@@ -101,9 +101,9 @@ namespace NorleNo.Common.Base
         public CyHexFileLine(string line, uint baseAddr)
         {
             Line = line;
-            // ':' plus at least six characters is required before any fields are read; every
+            // ':' plus at least ten characters is required before any fields are read; every
             // character after the colon must be a hex digit.
-            IsValid = line.Length > 6 && line[0] == LINE_IDENT;
+            IsValid = line.Length > 10 && line[0] == LINE_IDENT;
 
             for (int i = 1; i < line.Length; i++)
             {
@@ -132,9 +132,9 @@ namespace NorleNo.Common.Base
                 hexSum += (byte)((Offset >> 8) & 0x00FF);
 
                 Data = new byte[Length];
-                // Data is read by the declared length, so a line shorter than it declares makes
-                // Substring throw before the length check below runs.
-                for (int i = 0, j = DATA_LOC; i < Length; i++, j += 2)
+                // Data is read by the declared length but stops at the end of the line, so a line
+                // shorter than it declares fails the length check below.
+                for (int i = 0, j = DATA_LOC; i < Length && j + 2 <= line.Length; i++, j += 2)
                 {
                     Data[i] = Byte.Parse(line.Substring(j, 2),
                         System.Globalization.NumberStyles.HexNumber);
