@@ -157,8 +157,8 @@ namespace NorleNo.Common.Base
             dst.WriteLine();
             dst.WriteLine("Nodes:");
             dst.WriteLine();
-            // Assumes no removed entries, since null nodes or edges would fail on .Id.
-            foreach (CyHGraphNode<N,E> node in Nodes)
+            // Removed entries are null slots and are skipped.
+            foreach (CyHGraphNode<N,E> node in Nodes.NonNull)
             {
                 dst.Write("NodeId=({0:D3}) has {1} edges: ", node.Id, node.Edges.Count);
                 foreach (CyHGraphEdge<N,E> edge in node.Edges)
@@ -176,7 +176,7 @@ namespace NorleNo.Common.Base
             dst.WriteLine();
             dst.WriteLine("Edges:");
             dst.WriteLine();
-            foreach (CyHGraphEdge<N,E> edge in Edges)
+            foreach (CyHGraphEdge<N,E> edge in Edges.NonNull)
             {
                 dst.Write("EdgeId=[{0:D3}] has {1} nodes: ", edge.Id, edge.Nodes.Count);
                 foreach (CyHGraphNode<N,E> node in edge.Nodes)
