@@ -40,11 +40,11 @@ namespace NorleNo.Common.Base {
                 }
 
                 // The readers and the stdin writer all wait on m_readyLock until the worker sets
-                // IsReady, which happens only after the process has started.
+                // IsReady, which happens only after the process has started, or until the worker stops.
                 lock( m_readyLock )
                 {
                     // Block until process has started or died
-                    while( !IsReady )
+                    while( !IsReady && IsRunning )
                     {
                         Monitor.Wait( m_readyLock );
                     }
@@ -72,7 +72,7 @@ namespace NorleNo.Common.Base {
                 lock( m_readyLock )
                 {
                     // Block until process has started or died
-                    while( !IsReady )
+                    while( !IsReady && IsRunning )
                     {
                         Monitor.Wait( m_readyLock );
                     }
@@ -98,13 +98,13 @@ namespace NorleNo.Common.Base {
                 lock( m_readyLock )
                 {
                     // Block until process has started or died
-                    while( !IsReady )
+                    while( !IsReady && IsRunning )
                     {
                         Monitor.Wait( m_readyLock );
                     }
 
-                    // Throws if the process has not been started, since this is only reached after
-                    // IsReady is set.
+                    // Throws if the process has not been started, as when this is reached after
+                    // the worker stopped.
                     return m_proc.StandardInput;
                 }
             }
@@ -232,8 +232,8 @@ namespace NorleNo.Common.Base {
                 m_proc.Start( );
                 started = true;
 
-                // Waiting readers are released only after Start succeeds, so m_proc.StandardInput
-                // is valid by then.
+                // Waiting readers are released once Start succeeds, so m_proc.StandardInput is
+                // valid by then, or when the worker stops.
                 IsReady = true;
 
                 m_proc.BeginOutputReadLine( );
@@ -243,8 +243,15 @@ namespace NorleNo.Common.Base {
             }
             catch( System.ComponentModel.Win32Exception we )
             {
-                string.Format( "Couldn't start the process: \"{0}\". {1}"
+                string msg = string.Format( "Couldn't start the process: \"{0}\". {1}"
                     , m_appPath, we.ToString( ) );
+                lock( m_stderrStream )
+                {
+                    m_stderrStream.Seek( m_stderrWritePos, SeekOrigin.Begin );
+                    m_stderr.WriteLine( msg );
+                    m_stderr.Flush( );
+                    m_stderrWritePos = m_stderrStream.Position;
+                }
             }
             catch( System.Exception )
             {
@@ -262,6 +269,11 @@ namespace NorleNo.Common.Base {
                 // Readers keep waiting while IsRunning is true, so this must be cleared before the
                 // pulses below; otherwise they would go back to waiting.
                 IsRunning = false;
+
+                lock( m_readyLock )
+                {
+                    Monitor.PulseAll( m_readyLock );
+                }
 
                 // Unblock anyone waiting for output
                 lock( m_stdoutStream )
