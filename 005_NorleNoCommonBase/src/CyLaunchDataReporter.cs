@@ -89,7 +89,7 @@ namespace NorleNo.Common.Base
 
             settings.Indent = true;
 
-            StringWriter tmp = new StringWriter();
+            StringWriter tmp = new Utf8StringWriter();
 
 			XmlWriter dataWriter = XmlWriter.Create(tmp, settings);
 	        XmlSerializerNamespaces xns = new XmlSerializerNamespaces();
@@ -173,6 +173,18 @@ namespace NorleNo.Common.Base
             tmp.project_id = projectID;
             
             m_debuggerInfo.Add(tmp);
+        }
+
+        //------------------------------------------------------------------------
+        // Utf8StringWriter
+        //      String writer that reports UTF-8 as its encoding.
+        //------------------------------------------------------------------------
+        private class Utf8StringWriter : StringWriter
+        {
+            public override Encoding Encoding
+            {
+                get { return new UTF8Encoding(); }
+            }
         }
 
         //------------------------------------------------------------------------
