@@ -385,8 +385,12 @@ namespace NorleNo.Common.Base
             }
             finally
             {
-                // Unlike ReadEntry, this seek is not guarded by a CanRead check.
-                file.Seek(position, SeekOrigin.Begin);
+                // As in ReadEntry, the stream may already be closed after a failure, so the seek
+                // is guarded.
+                if (file.CanSeek)
+                {
+                    file.Seek(position, SeekOrigin.Begin);
+                }
             }
             return CyErr.Ok;
         }
