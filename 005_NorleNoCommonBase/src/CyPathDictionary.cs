@@ -116,7 +116,7 @@ namespace NorleNo.Common.Base
       /// child content handler.
       /// </summary>
       protected CyPathDictionary(CyXmlParser p, XmlReader r, object parent)
-         : this(string.Empty)
+         : this(string.Empty, (p.Context as TypeConverter) ?? TypeDescriptor.GetConverter(typeof(TData)))
       {
 
       }
