@@ -533,9 +533,13 @@ namespace NorleNo.Common.Base
                     // The "+ 1" keeps the backslash itself in the output.
                     outputString.Append(makePath.Substring(curPathIndex, newPathIndex - curPathIndex + 1));
                 }
+                else
+                {
+                    outputString.Append(makePath.Substring(curPathIndex, newPathIndex - curPathIndex));
+                }
                 
-                // A backslash that is the last character matches neither branch and is dropped,
-                // and the text before it is still appended below.
+                // A backslash that is the last character is dropped, and the text before it is
+                // still appended.
                 curPathIndex = newPathIndex + 1;
             }
 
@@ -613,7 +617,10 @@ namespace NorleNo.Common.Base
         {
             FileStream tempSream;
             IDisposable tempPath = CreateTempFile(false, out absPath, out tempSream);
-            tempSream.Close();
+            if (tempSream != null)
+            {
+                tempSream.Close();
+            }
             return tempPath;
         }
 
@@ -661,11 +668,13 @@ namespace NorleNo.Common.Base
                 }
 
                 // CreateNew fails if the name was taken after the exists check, rather than
-                // opening someone else's file; the error is swallowed below.
+                // opening someone else's file; the method then returns null.
                 stream = new FileStream(tempfileName, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 1, options);
             }
             catch (Exception)
             {
+                stream = null;
+                return null;
             }
 
             CyRsltOrErr<CyAbsPath> rsltWrapper = CyAbsPath.Create(tempfileName);
