@@ -220,9 +220,9 @@ namespace NorleNo.Common.Base
 		/// <param name="stderr">The handler for standard error.</param>
 		public static CyErr RunProcess(string filename, string args, string workingDir, int timeout, DataReceivedEventHandler stdout, DataReceivedEventHandler stderr)
 		{
-			// Exceptions from start, wait or kill are swallowed below, so a missing executable
-			// still returns this OK result.
-			CyErr err = CyErr.Ok;
+			// Exceptions from start, wait or kill are caught below and reported through this
+			// result.
+			CyErr err = CyErr.OK;
 
 			try
 			{
@@ -278,8 +278,9 @@ namespace NorleNo.Common.Base
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				err = new CyErr(ex.Message);
 			}
 
 			return err;

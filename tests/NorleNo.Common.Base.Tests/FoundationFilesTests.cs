@@ -139,6 +139,7 @@ namespace NorleNo.Common.Base.Tests
 
             err = CyProcess.RunProcess("/bin/sh", "-c \"exit 3\"", out stdOut, out stdErr);
             Assert.Equal(3, err.ErrorId);
+            Assert.True(CyProcess.RunProcess("/nonexistent/program", "", out stdOut, out stdErr).IsNotOk);
         }
     }
 }
