@@ -61,7 +61,7 @@ namespace NorleNo.Common.Base
             {
                 s.Kill();
             }
-            return CyErr.Ok;
+            return CyErr.OK;
         }
     }
 }
