@@ -413,20 +413,20 @@ namespace NorleNo.Common.Base
                     y.pvt_Left   = node.pvt_Left;
                     y.pvt_Right  = node.pvt_Right;
 
-                    rt = node.pvt_Parent;
-                    if (pvt_IsNull(rt))
+                    CyRBNode<T, K> np = node.pvt_Parent;
+                    if (pvt_IsNull(np))
                     {
                         m_root = y;
                     }
                     else
                     {
-                        if (node == rt.pvt_Left)
+                        if (node == np.pvt_Left)
                         {
-                            rt.pvt_Left = y;
+                            np.pvt_Left = y;
                         }
                         else
                         {
-                            rt.pvt_Right = y;
+                            np.pvt_Right = y;
                         }
                     }
                     // These writes may land on the sentinel; its parent is reset just below.
@@ -1035,7 +1035,7 @@ namespace NorleNo.Common.Base
             int i = (start + end) / 2;
             CyRBNode<T, K> node       = m_serData[i];
 
-            node.pvt_NodeColor     = CyRBNodeColor.BLACK;
+            node.pvt_NodeColor     = IsOnLowestLevel(i) ? CyRBNodeColor.RED : CyRBNodeColor.BLACK;
             // Overwritten for every child by its parent's call. Only the root keeps the sentinel
             // as parent.
             node.pvt_Parent        = Nil();
@@ -1043,7 +1043,7 @@ namespace NorleNo.Common.Base
             node.pvt_Right         = ReconstuctTree(i + 1, end);
 
             // The links differ only when at least one child is a real node. A lone child is
-            // coloured red; when both children are real, they stay black.
+            // coloured red; when both children are real, they keep the colour set by their own call.
             if (node.pvt_Left != node.pvt_Right)
             {
                 if (node.pvt_Left == Nil())
@@ -1063,6 +1063,42 @@ namespace NorleNo.Common.Base
                 }
             }
             return node;
+        }
+
+        /// <summary>
+        /// True when the snapshot item at index sits on the deepest level of the rebuilt tree,
+        /// below the root. Colouring exactly those items red keeps every black height equal.
+        /// </summary>
+        private bool IsOnLowestLevel(int index)
+        {
+            int n      = m_serData.Length;
+            int lowest = 0;
+
+            while ((2L << lowest) <= n)
+            {
+                lowest++;
+            }
+
+            int lo    = 0;
+            int hi    = n - 1;
+            int depth = 0;
+            int mid   = (lo + hi) / 2;
+
+            while (mid != index)
+            {
+                if (index < mid)
+                {
+                    hi = mid - 1;
+                }
+                else
+                {
+                    lo = mid + 1;
+                }
+                mid = (lo + hi) / 2;
+                depth++;
+            }
+
+            return depth > 0 && depth == lowest;
         }
 
         private void CpyFromArray(CyRBNode<T, K>[] arr)

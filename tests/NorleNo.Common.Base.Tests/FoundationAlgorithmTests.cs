@@ -116,6 +116,25 @@ namespace NorleNo.Common.Base.Tests
             Assert.Null(graph.ExtractPath(start, new CyVertex(20, 0), new HashSet<CyVertex>()));
         }
 
+        private class Num : IComparable<int>, IComparable<Num>
+        {
+            public int X;
+            public int CompareTo(int other) { return X.CompareTo(other); }
+            public int CompareTo(Num other) { return X.CompareTo(other.X); }
+        }
+
+        [Fact]
+        public void RedBlackTreeKeepsItsOrderThroughRemovals()
+        {
+            CyRBTree<Num, int> tree = new CyRBTree<Num, int>();
+            for (int i = 0; i < 10; i++)
+            {
+                tree.Add(new Num { X = i });
+            }
+            Assert.True(tree.RemoveByKey(3) && tree.RemoveByKey(5) && tree.RemoveByKey(7));
+            Assert.Equal(new[] { 0, 1, 2, 4, 6, 8, 9 }, ((IEnumerable<Num>)tree).Select(n => n.X));
+        }
+
         // Places four values on four slots; the cost counts values out of place.
         private class Swap { public int I, J; }
 
