@@ -94,12 +94,13 @@ namespace NorleNo.Common.Base
             // that vertex null.
             while (reader.NodeType != XmlNodeType.EndElement)
             {
-                reader.Read();
                 switch (reader.Name)
                 {
                     case "NorthWest": NorthWest = new CyVertex(reader); break;
                     case "SouthWest": SouthWest = new CyVertex(reader); break;
                 }
+                // The name is checked before the reader moves past the node it stands on.
+                reader.Skip();
             }
             reader.ReadEndElement();
         }

@@ -154,7 +154,6 @@ namespace NorleNo.Common.Base
             reader.ReadStartElement();
             while (reader.NodeType != XmlNodeType.EndElement)
             {
-                reader.Read();
                 switch (reader.Name)
                 {
                     case "NorthWest":
@@ -170,6 +169,9 @@ namespace NorleNo.Common.Base
                         this.SouthWest = new CyVertex(reader);
                         break;
                 }
+                // CyVertex(reader) leaves the reader on the corner element, so Skip moves past it
+                // (or past any other node) only after the name has been checked.
+                reader.Skip();
             }
             reader.ReadEndElement();
         }

@@ -114,6 +114,17 @@ namespace NorleNo.Common.Base.Tests
             List<CyVertex> path = graph.ExtractPath(new CyVertex(0, 0), new CyVertex(10, 10), new HashSet<CyVertex>());
             Assert.Equal(new[] { start, up, end }, path);
             Assert.Null(graph.ExtractPath(start, new CyVertex(20, 0), new HashSet<CyVertex>()));
+
+            // An obstacle reads back the corners that it writes.
+            var xml = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(xml))
+            {
+                writer.WriteStartElement("Obstacle");
+                ((System.Xml.Serialization.IXmlSerializable)new CyRectangularObstacle(7, true, start, up, end, new CyVertex(10, 0))).WriteXml(writer);
+                writer.WriteEndElement();
+            }
+            var read = new CyRectangularObstacle(System.Xml.XmlReader.Create(new System.IO.StringReader(xml.ToString())));
+            Assert.Equal(new[] { 0, 10, 10, 0 }, new[] { read.NorthWest.Y, read.SouthWest.Y, read.SouthEast.X, read.NorthEast.Y });
         }
 
         private class Num : IComparable<int>, IComparable<Num>
