@@ -232,11 +232,18 @@ namespace NorleNo.Common.Base
         /// <param name="ignore"></param>
         public void IgnoreIncomingTickets(CyRfrMgrAction action, bool ignore)
         {
-            // The ignore argument is not read: every call adds the action to the suppressed set,
-            // and only the end of a delivery clears it.
+            // Passing true adds the action to the suppressed set, and the end of a delivery
+            // clears it; passing false removes it at once.
             lock (m_lock)
             {
-                m_supressedActions.Add(action);
+                if (ignore)
+                {
+                    m_supressedActions.Add(action);
+                }
+                else
+                {
+                    m_supressedActions.Remove(action);
+                }
             }
         }
 
