@@ -54,9 +54,8 @@ namespace NorleNo.Common.Base
             if (!File.Exists(m_moduleResource))
                 return false;
 
-            m_assembly = Assembly.Load(m_moduleResource);
-            // Base name is the module name as given, not lower-cased.
-            m_resMgr = new ResourceManager(m_moduleName, m_assembly);
+            // Base name is the lower-cased module name, matching the file checked above.
+            m_resMgr = ResourceManager.CreateFileBasedResourceManager(m_moduleName.ToLower(), Directory.GetCurrentDirectory(), null);
             m_isAssemblyLoaded = true;
 
             return true;
