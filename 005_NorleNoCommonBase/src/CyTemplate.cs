@@ -50,10 +50,10 @@ namespace NorleNo.Common.Base
                         string keyValue;
                         if (keyName.StartsWith(cDeclareEnum, StringComparison.Ordinal)) {
                             int i = cDeclareEnum.Length;
-                            // A name that is exactly the prefix, with nothing after it, would
-                            // index past the end; the key must continue after the prefix.
-                            if (Char.IsWhiteSpace(keyName[i])) {
-                                while (Char.IsWhiteSpace(keyName[i])) {
+                            // A name that is exactly the prefix, with nothing after it, is
+                            // looked up as it is.
+                            if (i < keyName.Length && Char.IsWhiteSpace(keyName[i])) {
+                                while (i < keyName.Length && Char.IsWhiteSpace(keyName[i])) {
                                     i++;
                                 }
                                 keyName = cDeclareEnum + " " + keyName.Substring(i);
@@ -66,8 +66,8 @@ namespace NorleNo.Common.Base
                             contents = contents.Substring(keyEnd + 1);
                         } else if (keyName.StartsWith(declareEnum, StringComparison.Ordinal)) {
                             int i = declareEnum.Length;
-                            if (Char.IsWhiteSpace(keyName[i])) {
-                                while (Char.IsWhiteSpace(keyName[i])) {
+                            if (i < keyName.Length && Char.IsWhiteSpace(keyName[i])) {
+                                while (i < keyName.Length && Char.IsWhiteSpace(keyName[i])) {
                                     i++;
                                 }
                                 keyName = declareEnum + " " + keyName.Substring(i);

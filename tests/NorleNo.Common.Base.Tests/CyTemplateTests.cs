@@ -17,6 +17,12 @@ namespace NorleNo.Common.Base.Tests
             string res = CyTemplate.ExpandString("#define `$name`_BITS (`=`$width` * 2`)", dict);
 
             Assert.Equal("#define UART_1_BITS (16)", res);
+
+            // An enum token that is only its prefix is looked up as it is.
+            dict.Add("cy_declare_enum", "X");
+            System.IO.StringWriter sw = new System.IO.StringWriter();
+            CyTemplate.Expand(new System.IO.StringReader("a `#cy_declare_enum` b"), sw, dict);
+            Assert.Equal("a X b", sw.ToString());
         }
 
         /// <summary>
