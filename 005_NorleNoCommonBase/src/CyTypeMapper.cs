@@ -125,11 +125,13 @@ namespace NorleNo.Common.Base {
 		}
 		
 		/// <summary>
-		/// Runs without taking m_lock, unlike PvtDoInit.
+		/// Takes m_lock, like PvtDoInit.
 		/// </summary>
 		public static void pvt_MapTypesFromAssembly(Assembly start) {
 			CyTypeMapper mapper = GetInstance();
-			mapper.FindInterestingAssemblies(start.GetName());
+			lock (mapper.m_lock) {
+				mapper.FindInterestingAssemblies(start.GetName());
+			}
 		}
 		
         /// <summary>
@@ -139,7 +141,10 @@ namespace NorleNo.Common.Base {
         public static void ForceTypeLoadFromAssemblies(IEnumerable<Assembly> relevantAsms) {
                 CyTypeMapper mapper = GetInstance();
                 CyTypeMapperThreadArgs initArgs = new CyTypeMapperThreadArgs { Force = true, RelevantAssemblies = new List<Assembly>(relevantAsms) };
-                Thread thr = CyBasic.CreateThreadWithInvariantCulture(mapper.PvtDoInit);
+                Thread thr = CyBasic.CreateThreadWithInvariantCulture(delegate(object o) {
+                        // PvtDoInit has already reported the failure; nothing on this thread can handle it.
+                        try { mapper.PvtDoInit(o); } catch (Exception e) { }
+                });
                 thr.Start(initArgs);
         }
 
@@ -261,12 +266,14 @@ namespace NorleNo.Common.Base {
 		}
 		
 		/// <summary>
-		/// Sets m_haveMapped, so a later lookup never runs the full scan; it also does not take
+		/// Sets m_haveMapped, so a later lookup never runs the full scan; it takes
 		/// m_lock.
 		/// </summary>
 		internal void pvt_RemapType(Type t) {
-			m_haveMapped = true;
-			m_mapper[t.GUID] = t;
+			lock (m_lock) {
+				m_haveMapped = true;
+				m_mapper[t.GUID] = t;
+			}
 		}
 		
 		/// <summary>
