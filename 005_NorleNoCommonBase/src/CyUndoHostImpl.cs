@@ -142,9 +142,9 @@ namespace NorleNo.Common.Base
         public void SetIsModified(ICyUndoObj obj)
         {
             ICyUndoHost host = obj.UndoHost;
-            // Any host on the object marks this host modified, not only this one; an object with
-            // no host changes nothing.
-            if (host != null)
+            // Only an object registered with this host marks it modified; an object with another
+            // host or no host changes nothing.
+            if (host == this)
                 SetIsModifiedState(true);
         }
 
