@@ -139,9 +139,9 @@ namespace NorleNo.Common.Base
 		{
 			bool removedItem = false;
 			// Walks backwards so RemoveAt does not shift items that are still to be checked. Calls
-			// Equals on each item, so a null entry in a reference-type list throws.
+			// the default equality comparer on each item, so null entries are compared safely.
 			for (int i = MaxIndex; i >= 0; i--)
-				if (this[i].Equals(value))
+				if (EqualityComparer<T>.Default.Equals(this[i], value))
 				{
 					removedItem = true;
 					this.RemoveAt(i);
