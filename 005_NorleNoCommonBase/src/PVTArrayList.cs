@@ -53,9 +53,9 @@ namespace NorleNo.Common.Base
 
 			CyXmlSerializableTools.WriteTypeStartElement(
                 writer, typeof(PVTArrayList), 1 /*version*/);
-			// This is the raw Count, including any items that are not CyInstanceDesc. ReadXml
+			// This counts only the CyInstanceDesc items, which are the ones written. ReadXml
 			// reads exactly this many session elements.
-			writer.WriteAttributeString("session_count", Count.ToString());
+			writer.WriteAttributeString("session_count", SessionCount().ToString());
 
 			CyInstanceDesc sess;
 			foreach (object objAsObject in this)
@@ -132,7 +132,7 @@ namespace NorleNo.Common.Base
 
             stream.WriteByte(26);
             CyBinaryTools.WriteTypeStart(stream, typeof(PVTArrayList), 1 /*version*/);
-            CyBinaryTools.WriteInt(stream, Count);
+            CyBinaryTools.WriteInt(stream, SessionCount());
 
             CyInstanceDesc sess;
             foreach (object objAsObject in this)
@@ -180,5 +180,16 @@ namespace NorleNo.Common.Base
         }
 
         #endregion
+
+        private int SessionCount()
+        {
+            int n = 0;
+            foreach (object o in this)
+            {
+                if (o is CyInstanceDesc)
+                    ++n;
+            }
+            return n;
+        }
     }
 }
