@@ -22,16 +22,16 @@ namespace NorleNo.Common.Base
         public override object GetEntity(Uri absoluteUri, string role, Type ofObjectToReturn)
         {
             // Only the path part of the URI is used, so scheme and host are ignored.
-            string absolutePath = absoluteUri.AbsolutePath;
+            string absolutePath = absoluteUri.LocalPath;
 
             // Failing means that we should check the installation directory.
             Stream stream = null;
-            // May throw an exception depending on which method is used to access AbsolutePath.
+            // May throw an exception depending on which method is used to access LocalPath.
             try
             {
-                if (File.Exists(absoluteUri.AbsolutePath))
+                if (File.Exists(absoluteUri.LocalPath))
                 {
-                    stream = new FileStream(absoluteUri.AbsolutePath, FileMode.Open, FileAccess.Read);
+                    stream = new FileStream(absoluteUri.LocalPath, FileMode.Open, FileAccess.Read);
                 }
             }
             catch (Exception e)
