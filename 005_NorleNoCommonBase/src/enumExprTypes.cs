@@ -96,7 +96,7 @@ namespace NorleNo.Common.Base
                     case CyExprStringType.FLOAT:
                         return ConvertValue(TypeMgr.FloatType.ConvertValue(src));
                     case CyExprStringType.INT8:
-                        return ConvertValue(TypeMgr.UInt8Type.ConvertValue(src));
+                        return ConvertValue(TypeMgr.Int8Type.ConvertValue(src));
                     case CyExprStringType.UINT8:
                         return ConvertValue(TypeMgr.UInt8Type.ConvertValue(src));
                     case CyExprStringType.INT16:
@@ -116,10 +116,10 @@ namespace NorleNo.Common.Base
                     case CyExprStringType.OTHER:
                         break;
                     default:
-                        // Kinds not listed return a boxed int 0, not an Int16.
-                        return 0;
+                        // Kinds not listed return a boxed Int16 0.
+                        return (Int16)0;
                 }
-                return 0;
+                return (Int16)0;
             }
             ConversionError(src);
             return null;
