@@ -21,9 +21,9 @@ namespace NorleNo.Common.Base
             if (grid != null)
             {
                 // Starts from the selected item and climbs to the top; a grid with nothing
-                // selected makes this null and the loop below throws.
+                // selected makes this null and nothing is returned.
                 GridItem root = grid.SelectedGridItem;
-                while (root.Parent != null)
+                while (root != null && root.Parent != null)
                 {
                     root = root.Parent;
                 }
