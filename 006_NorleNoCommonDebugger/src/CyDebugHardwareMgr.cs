@@ -164,12 +164,17 @@ namespace NorleNo.Common.Debugger
                 if (target != null)
                 {
                     // The target is selected only when both Acquire and Startup succeed.
-                    if (target.Channel.Acquire(target).IsOk && target.Startup().IsOk)
+                    bool acquired = target.Channel.Acquire(target).IsOk;
+                    if (acquired && target.Startup().IsOk)
                     {
                         SelectedTarget = target;
                     }
                     else
                     {
+                        if (acquired)
+                        {
+                            target.Channel.Unacquire(target);
+                        }
                         result = new CyErr(string.Format(cydebugmsg.hardwaremgr_unable_acquire, target.DisplayName));
                     }
                 }
