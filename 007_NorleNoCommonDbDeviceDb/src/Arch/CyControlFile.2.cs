@@ -307,7 +307,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
 		{
 			// make a fake comment to hold it, using the exact same form as in the CmdFile.CmdParser.ParseComment method.
 			m_lines.Add(new CyControlFileComment(string.Format("-- {0}{1}", comment, Environment.NewLine)));
-			return CyErr.Ok;
+			return CyErr.OK;
 		}
 
         public CyErr AppendAttribute(CyControlFileAttributeLine attr)
