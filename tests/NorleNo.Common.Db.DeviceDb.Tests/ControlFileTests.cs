@@ -101,6 +101,22 @@ namespace NorleNo.Common.Db.DeviceDb.Tests
         }
 
         [Fact]
+        public void BadStatementIsKeptAndTheStatementsAfterItLoad()
+        {
+            CyErr err;
+            CyControlFile cf = Read("attribute slew of x : label FAST;\nattribute drive of clk is 4;\n", out err);
+            Assert.True(err.IsOK, err.Message);
+            Assert.Equal(2, cf.AttributeCount);
+            Assert.Equal(4, cf[1].IntValue);
+
+            cf = Read("attribute 5 of x is 3;\nattribute drive of clk is 4;\n", out err);
+            Assert.True(err.IsOK, err.Message);
+            Assert.Equal(1, cf.AttributeCount);
+            cf.Write();
+            Assert.Contains("attribute 5 of x is 3;", File.ReadAllText(cf.Filename));
+        }
+
+        [Fact]
         public void CheckerRejectsValuesAndNamesOutsideTheTable()
         {
             CyErr err;

@@ -186,7 +186,8 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                     line = ParseAttributeStmt(matchType, lexer);
                     // A null line means the first token began an attribute statement; any other
                     // token was already consumed into an unknown line by the default case.
-                    if (line is CyControlFileAttributeLine == false)
+                    if (line is CyControlFileAttributeLine == false &&
+                        line is CyControlFileUnknownLine == false)
                     {
                         // ParseAttributeStmt turns its own failures into unknown lines, so this
                         // abort is reached only if it returns some other line type, and it stops
@@ -330,7 +331,7 @@ namespace NorleNo.Common.Db.DeviceDb.Arch
                 return ParseAttributeValue(lexer,
                         tok, valueToken,
                         matchType, originalMatchType,
-                        attrName, objName, objMclass, false);
+                        attrName, objName, objMclass, true);
             }
             catch (Exception)
             {
