@@ -361,7 +361,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             CyErr err;
             using (Stream stream = CyDataFile.ReadFile(fileName, out err))
             {
-                if (err.IsOK)
+                if (err.IsOk)
                 {
                     // Open the XML file and extract the variables we need to
                     // generate the symbol, such as pad locations for each symbol.
