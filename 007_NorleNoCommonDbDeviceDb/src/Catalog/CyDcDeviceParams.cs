@@ -691,11 +691,10 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 int tmpCount = 0, idx = 0;
                 string block2;
                 // A block with no exact key is treated as an indexed family: Block<0>, Block<1>
-                // and so on are merged until the first gap. The flags are OR-ed over enum values
-                // that are not bit flags.
+                // and so on are merged until the first gap, and their rows are combined.
                 while (m_dsiLocations.ContainsKey (block2 = block + "<" + (idx++) + ">"))
                 {
-                    rows |= _LocationOnDSI(block2, out tmpCount);
+                    rows = CombineRows(rows, _LocationOnDSI(block2, out tmpCount));
                     count += tmpCount;
                 }
             }
@@ -1683,7 +1682,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         {
             // Multiple newlines signify no carry chains.  At this time it is not advertised that you can bother to
             // place them that crazy.
-            string[] chains = m_udbCarryChainDesc.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] chains = (m_udbCarryChainDesc ?? string.Empty).Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
             // With a chopped array and no wound array, a single one-cell chain at 0,0 stands in
             // for the missing chains.
             if ((chains.Length == 0) && this.IsSoftwareWoundedUdbAllowedForHiddenUse(0, 0))
@@ -1917,8 +1916,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         }
 
         /// <summary>
-        /// Only BOTTOM is ever set in the result, so TOP-side locations are counted but do not
-        /// change the returned rows.
+        /// Counts the locations of the block and reports which DSI rows they use.
         /// </summary>
         private RowsUsed _LocationOnDSI(string block, out int count)
         {
@@ -1929,14 +1927,21 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                 count++;
                 if (loc.Side == CyDSILocation.DSISide.TOP)
                 {
-                    rows = rows;
+                    rows = CombineRows(rows, RowsUsed.TOP);
                 }
                 else if (loc.Side == CyDSILocation.DSISide.BOTTOM)
                 {
-                    rows |= RowsUsed.BOTTOM;
+                    rows = CombineRows(rows, RowsUsed.BOTTOM);
                 }
             }
             return rows;
+        }
+
+        private static RowsUsed CombineRows(RowsUsed a, RowsUsed b)
+        {
+            if (a == RowsUsed.NONE) return b;
+            if (b == RowsUsed.NONE || a == b) return a;
+            return RowsUsed.BOTH;
         }
 
         public enum RowsUsed
@@ -1962,10 +1967,9 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         /// <param name="old">The instance to make a copy of.</param>        
         protected CyDcDeviceParams(CyDcDeviceParams old)
         {
-            // This is a shallow copy. Collections are shared with old, not duplicated. GetType is
-            // the derived type, and GetFields without DeclaredOnly still lists the private fields
-            // declared here.
-            FieldInfo[] fields = GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            // This is a shallow copy. Collections are shared with old, not duplicated. The fields
+            // are taken from this class, so its private fields are copied for a derived type too.
+            FieldInfo[] fields = typeof(CyDcDeviceParams).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             foreach (FieldInfo field in fields)
             {
                 field.SetValue(this, field.GetValue(old));
