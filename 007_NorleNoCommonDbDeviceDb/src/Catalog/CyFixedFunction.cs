@@ -81,7 +81,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         {
             // A single-wire source stays single-wire and wireIdx is ignored, so a copy never gains
             // a wire index.
-            return new CyFixedFunction(FFB, Inst, signalName, IsSingleWire ? SINGLE_ITEM : wireIdx, AltID, resource, ShouldDisplay);
+            return new CyFixedFunction(FFB, IsSingleInst ? SINGLE_ITEM : Inst, signalName, IsSingleWire ? SINGLE_ITEM : wireIdx, AltID, resource, ShouldDisplay);
         }
 
         #endregion
