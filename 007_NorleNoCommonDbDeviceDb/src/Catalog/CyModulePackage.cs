@@ -42,9 +42,10 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
             ExposedPins = new List<CyPin>();
             InternalPins = new List<CyPin>();
             uint maxExternalPins = xPins*yPins;
-            // Internal pins are numbered from X*Y upward, so they never collide with external
-            // positions, which must lie below X*Y. GetPinSide relies on this boundary.
-            int currPinNumber = FirstInternalPinNumber = (int) maxExternalPins;
+            // Internal pins are numbered above the largest possible external position, so they
+            // never collide with external positions. GetPinSide relies on this boundary.
+            int currPinNumber = FirstInternalPinNumber =
+                Math.Max((int) maxExternalPins, MaxPossibleExternalPinCount(packageType, xPins, yPins)) + 1;
             foreach (CyDcModuleExternalPin pin in exposedPins)
             {
                 // External pins keep their XML Position as their pin number.
