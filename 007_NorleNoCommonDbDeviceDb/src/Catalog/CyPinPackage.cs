@@ -197,14 +197,14 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
         public string GetGridPositionFromPinNumber(CyPin pin)
         {
             // Pin numbers are 1-based, so shifting to 0 makes row and column a plain divide and
-            // modulo by XPins. Example: XPins = 10, pin 23 gives index 22, row 2 ('C'), chip 2, so
-            // "C2".
+            // modulo by XPins; the written column is 1-based. Example: XPins = 10, pin 23 gives
+            // index 22, row 2 ('C'), chip 2, so "C3".
             int pin2 = pin.Number - 1;
             int row = (int) (pin2/XPins);
             int chip = (int) (pin2%XPins);
             // Rows past the end of GridChipRowTags throw IndexOutOfRangeException; the tag list
             // skips some letters, so the row letter is not the row's place in the alphabet.
-            return GridChipRowTags[row] + "" + chip;
+            return GridChipRowTags[row] + "" + (chip + 1);
         }
 
         public static int GetGridPinNumberFromPosition(CyPinPackage pkg, string locStr)
