@@ -107,6 +107,7 @@ namespace NorleNo.Common.Db.DeviceDb.Tests
 
             CyDcDeviceParams prms = dev.DeviceParams;
             Assert.NotNull(prms);
+            Assert.Empty(dev.IpBlocks.GetIPBlockInfo("nosuch").Parameters);
             CyPinPackage pkg = dev.PinPackage;
             Assert.Equal("44-TQFP", pkg.PackageName);
             Assert.Equal(3, pkg.Pins.Count);

@@ -115,7 +115,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
             public IEnumerable<string> Parameters
             {
-                get { return m_parameters.Keys; }
+                get { return m_parameters != null ? m_parameters.Keys : Enumerable.Empty<string>(); }
             }
 
             public string GetParameterValue(string name)
@@ -179,12 +179,12 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
                         {
                             var sramBytes = GetResourceCountFromDeviceCatalog(device, CyDevCatRscs.SRAM_KB) * 1024;
                             var flashBytes = GetResourceCountFromDeviceCatalog(device, CyDevCatRscs.FLASH_KB) * 1024;
-                            if (sramBytes != -1)
+                            if (sramBytes >= 0)
                             {
                                 OverrideIfExists(parameters, parametersWounded, "SRAM_SIZE", sramBytes / 1024);
                             }
 
-                            if (flashBytes != -1)
+                            if (flashBytes >= 0)
                             {
                                 OverrideIfExists(parameters, parametersWounded, "FLASH_SIZE", flashBytes / 1024);
                                 // FLASH_SIZE is in KB, while SPCIF.FLASH_SIZE is in 256-byte
