@@ -71,9 +71,9 @@ namespace NorleNo.Common.Db.DeviceDb.Parse
                     break;
 
                 case CyVh2TokenId.REAL:
-                    // float.Parse uses the current culture, so the decimal separator it accepts
-                    // depends on the machine.
-                    m_obj = float.Parse(text);
+                    // float.Parse uses the invariant culture, so the decimal separator it accepts
+                    // does not depend on the machine.
+                    m_obj = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case CyVh2TokenId.BITLIT:
