@@ -92,11 +92,10 @@ namespace NorleNo.Framework
         {
             CyOutputWindowPane pane;
             int index = m_categoriesCmd.SelectedIndex;
-            CyAutoFwkOutputDisplay type = GetOutputDisplayTypeFromIndex(index);
-            // The index is parsed before this range check, so an index of -1 (nothing selected)
-            // fails in GetOutputDisplayTypeFromIndex first; the check only guards the lookup that
-            // follows.
-            if (index >= 0 && index < m_categoriesCmd.Items.Count && m_boxes.TryGetValue(type, out pane))
+            // The index is range checked before it is parsed, so an index of -1 (nothing selected)
+            // does nothing.
+            if (index >= 0 && index < m_categoriesCmd.Items.Count &&
+                m_boxes.TryGetValue(GetOutputDisplayTypeFromIndex(index), out pane))
             {
                 // Clearing and re-adding puts the chosen pane first and the toolbar last; with
                 // Fill and Top docking, the control added last is docked first, so the toolbar
@@ -116,8 +115,8 @@ namespace NorleNo.Framework
         {
             CyOutputWindowPane pane;
             int index = m_categoriesCmd.SelectedIndex;
-            CyAutoFwkOutputDisplay type = GetOutputDisplayTypeFromIndex(index);
-            if (index >= 0 && index < m_categoriesCmd.Items.Count && m_boxes.TryGetValue(type, out pane))
+            if (index >= 0 && index < m_categoriesCmd.Items.Count &&
+                m_boxes.TryGetValue(GetOutputDisplayTypeFromIndex(index), out pane))
             {
                 pane.Clear();
             }
@@ -127,9 +126,8 @@ namespace NorleNo.Framework
         {
             CyOutputWindowPane pane;
             int index = m_categoriesCmd.SelectedIndex;
-            CyAutoFwkOutputDisplay type = GetOutputDisplayTypeFromIndex(index);
             if (index >= 0 && index < m_categoriesCmd.Items.Count &&
-                m_boxes.TryGetValue(type, out pane))
+                m_boxes.TryGetValue(GetOutputDisplayTypeFromIndex(index), out pane))
             {
                 pane.Pane.SelectedView.CopyToClipboard();
             }
@@ -139,9 +137,8 @@ namespace NorleNo.Framework
         {
             CyOutputWindowPane pane;
             int index = m_categoriesCmd.SelectedIndex;
-            CyAutoFwkOutputDisplay type = GetOutputDisplayTypeFromIndex(index);
             if (index >= 0 && index < m_categoriesCmd.Items.Count &&
-                m_boxes.TryGetValue(type, out pane))
+                m_boxes.TryGetValue(GetOutputDisplayTypeFromIndex(index), out pane))
             {
                 pane.Pane.SelectedView.Selection.SelectAll();
             }
@@ -150,7 +147,7 @@ namespace NorleNo.Framework
         private void SetSelectedoutputLog(CyOutputWindowPane log)
         {
             // IndexOf returns -1 when the category is not in the combo, which leaves nothing
-            // selected and makes the next parse fail.
+            // selected, so OutputCategoryClicked then does nothing.
             int index = m_categoriesCmd.Items.IndexOf(log.Category);
             m_categoriesCmd.SelectedIndex = index;
             // Called with null event args; OutputCategoryClicked never reads them.
@@ -213,8 +210,8 @@ namespace NorleNo.Framework
         {
             CyOutputWindowPane pane;
             int index = m_categoriesCmd.SelectedIndex;
-            CyAutoFwkOutputDisplay type = GetOutputDisplayTypeFromIndex(index);
-            if (index >= 0 && index < m_categoriesCmd.Items.Count && m_boxes.TryGetValue(type, out pane))
+            if (index >= 0 && index < m_categoriesCmd.Items.Count &&
+                m_boxes.TryGetValue(GetOutputDisplayTypeFromIndex(index), out pane))
             {
                 // Null means the line has no linked source locations, so the double-click does
                 // nothing.
@@ -253,7 +250,7 @@ namespace NorleNo.Framework
 
             CyOutputWindowPane pane;
             int index = m_categoriesCmd.SelectedIndex;
-            // Unlike the handlers, this checks the range before parsing, so an empty selection
+            // As the handlers do, this checks the range before parsing, so an empty selection
             // falls through to the base class without throwing.
             if (index >= 0 && index < m_categoriesCmd.Items.Count)
             {
