@@ -18,8 +18,8 @@ namespace NorleNo.Framework
 		{}
 
 		/// <summary>
-		/// Only the modifiers and the Oemplus key are spelled out. For example, Ctrl+Shift+Oemplus
-		/// gives "Ctrl+Shift++", and any other key code gives only the modifier prefix.
+		/// The modifiers are spelled out and the Oemplus key is shown as "+". For example, Ctrl+Shift+Oemplus
+		/// gives "Ctrl+Shift++", and any other key code is named as the base class names it.
 		/// </summary>
 		public static string GetKeyString( System.Windows.Forms.Keys key )
 		{
@@ -33,6 +33,7 @@ namespace NorleNo.Framework
 					symbol = "+";
 					break;
 				default:
+					symbol = BarKeyboardShortcut.GetKeyString(key & System.Windows.Forms.Keys.KeyCode);
 					break;
 			}
 			return (bControl ? "Ctrl+" : String.Empty) + (bShift ? "Shift+" : String.Empty) + (bAlt ? "Alt+" : String.Empty) + symbol;
