@@ -811,10 +811,18 @@ namespace NorleNo.Common.Transport.PPDeviceIO
 
             while (!m_swvThreadAbort)
             {
-                if (m_port != null)
+                bool polled = false;
+                lock (m_ppioLock)
                 {
-                    err = m_port.RequestSwvPackets(out data);
+                    if (m_port != null)
+                    {
+                        err = m_port.RequestSwvPackets(out data);
+                        polled = true;
+                    }
+                }
 
+                if (polled)
+                {
                     if ((err.IsOk) && (data != null))
                     {
                         lock (m_lock)
@@ -838,11 +846,19 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         {
             if (m_activeProtocol.HasFlag(CyTransferProtocol.SWV))
             {
+                if (m_swvThread != null)
+                {
+                    m_swvThreadAbort = true;
+                    m_swvThread.Join();
+                }
                 if (m_swvThreadAbort)
                 {
                     m_swvThreadAbort = false;
                 }
-                m_buffer = new Queue<byte>(DEFAULT_SIZE);
+                lock (m_lock)
+                {
+                    m_buffer = new Queue<byte>(DEFAULT_SIZE);
+                }
                 m_swvThread = new Thread(ReadSwvData);
                 m_swvThread.Start();
             }
@@ -898,7 +914,7 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     break;
 
                 case CyTransferProtocol.SPI:
-                    isActive = (typeof(T) == typeof(ICyIsspChannel));
+                    isActive = (typeof(T) == typeof(ICySpiChannel));
                     break;
 
                 case CyTransferProtocol.DAPLinkMODE:
@@ -1141,9 +1157,10 @@ namespace NorleNo.Common.Transport.PPDeviceIO
 
                     // Copy results to desired byte sequence
                     result = new byte[m_buffer.Count];
-                    // CopyTo leaves the bytes in the queue, so later calls return them again
-                    // together with any newer bytes.
+                    // The copied bytes are then removed from the queue, so later calls return
+                    // only newer bytes.
                     m_buffer.CopyTo(result, 0);
+                    m_buffer.Clear();
                 }
             }
             else

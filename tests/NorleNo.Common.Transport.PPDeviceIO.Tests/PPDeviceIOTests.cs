@@ -136,6 +136,13 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
         }
 
         [Fact]
+        public void SpiPortFindsAnSpiTarget()
+        {
+            Assert.IsType<CySpiBus>(Open(CyAutoDbgProtocol.SPI));
+            Assert.True(m_channel.IsTransportActive<ICySpiChannel>());
+        }
+
+        [Fact]
         public void PortSettingsAreSavedLoadedAndReset()
         {
             Open(CyAutoDbgProtocol.SWD);
