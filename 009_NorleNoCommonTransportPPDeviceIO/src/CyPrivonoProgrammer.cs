@@ -132,15 +132,11 @@ namespace NorleNo.Common.Transport.PPDeviceIO
         }
 
         /// <summary>
-        /// The callback is stored before the busy check. The status handler is attached before
+        /// The callback is stored after the busy check. The status handler is attached before
         /// Program is called so no early status is missed.
         /// </summary>
         public CyErr Start(ICyUsableTarget target, string file, CyProgrammingDoneCallback cb)
         {
-            lock (m_lock)
-            {
-                m_cb = cb;
-            }
             try
             {
                 lock (BrinoVexUtils.TransportLock)
@@ -148,6 +144,10 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     if (IsProgramming)
                     {
                         return new CyErr(cyppioresource.ProgrammerErrorStart);
+                    }
+                    lock (m_lock)
+                    {
+                        m_cb = cb;
                     }
 
                     // Abort state and last code are reset so progress deltas for this run start
@@ -161,25 +161,31 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     // returns before Program is called.
                     CyErr err = m_port.SetParameter(protocol, "SILICON_ID_CHECK", 0);
                     if (err.IsNotOk)
+                    {
+                        CancelStart();
                         return err;
+                    }
                     if (CyTransferProtocol.CY_PP_TRANSFER_PROTOCOL_JTAG == protocol)
                     {
                         int index;
                         int[] irPattern;
                         GetChainData((ICyJtagChannel)target.Channel, (ICyJtagTarget)target, out index, out irPattern);
-                        return m_port.Program(file, index, irPattern);
+                        err = m_port.Program(file, index, irPattern);
                     }
                     else
                     {
-                        return m_port.Program(file, 0, new int[0]);
+                        err = m_port.Program(file, 0, new int[0]);
                     }
+                    if (err.IsNotOk)
+                        CancelStart();
+                    return err;
                 }
             }
             catch (Exception ex)
             {
-                // On an exception the handler is detached and the callback is invoked with Ok, and
-                // the caller receives the exception error as the return value.
-                EndProgramming(CyErr.Ok);
+                // On an exception the handler is detached and the callback dropped without being
+                // called; the caller receives the exception error as the return value.
+                CancelStart();
                 trn.LogException(CyApp.GetCurrentApp().MessageManager, ex.Message, ex.ToString());
                 return new CyErr(cyppioresource.ProgrammerErrorException);
             }
@@ -202,6 +208,10 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     {
                         OnProgramEvent(cyppioresource.ProgrammerStatusAborted, PROGRESS_ERROR, PROGRESS_ERROR);
                         EndProgramming(new CyErr(cyppioresource.ProgrammerStatusAborted));
+                    }
+                    else
+                    {
+                        m_aborting = false;
                     }
                 }
             }
@@ -321,6 +331,19 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             {
                 cb(err);
             }
+        }
+
+        /// <summary>
+        /// Undoes a start that did not begin programming: the status handler is detached and the
+        /// callback dropped without being called, as the caller gets the error from Start.
+        /// </summary>
+        private void CancelStart()
+        {
+            lock (m_lock)
+            {
+                m_cb = null;
+            }
+            EndProgramming(CyErr.Ok);
         }
 
         private void OnProgramEvent(string status, int progress, int deltaProgress)

@@ -54,8 +54,9 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             CyProgrammingDoneCallback cb = err => { result = err; done.Set(); };
             string file = HexFile(lines.ToArray());
             Assert.True(programmer.Start(target, file, cb).IsOk);
-            // A second start while one runs is refused.
-            Assert.True(programmer.Start(target, file, cb).IsNotOk);
+            // A second start while one runs is refused; the first start's callback still comes.
+            int refused = 0;
+            Assert.True(programmer.Start(target, file, err => refused++).IsNotOk);
             Assert.True(done.WaitOne(5000));
             Assert.True(result.IsOk);
             Assert.Equal(0x03020100u, ReadWord(0x00011000));
@@ -67,8 +68,9 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             Assert.True(programmer.Start(target, HexFile(good, good.Substring(0, good.Length - 2) + "00", HexRecord(1, 0)), cb).IsOk);
             Assert.True(done.WaitOne(5000));
             Assert.Contains("checksum error", result.Message);
-            // A missing file is refused at the start.
-            Assert.True(programmer.Start(target, file + ".missing", cb).IsNotOk);
+            // A missing file is refused at the start, and no callback comes.
+            Assert.True(programmer.Start(target, file + ".missing", err => refused++).IsNotOk);
+            Assert.Equal(0, refused);
         }
     }
 }
