@@ -204,8 +204,8 @@ namespace NorleNo.Common.Transport
 
                         ushort bytesLeft = bytes.ExtractUInt16();
                         // bytesLeft counts the opcode too, so it is compared against the parameter
-                        // minimum, which is minSize minus 6.
-                        if ((bytesLeft >= minSize - MIN_PACKET_SIZE) &&
+                        // minimum plus the opcode, which is minSize minus 4.
+                        if ((bytesLeft >= minSize - (MIN_PACKET_SIZE - 2)) &&
                             (bytes.PeekUInt16() == expectedOpCode))
                         {
                             bytes.ExtractUInt16();

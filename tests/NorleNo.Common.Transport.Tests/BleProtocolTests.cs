@@ -87,6 +87,10 @@ namespace NorleNo.Common.Transport.Tests
             stream = Stream(0xBD, 0xA7, 0x02, 0x00, 0x7F, 0x04);
             Assert.Null(CyBleUtils.TryMakePacket(stream));
             Assert.Equal(6, stream.Count);
+            // So is one whose length, counting the opcode, is two bytes short, though a packet follows.
+            stream = Stream(new byte[] { 0xBD, 0xA7, 0x04, 0x00, 0x7F, 0x04, 0x93, 0xFE }.Concat(
+                new CyBleEvtCmdComplete(0xFE93, CyBleEvtCmdStatus.StatusCode.STATUS_OK).GetBytes()).ToArray());
+            Assert.Null(CyBleUtils.TryMakePacket(stream));
         }
 
         [Fact]
