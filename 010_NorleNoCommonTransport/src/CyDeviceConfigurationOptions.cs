@@ -58,7 +58,7 @@ namespace NorleNo.Common.Transport
 
         public void OnApplyOk()
         {
-            // Rebuilt in list order from the item tags, and edits were made to those tag objects,
+            // Rebuilt in list order from the item tags, and edits replaced those tag objects,
             // so saving persists them.
             m_settings.SavedDevices = new List<CySavedDevice>(m_lstDevices.Items.Count);
             for (int i = 0; i < m_lstDevices.Items.Count; i++)
@@ -141,14 +141,16 @@ namespace NorleNo.Common.Transport
                 m_txtIrSize.Text = device.JTAG.IrSize.ToString();
             }
             m_txtName.Focus();
-            // Opens the panel with the fields already filled. Because m_item is set, Save updates
-            // that item in place.
+            // Opens the panel with the fields already filled. Because m_item is set, Save replaces
+            // that item's device.
             m_btnAdd_Click(sender, e);   // Since we are doing the same...
         }
 
         private void m_btnSave_Click(object sender, EventArgs e)
         {
             string errors = String.Empty;
+            UInt32 id = 0;
+            UInt32 irSize = 0;
             // Each failing field adds its label text, so a single message lists every problem. A
             // name of only spaces counts as empty.
             bool valid = m_txtName.Text.Trim() != String.Empty;
@@ -156,7 +158,7 @@ namespace NorleNo.Common.Transport
             {
                 errors = m_lblName.Text + " ";
             }
-            if (m_txtId.Text == String.Empty)
+            if (m_txtId.Text == String.Empty || !CyBasic.ParseUnsignedIntegerStrict(m_txtId.Text, out id))
             {
                 valid = false;
                 errors = errors + m_lblId.Text + " ";
@@ -166,24 +168,20 @@ namespace NorleNo.Common.Transport
                 valid = false;
                 errors = errors + resource.DeviceConfigurationTransport + " ";
             }
-            if (m_chkJtag.Checked && m_txtIrSize.Text == String.Empty)
+            if (m_chkJtag.Checked && (m_txtIrSize.Text == String.Empty || !CyBasic.ParseUnsignedIntegerStrict(m_txtIrSize.Text, out irSize)))
             {
                 valid = false;
                 errors = errors + m_lblIrSize.Text + " ";
             }
             if (valid)
             {
-                // A null m_item means this is an add, so a new device is created. Otherwise the
-                // tagged device is changed in place.
-                var device = m_item == null ? new CySavedDevice(String.Empty, 0, CySavedDevice.CyJtagOptions.NOT_AVAILABLE) : (CySavedDevice)m_item.Tag;
+                // A new device is always created. For an edit it replaces the tag of m_item, so
+                // the saved settings object is left untouched until apply.
+                var device = new CySavedDevice(String.Empty, 0, CySavedDevice.CyJtagOptions.NOT_AVAILABLE);
                 device.Name = m_txtName.Text.Trim();
-                UInt32 id;
-                CyBasic.ParseUnsignedIntegerStrict(m_txtId.Text, out id);
                 device.ID = id;
                 if (m_chkJtag.Checked)
                 {
-                    UInt32 irSize;
-                    CyBasic.ParseUnsignedIntegerStrict(m_txtIrSize.Text, out irSize);
                     device.JTAG = new CySavedDevice.CyJtagOptions(irSize);
                 }
                 else
@@ -198,7 +196,8 @@ namespace NorleNo.Common.Transport
                 }
                 else
                 {
-                    // The tag is the same object, so only the displayed text needs refreshing.
+                    // The tag is replaced and the displayed text refreshed.
+                    m_item.Tag = device;
                     m_item.Text = device.ToString();
                 }
 
