@@ -163,7 +163,14 @@ namespace NorleNo.Common.Transport
         public override string ToString()
         {
             StringBuilder sb = new StringBuilder();
-            sb.AppendFormat("Header=0x{0:X2} ({1}) Data={{", this.Header.Data, Header);
+            if (Header != null)
+            {
+                sb.AppendFormat("Header=0x{0:X2} ({1}) Data={{", this.Header.Data, Header);
+            }
+            else
+            {
+                sb.Append("Header=none (malformed) Data={");
+            }
             if (Data != null)
             {
                 for (var i = 0; i < Data.Length; i++)
