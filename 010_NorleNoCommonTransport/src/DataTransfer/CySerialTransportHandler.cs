@@ -162,7 +162,7 @@ namespace NorleNo.Common.Transport.DataTransfer
 
             if (err.IsOK)
             {
-                m_channel.Acquire(m_target);
+                err = m_channel.Acquire(m_target);
             }
 
             return err;
