@@ -148,7 +148,7 @@ namespace NorleNo.Common.Transport.GUI
             // non-matching port raises an empty update first.
             if (t.Name.Contains("1A81_2228")) // store the bootloader port to be the default choice
             {
-                var defaultargs = new CyPortSelectionChangedArgs(t, CyErr.OK);
+                var defaultargs = new CyPortSelectionChangedArgs(t, CyErr.Ok);
                 CyBasic.RaiseEvent(UpdateChanged, this, defaultargs);
                 break;
             }
