@@ -1,462 +1,454 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
 using System.IO;
 using NorleNo.Common.Base;
-
-/*  CyControlFile.cs
-
-    Description:
-      Class for loading and managing the control file, which
-      gets attributes that get applied to objects and datasheets
-      before packing gets run.
-*/
 
 namespace NorleNo.Common.Db.DeviceDb.Arch
 {
     /// <summary>
-    /// CyControlFileComment represents one comment from a control file.
+    /// Reads a control file of attribute lines, matches the attributes to design objects, and
+    /// writes the lines back out.
     /// </summary>
-    ///
-    public class CyControlFileComment : CyControlFileLine
+    public class CyControlFile
     {
+        #region Types
+
+        public const int CYCF_ALREADY_OPEN = 1;
+        public const int CYCF_NO_SUCH_FILE = 2;
+        public const int CYCF_PERM_DENIED = 4;
+        public const int CYCF_IO_ERROR = 5;
+        public const int CYCF_NOT_OPEN = 6;
+        public const int CYCF_FILE_EXISTS = 7;
+        public const int CYCF_DUPLICATE = 8;			// duplicate special function name
+        public const int CYCF_BAD_STATEMENT = 10;		// unrecognized statement type
+        public const int CYCF_SYNTAX_ERROR = 11;		// syntax error in the file
+        public const int CYCF_REWIND_FAILED = 12;		// attempt to rewind file failed
+        public const int CYCF_BAD_INDEX = 13;		// bad index in config file
+        public const int CYCF_NO_SUCH_ATTRIBUTE = 14;		// no such attribute index
+        public const int CYCF_BAD_ATTR_REGEX = 15;		// bad attribute regular expression
+        public const int CYCF_NO_CYPRESS_DIR = 16;		// install dir not found
+        public const int CYCF_INVALID_ATTRIBUTE_NAME = 17;	// attr name not well formed
+        public const int CYCF_INVALID_ATTRIBUTE_TYPE = 18;	// attr type not recognized
+        public const int CYCF_INVALID_ATTRIBUTE_VALUE = 19;	// attr value not viable
+
         /// <summary>
-        /// Constructor for a control file comment
+        /// The current state of the control file.
         /// </summary>
-        ///
-        public CyControlFileComment(string text)
+        private enum CFState
         {
-            m_text = text;
+            Closed,
+            Opened,
         }
 
         /// <summary>
-        /// Gets the text of the comment as it appears in the control file.
+        /// A collection of attribute lines.
         /// </summary>
-        ///
-        override public string Text
+        public class SearchRslt
         {
-            get
+            #region Fields
+
+            /// <summary>
+            /// Only clones are stored, so later changes to the file's lines do not reach the search
+            /// results.
+            /// </summary>
+            private CyVector<CyControlFileAttributeLine> m_attrs = new CyVector<CyControlFileAttributeLine>();
+            #endregion
+
+            #region Construction
+
+            /// <summary>
+            /// Constructor
+            /// </summary>
+            public SearchRslt()
             {
-                return m_text;
             }
-        }
+            #endregion
 
-        /// <summary>
-        /// Storage for comment text
-        /// </summary>
-        private string m_text;
-    }
+            #region Methods
 
-    /// <summary>
-    /// Represents statements in the control file that we couldn't
-    /// parse.
-    /// </summary>
-    public class CyControlFileUnknownLine : CyControlFileLine
-    {
-        /// <summary>
-        /// Constructor.
-        /// </summary>
-        ///
-        public CyControlFileUnknownLine(string text)
-        {
-            m_text = text;
-        }
-
-        /// <summary>
-        /// Gets the text of the line as it appears in the control
-        /// file.
-        /// </summary>
-        ///
-        override public string Text
-        {
-            get
+            public void Add(CyControlFileAttributeLine attr)
             {
-                return m_text;
+                m_attrs.Add((CyControlFileAttributeLine)attr.Clone());
             }
-        }
 
-        /// <summary>
-        /// Storage for the line as it appears in the control file.
-        /// </summary>
-        private string m_text;
-    }
-
-    /// <summary>
-    /// CyControlFileLogStd provides a simple logger for the control file
-    /// class that logs to stderr.
-    /// </summary>
-    public class CyControlFileLogStd : ICyControlFileLog
-    {
-        /// <summary>
-        /// Log an error to stderr.
-        /// </summary>
-        /// <param name="err">Error to log</param>
-        /// <returns>parameter.</returns>
-        ///
-        public CyErr LogError(CyErr err)
-        {
-            Console.Error.WriteLine(err.Message);
-            return err;
-        }
-
-        /// <summary>
-        /// Log a warning to stderr. 
-        /// </summary>
-        /// <param name="err">Error to log</param>
-        /// <returns>parameter.</returns>
-        ///
-        public CyErr LogWarning(CyErr err)
-        {
-            Console.Error.WriteLine(err.Message);
-            return err;
-        }
-    }
-    
-    /// <summary>
-    /// Parses a control file and loads the information to be applied into
-    /// a CyControlFileMap.
-    /// </summary>
-    public class CyControlFileParser
-    {
-        /// <summary>
-        /// Constructor for parser of control file
-        /// </summary>
-        /// <param name="filename">Name of control file to use with lexer</param>
-        /// <param name="input">Input stream of control file contents</param>
-        /// <param name="cf">CyControlFile object to load with contents</param>
-        ///
-        public CyControlFileParser(string filename, FileStream input, CyControlFile cf)
-        {
-            m_filename = filename;
-            m_input = input;
-            m_controlFile = cf;
-        }
-
-        /// <summary>
-        /// Parse contents of control file and store results in CyControlFileMap
-        /// </summary>
-        /// <returns>CyErr object for any problems or CyErr.OK on success.</returns>
-        ///
-        public CyErr Parse()
-        {
-            CyControlFileLexer lexer = new CyControlFileLexer(m_filename, m_input);
-            while (true)
+            public void RemoveByName(string name)
             {
-                CyControlFileAttributeLine.MatchTypes matchType;
-                CyControlFileLine line;
-                int lineNo;
-
-                CyControlFileLexer.TokenType tok;
-                // Resetting the statement text before the first token means StatementText for an
-                // unknown line starts at this statement, not at the previous one.
-                lexer.NewStatement();
-                // The number is taken before reading the token, so comments consumed by
-                // GetNextToken do not shift it; the lexer may still move past blank lines first.
-                lineNo = (int)lexer.LineNumber;
-                tok = GetNextToken(lexer);
-                if (tok == CyControlFileLexer.TokenType.Eof)
+                // Walks backwards so that RemoveAt does not skip entries.
+                for (int i = m_attrs.Count - 1; i >= 0; i--)
                 {
-                    break;
-                }
-
-                // Plain "attribute" keeps NoCase; "cattribute" maps to Case and "fattribute" to
-                // Exact below.
-                matchType = CyControlFileAttributeLine.MatchTypes.NoCase;
-                line = null;
-
-                switch (tok)
-                {
-                    case CyControlFileLexer.TokenType.CAttribute:
-                        matchType = CyControlFileAttributeLine.MatchTypes.Case;
-                        break;
-                    case CyControlFileLexer.TokenType.FAttribute:
-                        matchType = CyControlFileAttributeLine.MatchTypes.Exact;
-                        break;
-                    case CyControlFileLexer.TokenType.Attribute:
-                        break;
-
-                    default:
-                        // Skips to the next semicolon, or to Eof or an error token, so one bad
-                        // statement costs at most one line and parsing resumes after it.
-                        ReadToToken(lexer, CyControlFileLexer.TokenType.Semi);
-                        line = new CyControlFileUnknownLine(lexer.StatementText);
-                        break;
-                }
-
-                if (line == null)
-                {
-                    line = ParseAttributeStmt(matchType, lexer);
-                    // A null line means the first token began an attribute statement; any other
-                    // token was already consumed into an unknown line by the default case.
-                    if (line is CyControlFileAttributeLine == false &&
-                        line is CyControlFileUnknownLine == false)
+                    if (m_attrs[i].Name == name)
                     {
-                        // ParseAttributeStmt turns its own failures into unknown lines, so this
-                        // abort is reached only if it returns some other line type, and it stops
-                        // the whole parse.
-                        return new CyErr(11, "Syntax error");
+                        m_attrs.RemoveAt(i);
                     }
                 }
+            }
 
-                line.Number = (uint)lineNo;
-                m_controlFile.AddLine(line);
+            public void Clear()
+            {
+                m_attrs.Clear();
+            }
+
+            #endregion
+
+            #region Properties
+
+            public CyControlFileAttributeLine this[int index]
+            {
+                get { return m_attrs[index]; }
+            }
+
+            public int Count 
+            { 
+                get { return m_attrs.Count; } 
+            }
+
+            #endregion
+        }
+
+        #endregion
+
+        #region Fields
+
+        /// <summary>
+        /// The filename of the file.
+        /// </summary>
+        private string m_filename;
+
+        private string m_attrTableFilename;
+
+        private bool m_bModified = false;
+
+        private ICyControlFileLog m_log;
+
+        private CyControlFileChecker m_checker;
+
+        private FileStream m_file;
+
+        // A vector of parsed lines in the file order
+        private CyVector<CyControlFileLine> m_lines = new CyVector<CyControlFileLine>();
+
+        // A vector of parsed attributes in file order
+        private CyVector<CyControlFileAttributeLine> m_attrs = new CyVector<CyControlFileAttributeLine>();
+
+        // A dictionary keyed by attribute pattern that indicates if the attribute has been
+        // matched with an actual object.
+        private CyDictionary<string, bool> m_attrsApplied = new CyDictionary<string, bool>();
+        /// <summary>
+        /// The checker is run after parsing unless this is turned off.
+        /// </summary>
+        private bool m_bRunAttributeChecker = true;
+
+        // How the errors are handled.
+        private bool m_bAttributeErrorsFatal = false;
+        private bool m_bParseErrorsFatal = false;
+        private bool m_replaceDuplicates = false;
+
+        #endregion
+
+        #region Construction
+
+        public CyControlFile(ICyControlFileLog log, string attrTableFilename, bool replaceDuplicates)
+		{
+			m_log = log;
+            m_attrTableFilename = attrTableFilename;
+            m_replaceDuplicates = replaceDuplicates;
+		}
+        #endregion
+
+        #region Properties
+
+        public bool RunAttributeChecker
+        {
+            get { return m_bRunAttributeChecker; }
+            set { m_bRunAttributeChecker = value; }
+        }
+
+        public bool ParseErrorsFatal
+        {
+            get { return m_bParseErrorsFatal; }
+            set { m_bParseErrorsFatal = value; }
+        }
+
+        public bool NameValueErrorsFatal
+        {
+            get { return m_bAttributeErrorsFatal; }
+            set { m_bAttributeErrorsFatal = value; }
+        }
+
+        public bool Modified
+        {
+            get { return m_bModified; }
+            set { m_bModified = value; }
+        }
+
+        public int AttributeCount
+        {
+            get { return m_attrs.Count; }
+        }
+
+        /// <summary>
+        /// Return a set of attribute names that have not been bound.
+        /// </summary>
+        public IEnumerable<string> AttributeNotApplied
+        {
+            get
+            {
+                foreach (var attr in m_attrsApplied)
+                    if (!attr.Value)
+                        yield return attr.Key;
+            }
+        }
+
+        public string Filename
+        {
+            get { return m_filename; }
+        }
+       
+        public ICyControlFileLog Log
+        {
+            get { return m_log; }
+            set { m_log = value; }
+        }
+
+        public int LineCount
+        {
+            get { return m_lines.Count; }
+        }
+
+        public CyControlFileAttributeLine this[int index]
+        {
+            get { return m_attrs[index]; }
+        }
+        #endregion
+
+        #region Methods
+
+		/// <summary>
+		/// Reads the specified file.
+		/// </summary>
+		/// <param name="filename"></param>
+		/// <returns></returns>
+        public CyErr Read(string filename)
+		{
+            if (!File.Exists(filename))
+                return new CyErr(CyControlFile.CYCF_NO_SUCH_FILE, string.Format("{0} does not exist", filename));
+			m_filename = filename;
+			try
+			{
+                // m_file is open only while ParseContents runs, and the parser reads from it.
+                using (m_file = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    return ParseContents();
+			}
+			catch(FileNotFoundException exp)
+			{
+				// A missing file is returned without logging, while the other failures are logged.
+				return new CyErr(CYCF_NO_SUCH_FILE, exp);
+			}
+			catch(System.Security.SecurityException exp)
+			{
+                return m_log.LogError(new CyErr(CyControlFile.CYCF_PERM_DENIED, exp));
+			}
+            catch (IOException exp)
+            {
+                return m_log.LogError(new CyErr(CyControlFile.CYCF_IO_ERROR, exp));
+            }
+            catch (Exception exp)
+            {
+                return m_log.LogError(new CyErr(-1, exp));
+            }
+		}
+
+        public int FindAttributes(SearchRslt rslt, string attrName, string attrClass, string pattern)
+        {
+            int nfound = 0;
+            for (int ix = 0; ix < AttributeCount; ix++)
+            {
+                CyControlFileAttributeLine attr = m_attrs[ix];
+                if (attr.IsEqual(attrName, pattern, attrClass))
+                {
+                    rslt.Add(attr);
+                    nfound++;
+                }
+            }
+            return nfound;
+        }
+
+
+        /// <summary>
+        /// Without duplicates, a later matching line replaces an earlier result with the same name,
+        /// so the last match in the file wins.
+        /// </summary>
+        public int Match(SearchRslt rslt, string objName, string objClass)
+        {
+            return Match(rslt, objName, objClass, false);
+        }
+
+        public int Match(SearchRslt rslt, string objName, string objClass, bool allowDups)
+        {
+            int nfound = 0;
+            for (int ix = 0; ix < AttributeCount; ix++)
+            {
+                CyControlFileAttributeLine attr = m_attrs[ix];
+                if (attr.Matches(objClass, objName))
+                {
+                    if (!allowDups)
+                    {
+                        rslt.RemoveByName(attr.Name);
+                    }
+                    rslt.Add(attr);
+                    nfound++;
+                }
+            }
+            return nfound;
+        }
+
+		public CyErr AppendComment(string comment)
+		{
+			// make a fake comment to hold it, using the exact same form as in the CmdFile.CmdParser.ParseComment method.
+			m_lines.Add(new CyControlFileComment(string.Format("-- {0}{1}", comment, Environment.NewLine)));
+			return CyErr.OK;
+		}
+
+        public CyErr AppendAttribute(CyControlFileAttributeLine attr)
+        {
+            // Ony replace the value of an attribute if the user specified TAP and only replicates into memory
+            CyControlFileAttributeLine el = null;
+            // Only with m_replaceDuplicates does an equal attribute take the new value in place,
+            // and then no new line is added.
+            if (m_replaceDuplicates)
+                el = FindFirst(attr.Name, attr.Pattern, attr.Class);
+            if (el != null)
+            {
+                el.SetValue(attr);
+            }
+            else
+            {
+                // to be written at next save or write
+                m_lines.Add(attr);
+
+                // to be checked now
+                m_attrs.Add(attr);
+                // New patterns start as not applied until FlagAppliedAttribute marks them.
+                m_attrsApplied[attr.Pattern] = false;
             }
             return CyErr.OK;
         }
 
         /// <summary>
-        /// Comments can appear between any two tokens; each is stored as its own line, in file
-        /// order, ahead of the statement it interrupts.
+        /// For internal use by the control file package only, adds a block of lines or an
+        /// attribute without any special processing.
         /// </summary>
-        protected CyControlFileLexer.TokenType GetNextToken(CyControlFileLexer lexer)
+        /// <param name="line"> the source line to add to the line block in this object </param>
+        /// <returns> the result of adding the line </returns>
+        internal CyErr AddLine(CyControlFileLine line)
         {
-            while (true)
+            // Used by the parser; unlike AppendAttribute it does not add the pattern to
+            // m_attrsApplied.
+            if (line is CyControlFileAttributeLine)
             {
-                CyControlFileLexer.TokenType tok = lexer.GetToken();
-                if (tok != CyControlFileLexer.TokenType.Comment)
+                CyControlFileAttributeLine attr = (CyControlFileAttributeLine)line;
+                // Only replace the value of an attribute if the user specified TAP and only replicates into memory
+                CyControlFileAttributeLine el = null;
+                if (m_replaceDuplicates)
+                    el = FindFirst(attr.Name, attr.Pattern, attr.Class);
+                if (el != null)
                 {
-                    return tok;
+                    el.SetValue(attr);
                 }
-
-                CyControlFileComment comment = new CyControlFileComment(lexer.TokenText);
-                comment.Number = lexer.LineNumber;
-                m_controlFile.AddLine(comment);
-                // Clearing the statement text keeps the comment out of the enclosing statement's
-                // text if that statement later becomes an unknown line.
-                lexer.NewStatement();
-            }
-        }
-
-        /// <summary>
-        /// Parse an attribute statement for an object.
-        /// </summary>
-        /// <param name="matchType">Initial match type (case, no case, exact) from first token of statement.</param>
-        /// <param name="lexer">Lexer to use for parsing statement.</param>
-        /// <returns>Parsed statement.</returns>
-        ///
-        protected CyControlFileLine ParseAttributeStmt(
-                CyControlFileAttributeLine.MatchTypes matchType,
-                CyControlFileLexer lexer)
-        {
-            // Kept so the line records what the file asked for even after a quoted object name
-            // promotes NoCase to Case.
-            CyControlFileAttributeLine.MatchTypes originalMatchType = matchType;
-            try
-            {
-                CyControlFileLexer.TokenType tok;
-                string attrName, objType, objName, valueToken, objMclass;
-                
-                // get the attribute name
-                tok = GetNextToken(lexer);
-                if (tok != CyControlFileLexer.TokenType.Ident)
+                else
                 {
-                    // Any exception thrown in the try block is caught below and becomes an unknown
-                    // line rather than a parse failure.
-                    throw new Exception("badattr");
+                    m_lines.Add(attr);
+                    m_attrs.Add(attr);
                 }
-                // Attribute names are lowercased with the invariant culture, so "Foo" and "FOO"
-                // give the same key regardless of machine locale.
-                attrName = lexer.TokenText.ToLowerInvariant();
-
-                // Get to the name of obejct to match.
-                // This matches "LOC:" or "LOC of:" or " *:" or " * of:" or "'foo*':"
-                tok = GetNextToken(lexer);
-                if (tok == CyControlFileLexer.TokenType.Of)
-                {
-                    tok = GetNextToken(lexer);
-                }
-                if (tok != CyControlFileLexer.TokenType.Ident && 
-                    tok != CyControlFileLexer.TokenType.Extended)
-                {
-                    throw new Exception("badattr");
-                }
-
-                objName = lexer.TokenText;
-                // A quoted (extended) object name is matched case-sensitively unless the statement
-                // already asked for Exact.
-                if (tok == CyControlFileLexer.TokenType.Extended && matchType == CyControlFileAttributeLine.MatchTypes.NoCase)
-                {
-                    matchType = CyControlFileAttributeLine.MatchTypes.Case;
-                }
-                
-                // Now either the object mclass is filled in or the value is filled in
-                objMclass = "signal";
-                tok = GetNextToken(lexer);
-                if (tok == CyControlFileLexer.TokenType.Colon)
-                {
-                    tok = GetNextToken(lexer);
-                }
-                // Read before checking the type, because the value token may be the one just read
-                // after the optional colon.
-                valueToken = lexer.TokenText;
-                if (tok == CyControlFileLexer.TokenType.Is)
-                {
-                    // "attr 'obj' is 'value' ;"
-                    return ParseAttributeValue(lexer,
-                            CyControlFileLexer.TokenType.Eof, valueToken,
-                            matchType, originalMatchType,
-                            attrName, objName, objMclass, true);
-                }
-                else if (tok == CyControlFileLexer.TokenType.Integer || tok == CyControlFileLexer.TokenType.String)
-                {
-                    // "attr 'obj' 'value' ;"
-                    return ParseAttributeValue(lexer,
-                            tok, valueToken,
-                            matchType, originalMatchType,
-                            attrName, objName, objMclass, true);
-                }
-
-                // if we are here, that means we already have first ident of:
-                // " attr 'obj' 'first _ident' . */
-                // (where 'first_ident' is actually objMclass).
-                objMclass = lexer.TokenText;
-                tok = GetNextToken(lexer);
-                valueToken = lexer.TokenText;
-                if (tok == CyControlFileLexer.TokenType.Semi)
-                {
-                    // "attr 'obj' 'ident' ;"
-                    return ParseAttributeValue(lexer,
-                            CyControlFileLexer.TokenType.Ident, objMclass,
-                            matchType, originalMatchType,
-                            attrName, objName, "signal", false);
-                }
-                else if (tok == CyControlFileLexer.TokenType.Is)
-                {
-                    // "attr 'obj' 'ident' is 'value' ;"
-                    return ParseAttributeValue(lexer,
-                            CyControlFileLexer.TokenType.Eof, valueToken,
-                            matchType, originalMatchType,
-                            attrName, objName, objMclass, true);
-                }
-
-                // "attr 'obj' 'ident_mclass' 'value' ;"
-                return ParseAttributeValue(lexer,
-                        tok, valueToken,
-                        matchType, originalMatchType,
-                        attrName, objName, objMclass, true);
-            }
-            catch (Exception)
-            {
-                // Resynchronises on the next semicolon so the following statement parses from its
-                // own start.
-                ReadToToken(lexer, CyControlFileLexer.TokenType.Semi);
-                // if it is parseable later, the packer will parse it
-                return new CyControlFileUnknownLine(lexer.StatementText);
-            }
-        }
-
-        /// <summary>
-        /// Parse the value of an attribute.
-        /// </summary>
-        /// <param name="lexer">Lexer to parse with</param>
-        /// <param name="tok">Any token already read for value</param>
-        /// <param name="token">Any token text already read for value</param>
-        /// <param name="matchType">Match type of attribute statement</param>
-        /// <param name="originalMatchType">Original match type given in control file.</param>
-        /// <param name="name">Name of attribute being assigned</param>
-        /// <param name="pattern">Pattern of object to match</param>
-        /// <param name="mclass">mclass value for objects being matched</param>
-        /// <param name="semiNeeded">true if a semicolon needs to be parsed, false otherwise</param>
-        /// <returns>CyControlFileAttributeLine parsed or CyControlFileUnknownLine if error.</returns>
-        ///
-        protected CyControlFileLine ParseAttributeValue(
-                CyControlFileLexer lexer,
-                CyControlFileLexer.TokenType tok, string token,
-                CyControlFileAttributeLine.MatchTypes matchType,
-                CyControlFileAttributeLine.MatchTypes originalMatchType,
-                string name, string pattern, string mclass, bool semiNeeded)
-        {
-            // Try to find a interesting value
-            if (tok == CyControlFileLexer.TokenType.Eof)
-            {
-                tok = GetNextToken(lexer);
-                token = lexer.TokenText;
-            }
-
-            // make new attribute line
-            CyControlFileAttributeLine line =
-                    new CyControlFileAttributeLine(
-                            lexer.Filename, lexer.LineNumber,
-                            matchType, originalMatchType,
-                            name, pattern, mclass);
-
-            bool hadError = false;
-
-            if (tok == CyControlFileLexer.TokenType.Integer)
-            {
-                // int.Parse throws on values outside Int32 range; that exception is not caught
-                // here but by ParseAttributeStmt, which then yields an unknown line.
-                line.IntValue = int.Parse(token);
-            }
-            else if (tok == CyControlFileLexer.TokenType.String)
-            {
-                line.StringValue = token;
-            }
-            else if (tok == CyControlFileLexer.TokenType.Ident)
-            {
-                line.EnumValue = token;
             }
             else
             {
-                hadError = true;
+                m_lines.Add(line);
             }
-            
-            // Get semi and check it. If something weird happens,
-            // wipe the cf line out and return an unknown cf line.
-            if (!hadError)
-            {
-                // Paths that already consumed the semicolon pass false, so it is not required
-                // twice.
-                if (semiNeeded)
-                {
-                    tok = GetNextToken(lexer);
-                    if (tok != CyControlFileLexer.TokenType.Semi)
-                    {
-                        hadError = true;
-                    }
-                }
-            }
-            if (hadError)
-            {
-                // Still reads to a semicolon even when the bad token was itself a semicolon, so a
-                // statement like "attr obj ;" also swallows the next statement.
-                ReadToToken(lexer, CyControlFileLexer.TokenType.Semi);
-                return new CyControlFileUnknownLine(lexer.StatementText);
-            }
-            return line;
+            return CyErr.OK;
         }
 
         /// <summary>
-        /// Confirms that we are still parsing attribute statements.
+        /// Internal helper method.  Finds the 1st control file attribute line with the matching name, pattern, and mclass.  Returns Null on not found.
         /// </summary>
-        /// <param name="lexer">Lexer to parse with.</param>
-        /// <param name="tok">Token to try to read.</param>
-        /// <returns>True if we are still parsing a statement, false if we seem to be parsing
-        /// something else.</returns>
-        ///
-        protected bool ReadToToken(CyControlFileLexer lexer, CyControlFileLexer.TokenType tok)
+        /// <returns></returns>
+        protected CyControlFileAttributeLine FindFirst(string name, string pattern, string mclass)
         {
-            CyControlFileLexer.TokenType tokenFound;
-            do
+            foreach (var attr in m_attrs)
             {
-                tokenFound = GetNextToken(lexer);
-            } while (tokenFound != CyControlFileLexer.TokenType.Error &&
-                     tokenFound != CyControlFileLexer.TokenType.Eof &&
-                     tokenFound != tok);
-            // False means input ended or the lexer reported an error before the wanted token was
-            // found.
-            return tokenFound == tok;
+                if (attr.IsEqual(name, pattern, mclass))
+                    return attr;
+            }
+            return null;
+        }
+
+		/// <summary>
+		/// Parsed the contents of the file given m_file.
+		/// </summary>
+		/// <returns></returns>
+        protected CyErr ParseContents()
+		{
+			CyControlFileParser parser = new CyControlFileParser(m_filename, m_file, this);
+
+			CyErr err = parser.Parse();
+			// Parse errors stop the read only when they are marked fatal; otherwise the checker
+			// still runs and the read reports OK.
+			if (m_bParseErrorsFatal && err.IsNotOK)
+				return err;
+
+			// now check how things will go
+			if (m_bRunAttributeChecker)
+			{
+				m_checker = new CyControlFileChecker(this, m_attrTableFilename);
+				err = m_checker.Check();
+				if (m_bAttributeErrorsFatal && err.IsNotOK)
+					return err;
+			}
+			return CyErr.OK;
+		}
+
+		internal CyControlFileChecker Checker
+		{
+			get { return m_checker; }
+		}
+
+		/// <summary>
+		/// Patterns that were never added through AppendAttribute are ignored.
+		/// </summary>
+		internal void FlagAppliedAttribute(string pattern)
+		{
+		    if (m_attrsApplied.ContainsKey(pattern))
+		        m_attrsApplied[pattern] = true;
+		}
+
+        public void Write()
+        {
+            Write(0, false);
         }
 
         /// <summary>
-        /// Control file we are filling in.
+        /// With append set and startLine at the count of lines already parsed, only the newly added
+        /// lines are written. Writing from line 0 without append rewrites the whole file.
         /// </summary>
-        private CyControlFile m_controlFile;
-        /// <summary>
-        /// Input stream to use with lexer.
-        /// </summary>
-        private FileStream m_input;
-        /// <summary>
-        /// Name of file for error logging and lexer.
-        /// </summary>
-        private string m_filename;
+        public void Write(int startLine, bool append)
+        {
+            // Open up the file for writting or appending
+            using (var strm = new StreamWriter(m_filename, append))
+            {
+                // Flush all lines that may have been appended after the
+                // initial parse of the file.
+                for (int ix = startLine; ix < m_lines.Count; ix++)
+                    strm.Write(m_lines[ix].ToString());
+            }
+        }
+
+        public bool ContainsAttribute(CyControlFileAttributeLine attribute)
+        {
+            return (FindFirst(attribute.Name, attribute.Pattern, attribute.Class) != null);
+        }
+
+
+        #endregion
     }
 }
