@@ -64,7 +64,7 @@ namespace NorleNo.Common.Base
                 knownTypes.Add(t);
                 WriteInt(stream, myPos);
                 byte[] dat = t.GUID.ToByteArray();
-                stream.Write(dat, 0, 16);
+                stream.Write(dat, 0, GUID_SIZE);
             }
             else
                 WriteInt(stream, myPos);
@@ -451,7 +451,7 @@ namespace NorleNo.Common.Base
             if (att.Length != 1) throw new CyXmlInvalidGuidAttr();
 
             byte[] rawGuid = theType.GUID.ToByteArray();
-            stream.Write(rawGuid, 0, 16);
+            stream.Write(rawGuid, 0, GUID_SIZE);
             // Write the class description
             WriteString(stream, theType.ToString());
             // Write the Version
@@ -463,8 +463,8 @@ namespace NorleNo.Common.Base
             object[] att = theType.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false);
             if (att.Length != 1) throw new CySerializationException("GUID attribute not found");
 
-            byte[] rawGuid = new byte[16];
-            ReadAll(stream, rawGuid, 16);
+            byte[] rawGuid = new byte[GUID_SIZE];
+            ReadAll(stream, rawGuid, GUID_SIZE);
             Guid g = new Guid(rawGuid);
 
             if (!theType.GUID.Equals(g))

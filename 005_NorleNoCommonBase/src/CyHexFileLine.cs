@@ -231,7 +231,7 @@ namespace NorleNo.Common.Base
                 this.Checksum += Data[i];
             }
 
-            this.Checksum = (byte)(0x100 - Checksum);
+            this.Checksum = (byte)(CHECKSUM_INVERTER - Checksum);
 
             tmpSb.Append(Checksum.ToString("X").PadLeft(2, '0'));
             this.Line = tmpSb.ToString();

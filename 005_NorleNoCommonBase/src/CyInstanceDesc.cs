@@ -940,9 +940,9 @@ namespace NorleNo.Common.Base
             {
                 // Look up type based on guid.
                 CyTypeMapper tm = CyTypeMapper.GetInstance();
-                byte[] guidBuf = new byte[16];
+                byte[] guidBuf = new byte[CyBinaryTools.GUID_SIZE];
                 // Reads exactly the 16 Guid bytes written by WriteBinObject.
-                CyBinaryTools.ReadAll(stream, guidBuf, 16);
+                CyBinaryTools.ReadAll(stream, guidBuf, CyBinaryTools.GUID_SIZE);
                 Guid guid = new Guid(guidBuf);
 
                 Type t = tm.MapType(guid);
