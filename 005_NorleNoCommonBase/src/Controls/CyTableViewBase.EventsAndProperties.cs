@@ -11,138 +11,138 @@ namespace NorleNo.Common.Base.Controls
         #region Events
         public event EventHandler<CyTableViewCellEventArgs> CellMouseEnter
         {
-            add { go += value; }
-            remove { go -= value; }
+            add { m_cellMouseEnter += value; }
+            remove { m_cellMouseEnter -= value; }
         }
 
         public event EventHandler<CyTableViewCellEventArgs> CellToolTipTextChanged
         {
-            add { gp += value; }
-            remove { gp -= value; }
+            add { m_cellToolTipTextChanged += value; }
+            remove { m_cellToolTipTextChanged -= value; }
         }
 
         public event EventHandler AlternatingRowsDefaultCellStyleChanged
         {
-            add { gq += value; }
-            remove { gq -= value; }
+            add { m_alternatingRowsDefaultCellStyleChanged += value; }
+            remove { m_alternatingRowsDefaultCellStyleChanged -= value; }
         }
 
         public event EventHandler AllowUserToDeleteRowsChanged
         {
-            add { gr += value; }
-            remove { gr -= value; }
+            add { m_allowUserToDeleteRowsChanged += value; }
+            remove { m_allowUserToDeleteRowsChanged -= value; }
         }
 
         public event EventHandler AllowUserToAddRowsChanged
         {
-            add { gs += value; }
-            remove { gs -= value; }
+            add { m_allowUserToAddRowsChanged += value; }
+            remove { m_allowUserToAddRowsChanged -= value; }
         }
 
         public event EventHandler<CyTableViewColumnEventArgs> ColumnWidthChanged
         {
-            add { gt += value; }
-            remove { gt -= value; }
+            add { m_columnWidthChanged += value; }
+            remove { m_columnWidthChanged -= value; }
         }
 
         public event EventHandler<CyTableViewMouseEventArgs> MouseDoubleClickedTable
         {
-            add { gu += value; }
-            remove { gu -= value; }
+            add { m_mouseDoubleClickedTable += value; }
+            remove { m_mouseDoubleClickedTable -= value; }
         }
 
         public event EventHandler<CyTableViewMouseEventArgs> MouseClickedTable
         {
-            add { gv += value; }
-            remove { gv -= value; }
+            add { m_mouseClickedTable += value; }
+            remove { m_mouseClickedTable -= value; }
         }
 
         public event EventHandler<CyTableViewCancelableRowEventArgs> RowExpandedChanging
         {
-            add { gw += value; }
-            remove { gw -= value; }
+            add { m_rowExpandedChanging += value; }
+            remove { m_rowExpandedChanging -= value; }
         }
 
         public event EventHandler<CyTableViewRowEventArgs> RowExpandedChanged
         {
-            add { gx += value; }
-            remove { gx -= value; }
+            add { m_rowExpandedChanged += value; }
+            remove { m_rowExpandedChanged -= value; }
         }
 
         public event EventHandler AllExpandingCollapsing
         {
-            add { gy += value; }
-            remove { gy -= value; }
+            add { m_allExpandingCollapsing += value; }
+            remove { m_allExpandingCollapsing -= value; }
         }
 
         public event EventHandler AllExpandedCollapsed
         {
-            add { gz += value; }
-            remove { gz -= value; }
+            add { m_allExpandedCollapsed += value; }
+            remove { m_allExpandedCollapsed -= value; }
         }
 
         public event EventHandler<CyTableViewMouseEventArgs> MouseUpTable
         {
-            add { ha += value; }
-            remove { ha -= value; }
+            add { m_mouseUpTable += value; }
+            remove { m_mouseUpTable -= value; }
         }
 
         public event EventHandler<CyTableViewMouseEventArgs> MouseDownTable
         {
-            add { hb += value; }
-            remove { hb -= value; }
+            add { m_mouseDownTable += value; }
+            remove { m_mouseDownTable -= value; }
         }
 
         public event EventHandler<CyTableViewCancelableRowEventArgs> RowCheckedChanging
         {
-            add { hc += value; }
-            remove { hc -= value; }
+            add { m_rowCheckedChanging += value; }
+            remove { m_rowCheckedChanging -= value; }
         }
 
         public event EventHandler<CyTableViewRowEventArgs> RowCheckedChanged
         {
-            add { hd += value; }
-            remove { hd -= value; }
+            add { m_rowCheckedChanged += value; }
+            remove { m_rowCheckedChanged -= value; }
         }
 
         public event EventHandler<CyTableViewCellValidatingEventArgs> CellValidating
         {
-            add { he += value; }
-            remove { he -= value; }
+            add { m_cellValidating += value; }
+            remove { m_cellValidating -= value; }
         }
 
         public event EventHandler<CyTableViewEventArgs> CellValidated
         {
-            add { hf += value; }
-            remove { hf -= value; }
+            add { m_cellValidated += value; }
+            remove { m_cellValidated -= value; }
         }
 
         public event EventHandler<CyTableViewCancelableCellEventArgs> CellBeginEdit
         {
-            add { hg += value; }
-            remove { hg -= value; }
+            add { m_cellBeginEdit += value; }
+            remove { m_cellBeginEdit -= value; }
         }
 
         public event EventHandler<CyTableViewCellEventArgs> CellEndEdit
         {
-            add { hh += value; }
-            remove { hh -= value; }
+            add { m_cellEndEdit += value; }
+            remove { m_cellEndEdit -= value; }
         }
 
         public event EventHandler<CyTableViewStyleChangedEventArgs> ElementStyleChanged
         {
-            add { hi += value; }
-            remove { hi -= value; }
+            add { m_elementStyleChanged += value; }
+            remove { m_elementStyleChanged -= value; }
         }
         #endregion
 
-        public bool OnlyShowContentAsSelected { get { return hj; } set { hj = value; } }
-        public bool AllowSelectionOfHiddenRows { get { return hk; } set { hk = value; } }
-        public bool ChangeSelectionOnRightClick { get { return hl; } set { hl = value; } }
-        public bool CancelEditOnFailedValidation { get { return hm; } set { hm = value; } }
-        public bool DrawFocusRect { get { return hn; } set { hn = value; } }
-        public TabCellContr TabCellControl { get { return ho; } set { ho = value; } }
-        public bool DeeplyNestedControlsWorkaroundNeeded { get { return hp; } set { hp = value; } }
+        public bool OnlyShowContentAsSelected { get { return m_onlyShowContentAsSelected; } set { m_onlyShowContentAsSelected = value; } }
+        public bool AllowSelectionOfHiddenRows { get { return m_allowSelectionOfHiddenRows; } set { m_allowSelectionOfHiddenRows = value; } }
+        public bool ChangeSelectionOnRightClick { get { return m_changeSelectionOnRightClick; } set { m_changeSelectionOnRightClick = value; } }
+        public bool CancelEditOnFailedValidation { get { return m_cancelEditOnFailedValidation; } set { m_cancelEditOnFailedValidation = value; } }
+        public bool DrawFocusRect { get { return m_drawFocusRect; } set { m_drawFocusRect = value; } }
+        public TabCellContr TabCellControl { get { return m_tabCellController; } set { m_tabCellController = value; } }
+        public bool DeeplyNestedControlsWorkaroundNeeded { get { return m_deeplyNestedControlsWorkaroundNeeded; } set { m_deeplyNestedControlsWorkaroundNeeded = value; } }
 
         private Size AutoScrollMinSize
         {
@@ -286,7 +286,7 @@ namespace NorleNo.Common.Base.Controls
         /// The strip is held in this class's own field. Reading the property back never consults
         /// the base Control implementation.
         /// </summary>
-        public override ContextMenuStrip ContextMenuStrip { get { return hq; } set { hq = value; } }
+        public override ContextMenuStrip ContextMenuStrip { get { return m_contextMenuStrip; } set { m_contextMenuStrip = value; } }
 
         public override Color BackColor
         {
@@ -354,7 +354,7 @@ namespace NorleNo.Common.Base.Controls
             }
         }
 
-        public bool AllowUserToDeleteRows { get { return hs; } set { hs = value; } }
+        public bool AllowUserToDeleteRows { get { return m_allowUserToDeleteRows; } set { m_allowUserToDeleteRows = value; } }
 
         public CyTableViewSizeMode RowSizeMode
         {
@@ -545,7 +545,7 @@ namespace NorleNo.Common.Base.Controls
             }
         }
 
-        protected bool UpdatingAllBoundsInProgress { get { return ht; } private set { ht = value; } }
+        protected bool UpdatingAllBoundsInProgress { get { return m_updatingAllBoundsInProgress; } private set { m_updatingAllBoundsInProgress = value; } }
 
         private bool RowsUseHierarchy
         {

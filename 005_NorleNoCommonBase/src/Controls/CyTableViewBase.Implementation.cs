@@ -162,37 +162,35 @@ namespace NorleNo.Common.Base.Controls
 
         #region Fields
 
-        private EventHandler<CyTableViewCellEventArgs> go;
-        private EventHandler<CyTableViewCellEventArgs> gp;
-        private EventHandler gq;
-        private EventHandler gr;
-        private EventHandler gs;
-        private EventHandler<CyTableViewColumnEventArgs> gt;
-        private EventHandler<CyTableViewMouseEventArgs> gu;
-        private EventHandler<CyTableViewMouseEventArgs> gv;
-        private EventHandler<CyTableViewCancelableRowEventArgs> gw;
-        private EventHandler<CyTableViewRowEventArgs> gx;
-        private EventHandler gy;
-        private EventHandler gz;
-        private EventHandler<CyTableViewMouseEventArgs> ha;
-        private EventHandler<CyTableViewMouseEventArgs> hb;
-        private EventHandler<CyTableViewCancelableRowEventArgs> hc;
-        private EventHandler<CyTableViewRowEventArgs> hd;
-        private EventHandler<CyTableViewCellValidatingEventArgs> he;
-        private EventHandler<CyTableViewEventArgs> hf;
-        private EventHandler<CyTableViewCancelableCellEventArgs> hg;
-        private EventHandler<CyTableViewCellEventArgs> hh;
-        private EventHandler<CyTableViewStyleChangedEventArgs> hi;
-        private bool hj;
-        private bool hk;
-        private bool hl;
-        private bool hm;
-        private bool hn;
-        private TabCellContr ho;
-        private bool hp;
-        private ContextMenuStrip hq;
-        private bool hs;
-        private bool ht;
+        private EventHandler<CyTableViewCellEventArgs> m_cellMouseEnter;
+        private EventHandler<CyTableViewCellEventArgs> m_cellToolTipTextChanged;
+        private EventHandler m_alternatingRowsDefaultCellStyleChanged;
+        private EventHandler m_allowUserToDeleteRowsChanged;
+        private EventHandler m_allowUserToAddRowsChanged;
+        private EventHandler<CyTableViewColumnEventArgs> m_columnWidthChanged;
+        private EventHandler<CyTableViewMouseEventArgs> m_mouseDoubleClickedTable;
+        private EventHandler<CyTableViewMouseEventArgs> m_mouseClickedTable;
+        private EventHandler<CyTableViewCancelableRowEventArgs> m_rowExpandedChanging;
+        private EventHandler<CyTableViewRowEventArgs> m_rowExpandedChanged;
+        private EventHandler m_allExpandingCollapsing;
+        private EventHandler m_allExpandedCollapsed;
+        private EventHandler<CyTableViewMouseEventArgs> m_mouseUpTable;
+        private EventHandler<CyTableViewMouseEventArgs> m_mouseDownTable;
+        private EventHandler<CyTableViewCancelableRowEventArgs> m_rowCheckedChanging;
+        private EventHandler<CyTableViewRowEventArgs> m_rowCheckedChanged;
+        private EventHandler<CyTableViewCellValidatingEventArgs> m_cellValidating;
+        private EventHandler<CyTableViewEventArgs> m_cellValidated;
+        private EventHandler<CyTableViewCancelableCellEventArgs> m_cellBeginEdit;
+        private EventHandler<CyTableViewCellEventArgs> m_cellEndEdit;
+        private EventHandler<CyTableViewStyleChangedEventArgs> m_elementStyleChanged;
+        private bool m_onlyShowContentAsSelected;
+        private bool m_allowSelectionOfHiddenRows;
+        private bool m_changeSelectionOnRightClick;
+        private bool m_cancelEditOnFailedValidation;
+        private bool m_drawFocusRect;
+        private bool m_deeplyNestedControlsWorkaroundNeeded;
+        private bool m_allowUserToDeleteRows;
+        private bool m_updatingAllBoundsInProgress;
 
         private bool m_columnHeadersVisible;
         private int m_columnHeadersHeight;
@@ -243,8 +241,8 @@ namespace NorleNo.Common.Base.Controls
             m_columnHeadersHeight = CyTableViewRow.DefaultHeight;
             m_rowHeadersVisible = true;
             m_rowHeadersWidth = 25;
-            hn = true;
-            ho = TabCellContr.CELL_SELECT;
+            m_drawFocusRect = true;
+            m_tabCellController = TabCellContr.CELL_SELECT;
             m_tooltip = new CyToolTip();
 
             m_clientDrawer = new CyTableViewDrawer(this, CyCoordinateSystem.Client);
@@ -282,7 +280,7 @@ namespace NorleNo.Common.Base.Controls
             {
                 m_alternatingRowCellStyle = CyTableViewStyle.Combine(value, m_defaultCellStyle);
                 MarkAllInheritedStylesDirty();
-                EventHandler handler = gq;
+                EventHandler handler = m_alternatingRowsDefaultCellStyleChanged;
                 if (handler != null)
                 {
                     handler(this, EventArgs.Empty);
@@ -396,7 +394,7 @@ namespace NorleNo.Common.Base.Controls
             {
                 m_placeholderRowCreator = value;
                 EnsurePlaceholderRow();
-                EventHandler handler = gs;
+                EventHandler handler = m_allowUserToAddRowsChanged;
                 if (handler != null)
                 {
                     handler(this, EventArgs.Empty);
@@ -1144,7 +1142,7 @@ namespace NorleNo.Common.Base.Controls
 
         private void SetAllExpanded(bool expanded)
         {
-            RaiseEvent(gy);
+            RaiseEvent(m_allExpandingCollapsing);
             SuspendBoundsUpdates();
             foreach (CyTableViewRow row in GetAllRows())
             {
@@ -1154,7 +1152,7 @@ namespace NorleNo.Common.Base.Controls
                 }
             }
             ResumeBoundsUpdates();
-            RaiseEvent(gz);
+            RaiseEvent(m_allExpandedCollapsed);
         }
 
         public virtual void CheckAll()
@@ -1182,7 +1180,7 @@ namespace NorleNo.Common.Base.Controls
 
         public void RaiseRowExpandedChanging(CyTableViewCancelableRowEventArgs e)
         {
-            EventHandler<CyTableViewCancelableRowEventArgs> handler = gw;
+            EventHandler<CyTableViewCancelableRowEventArgs> handler = m_rowExpandedChanging;
             if (handler != null)
             {
                 handler(this, e);
@@ -1196,7 +1194,7 @@ namespace NorleNo.Common.Base.Controls
 
         public void RaiseRowCheckedChanging(CyTableViewCancelableRowEventArgs e)
         {
-            EventHandler<CyTableViewCancelableRowEventArgs> handler = hc;
+            EventHandler<CyTableViewCancelableRowEventArgs> handler = m_rowCheckedChanging;
             if (handler != null)
             {
                 handler(this, e);
@@ -1210,7 +1208,7 @@ namespace NorleNo.Common.Base.Controls
 
         protected virtual void OnRowExpandedChanged(CyTableViewRowEventArgs e)
         {
-            EventHandler<CyTableViewRowEventArgs> handler = gx;
+            EventHandler<CyTableViewRowEventArgs> handler = m_rowExpandedChanged;
             if (handler != null)
             {
                 handler(this, e);
@@ -1219,7 +1217,7 @@ namespace NorleNo.Common.Base.Controls
 
         protected virtual void OnRowCheckedChanged(CyTableViewRowEventArgs e)
         {
-            EventHandler<CyTableViewRowEventArgs> handler = hd;
+            EventHandler<CyTableViewRowEventArgs> handler = m_rowCheckedChanged;
             if (handler != null)
             {
                 handler(this, e);
@@ -1294,7 +1292,7 @@ namespace NorleNo.Common.Base.Controls
         protected internal virtual void OnColumnWidthChanged(CyTableViewColumnEventArgs e)
         {
             UpdateAllBounds();
-            EventHandler<CyTableViewColumnEventArgs> handler = gt;
+            EventHandler<CyTableViewColumnEventArgs> handler = m_columnWidthChanged;
             if (handler != null)
             {
                 handler(this, e);
@@ -1341,7 +1339,7 @@ namespace NorleNo.Common.Base.Controls
         {
             MarkAllInheritedStylesDirty();
             Invalidate(true);
-            EventHandler<CyTableViewStyleChangedEventArgs> handler = hi;
+            EventHandler<CyTableViewStyleChangedEventArgs> handler = m_elementStyleChanged;
             if (handler != null)
             {
                 handler(this, e);
@@ -1410,7 +1408,7 @@ namespace NorleNo.Common.Base.Controls
 
         internal void RaiseCellBeginEdit(CyTableViewCancelableCellEventArgs e)
         {
-            EventHandler<CyTableViewCancelableCellEventArgs> handler = hg;
+            EventHandler<CyTableViewCancelableCellEventArgs> handler = m_cellBeginEdit;
             if (handler != null)
             {
                 handler(this, e);
@@ -1419,7 +1417,7 @@ namespace NorleNo.Common.Base.Controls
 
         internal void RaiseCellEndEdit(CyTableViewCellEventArgs e)
         {
-            EventHandler<CyTableViewCellEventArgs> handler = hh;
+            EventHandler<CyTableViewCellEventArgs> handler = m_cellEndEdit;
             if (handler != null)
             {
                 handler(this, e);
@@ -1428,7 +1426,7 @@ namespace NorleNo.Common.Base.Controls
 
         internal void RaiseCellValidating(CyTableViewCellValidatingEventArgs e)
         {
-            EventHandler<CyTableViewCellValidatingEventArgs> handler = he;
+            EventHandler<CyTableViewCellValidatingEventArgs> handler = m_cellValidating;
             if (handler != null)
             {
                 handler(this, e);
@@ -1437,7 +1435,7 @@ namespace NorleNo.Common.Base.Controls
 
         internal void RaiseCellValidated(CyTableViewEventArgs e)
         {
-            EventHandler<CyTableViewEventArgs> handler = hf;
+            EventHandler<CyTableViewEventArgs> handler = m_cellValidated;
             if (handler != null)
             {
                 handler(this, e);
@@ -1720,9 +1718,9 @@ namespace NorleNo.Common.Base.Controls
                 if (element != null)
                 {
                     element.RaiseMouseEnter();
-                    if (info.Cell != null && go != null)
+                    if (info.Cell != null && m_cellMouseEnter != null)
                     {
-                        go(this, new CyTableViewCellEventArgs(info.Cell));
+                        m_cellMouseEnter(this, new CyTableViewCellEventArgs(info.Cell));
                     }
                 }
                 if (ShowCellToolTips)
@@ -1824,7 +1822,7 @@ namespace NorleNo.Common.Base.Controls
             {
                 e.Info.Element.RaiseMouseClick(e);
             }
-            EventHandler<CyTableViewMouseEventArgs> handler = gv;
+            EventHandler<CyTableViewMouseEventArgs> handler = m_mouseClickedTable;
             if (handler != null)
             {
                 handler(this, e);
@@ -1839,7 +1837,7 @@ namespace NorleNo.Common.Base.Controls
             {
                 e.Info.Row.Expanded = !e.Info.Row.Expanded;
             }
-            EventHandler<CyTableViewMouseEventArgs> handler = gu;
+            EventHandler<CyTableViewMouseEventArgs> handler = m_mouseDoubleClickedTable;
             if (handler != null)
             {
                 handler(this, e);
@@ -1848,7 +1846,7 @@ namespace NorleNo.Common.Base.Controls
 
         protected virtual void OnMouseDownTable(CyTableViewMouseEventArgs e)
         {
-            EventHandler<CyTableViewMouseEventArgs> handler = hb;
+            EventHandler<CyTableViewMouseEventArgs> handler = m_mouseDownTable;
             if (handler != null)
             {
                 handler(this, e);
@@ -1857,7 +1855,7 @@ namespace NorleNo.Common.Base.Controls
 
         protected virtual void OnMouseUpTable(CyTableViewMouseEventArgs e)
         {
-            EventHandler<CyTableViewMouseEventArgs> handler = ha;
+            EventHandler<CyTableViewMouseEventArgs> handler = m_mouseUpTable;
             if (handler != null)
             {
                 handler(this, e);
