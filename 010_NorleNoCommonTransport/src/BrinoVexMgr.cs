@@ -28,7 +28,7 @@ namespace NorleNo.Common.Transport
 						{
 								lock (m_lock)
 								{
-										ch = null;
+										m_hwChangedHandlers = null;
 										m_channelMgrs = new ICyChannelMgr[0];
 										m_providers = new ICyTargetProvider[0];
 								};
@@ -122,32 +122,32 @@ namespace NorleNo.Common.Transport
 				{
 						add
 						{
-								// Lock-free update: retries until no other thread replaced ch
+								// Lock-free update: retries until no other thread replaced m_hwChangedHandlers
 								// between the read and the CompareExchange.
-								var lst = ch;
+								var lst = m_hwChangedHandlers;
 								EventHandler o;
 								do
 								{
 										o = lst;
 										var lst2 = (EventHandler)Delegate.Combine(o, value);
-										lst = System.Threading.Interlocked.CompareExchange(ref ch, lst2, o);
+										lst = System.Threading.Interlocked.CompareExchange(ref m_hwChangedHandlers, lst2, o);
 								} while (lst != o);
 						}
 
 						remove
 						{
-								var lst = ch;
+								var lst = m_hwChangedHandlers;
 								EventHandler o;
 								do
 								{
 										o = lst;
 										var lst2 = (EventHandler)Delegate.Remove(o, value);
-										lst = System.Threading.Interlocked.CompareExchange(ref ch, lst2, o);
+										lst = System.Threading.Interlocked.CompareExchange(ref m_hwChangedHandlers, lst2, o);
 								} while (lst != o);
 						}
 				}
 
-				private EventHandler ch;
+				private EventHandler m_hwChangedHandlers;
 
 				public BrinoVexMgr()
 				{
@@ -302,7 +302,7 @@ namespace NorleNo.Common.Transport
 
 				private void DoHardwareChanged()
 				{
-						CyBasic.RaiseEvent(ch, this, EventArgs.Empty);
+						CyBasic.RaiseEvent(m_hwChangedHandlers, this, EventArgs.Empty);
 				}
 
 				private bool IsUserDefinedTarget(uint siliconId)

@@ -595,12 +595,12 @@ namespace NorleNo.Common.Base.Controls
     public class CyTableViewCancelableColumnEventArgs : System.ComponentModel.CancelEventArgs
     {
         #region Members
-        private CyTableViewColumn rc;
+        private CyTableViewColumn m_column;
 
         public CyTableViewColumn Column
         {
-            get { return rc; }
-            private set { rc = value; }
+            get { return m_column; }
+            private set { m_column = value; }
         }
         #endregion
 
