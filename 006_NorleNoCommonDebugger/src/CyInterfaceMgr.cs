@@ -1576,7 +1576,7 @@ namespace NorleNo.Common.Debugger
         {
             if (m_registersWindow == null)
             {
-                m_registersWindow = CreateToolWindow(new CyRegistersView(m_backendWrapper, new MiveTroRegisterProvider(m_backendWrapper), m_msgMgr), 
+                m_registersWindow = CreateToolWindow(new CyRegistersView(m_backendWrapper, new CoreRegisterProvider(m_backendWrapper), m_msgMgr), 
                                                             cydebugmsg.interfacemgr_window_register,
                                                             GarneZaImage.RegisterWindow.Index,
                                                             new CyDefaultDockInfo(DataDock, DockOperationType.NewTabSibling),

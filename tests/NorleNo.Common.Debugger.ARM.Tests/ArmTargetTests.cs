@@ -129,10 +129,10 @@ namespace NorleNo.Common.Debugger.ARM.Tests
         [Fact]
         public void RomTableWalkFindsTheDebugComponents()
         {
-            CyRsltOrErr<uint> baseAddr = MiveTroSightComponent.FindBase(m_target);
+            CyRsltOrErr<uint> baseAddr = CoreSightComponent.FindBase(m_target);
             Assert.True(baseAddr.IsOk);
             Assert.Equal(0xE00FF003u, baseAddr.Value);
-            CyRsltOrErr<MiveTroSightComponent> rom = MiveTroSightComponent.Read(baseAddr.Value, m_target);
+            CyRsltOrErr<CoreSightComponent> rom = CoreSightComponent.Read(baseAddr.Value, m_target);
             Assert.True(rom.IsOk);
             Assert.Equal(new uint[] { 0xE000E000, 0xE0001000, 0xE0002000 }, rom.Value.SubComponents.Select(c => c.Base).ToArray());
             Assert.Contains("ROM table entry: 0xE0002000", rom.Value.ToString());
@@ -140,7 +140,7 @@ namespace NorleNo.Common.Debugger.ARM.Tests
             // An entry of the 8-bit format is refused.
             uint entry = ReadWord(0xE00FF000);
             Assert.True(m_target.WriteMem(0xE00FF000, CyDebugUtil.GetBytes(entry & ~2u)).IsOk);
-            Assert.Equal("8-bit ROM table format not supported", MiveTroSightComponent.Read(baseAddr.Value, m_target).Error.Message);
+            Assert.Equal("8-bit ROM table format not supported", CoreSightComponent.Read(baseAddr.Value, m_target).Error.Message);
             Assert.True(m_target.WriteMem(0xE00FF000, CyDebugUtil.GetBytes(entry)).IsOk);
         }
     }

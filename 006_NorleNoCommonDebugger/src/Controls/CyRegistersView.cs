@@ -9,11 +9,11 @@ namespace NorleNo.Common.Debugger.Controls
     /// </summary>
     public class CyRegistersView : CyDebugView
     {
-        private readonly MiveTroRegisterProvider m_provider;
+        private readonly CoreRegisterProvider m_provider;
         private readonly CyStsMsgMgr m_msgMgr;
         private readonly ListView m_list;
 
-        public CyRegistersView(CyBackendWrapper backendWrapper, MiveTroRegisterProvider provider, CyStsMsgMgr msgMgr)
+        public CyRegistersView(CyBackendWrapper backendWrapper, CoreRegisterProvider provider, CyStsMsgMgr msgMgr)
             : base(backendWrapper)
         {
             m_provider = provider;

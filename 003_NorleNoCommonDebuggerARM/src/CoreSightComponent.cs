@@ -13,7 +13,7 @@ namespace NorleNo.Common.Debugger.ARM
     /// <summary>
     /// Represents a CoreSight component, a programmed ROM table, and its entries.
     /// </summary>
-    public class MiveTroSightComponent
+    public class CoreSightComponent
     {
         /// <summary>
         /// The base address of this component.
@@ -45,12 +45,12 @@ namespace NorleNo.Common.Debugger.ARM
             private set;
         }
 
-        private IList<MiveTroSightComponent> m_subComponents;
+        private IList<CoreSightComponent> m_subComponents;
 
         /// <summary>
         /// The subcomponents of this component, if this is a ROM table.
         /// </summary>
-        public IList<MiveTroSightComponent> SubComponents
+        public IList<CoreSightComponent> SubComponents
         {
             get
             {
@@ -58,7 +58,7 @@ namespace NorleNo.Common.Debugger.ARM
             }
         }
 
-        private MiveTroSightComponent(UInt32 baseAddress, ulong pid, uint cid, IList<MiveTroSightComponent> subComponents)
+        private CoreSightComponent(UInt32 baseAddress, ulong pid, uint cid, IList<CoreSightComponent> subComponents)
         {
             Base = baseAddress;
             this.PID = pid;
@@ -125,12 +125,12 @@ namespace NorleNo.Common.Debugger.ARM
         /// 0x1001 = design IP component
         /// 0x1 1001 = process IP component
         /// </summary>
-        public MiveTroSightComponentClass Class
+        public CoreSightComponentClass Class
         {
             get
             {
                 // Bits 15:12 of the CID, which is the upper nibble of CID1.
-                return (MiveTroSightComponentClass)((this.CID >> 12) & 0xf);
+                return (CoreSightComponentClass)((this.CID >> 12) & 0xf);
             }
         }
 
@@ -472,7 +472,7 @@ namespace NorleNo.Common.Debugger.ARM
         /// <param name="maxDepth">Optional.  Allows setting a maximum depth to prevent long reads for invalid ROMs.
         /// For example, this would be set to 2 to read in subtables of subtables, but no further. Default is 3.</param>
         /// <returns>A CoreSight Component</returns>
-        public static CyRsltOrErr<MiveTroSightComponent> Read(UInt32 baseAddress, ICySupportedTarget target, int maxDepth = 3)
+        public static CyRsltOrErr<CoreSightComponent> Read(UInt32 baseAddress, ICySupportedTarget target, int maxDepth = 3)
         {
             // Components are aligned to 4 kB, so the low bits of the entry or base are dropped.
             baseAddress &= 0xFFFFF000;
@@ -492,7 +492,7 @@ namespace NorleNo.Common.Debugger.ARM
                 CyErr err = target.ReadMem(addr, 4, out bytes, 0);
                 if (err.IsNotOk)
                 {
-                    return new CyRsltOrErr<MiveTroSightComponent>(err);
+                    return new CyRsltOrErr<CoreSightComponent>(err);
                 }
 
                 IDBytes[i] = bytes[0];
@@ -514,7 +514,7 @@ namespace NorleNo.Common.Debugger.ARM
             UInt64 pid = (UInt64)BitConverter.ToUInt32(IDBytes, 0) << 32 | BitConverter.ToUInt32(IDBytes, 4);
             UInt32 cid = BitConverter.ToUInt32(IDBytes, 8);
 
-            List<MiveTroSightComponent> subComponents = new List<MiveTroSightComponent>();
+            List<CoreSightComponent> subComponents = new List<CoreSightComponent>();
 
             // maxDepth reaching 0 stops recursion; the component is then returned with no
             // sub-components.
@@ -531,7 +531,7 @@ namespace NorleNo.Common.Debugger.ARM
                     CyErr err = target.ReadMem(baseAddress + (UInt32)possibleTableRaw, 4, out bytes, 0);
                     if (err.IsNotOk)
                     {
-                        return new CyRsltOrErr<MiveTroSightComponent>(err);
+                        return new CyRsltOrErr<CoreSightComponent>(err);
                     }
 
 
@@ -546,7 +546,7 @@ namespace NorleNo.Common.Debugger.ARM
                     {
                         //Indicates that the format is an 8-bit format.
                         //8-bit format is not supported
-                        return new CyRsltOrErr<MiveTroSightComponent>(new CyErr("8-bit ROM table format not supported"));
+                        return new CyRsltOrErr<CoreSightComponent>(new CyErr("8-bit ROM table format not supported"));
                     }
                     else if ((entry & 0x01) == 0)
                     {
@@ -575,7 +575,7 @@ namespace NorleNo.Common.Debugger.ARM
             }
 
             // Returns a read-only list; for non-ROM components it is empty, never null.
-            return new CyRsltOrErr<MiveTroSightComponent>(new MiveTroSightComponent(baseAddress, pid, cid, subComponents.AsReadOnly()));
+            return new CyRsltOrErr<CoreSightComponent>(new CoreSightComponent(baseAddress, pid, cid, subComponents.AsReadOnly()));
         }
 
         public override string ToString()
@@ -589,7 +589,7 @@ namespace NorleNo.Common.Debugger.ARM
 
             if (CID == CID_ROM_TABLE)
             {
-                foreach (MiveTroSightComponent c in SubComponents)
+                foreach (CoreSightComponent c in SubComponents)
                 {
                     sb.AppendFormat("ROM table entry: 0x{0:X8}", c.Base).AppendLine();
                 }

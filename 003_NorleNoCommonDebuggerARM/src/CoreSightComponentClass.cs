@@ -3,7 +3,7 @@ namespace NorleNo.Common.Debugger.ARM
     /// <summary>
     /// Component class, bits 15:12 of a CoreSight component ID.
     /// </summary>
-    public enum MiveTroSightComponentClass
+    public enum CoreSightComponentClass
     {
         GenericVerification = 0x0,
         RomTable = 0x1,

@@ -6,11 +6,11 @@ namespace NorleNo.Common.Debugger.Controls
     /// <summary>
     /// Reads the core registers of the halted target through the back end.
     /// </summary>
-    public class MiveTroRegisterProvider
+    public class CoreRegisterProvider
     {
         private readonly CyBackendWrapper m_backendWrapper;
 
-        public MiveTroRegisterProvider(CyBackendWrapper backendWrapper)
+        public CoreRegisterProvider(CyBackendWrapper backendWrapper)
         {
             m_backendWrapper = backendWrapper;
         }
