@@ -904,8 +904,7 @@ namespace Colorbobox
             // first stop creates one through RealChangeColorBar. Left + 6 must lie inside the bar
             // image's width.
             Bitmap CurBarBitmap = new Bitmap(this.pic_ColorBar.BackgroundImage);
-            Color mColor = CurBarBitmap.GetPixel(mLeftLocation + 6, 4);
-            return mColor;
+            return CurBarBitmap.GetPixel(mLeftLocation + 6, 4);
         }
     
 

@@ -561,7 +561,7 @@ namespace NorleNo.Common.Debugger.ARM
                 foreach (var i in subTableRaw)
                 {
                     //Compute the new address as a signed negative offset from the bottom
-                    UInt32 subTableAddr = (UInt32)(baseAddress + (i & 0xFFFFF000));
+                    UInt32 subTableAddr = baseAddress + (i & 0xFFFFF000);
 
                     // Any failure in a sub-table stops the whole walk and returns that error.
                     var table = Read(subTableAddr, target, maxDepth - 1);

@@ -628,8 +628,7 @@ namespace NorleNo.Common.Debugger.ARM
 
         protected static CyErr InvalidMode()
         {
-            CyErr err = new CyErr("This target does not support the channels current mode");
-            return err;
+            return new CyErr("This target does not support the channels current mode");
         }
 
         protected abstract CyErr _SetRunState(CyDeviceState state);

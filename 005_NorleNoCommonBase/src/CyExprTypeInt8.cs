@@ -248,8 +248,7 @@ namespace NorleNo.Common.Base
         {
             // Only a boxed sbyte counts as this type; an int holding a small value such as 5 does
             // not.
-            bool ret = obj is sbyte;
-            return ret;
+            return obj is sbyte;
         }
     #endregion
 

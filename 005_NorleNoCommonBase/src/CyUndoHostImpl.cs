@@ -79,8 +79,7 @@ namespace NorleNo.Common.Base
             {
                 // Post-increment: returns the current ID and advances the counter, so a read of
                 // this property changes state.
-                int objId = m_nextObjId++;
-                return objId;
+                return m_nextObjId++;
             }
         }
 

@@ -218,7 +218,7 @@ namespace NorleNo.Common.Db.DeviceDb.Catalog
 
         public virtual CyPinLocation GetPinSide(int pinNumber)
         {
-            return GetPinSide(pinNumber, (int)(Pins.Count));
+            return GetPinSide(pinNumber, Pins.Count);
         }
 
         protected virtual CyPinLocation GetPinSide(int pinNumber, int pinCount)

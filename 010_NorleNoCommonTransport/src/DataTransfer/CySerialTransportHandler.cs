@@ -201,8 +201,7 @@ namespace NorleNo.Common.Transport.DataTransfer
         public CyErr WriteData(int addr, byte[] data)
         {
             CySerialPacket packet = new CySerialPacket(data);
-            CyErr err = m_channel.SendPacket(packet);
-            return err;
+            return m_channel.SendPacket(packet);
         }
 
         #endregion
