@@ -1007,7 +1007,7 @@ namespace NorleNo.Common.Base
             m_serData       = data;
             // An empty array gives start 0 and end -1, so the root is the sentinel and the count
             // is 0.
-            m_root          = ReconstuctTree(0, m_serData.Length - 1);
+            m_root          = ReconstuctTree(0, m_serData.Length - 1, 0, LowestLevel(m_serData.Length));
             m_itemCount     = m_serData.Length;
             m_serData       = null;
         }
@@ -1015,7 +1015,7 @@ namespace NorleNo.Common.Base
         [CyOnDeserializationFixupV2]
         private void DeserializationFixUpV2(CyInstanceDesc id, CyClassDesc cd)
         {
-            m_root          = ReconstuctTree(0, m_serData.Length - 1);
+            m_root          = ReconstuctTree(0, m_serData.Length - 1, 0, LowestLevel(m_serData.Length));
             m_itemCount     = m_serData.Length;
             m_serData       = null;
         }
@@ -1023,9 +1023,10 @@ namespace NorleNo.Common.Base
         /// <summary>
         /// Rebuilds from the sorted snapshot by picking the middle item as root of each range. For
         /// indexes 0..4 the root is item 2, with halves 0..1 and 3..4. Every link of each stored
-        /// node is overwritten, so the links it was saved with do not matter.
+        /// node is overwritten, so the links it was saved with do not matter. depth is the level
+        /// of the range's middle item and lowest the deepest level of the whole tree.
         /// </summary>
-        private CyRBNode<T, K> ReconstuctTree(int start, int end)
+        private CyRBNode<T, K> ReconstuctTree(int start, int end, int depth, int lowest)
         {
             if (start > end)
             {
@@ -1035,12 +1036,12 @@ namespace NorleNo.Common.Base
             int i = (start + end) / 2;
             CyRBNode<T, K> node       = m_serData[i];
 
-            node.pvt_NodeColor     = IsOnLowestLevel(i) ? CyRBNodeColor.RED : CyRBNodeColor.BLACK;
+            node.pvt_NodeColor     = (depth > 0 && depth == lowest) ? CyRBNodeColor.RED : CyRBNodeColor.BLACK;
             // Overwritten for every child by its parent's call. Only the root keeps the sentinel
             // as parent.
             node.pvt_Parent        = Nil();
-            node.pvt_Left          = ReconstuctTree(start, i - 1);
-            node.pvt_Right         = ReconstuctTree(i + 1, end);
+            node.pvt_Left          = ReconstuctTree(start, i - 1, depth + 1, lowest);
+            node.pvt_Right         = ReconstuctTree(i + 1, end, depth + 1, lowest);
 
             // The links differ only when at least one child is a real node. A lone child is
             // coloured red; when both children are real, they keep the colour set by their own call.
@@ -1066,39 +1067,19 @@ namespace NorleNo.Common.Base
         }
 
         /// <summary>
-        /// True when the snapshot item at index sits on the deepest level of the rebuilt tree,
-        /// below the root. Colouring exactly those items red keeps every black height equal.
+        /// The deepest level, the root being level 0, of a tree rebuilt from count items.
+        /// Colouring exactly the items on it red, but for a lone root, keeps every black height
+        /// equal.
         /// </summary>
-        private bool IsOnLowestLevel(int index)
+        private static int LowestLevel(int count)
         {
-            int n      = m_serData.Length;
             int lowest = 0;
 
-            while ((2L << lowest) <= n)
+            while ((2L << lowest) <= count)
             {
                 lowest++;
             }
-
-            int lo    = 0;
-            int hi    = n - 1;
-            int depth = 0;
-            int mid   = (lo + hi) / 2;
-
-            while (mid != index)
-            {
-                if (index < mid)
-                {
-                    hi = mid - 1;
-                }
-                else
-                {
-                    lo = mid + 1;
-                }
-                mid = (lo + hi) / 2;
-                depth++;
-            }
-
-            return depth > 0 && depth == lowest;
+            return lowest;
         }
 
         private void CpyFromArray(CyRBNode<T, K>[] arr)
