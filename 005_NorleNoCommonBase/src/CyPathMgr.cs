@@ -522,24 +522,20 @@ namespace NorleNo.Common.Base
 
             while ((newPathIndex = makePath.IndexOfAny(backslashChar, curPathIndex)) >= 0)
             {                
-                if (newPathIndex < makePath.Length - 1 &&
+                // A backslash that is the last character is dropped as an escaping one is, and
+                // the text before it is still appended.
+                if (newPathIndex == makePath.Length - 1 ||
                     makeSpecialChars.Contains(makePath[newPathIndex + 1]))
                 {
                     //Unescape make-special characters.
                     outputString.Append(makePath.Substring(curPathIndex, newPathIndex - curPathIndex));
                 }
-                else if (newPathIndex < makePath.Length - 1)
+                else
                 {
                     // The "+ 1" keeps the backslash itself in the output.
                     outputString.Append(makePath.Substring(curPathIndex, newPathIndex - curPathIndex + 1));
                 }
-                else
-                {
-                    outputString.Append(makePath.Substring(curPathIndex, newPathIndex - curPathIndex));
-                }
                 
-                // A backslash that is the last character is dropped, and the text before it is
-                // still appended.
                 curPathIndex = newPathIndex + 1;
             }
 
