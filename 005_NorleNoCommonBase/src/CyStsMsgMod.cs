@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Reflection;
 using System.Resources;
 using System.Globalization;
 
@@ -30,7 +29,6 @@ namespace NorleNo.Common.Base
         private string m_moduleFile;
         private string m_moduleResource;
         private ResourceManager m_resMgr;
-        private Assembly m_assembly;
         private bool m_isAssemblyLoaded;
 
         public CyStsMsgMod(string name)
@@ -39,7 +37,6 @@ namespace NorleNo.Common.Base
             // Lower-cased module name plus ".resources", checked as a file in the current
             // directory.
             m_moduleResource = m_moduleName.ToLower() + ".resources";
-            m_assembly = null;
             m_resMgr = null;
             m_isAssemblyLoaded = false;
         }
