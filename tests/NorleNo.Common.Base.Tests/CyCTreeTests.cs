@@ -77,6 +77,16 @@ namespace NorleNo.Common.Base.Tests
             fn.Accept(visitor);
             Assert.Equal(new[] { "c", "i", "total" }, visitor.Identifiers.OrderBy(s => s));
             Assert.Equal(4, visitor.GetSymbolsForIdentifier("i").Count());
+
+            // int p(int a); int g() { return a; }: a parameter is no name of the file's scope.
+            CyCIdentifierDirectDeclarator proto = new CyCIdentifierDirectDeclarator(S("p"));
+            proto.Append(new CyCFunctionDirectDeclarator(S("("), new CyCParamTypeList(new CyCParamDeclList { new CyCParamDecl(Int(), Decl("a")) }), S(")")));
+            new CyCDecl(Int(), new CyCInitDeclaratorList { new CyCInitDeclarator(new CyCDeclarator(proto)) }, S(";")).Accept(visitor);
+            CyCIdentifierDirectDeclarator g = new CyCIdentifierDirectDeclarator(S("g"));
+            g.Append(new CyCFunctionDirectDeclarator(S("("), S(")")));
+            new CyCFunctionDef(Int(), new CyCDeclarator(g), new CyCCompoundStmt(S("{"),
+                new CyCBlockItemList { new CyCReturnStmt(S("return"), Id("a"), S(";")) }, S("}"))).Accept(visitor);
+            Assert.Equal(new[] { "a", "c", "i", "total" }, visitor.Identifiers.OrderBy(s => s));
         }
     }
 }

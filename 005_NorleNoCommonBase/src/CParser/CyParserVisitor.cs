@@ -348,6 +348,11 @@ namespace NorleNo.Common.Base.CParser
 		/// </summary>
 		private CyCScopeMgr m_scopeMgr = new CyCScopeMgr();
 
+		/// <summary>
+		/// Set by a function definition so that its parameters' scope stays open through its body.
+		/// </summary>
+		private bool m_keepParamScope;
+
 		public int IdentifierCount { get { return m_idents.Count; } }
 		public IEnumerable<string> Identifiers { get { return m_idents.Keys; } }
 
@@ -382,6 +387,33 @@ namespace NorleNo.Common.Base.CParser
 			m_scopeMgr.AddDeclaredVar( node.m_identifier.Text );
 			
 			node.AcceptChildren( this );
+		}
+
+		/// <summary>
+		/// The parameters are declared in a scope of their own, after the function's name: a
+		/// prototype's scope ends here, a definition's after its body.
+		/// </summary>
+		public override void VisitFunctionDirectDeclarator(CyCFunctionDirectDeclarator node)
+		{
+			bool keepScope = m_keepParamScope;
+			m_keepParamScope = false;
+			m_scopeMgr.EnterScope();
+
+			node.AcceptChildren( this );
+
+			if( !keepScope )
+			{
+				m_scopeMgr.ExitScope();
+			}
+		}
+
+		public override void VisitFunctionDef(CyCFunctionDef node)
+		{
+			m_keepParamScope = true;
+
+			node.AcceptChildren( this );
+
+			m_scopeMgr.ExitScope();
 		}
 		
 		/// <summary>
