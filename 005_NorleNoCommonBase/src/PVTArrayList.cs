@@ -24,7 +24,7 @@ namespace NorleNo.Common.Base
 
 		/// <summary>
 		/// Each list gets its own id map starting at 1, so ids are only unique within this list and
-		/// the records it writes or reads.
+		/// the records it writes or reads. Each write starts a new map, so every write is whole.
 		/// </summary>
 		public PVTArrayList()
 		{
@@ -50,6 +50,7 @@ namespace NorleNo.Common.Base
 		public void WriteXml(XmlWriter writer)
 		{
 			List<System.Type> visitedTypes = new List<System.Type>();
+			m_objIdMap = new CyIdMap<object>(1, true);
 
 			CyXmlSerializableTools.WriteTypeStartElement(
                 writer, typeof(PVTArrayList), 1 /*version*/);
@@ -129,6 +130,7 @@ namespace NorleNo.Common.Base
         public void WriteBin(System.IO.Stream stream)
         {
             List<System.Type> visitedTypes = new List<System.Type>();
+            m_objIdMap = new CyIdMap<object>(1, true);
 
             stream.WriteByte(26);
             CyBinaryTools.WriteTypeStart(stream, typeof(PVTArrayList), 1 /*version*/);
