@@ -289,17 +289,17 @@ namespace NorleNo.Common.Debugger
             lock (m_backendLock)
             {
                 // The reply arrives through GetValueReply, which writes m_err and, only on
-                // success, m_result.
+                // success, m_result; both are cleared first, so only this reply is read.
+                m_err = null;
+                m_result = null;
                 err = m_backendWrapper.EvaluateExpression<object>(expression, GetValueReply, null);
                 if (err.IsOk)
                 {
-                    m_err = null;
-                    while (null != m_err)
+                    while (null == m_err)
                     {
                         Thread.Sleep(100);
                     }
-                    // result is whatever m_result holds at this point, and stays null if
-                    // evaluation was not started.
+                    // result stays null if the evaluation failed.
                     result = m_result;
                 }
             }
