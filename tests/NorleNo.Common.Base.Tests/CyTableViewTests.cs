@@ -24,6 +24,7 @@ namespace NorleNo.Common.Base.Tests
             combo.Items.AddRange(new[] { "SWD", "JTAG" });
             combo.SelectedItem = "SWD";
             row.Cells.Add(combo);
+            row.Cells.Add(new CyTableViewNumericUpDownCell(false, 5));
             return row;
         }
 
@@ -38,6 +39,7 @@ namespace NorleNo.Common.Base.Tests
                 table.Columns.Add(new CyTableViewColumn(120));
                 table.Columns.Add(new CyTableViewColumn(60));
                 table.Columns.Add(new CyTableViewColumn(80));
+                table.Columns.Add(new CyTableViewColumn(60));
                 table.Rows.Add(Row("b10", false));
                 table.Rows.Add(Row("a", true));
                 table.Rows.Add(Row("b2", false));
@@ -82,6 +84,12 @@ namespace NorleNo.Common.Base.Tests
                 Assert.True(Key(table, Keys.Return));
                 Assert.False(((CyTableViewCheckBoxCell)table.Rows[1].Cells[1]).Checked);
 
+                // A number cell whose limits were never set edits its value.
+                table.CurrentCell = table.Rows[1].Cells[3];
+                Assert.True(table.BeginEdit(true));
+                Assert.Equal(5m, ((NumericUpDown)table.EditingControl.EditingControl).Value);
+                Assert.True(Key(table.EditingControl.EditingControl, Keys.Escape));
+
                 table.Sort(table.Columns[0], CyTableViewSortDirection.Ascending);
                 Assert.Equal(new[] { "aa", "b2", "b10" }, table.Rows.Select(r => (string)r.Cells[0].Value));
 
@@ -90,6 +98,11 @@ namespace NorleNo.Common.Base.Tests
                 Assert.True(Key(table, Keys.Delete));
                 Assert.Equal(new[] { "aa", "b10" }, table.Rows.Select(r => (string)r.Cells[0].Value));
                 Assert.NotNull(table.CurrentCell);
+
+                // Row headers follow their own setting, not the column headers'.
+                table.ColumnHeadersVisible = false;
+                Application.DoEvents();
+                Assert.True(table.Rows[0].HeaderCell.Displayed);
             }
         }
 

@@ -64,6 +64,9 @@ namespace NorleNo.Common.Base.Controls
         public CyTableViewNumericUpDownCell(bool spansAllColumns, decimal value)
             : base(spansAllColumns)
         {
+            // Until limits are set, any value can be edited.
+            MinValue = decimal.MinValue;
+            MaxValue = decimal.MaxValue;
             this.ValueAsDecimal = value;
         }
         

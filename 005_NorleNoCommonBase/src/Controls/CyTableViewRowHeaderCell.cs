@@ -40,9 +40,8 @@ namespace NorleNo.Common.Base.Controls {
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public override bool Displayed {
             get {
-                // Row headers are hidden whenever column headers are hidden, keeping the header
-                // layout consistent.
-                return base.Displayed && this.OwningTable.ColumnHeadersVisible;
+                // Row headers are shown only while the table shows them.
+                return base.Displayed && this.OwningTable.RowHeadersVisible;
             }
         }
 
