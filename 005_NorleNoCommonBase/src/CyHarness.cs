@@ -167,7 +167,8 @@ namespace NorleNo.Common.Base
             }
 
             // The work list is rebuilt for every repetition, and RunSuiteInternal calls InitSuite
-            // each time, so the final pass count comes from the last repetition only.
+            // each time, so the failures of each repetition are added up here.
+            int failed = 0;
             for (int i = 0; i < harness.Repetitions; ++i)
             {
                 CyHarnessWorkList<Type, int> todo = harness.GetSuiteWorkList(suite);
@@ -178,10 +179,11 @@ namespace NorleNo.Common.Base
                     listener.Write("Found the following arguments: \"" + String.Join(" ", args) + "\"" + Environment.NewLine);
                     
                     harness.RunSuiteInternal(todo, suiteName);
+                    failed += harness.m_suiteFail;
                 }
             }
-            // Success means the last repetition had no failures.
-            return (harness.m_suiteFail == 0);
+            // Success means no repetition had a failure.
+            return (failed == 0);
         }
 
         public static bool RunFixture(Type fixture, string[] args)
@@ -831,9 +833,7 @@ namespace NorleNo.Common.Base
         [DebuggerHidden]
         public void AreEqual(System.String first, System.String second)
         {
-            // Throws NullReferenceException when first is null instead of recording a check
-            // failure.
-            this.DoCheck(first.Equals(second), null, 2);
+            this.DoCheck(string.Equals(first, second), null, 2);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -87,7 +87,20 @@ namespace NorleNo.Common.Base.Tests
         public static void RunsAfterItsDependency(ICyTestHarness h)
         {
             h.AreEqual(1, Runs);
+            h.AreEqual((string)null, null);
             Runs++;
+        }
+    }
+
+    [CyTestFixture]
+    public class FoundationFlakyFixture
+    {
+        public static int Runs;
+
+        [CyTest]
+        public static void FailsOnlyTheFirstTime(ICyTestHarness h)
+        {
+            h.Check(Runs++ > 0);
         }
     }
 
@@ -135,6 +148,15 @@ namespace NorleNo.Common.Base.Tests
         {
             Assert.False(CyHarness.RunFixture(typeof(FoundationUnrunnableFixture), new string[0]));
             Assert.False(CyHarness.RunFixture(typeof(FoundationMissingDependencyFixture), new string[0]));
+        }
+
+        [Fact]
+        public void SuiteFailsWhenAnEarlierRepetitionFailed()
+        {
+            FoundationFlakyFixture.Runs = 0;
+            Assert.False(CyHarness.RunSuite(typeof(FoundationFlakyFixture).Assembly, "flaky",
+                new[] { CyHarness.REPETITIONS_FLAG, "2", "-Test", "FoundationFlakyFixture.*" }));
+            Assert.Equal(2, FoundationFlakyFixture.Runs);
         }
     }
 }
