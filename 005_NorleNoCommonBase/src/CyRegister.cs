@@ -102,13 +102,17 @@ namespace NorleNo.Common.Base
         /// written most significant bit first and is placed starting at the field's low bit To. For
         /// example, a field with To=4 and ResetValue "101" sets bits 4 and 6, giving 0x50. Any
         /// character other than '1' leaves its bit clear. Fields are OR'ed together, so bits no
-        /// field covers stay 0.
+        /// field covers, or a field with no reset value, stay 0.
         /// </summary>
         public uint GetResetValue()
         {
             uint value = 0;
             foreach (CyRegField fi in m_fields.Values)
             {
+                if (fi.ResetValue == null)
+                {
+                    continue;
+                }
                 uint bit = (uint)1 << (int)fi.To;
 
                 // The loop walks the string from its last character, which is the lowest bit,

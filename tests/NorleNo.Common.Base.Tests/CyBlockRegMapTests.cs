@@ -13,6 +13,7 @@ namespace NorleNo.Common.Base.Tests
             "<block name=\"PRT0\" baseAddr=\"0x40005000\" size=\"0x10\" unique_name_space=\"true\">" +
             "<register name=\"DR\" baseAddr=\"0x40005004\" size=\"0x4\" bitWidth=\"32\">" +
             "<field name=\"PIN1\" from=\"1\" to=\"1\" access=\"RW\"><value name=\"HIGH\" value=\"1\" /></field>" +
+            "<field name=\"PIN3\" from=\"4\" to=\"3\" access=\"RW\" reset=\"10\" />" +
             "</register></block></block></blockRegMap>";
 
         public CyBlockRegMapTests()
@@ -30,6 +31,8 @@ namespace NorleNo.Common.Base.Tests
             Assert.Equal(0x40005004u, dr.Address);
             Assert.Equal("PRT0_DR", dr.ShortName);
             Assert.Equal(2u, dr.GetFieldByName("PIN1").Mask);
+            // PIN1 has no reset value; PIN3's "10" sets bit 4.
+            Assert.Equal(0x10u, dr.GetResetValue());
 
             StringWriter header = new StringWriter();
             CyIncludeFileGenerator gen = CyIncludeFileGenerator.Create(CyIncludeFileType.C, header, "cydevice.h", "Test map");
