@@ -269,7 +269,8 @@ namespace NorleNo.Common.Base
             while (inputTemplate.Length > locTmpl) {
                 String sectionName;
                 int sectionLoc = FindSectionStart(inputTemplate, locTmpl, out sectionName);
-                if (sectionLoc < inputTemplate.Length) {
+                // A start marker with no end marker after it is no section: the rest is copied.
+                if (sectionLoc < inputTemplate.Length && FindSectionEnd(inputTemplate, sectionLoc) < inputTemplate.Length) {
                     dst.Write(inputTemplate.Substring(locTmpl, sectionLoc - locTmpl));
                     if (prevSections != null && prevSections.ContainsKey(sectionName)) {
                         // Merge

@@ -71,6 +71,11 @@ namespace NorleNo.Common.Base.Tests
             // The section the template dropped is kept, disabled.
             Assert.Contains("#if 0", res);
             Assert.Contains("int old;", res);
+
+            // A start marker with no end marker is copied with the text after it.
+            dst = new StringWriter();
+            CyTemplate.Merge("a" + nl + "`#start open`" + nl + "b" + nl, null, dst, CyCommentStyle.C_STYLE);
+            Assert.Equal("a" + nl + "`#start open`" + nl + "b" + nl, dst.ToString());
         }
     }
 }
