@@ -434,8 +434,12 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     break;
             }
 
-            // A failed integer parse skips the port call. Note that m_port is used here without a
-            // null check or the port lock.
+            // A failed integer parse, or a port not opened, skips the port call. Note that m_port
+            // is used here without the port lock.
+            if (err.IsOk && m_port == null)
+            {
+                err = new CyErr("Port has not been opened");
+            }
             if (err.IsOk)
             {
                 err = m_port.SetParameter(prot, setting, valueToSend);
@@ -1382,14 +1386,22 @@ namespace NorleNo.Common.Transport.PPDeviceIO
             {
                 err = new CyErr("No protocol found in parameters");
             }
+            else if (m_port == null)
+            {
+                err = new CyErr("Port has not been opened");
+            }
             else
             {
                 foreach (var settingPair in stringIO)
                 {
-                    // The result of each SetParameter call is ignored. After this, the protocol
-                    // becomes the explicit one that ApplyAllProperties prefers over the plugin's
-                    // selection.
-                    m_port.SetParameter(protType, settingPair.Key, settingPair.Value);
+                    // A setting the port refuses sets the error, as a bad entry does. After this,
+                    // the protocol becomes the explicit one that ApplyAllProperties prefers over
+                    // the plugin's selection.
+                    CyErr setErr = m_port.SetParameter(protType, settingPair.Key, settingPair.Value);
+                    if (setErr.IsNotOk)
+                    {
+                        err = setErr;
+                    }
                 }
                 m_explicitProtocol = protType;
             }

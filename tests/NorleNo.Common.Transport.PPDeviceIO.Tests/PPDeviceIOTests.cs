@@ -166,6 +166,18 @@ namespace NorleNo.Common.Transport.PPDeviceIO.Tests
             string damaged = Path.GetTempFileName();
             File.WriteAllText(damaged, "not xml");
             Assert.True(mgr.PortMgrWrapper.RestoreSettings(damaged).IsNotOk);
+
+            // A channel of its own, so the shared one keeps its protocol: a setting given with no
+            // port open, or one that the port refuses, is an error.
+            m_channel.UnacquireChannel();
+            CyPPIOChannel channel = new CyPPIOChannel(mgr, m_channel.Name);
+            var parameters = new Dictionary<string, string> { { "PROTOCOL", "SWD" }, { "FREQUENCY", "1000000" } };
+            Assert.True(channel.SetParameters(parameters).IsNotOk);
+            Assert.True(channel.SetParameter("SWD", "FREQUENCY", "1000000").IsNotOk);
+            Assert.True(channel.AcquireChannel().IsOk);
+            parameters["PROTOCOL"] = "DAPLinkMODE";
+            Assert.True(channel.SetParameters(parameters).IsNotOk);
+            channel.UnacquireChannel();
         }
     }
 }
