@@ -269,8 +269,9 @@ namespace NorleNo.Common.Base
             while (inputTemplate.Length > locTmpl) {
                 String sectionName;
                 int sectionLoc = FindSectionStart(inputTemplate, locTmpl, out sectionName);
+                int nextLoc = FindSectionEnd(inputTemplate, sectionLoc);
                 // A start marker with no end marker after it is no section: the rest is copied.
-                if (sectionLoc < inputTemplate.Length && FindSectionEnd(inputTemplate, sectionLoc) < inputTemplate.Length) {
+                if (sectionLoc < inputTemplate.Length && nextLoc < inputTemplate.Length) {
                     dst.Write(inputTemplate.Substring(locTmpl, sectionLoc - locTmpl));
                     if (prevSections != null && prevSections.ContainsKey(sectionName)) {
                         // Merge
@@ -285,7 +286,6 @@ namespace NorleNo.Common.Base
                     dst.Write(sectionText);
                 }
 
-                int nextLoc = FindSectionEnd(inputTemplate, sectionLoc);
                 // The scan resumes just after the line break before the end marker, so that marker
                 // line is copied from the template. When no section is left, nextLoc is the
                 // length, which ends the loop.
