@@ -434,15 +434,11 @@ namespace NorleNo.Common.Transport.PPDeviceIO
                     break;
             }
 
-            // A failed integer parse, or a port not opened, skips the port call. Note that m_port
-            // is used here without the port lock.
-            if (err.IsOk && m_port == null)
-            {
-                err = new CyErr("Port has not been opened");
-            }
+            // A failed integer parse skips the port call, and a port not opened is an error. Note
+            // that m_port is used here without the port lock.
             if (err.IsOk)
             {
-                err = m_port.SetParameter(prot, setting, valueToSend);
+                err = (m_port != null) ? m_port.SetParameter(prot, setting, valueToSend) : new CyErr("Port has not been opened");
             }
             return err;
         }
